@@ -1,0 +1,10 @@
+public class AppDataBean
+{
+    public AppDataBean()
+    {
+        Url = string.Empty;
+        Packetid = string.Empty;
+    }
+    public string Url { get; set; }
+    public string Packetid { get; set; }
+}

@@ -1,0 +1,33 @@
+using UnityEngine;
+
+public class DecompressTaskRunnerErrorState : ResTaskRunnerErrorState
+{
+    public DecompressTaskRunnerErrorState()
+    {
+        this.stateID = (ushort)ResHandlerStateID.errorstate;
+    }
+
+    public override void Act()
+    {
+    }
+
+    public override void Reason()
+    {
+    }
+
+    public override void CopyStateData(FSMStateBase state)
+    {
+    }
+
+    /// <summary>
+    /// Tells the ResourceManager about the failed unpack with 6005 before the base error handling
+    /// runs.
+    /// </summary>
+    public override void DoEnter()
+    {
+        ObjectMessage msg = new ObjectMessage(6005, target.task);
+        Singleton<ResourceManager>.Instance.SendMsg(msg);
+
+        base.DoEnter();
+    }
+}

@@ -1,0 +1,54 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Guest sign-in; unlike the admin widget it has no logged guard, so every login call resends both
+/// messages.
+/// </summary>
+public class GuestUserWidget : UserWidgetBase {
+    public GuestUserWidget() {
+        type = UserType.GuestUser;
+    }
+
+    public override void init() {
+        SendMsg(new MessageBase(18107));
+        initialized = true;
+    }
+
+    public override void UpdateUserSetting(string setting) {
+        SendMsg(new StringMessage(18116, setting));
+    }
+
+    /// <summary>
+    /// Guests have no token, so resuming is a fresh login.
+    /// </summary>
+    public override void loginlast(string refreshtoken) {
+        login();
+    }
+
+    public override void getToken() {
+    }
+
+    public override void reqUserInfo() {
+    }
+
+    public override void login() {
+        SendMsg(new MessageBase(15050));
+        SendMsg(new MessageBase(18110));
+        Debug.Log("Guest Login");
+    }
+
+    public override void logout() {
+        SendMsg(new MessageBase(18111));
+    }
+
+    public override void logup() {
+    }
+
+    public override void getUserData(Action<object[]> onfinish, object userdata) {
+        EventMessage emsg = new EventMessage(18113, onfinish, userdata);
+        SendMsg(emsg);
+    }
+
+
+}
