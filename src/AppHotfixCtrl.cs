@@ -27,9 +27,8 @@ public class AppHotfixCtrl : HotfixControllerBase
     }
     void Start()
     {
-        // If the key is unset, GetFloat returns 0. A non-positive repeat rate makes
-        // InvokeRepeating throw.
-        update_span = PlayerPrefs.GetFloat(PlayerPrefsKey.APP_CHECK_UPDATE_SPAN);
+        // Until extconfig.json has been read once, the key is unset and the default span applies.
+        update_span = PlayerPrefs.GetFloat(PlayerPrefsKey.APP_CHECK_UPDATE_SPAN, ExtConfig.APP_CHECK_UPDATE_SPAN);
         info = new AppConfigInfo();
         info.Build = PlayerPrefs.GetInt("buildVersionCode", 1);
         info.platform = Config.DEVICE;
@@ -92,7 +91,7 @@ public class AppHotfixCtrl : HotfixControllerBase
     void CheckUpdate()
     {
         // With no network, the check is skipped without building an order.
-        if (Config.getNetState() == NetworkReachability.NotReachable)
+        if (Config.getNetState() == (int)NetworkReachability.NotReachable)
         {
             return;
         }

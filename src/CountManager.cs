@@ -165,6 +165,7 @@ public class CountManager
         HTTPRequest request = new HTTPRequest(new Uri(url + param));
         request.IsCookiesEnabled = false;
 
+        request.Send();
         yield return request;
         
 
@@ -232,6 +233,7 @@ public class CountManager
         HTTPRequest request = new HTTPRequest(new Uri(url + param));
         request.IsCookiesEnabled = false;
 
+        request.Send();
         yield return request;
 
 
@@ -355,6 +357,7 @@ public class CountManager
         request.IsCookiesEnabled = false;
         request.RawData = Encoding.GetEncoding("utf-8").GetBytes(json);
 
+        request.Send();
         yield return request;
         if (request.State != HTTPRequestStates.Finished)
         {
@@ -466,6 +469,7 @@ public class CountManager
         HTTPRequest request = new HTTPRequest(new Uri(url));
         request.RawData = Encoding.GetEncoding("utf-8").GetBytes(json);
         request.IsCookiesEnabled = false;
+        request.Send();
         yield return request;
         if (request.State != HTTPRequestStates.Finished)
         {
@@ -550,6 +554,7 @@ public class CountManager
         }
 
         request.IsCookiesEnabled = false;
+        request.Send();
         yield return request;
         if (request.State != HTTPRequestStates.Finished)
         {
@@ -606,6 +611,7 @@ public class CountManager
             HTTPRequest request = new HTTPRequest(new Uri(updatelogurl));
             request.AddBinaryData("file", logwww.bytes);
             request.IsCookiesEnabled = false;
+            request.Send();
             yield return request;
             if (request.State != HTTPRequestStates.Finished)
             {
@@ -692,6 +698,7 @@ public class CountManager
         HTTPRequest request = new HTTPRequest(new Uri(WebConfig.saveUpdateLog.rooturl));
         request.RawData = Encoding.GetEncoding("utf-8").GetBytes(json);
         request.IsCookiesEnabled = false;
+        request.Send();
         yield return request;
         if (request.State != HTTPRequestStates.Finished)
         {

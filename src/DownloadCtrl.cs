@@ -11,7 +11,7 @@ using System.IO;
 /// </summary>
 public class DownloadCtrlBase : MonobehaviorListener
 {
-    public ushort[] msgids;
+    public ushort[] msgids = new ushort[0];
     public DownloadCtrlBase()
     {
 

@@ -189,7 +189,7 @@ public class ErrorCenterController : ErrorControllerBase
                 msg.title = "登陆失败";
                 msg.yesmsgs = null;
                 // With no network, the tip explains that instead of showing the login text.
-                if (Config.getNetState() == NetworkReachability.NotReachable)
+                if (Config.getNetState() == (int)NetworkReachability.NotReachable)
                 {
                     msg.message = TipString.errors.NONETWORK_TIP;
                 }
@@ -200,7 +200,7 @@ public class ErrorCenterController : ErrorControllerBase
                 msg.buttonNames = new string[] { "重试", "取消" };
                 msg.message = TipString.errors.LOGIN_ERROR;
                 msg.title = "登陆失败";
-                if (Config.getNetState() == NetworkReachability.NotReachable)
+                if (Config.getNetState() == (int)NetworkReachability.NotReachable)
                 {
                     msg.message = TipString.errors.NONETWORK_TIP;
                     msg.buttonNames = new string[] { "设置网络", "取消"};

@@ -35,4 +35,13 @@ public class ExtConfig
     public static double TOKEN_EXPIRED_TIME = 2.592E6;
 
     public static string IOS_FREE_PRODUCT_ID = "com.sense.heph.free";
+
+    /// <summary>
+    /// Type tags of a sub-app (the values SubAppBean.type takes), read by the detail panel.
+    /// </summary>
+    public const ushort TAG_PREVIEW = (ushort)SubAppDataType.download;
+    public const ushort TAG_DISPLAY = AppType.LOCAL;
+    public const ushort TAG_DOWNLOAD = AppType.DOWNLOAD;
+    public const ushort TAG_PENDINGDOWN = AppType.PENDINGDOWN;
+    public const ushort TAG_DECOMPRESS = AppType.DECOMPRESS;
 }

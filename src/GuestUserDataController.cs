@@ -80,8 +80,8 @@ public class GuestUserDataController : DataControllerBase {
             case (ushort)OpCode.CMD_Guestuserdataupdatedone:
                 ObjectMessage obj = msg as ObjectMessage;
                 ResloadInfo info = obj.value as ResloadInfo;
-                // Only results whose Tag contains "@texture" are taken as the head image.
-                if (info.Tag.Contains("@texture"))
+                // Only results whose Tag contains "@userhead" are taken as the head image.
+                if (info.Tag.Contains("@userhead"))
                 {
                     curUserBean.headImgTexture = info.data as Texture2D;
                 }

@@ -24,9 +24,8 @@ public class PacketResHotfixCtrl : HotfixControllerBase
     }
     void Start()
     {
-        update_span = PlayerPrefs.GetFloat(PlayerPrefsKey.SUBAPP_CHECK_UPDATE_SPAN);
-        // The first check runs after 5 s. If the span key is unset, the repeat rate is 0 and
-        // InvokeRepeating throws.
+        update_span = PlayerPrefs.GetFloat(PlayerPrefsKey.SUBAPP_CHECK_UPDATE_SPAN, ExtConfig.SUBAPP_CHECK_UPDATE_SPAN);
+        // The first check runs after 5 s; until extconfig.json has been read once, the default span applies.
         InvokeRepeating("CheckUpdate", 5, update_span);
 
     }

@@ -13,7 +13,7 @@ public class UserInfoBean : DataBase
     private string city;//  string  是     普通用户个人资料填写的城市
     private string country;//   string  是    国家，如中国为CN
     private string _headimgurl = ExtConfig.BUCKETROOTURL + "config/appicon.png";//string  是   用户头像，最后一个数值代表正方形头像大小（有0、46、64、96、132数值可选，0代表640*640正方形头像），用户没有头像时该项为空。若用户更换头像，原有头像URL将失效。
-    private System.Collections.ArrayList privilege;//string  是    用户特权信息，json 数组，如微信沃卡用户为（chinaunicom）
+    private System.Collections.ArrayList privilege = new System.Collections.ArrayList();//string  是    用户特权信息，json 数组，如微信沃卡用户为（chinaunicom）
     private string _unionid;//string  是   只有在用户将公众号绑定到微信开放平台帐号后，才会出现该字段。
     private string _username = ExtConfig.APPNAME;//string  marquee of UI
     private int _type;          // 0 管理员 1 老师 2 学生

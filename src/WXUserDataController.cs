@@ -67,7 +67,7 @@ public class WXUserDataController : DataControllerBase {
             case (ushort)OpCode.CMD_Wxuserdataupdatedone:
                 ObjectMessage obj = msg as ObjectMessage;
                 ResloadInfo info = obj.value as ResloadInfo;
-                if (info.Tag.Contains("@texture"))
+                if (info.Tag.Contains("@userhead"))
                 {
                     curUserBean.headImgTexture = info.data as Texture2D;
                 }

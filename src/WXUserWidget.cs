@@ -41,7 +41,7 @@ public class WXUserWidget : UserWidgetBase {
                     UserInfoBean userinfo = datas[0] as UserInfoBean;
                     refreshtoken = temp.refresh_token;
                     userinfo.refreshtoken = temp.refresh_token;
-                }, new object[] { });
+                }, new object[1]);
                 SendMsg(block);
             }
         })));

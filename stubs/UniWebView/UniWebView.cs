@@ -1,0 +1,104 @@
+// Stands in for the UniWebView plug-in (no web view): Load records the URL, raises OnPageStarted, then OnPageFinished(200) on the next frame; tests can raise a page error or a message.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public enum UniWebViewTransitionEdge { None = 0, Top, Left, Bottom, Right }
+
+public struct UniWebViewMessage
+{
+    public UniWebViewMessage(string rawMessage)
+    {
+        RawMessage = rawMessage ?? "";
+        Args = new Dictionary<string, string>();
+        int sep = RawMessage.IndexOf("://", StringComparison.Ordinal);
+        Scheme = sep < 0 ? "" : RawMessage.Substring(0, sep);
+        string rest = sep < 0 ? RawMessage : RawMessage.Substring(sep + 3);
+        int q = rest.IndexOf('?');
+        Path = Uri.UnescapeDataString(q < 0 ? rest : rest.Substring(0, q));
+        if (q >= 0)
+            foreach (var pair in rest.Substring(q + 1).Split('&', StringSplitOptions.RemoveEmptyEntries))
+            {
+                int eq = pair.IndexOf('=');
+                Args[Uri.UnescapeDataString(eq < 0 ? pair : pair.Substring(0, eq))] = eq < 0 ? "" : Uri.UnescapeDataString(pair.Substring(eq + 1));
+            }
+    }
+    public string RawMessage { get; }
+    public string Scheme { get; }
+    public string Path { get; }
+    public Dictionary<string, string> Args { get; }
+}
+
+public class UniWebView : MonoBehaviour
+{
+    public delegate void PageStartedDelegate(UniWebView webView, string url);
+    public delegate void PageFinishedDelegate(UniWebView webView, int statusCode, string url);
+    public delegate void PageErrorReceivedDelegate(UniWebView webView, int errorCode, string errorMessage);
+    public delegate void MessageReceivedDelegate(UniWebView webView, UniWebViewMessage message);
+    public delegate bool ShouldCloseDelegate(UniWebView webView);
+
+    public event PageStartedDelegate OnPageStarted;
+    public event PageFinishedDelegate OnPageFinished;
+    public event PageErrorReceivedDelegate OnPageErrorReceived;
+    public event MessageReceivedDelegate OnMessageReceived;
+    public event ShouldCloseDelegate OnShouldClose;
+
+    int loadGeneration;
+
+    /// <summary>The last URL given to Load.</summary>
+    public string Url { get; private set; }
+    /// <summary>Every URL given to Load, in order.</summary>
+    public List<string> LoadedUrls { get; } = new List<string>();
+    public bool Shown { get; private set; }
+    public bool BackButtonEnabled { get; private set; }
+    public bool ImmersiveModeEnabled { get; private set; }
+    public RectTransform ReferenceRectTransform { get; set; }
+
+    public void SetImmersiveModeEnabled(bool enabled) { ImmersiveModeEnabled = enabled; }
+    public void SetBackButtonEnabled(bool enabled) { BackButtonEnabled = enabled; }
+    public void CleanCache() { }
+    public void UpdateFrame() { }
+
+    public void Load(string url, bool cleanCache = false)
+    {
+        Url = url; LoadedUrls.Add(url);
+        int gen = ++loadGeneration;
+        OnPageStarted?.Invoke(this, url);
+        FrameLoop.Post(() => { if (this != null && gen == loadGeneration) OnPageFinished?.Invoke(this, 200, url); });
+    }
+
+    /// <summary>Stops the current load: a pending OnPageFinished is not raised.</summary>
+    public void Stop() { loadGeneration++; }
+
+    public bool Show(bool fade = false, UniWebViewTransitionEdge transitionType = UniWebViewTransitionEdge.None, float duration = 0.4f, Action completionHandler = null)
+    {
+        Shown = true; completionHandler?.Invoke(); return true;
+    }
+
+    public bool Hide(bool fade = false, UniWebViewTransitionEdge transitionType = UniWebViewTransitionEdge.None, float duration = 0.4f, Action completionHandler = null)
+    {
+        Shown = false; completionHandler?.Invoke(); return true;
+    }
+
+    /// <summary>Test hook: the page failed to load (cancels the pending OnPageFinished).</summary>
+    public void RaisePageError(int errorCode, string errorMessage)
+    {
+        loadGeneration++;
+        OnPageErrorReceived?.Invoke(this, errorCode, errorMessage);
+    }
+
+    /// <summary>Test hook: the page sent a message, e.g. "uniwebview://close" or just "close".</summary>
+    public void RaiseMessage(string message)
+    {
+        if (message != null && !message.Contains("://")) message = "uniwebview://" + message;
+        OnMessageReceived?.Invoke(this, new UniWebViewMessage(message));
+    }
+
+    /// <summary>Test hook: the user pressed back; returns what OnShouldClose answered (true when nobody listens).</summary>
+    public bool RaiseShouldClose()
+    {
+        bool close = OnShouldClose?.Invoke(this) ?? true;
+        if (close) Destroy(this);
+        return close;
+    }
+}

@@ -1,0 +1,199 @@
+// Stand-in for UnityEngine (Unity engine): Input, plus the stand-in's own console input, screen output and object paths.
+using System;
+using System.Collections.Generic;
+using System.Text;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace UnityEngine
+{
+    public static class Input
+    {
+        static readonly HashSet<KeyCode> thisFrame = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> nextFrame = new HashSet<KeyCode>();
+
+        // A key given by `key <KeyCode>` is down and up within the next frame only.
+        public static bool GetKeyUp(KeyCode key) => thisFrame.Contains(key);
+        public static bool GetKeyDown(KeyCode key) => thisFrame.Contains(key);
+        public static bool GetKey(KeyCode key) => thisFrame.Contains(key);
+
+        internal static void Press(KeyCode key)
+        {
+            lock (nextFrame) nextFrame.Add(key);
+        }
+
+        internal static void NewFrame()
+        {
+            thisFrame.Clear();
+            lock (nextFrame)
+            {
+                thisFrame.UnionWith(nextFrame);
+                nextFrame.Clear();
+            }
+        }
+
+        internal static void Clear()
+        {
+            thisFrame.Clear();
+            lock (nextFrame) nextFrame.Clear();
+        }
+    }
+
+    // The console user: one command a line. Call it on the main thread (between Ticks or via FrameLoop.Post).
+    public static class StandInInput
+    {
+        // "click <path>", "key <KeyCode>", "text <path> <value>"; "quit" returns false.
+        public static bool Execute(string line)
+        {
+            line = (line ?? "").Trim();
+            if (line.Length == 0) return true;
+            int space = line.IndexOf(' ');
+            string cmd = space < 0 ? line : line.Substring(0, space);
+            string rest = space < 0 ? "" : line.Substring(space + 1).Trim();
+            switch (cmd)
+            {
+                case "quit":
+                    return false;
+                case "key":
+                    if (Enum.TryParse(rest, true, out KeyCode key)) Input.Press(key);
+                    else Say("unknown key: " + rest);
+                    return true;
+                case "click":
+                    Click(rest);
+                    return true;
+                case "text":
+                    SetText(rest);
+                    return true;
+                default:
+                    Say("unknown command: " + line);
+                    return true;
+            }
+        }
+
+        static void Say(string what) => Console.Out.WriteLine("[input] " + what);
+
+        static void Click(string path)
+        {
+            var go = StandIn.FindPath(path);
+            if (go == null)
+            {
+                Say("no active object at " + path);
+                return;
+            }
+            for (var t = go.transform; t != null; t = t.parent)
+            {
+                var group = t.GetComponent<CanvasGroup>();
+                if (group != null && !group.blocksRaycasts)
+                {
+                    Say(path + " does not take clicks (a CanvasGroup blocks raycasts)");
+                    return;
+                }
+            }
+            var data = new PointerEventData();
+            Send<IPointerDownHandler>(go, h => h.OnPointerDown(data));
+            Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
+            Send<IPointerClickHandler>(go, h => h.OnPointerClick(data));
+        }
+
+        // Like the event system: the nearest object (self, then parents) with a handler gets the event.
+        static void Send<T>(GameObject go, Action<T> call) where T : class
+        {
+            for (var t = go.transform; t != null; t = t.parent)
+            {
+                bool handled = false;
+                foreach (var c in t.gameObject.GetComponents<T>())
+                {
+                    if (c is Behaviour b && !b.ActiveAndEnabled) continue;
+                    handled = true;
+                    try { call(c); }
+                    catch (Exception e) { Debug.LogException(e); }
+                }
+                if (handled) return;
+            }
+        }
+
+        // The path is the longest leading part of the text that names an active object; the rest is the value.
+        static void SetText(string rest)
+        {
+            GameObject go = null;
+            string value = "";
+            for (int i = rest.Length; i > 0; i = rest.LastIndexOf(' ', i - 1))
+            {
+                go = StandIn.FindPath(rest.Substring(0, i));
+                if (go != null)
+                {
+                    value = i < rest.Length ? rest.Substring(i + 1) : "";
+                    break;
+                }
+                if (i - 1 < 0) break;
+            }
+            if (go == null)
+            {
+                Say("no active object at " + rest);
+                return;
+            }
+            var field = go.GetComponent<InputField>();
+            if (field == null)
+            {
+                Say("no InputField at " + StandIn.PathOf(go));
+                return;
+            }
+            try
+            {
+                field.text = value;
+                field.onEndEdit.Invoke(field.text);
+            }
+            catch (Exception e) { Debug.LogException(e); }
+        }
+    }
+
+    // The screen: each line on stdout is one visible change.
+    public static class StandInScreen
+    {
+        static readonly object gate = new object();
+
+        public static void Print(string path, string what)
+        {
+            lock (gate) Console.Out.WriteLine("[screen] " + path + ": " + what);
+        }
+    }
+
+    public static class StandIn
+    {
+        // "root/child/leaf".
+        public static string PathOf(GameObject go)
+        {
+            if (go == null) return "";
+            var sb = new StringBuilder(go.name);
+            for (var t = go.transform.parent; t != null; t = t.parent) sb.Insert(0, t.gameObject.name + "/");
+            return sb.ToString();
+        }
+
+        // An active object by its path from a root of any loaded scene.
+        internal static GameObject FindPath(string path)
+        {
+            if (string.IsNullOrEmpty(path)) return null;
+            string[] parts = path.Split('/');
+            foreach (var root in SceneManager.AllRoots())
+            {
+                if (root.name != parts[0] || !root.activeSelf) continue;
+                var found = Walk(root.transform, parts, 1);
+                if (found != null) return found.gameObject;
+            }
+            return null;
+        }
+
+        static Transform Walk(Transform t, string[] parts, int i)
+        {
+            if (i == parts.Length) return t;
+            foreach (var child in t.children)
+            {
+                if (child.gameObject.name != parts[i] || !child.gameObject.activeSelf) continue;
+                var found = Walk(child, parts, i + 1);
+                if (found != null) return found;
+            }
+            return null;
+        }
+    }
+}

@@ -1,0 +1,105 @@
+// Stands in for the Vuforia AR engine: no camera or tracking; InitVuforia succeeds, CameraDevice.Start fires the started callbacks on the next frame, tests can raise an InitError.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Vuforia
+{
+    public static class VuforiaUnity
+    {
+        public enum InitError
+        {
+            INIT_EXTERNAL_DEVICE_NOT_DETECTED = -10, INIT_LICENSE_ERROR_PRODUCT_TYPE_MISMATCH = -9, INIT_LICENSE_ERROR_INVALID_KEY = -8,
+            INIT_LICENSE_ERROR_CANCELED_KEY = -7, INIT_LICENSE_ERROR_NO_NETWORK_TRANSIENT = -6, INIT_LICENSE_ERROR_NO_NETWORK_PERMANENT = -5,
+            INIT_LICENSE_ERROR_MISSING_KEY = -4, INIT_NO_CAMERA_ACCESS = -3, INIT_DEVICE_NOT_SUPPORTED = -2, INIT_ERROR = -1
+        }
+    }
+
+    public class VuforiaRuntime
+    {
+        public static VuforiaRuntime Instance { get; private set; } = new VuforiaRuntime();
+        readonly List<Action<VuforiaUnity.InitError>> initErrorCallbacks = new List<Action<VuforiaUnity.InitError>>();
+
+        public bool HasInitialized { get; private set; }
+        public void InitVuforia() { HasInitialized = true; }
+        public void RegisterVuforiaInitErrorCallback(Action<VuforiaUnity.InitError> callback) { if (callback != null) initErrorCallbacks.Add(callback); }
+        public void UnregisterVuforiaInitErrorCallback(Action<VuforiaUnity.InitError> callback) => initErrorCallbacks.Remove(callback);
+
+        /// <summary>Test hook: calls every registered init-error callback with the error, at once.</summary>
+        public static void RaiseInitError(VuforiaUnity.InitError error)
+        {
+            foreach (var cb in Instance.initErrorCallbacks.ToArray()) cb(error);
+        }
+
+        /// <summary>Test hook: forgets the init state, the registered callbacks and the AR camera object.</summary>
+        public static void ResetForTest()
+        {
+            Instance = new VuforiaRuntime();
+            VuforiaARController.Instance = new VuforiaARController();
+            VideoBackgroundManager.Instance = new VideoBackgroundManager();
+            VuforiaManager.Instance = new VuforiaManager();
+        }
+    }
+
+    /// <summary>Holds the stand-in AR camera object (created on first use, kept across scene loads).</summary>
+    public class VuforiaManager
+    {
+        public static VuforiaManager Instance { get; internal set; } = new VuforiaManager();
+        GameObject camera;
+
+        internal GameObject Camera
+        {
+            get
+            {
+                if (camera == null)
+                {
+                    camera = new GameObject("ARCamera");
+                    UnityEngine.Object.DontDestroyOnLoad(camera);
+                    camera.AddComponent<VuforiaBehaviour>();
+                }
+                return camera;
+            }
+        }
+
+        public Transform ARCameraTransform => Camera.transform;
+    }
+
+    public class VuforiaBehaviour : MonoBehaviour
+    {
+        public static VuforiaBehaviour Instance => VuforiaManager.Instance.Camera.GetComponent<VuforiaBehaviour>();
+    }
+
+    public class VideoBackgroundManager
+    {
+        public static VideoBackgroundManager Instance { get; internal set; } = new VideoBackgroundManager();
+        public bool VideoBackgroundEnabled { get; private set; }
+        public void SetVideoBackgroundEnabled(bool enable) { VideoBackgroundEnabled = enable; }
+    }
+
+    public class VuforiaARController
+    {
+        public static VuforiaARController Instance { get; internal set; } = new VuforiaARController();
+        readonly List<Action> started = new List<Action>();
+
+        public void RegisterVuforiaStartedCallback(Action callback) { if (callback != null) started.Add(callback); }
+        public void UnregisterVuforiaStartedCallback(Action callback) => started.Remove(callback);
+        internal void FireStarted() { foreach (var cb in started.ToArray()) cb(); }
+    }
+
+    public class CameraDevice
+    {
+        public static CameraDevice Instance { get; } = new CameraDevice();
+        public bool IsActive { get; private set; }
+
+        /// <summary>Starts the (absent) camera; the started callbacks run at the start of the next frame.</summary>
+        public bool Start()
+        {
+            IsActive = true;
+            var controller = VuforiaARController.Instance;
+            FrameLoop.Post(controller.FireStarted);
+            return true;
+        }
+
+        public bool Stop() { IsActive = false; return true; }
+    }
+}
