@@ -33,8 +33,9 @@ public class BrowserSceneController : SceneControllerBase
         //对每个状态初始化之后加入
 
         BrowserSceneInitState initsceneState = new BrowserSceneInitState(this);
-        //定义切换到各个状态的条件 1.替换场景
+        //定义切换到各个状态的条件 1.替换场景 2.激活 (21002)
         initsceneState.AddTransition(SceneTranID.init, SceneTranID.init);
+        initsceneState.AddTransition(SceneTranID.active, SceneTranID.active);
 
         initsceneState.AddTransition(SceneTranID.change, SceneTranID.change);
 

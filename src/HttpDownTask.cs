@@ -42,15 +42,18 @@ public class HttpDownTask : DownResTask
 
     }
 
+    bool? supportRange;
     /// <summary>
-    /// Derived from size only; the setter ignores any value it is given.
+    /// Derived from size when first read (when the download picks its path) and kept, so a size
+    /// learnt later does not switch a whole-body download to ranges; the setter overrides it.
     /// </summary>
     public bool isSupportRange
     {
         get
         {
-            return size > WebConfig.STREAM_RES_MINSIZE;
+            if (supportRange == null) supportRange = size > WebConfig.STREAM_RES_MINSIZE;
+            return supportRange.Value;
         }
-        set { }
+        set { supportRange = value; }
     }
 }

@@ -25,8 +25,10 @@ public class OpCode
 
     // data (18000)
     public const ushort CMD_PacketdataNormaladdinfo = 18006;
-    public const ushort CMD_PacketdataNormaladdfile = 18007;
-    public const ushort CMD_PacketdataAddconfig = 18008;
+    // sent as 18018 (packet config loaded: installed, tag 303) and 18019 (update order
+    // announced by PacketResCtrl: tag 302) and handled under these names
+    public const ushort CMD_PacketdataNormaladdfile = 18018;
+    public const ushort CMD_PacketdataAddconfig = 18019;
     public const ushort CMD_PacketdataClean = 18009;
     public const ushort CMD_PacketconfigChanggestate = 18010;
     public const ushort CMD_DatasIndexerpackageaddinfo = 18011;

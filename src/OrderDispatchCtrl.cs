@@ -9,6 +9,9 @@ public class OrderDispatchCtrl : DataControllerBase
 {
     ushort[] addOrderIds;
     ushort[] finishIds;
+    // Orders sent while another order is being finished (e.g. the install order sent from the
+    // ver file order's 6020) would meet their CreatorID still live: they go out on the next frame.
+    System.Collections.Generic.List<OrderBase> pending = new System.Collections.Generic.List<OrderBase>();
 
     void Awake()
     {
@@ -52,6 +55,14 @@ public class OrderDispatchCtrl : DataControllerBase
         return true;
     }
 
+    void Update()
+    {
+        if (pending.Count == 0) return;
+        OrderBase[] due = pending.ToArray();
+        pending.Clear();
+        for (int i = 0; i < due.Length; i++) sendOrder(due[i]);
+    }
+
     public void dispatchOrder(OrderBase order)
     {
         if (order == null)
@@ -59,6 +70,11 @@ public class OrderDispatchCtrl : DataControllerBase
             Debug.LogError("add order = null");
             return;
         }
+        pending.Add(order);
+    }
+
+    void sendOrder(OrderBase order)
+    {
         ushort handleid;
         switch (order.type)
         {

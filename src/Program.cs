@@ -76,6 +76,7 @@ public static class Program
     public static void Main(string[] args)
     {
         Configure(Directory.GetCurrentDirectory());
+        Scenes.Register();
         Boot();
         bool running = true;
         // Standard input is the device's screen and keys: each line is handed to the frame loop.

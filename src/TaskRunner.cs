@@ -51,12 +51,22 @@ public abstract class DownTaskRunner : TaskRunner
 /// </summary>
 public static class TaskRunnerFactory
 {
+    public const ushort DOWNLOAD_RETRIES = 2;
+
     public static TaskRunner Create(TaskBase task)
     {
         if (task == null)
         {
             Debug.LogError("TaskRunnerFactory task = null");
             return null;
+        }
+        // autoresettime is set nowhere else: each download task of the chain gets the default
+        // number of retries before its runner reports the error.
+        for (TaskBase t = task; t != null; t = t.next)
+        {
+            DownResTask down = t as DownResTask;
+            if (down != null && down.autoresettime == 0)
+                down.autoresettime = DOWNLOAD_RETRIES;
         }
         switch (task.type)
         {

@@ -20,7 +20,8 @@ public class XluaHotfixCtrl : HotfixControllerBase
                                 MsgIDs.CUSTOM_LUA_CLEAR_ORDER,
                                 MsgIDs.CUSTOM_LUA_LOAD_HANDLE_ORDER,
                                 MsgIDs.CUSTOM_XLUA_REGISTER,
-                                MsgIDs.Custom_XLUA_UNREGIST
+                                MsgIDs.Custom_XLUA_UNREGIST,
+                                MsgIDs.XLUA_HANDLE_ORDER
         };
         RegisterSelf(this, msgids);
         ConvertInstance();
@@ -39,8 +40,7 @@ public class XluaHotfixCtrl : HotfixControllerBase
                 TextAsset[] total = objmsg.value as TextAsset[];
                 Require(total);
                 break;
-            // XLUA_HANDLE_ORDER is not in msgids, so this case only runs if the message reaches
-            // the controller some other way.
+            // The finish id (30003) of the "<appid>&xlua" load order.
             case MsgIDs.XLUA_HANDLE_ORDER:
                 ObjectMessage handleOrdermsg = msg as ObjectMessage;
                 OrderBase order = handleOrdermsg.value as OrderBase;

@@ -157,34 +157,55 @@ namespace UnityEngine
         {
             if (from is Behaviour bf) ((Behaviour)to).enabledFlag = bf.enabledFlag;
             for (Type t = from.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
+                CopyDeclaredFields(t, from, to, map, t.Assembly == typeof(Object).Assembly);
+        }
+
+        // The stand-in's own types copy all their fields. Project types follow the engine's rule: public or
+        // [SerializeField] fields of a serializable type are copied; the others keep what the
+        // constructor gave them (so no two copies share a list or a state machine).
+        static void CopyDeclaredFields(Type t, object from, object to, Dictionary<Object, Object> map, bool all)
+        {
+            foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
-                bool ownType = t.Assembly == typeof(Object).Assembly;
-                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
-                    // Project types keep the engine's rule: public or [SerializeField] fields are copied,
-                    // the others keep what the constructor gave them.
-                    if (!ownType && !f.IsPublic && f.GetCustomAttribute<SerializeFieldAttribute>() == null) continue;
-                    f.SetValue(to, MapValue(f.GetValue(from), map));
-                }
+                if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
+                if (!all && ((!f.IsPublic && !f.IsDefined(typeof(SerializeFieldAttribute), false)) || !Serializable(f.FieldType))) continue;
+                f.SetValue(to, MapValue(f.GetValue(from), map));
             }
         }
 
+        static bool Serializable(Type t)
+        {
+            if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || typeof(UnityEventBase).IsAssignableFrom(t)) return true;
+            if (t.IsArray) return t.GetArrayRank() == 1 && Serializable(t.GetElementType());
+            if (t.IsGenericType) return t.GetGenericTypeDefinition() == typeof(List<>) && Serializable(t.GetGenericArguments()[0]);
+            if (t.IsValueType && t.Assembly == typeof(Object).Assembly) return true;
+            return t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract && (t.Namespace == null || !t.Namespace.StartsWith("System"));
+        }
+
+        // References into the copied hierarchy go to the copies; events, arrays, lists and serializable
+        // classes are copied by value.
         static object MapValue(object v, Dictionary<Object, Object> map)
         {
+            if (v == null || v is string || v.GetType().IsValueType) return v;
             if (v is Object o) return map.TryGetValue(o, out var n) ? n : o;
             if (v is UnityEventBase e) return e.Copy();
-            if (v is Array arr && typeof(Object).IsAssignableFrom(arr.GetType().GetElementType()))
+            if (v is Array arr)
             {
                 var copy = (Array)arr.Clone();
                 for (int i = 0; i < copy.Length; i++) copy.SetValue(MapValue(copy.GetValue(i), map), i);
                 return copy;
             }
-            if (v is IList list && v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>)
-                && typeof(Object).IsAssignableFrom(v.GetType().GetGenericArguments()[0]))
+            if (v is IList list && v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>))
             {
                 var copy = (IList)Activator.CreateInstance(v.GetType());
                 foreach (var item in list) copy.Add(MapValue(item, map));
+                return copy;
+            }
+            Type t = v.GetType();
+            if (Serializable(t) && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+            {
+                object copy = Activator.CreateInstance(t, true);
+                for (Type b = t; b != null && b != typeof(object); b = b.BaseType) CopyDeclaredFields(b, v, copy, map, false);
                 return copy;
             }
             return v;

@@ -1,0 +1,252 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using QUAROVEL;
+using UnityEngine;
+using Xunit;
+
+// Issue 4: resources, orders, downloads, unzip and Lua, driven through the messages the program sends.
+public class ResourcePipelineTests
+{
+    class Probe : IMessageListener
+    {
+        public readonly List<MessageBase> got = new List<MessageBase>();
+        public bool HandleMessage(MessageBase msg) { lock (got) got.Add(msg); return true; }
+        public int MessagePriority() { return 1000; }
+        public bool Has(ushort id) { lock (got) return got.Any(m => m.msgID == id); }
+    }
+
+    static Probe bootProbe;
+
+    static Probe Listen(params ushort[] ids)
+    {
+        var p = new Probe();
+        foreach (ushort id in ids) MessageCenter.Instance.RegisterMessage(p, id);
+        return p;
+    }
+
+    static void Unlisten(Probe p, params ushort[] ids)
+    {
+        foreach (ushort id in ids) MessageCenter.Instance.UnRegisterMessage(p, id);
+    }
+
+    static SubAppBean Bean(string appid, string dlurl)
+    {
+        var bean = new SubAppBean();
+        bean.appid = appid;
+        bean.name = "Book " + appid;
+        bean.dlurl = dlurl;
+        return bean;
+    }
+
+    static PacketResConfig ConfigOf(string appid)
+    {
+        PacketResConfig config = null;
+        MessageCenter.Instance.SendMsg(new EventMessage((ushort)OpCode.CMD_Packetdatagetpacketconfig,
+            objs => config = objs[0] as PacketResConfig, appid));
+        return config;
+    }
+
+    // A CDN root in a temp folder, served by a second stand-in server that all http(s) goes to
+    // while the action runs.
+    static void WithCdn(Action<string> build, Action run, StringWriter requests = null)
+    {
+        string root = Path.Combine(World.Root, "cdn-" + Guid.NewGuid().ToString("N"));
+        build(root);
+        var server = StandInServer.Start("http://127.0.0.1:0", null, root, null, requests != null);
+        string before = StandInHttp.Base;
+        TextWriter stdout = Console.Out;
+        StandInHttp.Base = server.Urls.First();
+        if (requests != null) Console.SetOut(TextWriter.Synchronized(requests));
+        try { run(); }
+        finally
+        {
+            Console.SetOut(stdout);
+            StandInHttp.Base = before;
+            server.StopAsync().Wait();
+        }
+    }
+
+    static void Write(string path, string text)
+    {
+        Directory.CreateDirectory(Path.GetDirectoryName(path));
+        File.WriteAllText(path, text);
+    }
+
+    static string SampleFile(string name)
+    {
+        return Path.Combine(World.RepoRoot, "stubs", "Server", "data", "cdn", "vercache", "10001_android", name);
+    }
+
+    [Fact]
+    public void BootLoadsTheFourConfigsThroughOneOrder()
+    {
+        World.Configure();
+        if (ExtConfig.VERSION != "1" && bootProbe == null) bootProbe = Listen(18005);
+        World.Boot();
+        Assert.Equal("1", ExtConfig.VERSION);
+        Assert.Equal("ARBrowser3", ExtConfig.sqlversion);
+        Assert.Equal(15, WebConfig.TIME_OUT);
+        if (bootProbe != null && bootProbe.got.Count > 0)
+        {
+            var order = (OrderBase)((ObjectMessage)bootProbe.got[0]).value;
+            var names = order.needhandleRes.Select(i => ((ResloadInfo)i).resname).ToList();
+            Assert.Equal(new[] { "supportConfig", "extconfig", "httpconfig", "errorstr" }, names);
+            Assert.All(order.needhandleRes, i => Assert.False(string.IsNullOrEmpty(((ResloadInfo)i).data as string)));
+        }
+    }
+
+    [Fact]
+    public void SubAppInstallsByRangesWithPauseAndResume()
+    {
+        World.Boot();
+        int minsize = WebConfig.STREAM_RES_MINSIZE;
+        WebConfig.STREAM_RES_MINSIZE = 16;
+        var probe = Listen(18020);
+        try
+        {
+            string cache = Path.Combine(Application.persistentDataPath, "vercache");
+            string temp = Path.Combine(Application.persistentDataPath, "vercache_temp", "10001_android", "data.7z");
+            MessageCenter.Instance.SendMsg(new ObjectMessage(MsgID.ADDZIPIDNET, Bean("10001", "http://cdn.example/vercache")));
+
+            // pause once the archive is partly there
+            Assert.True(FrameLoop.RunUntil(() => File.Exists(temp) && new FileInfo(temp).Length > 0, 20), "the archive download never started");
+            MessageCenter.Instance.SendMsg(new StringMessage(MsgID.PAUSEDOWNLOAD, "10001"));
+            long paused = new FileInfo(temp).Length;
+            Assert.True(paused < new FileInfo(SampleFile("data.7z")).Length, "the archive came in one piece");
+            FrameLoop.RunFrames(30);
+            Assert.Equal(paused, new FileInfo(temp).Length);
+
+            MessageCenter.Instance.SendMsg(new StringMessage(MsgID.RESUMEDOWNLOAD, "10001"));
+            Assert.True(FrameLoop.RunUntil(() => probe.Has(18020), 30), "subapp_config.json was not read");
+            FrameLoop.RunFrames(5);
+
+            string dir = Path.Combine(cache, "10001_android");
+            Assert.Equal(File.ReadAllBytes(SampleFile("scene.unity3d")), File.ReadAllBytes(Path.Combine(dir, "scene.unity3d")));
+            Assert.Equal(File.ReadAllBytes(SampleFile("xlua.bundle")), File.ReadAllBytes(Path.Combine(dir, "xlua.bundle")));
+            Assert.True(File.Exists(Path.Combine(dir, "subapp_config.json")));
+            Assert.False(File.Exists(temp));
+            // the ver file is rewritten in the local format: every file downloaded (state 10)
+            string[] ver = File.ReadAllLines(Path.Combine(cache, "10001_android.ver.txt"));
+            Assert.StartsWith("Ver:1|FileCount:3", ver[0]);
+            foreach (string name in new[] { "scene.unity3d", "xlua.bundle", "data.7z" })
+                Assert.Contains(name + "|" + new FileInfo(SampleFile(name)).Length + "|10", ver);
+
+            PacketResConfig config = ConfigOf("10001");
+            Assert.Equal("Sample AR Book", config.packetname);
+            Assert.Equal("10001", config.packetid);
+        }
+        finally
+        {
+            WebConfig.STREAM_RES_MINSIZE = minsize;
+            Unlisten(probe, 18020);
+        }
+    }
+
+    [Fact]
+    public void MissingFileEndsInTheDownloadErrorPath()
+    {
+        World.Boot();
+        var probe = Listen(MsgIDs.DOWNLOAD_ERROR, MsgIDs.ERROR_CENTER_HANDLEDOWNLOAD_ERROR);
+        var requests = new StringWriter();
+        try
+        {
+            WithCdn(root =>
+            {
+                Write(Path.Combine(root, "vercache", "10002_android.ver.txt"), "Ver:1|FileCount:1\nmissing.bin|50\n");
+            }, () =>
+            {
+                MessageCenter.Instance.SendMsg(new ObjectMessage(MsgID.ADDZIPIDNET, Bean("10002", "http://cdn.example/vercache")));
+                Assert.True(FrameLoop.RunUntil(() => probe.Has(MsgIDs.ERROR_CENTER_HANDLEDOWNLOAD_ERROR), 60), "the error centre was not reached");
+            }, requests);
+            // the first try and the runner's retries, then the error
+            int tries = requests.ToString().Split('\n').Count(l => l.StartsWith("GET /vercache/10002_android/missing.bin -> 404"));
+            Assert.Equal(1 + TaskRunnerFactory.DOWNLOAD_RETRIES, tries);
+            var task = (DownResTask)((ObjectMessage)probe.got.First(m => m.msgID == MsgIDs.DOWNLOAD_ERROR)).value;
+            Assert.Equal("10002", task.CreatorID);
+            Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, "vercache", "10002_android", "missing.bin")));
+        }
+        finally
+        {
+            Unlisten(probe, MsgIDs.DOWNLOAD_ERROR, MsgIDs.ERROR_CENTER_HANDLEDOWNLOAD_ERROR);
+        }
+    }
+
+    [Fact]
+    public void HigherRemoteVersionTagsTheConfigForUpdate()
+    {
+        World.Boot();
+        string config = "{\"appid\":\"10003\",\"appname\":\"Update Book\",\"template\":\"ARBook\",\"icon\":\"\",\"maxver\":1,\"minver\":1}";
+        var probe = Listen(18018, MsgIDs.STREAMDOWNLOAD_VERCONFIG);
+        try
+        {
+            WithCdn(root =>
+            {
+                int scene = (int)new FileInfo(SampleFile("scene.unity3d")).Length;
+                Write(Path.Combine(root, "vercache", "10003_android.ver.txt"),
+                    "Ver:1|FileCount:2\nsubapp_config.json|" + Encoding.UTF8.GetByteCount(config) + "\nscene.unity3d|" + scene + "\n");
+                Write(Path.Combine(root, "vercache", "10003_android", "subapp_config.json"), config);
+                Directory.CreateDirectory(Path.Combine(root, "update_vercache", "10003_android"));
+                File.Copy(SampleFile("scene.unity3d"), Path.Combine(root, "vercache", "10003_android", "scene.unity3d"));
+                File.Copy(SampleFile("scene.unity3d"), Path.Combine(root, "update_vercache", "10003_android", "scene.unity3d"));
+                Write(Path.Combine(root, "update_vercache", "10003_android.ver.txt"), "Ver:2|FileCount:1\nscene.unity3d|" + scene + "\n");
+            }, () =>
+            {
+                MessageCenter.Instance.SendMsg(new ObjectMessage(MsgID.ADDZIPIDNET, Bean("10003", "http://cdn.example/vercache")));
+                Assert.True(FrameLoop.RunUntil(() => probe.Has(18018), 30), "10003 was not installed");
+                FrameLoop.RunFrames(5);
+                PacketResConfig installed = ConfigOf("10003");
+                Assert.False(installed.Tags.hasType(ResConfigTag.NET_UPDATE));
+
+                var hotfix = GameObject.Find("PacketResHotfixCtrl").GetComponent<PacketResHotfixCtrl>();
+                MessageCenter.Instance.SendMsg(new ObjectMessage(MsgIDs.ADD_SUBAPP_TO_UPDATELIST, installed));
+                hotfix.Invoke("CheckUpdate", 0);
+                Assert.True(FrameLoop.RunUntil(() => ConfigOf("10003").Tags.hasType(ResConfigTag.NET_UPDATE), 30), "the update tag was not set");
+                Assert.True(probe.Has(MsgIDs.STREAMDOWNLOAD_VERCONFIG));
+                // the update download waits for the user: drop it
+                MessageCenter.Instance.SendMsg(new ObjectMessage(MsgIDs.STOP_SUBAPP_UPDATE_CHECK, installed));
+                FrameLoop.RunFrames(2);
+                MessageCenter.Instance.SendMsg(new StringMessage(MsgIDs.RESDOWNLOAD_DISPOSE_ORDER, "10003"));
+            });
+        }
+        finally
+        {
+            Unlisten(probe, 18018, MsgIDs.STREAMDOWNLOAD_VERCONFIG);
+        }
+    }
+
+    [Fact]
+    public void LuaFromTheHotfixBundleRunsInTheBehavioursEnvironment()
+    {
+        World.Boot();
+        string bundle = Config.appidToHotfixFile("10005");
+        Directory.CreateDirectory(Path.GetDirectoryName(bundle));
+        File.Copy(SampleFile("xlua.bundle"), bundle, true);
+        var probe = Listen(MsgIDs.XLUA_HANDLE_ORDER);
+        GameObject go = null;
+        try
+        {
+            MessageCenter.Instance.SendMsg(new OrderMessage(6034, "10005", new ushort[0]));
+            Assert.True(FrameLoop.RunUntil(() => probe.Has(MsgIDs.XLUA_HANDLE_ORDER), 20), "the xlua order did not finish");
+            var order = (OrderBase)((ObjectMessage)probe.got[0]).value;
+            Assert.Equal("10005&xlua", ((XluaLoadInfo)order.needhandleRes[0]).dataid);
+
+            go = new GameObject("Reader");
+            go.SetActive(false);
+            var behaviour = go.AddComponent<XLuaBehaviour>();
+            behaviour.luaScript = new TextAsset("greeting = 'built in'") { name = "main.lua" };
+            go.SetActive(true);
+            Assert.NotNull(behaviour.scriptEnv);
+            Assert.Equal("hello from Reader", behaviour.scriptEnv.Get<string>("greeting"));
+        }
+        finally
+        {
+            Unlisten(probe, MsgIDs.XLUA_HANDLE_ORDER);
+            if (go != null) UnityEngine.Object.DestroyImmediate(go);
+            var xluaGo = GameObject.Find("XluaHotfixCtrl"); var xlua = xluaGo == null ? null : xluaGo.GetComponent<XluaHotfixCtrl>();
+            if (xlua != null) xlua.Dispose();
+        }
+    }
+}

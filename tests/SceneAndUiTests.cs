@@ -1,0 +1,117 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+// The scenes the start builds, and the UI code running on them.
+public class SceneAndUiTests
+{
+    // Records the ids it hears and lets every message go on.
+    class Probe : IMessageListener
+    {
+        public readonly List<ushort> heard = new List<ushort>();
+        readonly ushort[] ids;
+        public Probe(params ushort[] ids) { this.ids = ids; MessageCenter.Instance.RegisterMessage(this, ids); }
+        public bool HandleMessage(MessageBase msg) { heard.Add(msg.msgID); return true; }
+        public int MessagePriority() { return 1000; }
+        public void Stop() { MessageCenter.Instance.UnRegisterMessage(this, ids); }
+    }
+
+    // Sends the message that asks BrowserApplicationCtrl for a scene and runs frames until that
+    // scene's controller has sent `last`; returns the scene-chain ids heard on the way.
+    static List<ushort> Load(MessageBase ask, string scene, ushort last)
+    {
+        var probe = new Probe(21003, 15025, 21002, 18082, 18085, last);
+        MessageCenter.Instance.SendMsg(ask);
+        bool done = FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == scene && probe.heard.Contains(last), 20);
+        FrameLoop.RunFrames(3);
+        probe.Stop();
+        Assert.True(done, "the scene " + scene + " did not reach its active state");
+        return probe.heard;
+    }
+
+    static void InBrowserScene()
+    {
+        World.Boot();
+        if (SceneManager.GetActiveScene().name != "BrowserSceneugui")
+            Load(new MessageBase(27018), "BrowserSceneugui", 18085);
+    }
+
+    static DialogTipUI OpenTip(TipsBean tip)
+    {
+        InBrowserScene();
+        var group = GameObject.Find("Canvas/DialogTipUI").GetComponent<CanvasGroup>();
+        // a tip still open is closed first: one sent over it waits for that close, which leaves
+        // the new one not taking clicks (DialogTipUI._open shows the panel before the wait)
+        if (group.blocksRaycasts)
+        {
+            group.GetComponent<DialogTipUI>().close(true);
+            Assert.True(FrameLoop.RunUntil(() => !group.blocksRaycasts, 5));
+        }
+        MessageCenter.Instance.SendMsg(new ObjectMessage(15004, tip));
+        // open: the fade-in and the 0.4 s slide of "div" run, then the dialog counts as open
+        Assert.True(FrameLoop.RunUntil(() => group.alpha == 1 && group.blocksRaycasts, 5));
+        FrameLoop.RunFrames(6);
+        return group.GetComponent<DialogTipUI>();
+    }
+
+    [Fact]
+    public void SceneLoadReachesTheBookshelfActiveState()
+    {
+        World.Boot();
+        if (SceneManager.GetActiveScene().name == "BrowserSceneugui")
+            Load(new ObjectMessage(27014, new SceneBean("mainSceneugui", SceneType.inbulid)), "mainSceneugui", 15048);
+        var heard = Load(new MessageBase(27018), "BrowserSceneugui", 18085);
+        // old scene told (21003), new scene loaded and fitted (15025), its controller activated
+        // (21002), which asks for the local then the cloud book lists (then fits the UI again)
+        heard.RemoveAll(id => id == 15048);
+        Assert.Equal(new ushort[] { 21003, 15025, 21002, 18082, 18085 }, heard.GetRange(0, 5).ToArray());
+    }
+
+    [Fact]
+    public void DetailPanelFindsItsBottomButtonsThroughGetUI()
+    {
+        InBrowserScene();
+        var panel = GameObject.Find("Canvas/SubAppPanelCtrl").GetComponent<SubAppPanelCtrl>();
+        foreach (string path in new[] { "bottom/DownButton", "bottom/UpdateButton", "bottom/StartButton" })
+        {
+            MsgUIBehaviour ui = panel.GetUI(path);
+            Assert.NotNull(ui);
+            Assert.Equal("Canvas/SubAppPanelCtrl/" + path, StandIn.PathOf(ui.gameObject));
+            Assert.NotNull(ui.GetComponent<Button>());
+        }
+    }
+
+    [Fact]
+    public void TipYesButtonSendsTheTipsMessages()
+    {
+        var probe = new Probe(30931, 30932);
+        OpenTip(new TipsBean
+        {
+            title = "t", message = "m", buttonNames = new[] { "yes", "no" },
+            yesmsgs = new[] { new MessageBase(30931), new MessageBase(30932) }
+        });
+        Assert.Equal("m", GameObject.Find("Canvas/DialogTipUI/div/errormsg").GetComponent<Text>().text);
+        Assert.Empty(probe.heard);
+        StandInInput.Execute("click Canvas/DialogTipUI/div/YesButton");
+        probe.Stop();
+        Assert.Equal(new ushort[] { 30931, 30932 }, probe.heard.ToArray());
+    }
+
+    [Fact]
+    public void TipCloseTweenEndsAndItsOnCompleteClosesThePanel()
+    {
+        var probe = new Probe(30933);
+        DialogTipUI tip = OpenTip(new TipsBean { buttonNames = new[] { "yes", "no" }, yesmsgs = new[] { new MessageBase(30933) } });
+        var group = tip.GetComponent<CanvasGroup>();
+        tip.close(true);
+        // the 0.2 s slide down of "div" is still running: the panel still takes clicks
+        Assert.True(group.blocksRaycasts);
+        Assert.True(FrameLoop.RunUntil(() => !group.blocksRaycasts, 5));
+        Assert.Equal(0f, group.alpha);
+        StandInInput.Execute("click Canvas/DialogTipUI/div/YesButton");
+        probe.Stop();
+        Assert.Empty(probe.heard);
+    }
+}

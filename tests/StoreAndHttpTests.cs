@@ -1,0 +1,144 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using UnityEngine;
+using Xunit;
+
+// Issue 3: the local store (DBHelper over the SimpleSQL databases), the portal over HTTP and the
+// count reports that are cached when they fail and replayed later.
+public class StoreAndHttpTests
+{
+    public StoreAndHttpTests()
+    {
+        World.Boot();
+    }
+
+    [Fact]
+    public void StartOpensBothDatabases()
+    {
+        Assert.NotNull(DBHelper.dbManager);
+        Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, ExtConfig.sqlversion)));
+        Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "ARBrowser2")));
+    }
+
+    [Fact]
+    public void MergeCopiesTheOldDatabasesBooks()
+    {
+        DBHelper.olddbManager.Execute("insert into bookinfo (appid,name,isBuy) values (?,?,?)", "t3-old", "Old book", 1);
+        try
+        {
+            DBHelper.mergeDB();
+            SubAppBean merged = DBHelper.GetSingleAppByAppID("t3-old");
+            Assert.NotNull(merged);
+            Assert.Equal(("Old book", 1), (merged.name, merged.isBuy));
+        }
+        finally
+        {
+            DBHelper.olddbManager.Execute("delete from bookinfo where appid=?", "t3-old");
+            DBHelper.olddbManager.Close();
+            DBHelper.DelApp("t3-old");
+        }
+    }
+
+    [Fact]
+    public void SavedUserIsTheLastUserOfItsType()
+    {
+        var user = new UserInfoBean { unionid = "t3-user", username = "Reader", type = 2, lasttime = "1700000000", refreshtoken = "rt-1" };
+        Assert.True(DBHelper.CreateUserinfo(user));
+        try
+        {
+            UserInfoBean last = DBHelper.GetLastUser(2);
+            Assert.NotNull(last);
+            Assert.Equal(("t3-user", "Reader", "1700000000", "rt-1", 1), (last.unionid, last.username, last.lasttime, last.refreshtoken, last.lastuser));
+            Assert.Null(DBHelper.GetLastUser(1));
+        }
+        finally { DBHelper.DelUserinfo("t3-user"); }
+    }
+
+    [Fact]
+    public void SavedBookIsReadBackByAppId()
+    {
+        var book = new SubAppBean { name = "Book", type = 2, money = 5, intruduction = "intro", isBuy = 1, appid = "t3-book", dlurl = "http://cdn.example/b" };
+        DBHelper.CreateApp(book);
+        try
+        {
+            SubAppBean read = DBHelper.GetSingleAppByAppID("t3-book");
+            Assert.NotNull(read);
+            Assert.Equal(("Book", (ushort)2, 5, "intro", 1, "http://cdn.example/b"), (read.name, read.type, read.money, read.intruduction, read.isBuy, read.dlurl));
+            Assert.Equal(book.tag, read.tag);
+            Assert.True(DBHelper.GetAppsDic().ContainsKey("t3-book"));
+        }
+        finally { DBHelper.DelApp("t3-book"); }
+        Assert.Null(DBHelper.GetSingleAppByAppID("t3-book"));
+    }
+
+    [Fact]
+    public void SavedPacketConfigIsReadBack()
+    {
+        var config = new PacketResConfig { packetid = "t3-packet", packetname = "Packet", tag = "1|1", url = "http://cdn.example/p", scenetemplate = "tpl", packeticonpath = "icon.png", maxver = 3, minver = 1 };
+        Assert.True(DBHelper.InsertOrReplacePacketConfigInfo(config));
+        try
+        {
+            PacketResConfig read = DBHelper.GetPacketsDic()["t3-packet"];
+            Assert.Equal(("Packet", config.tag, "http://cdn.example/p", "tpl", "icon.png", 3, 1),
+                (read.packetname, read.tag, read.url, read.scenetemplate, read.packeticonpath, read.maxver, read.minver));
+        }
+        finally { DBHelper.DelPacketConfig("t3-packet"); }
+    }
+
+    [Fact]
+    public void CountCacheRowIsSavedReadAndDeleted()
+    {
+        var cb = new CountBean { tag = "t3-count", url = "https://portal.example/api/share/add?", paramsstr = "mid=heph&cid=&type=1", requesttype = 0, errormsg = "connect error" };
+        Assert.True(DBHelper.saveCountCache(cb));
+        CountBean read = DBHelper.getAllCountCache().Single(c => c.tag == "t3-count");
+        Assert.Equal((cb.url, cb.paramsstr, 0, "connect error"), (read.url, read.paramsstr, read.requesttype, read.errormsg));
+        Assert.True(DBHelper.DelCountCache(read));
+        Assert.DoesNotContain(DBHelper.getAllCountCache(), c => c.tag == "t3-count");
+    }
+
+    [Fact]
+    public void FreeAppListIsFetchedAndParsed()
+    {
+        List<AppInfoBean> apps = null;
+        MessageCenter.Instance.SendMsg(new NetMessage(MessageConst.CMD_NET_ALL_CONPANY_APP,
+            new RequestBean.FreeAppBean { mid = ExtConfig.FREEBUCKET }, list => apps = list as List<AppInfoBean>));
+        Assert.True(FrameLoop.RunUntil(() => apps != null, 10));
+        AppInfoBean app = Assert.Single(apps);
+        Assert.Equal(("10001", "ganzhi", "Sample AR Book", World.ServerUrl + "/vercache", false), (app.Cid, app.Mid, app.Cname, app.Url, app.Has));
+    }
+
+    [Fact]
+    public void FailedDownloadCountIsCachedAndReplayed()
+    {
+        const string counter = "down_count/heph/t3-app";
+        var book = new SubAppBean { appid = "t3-app" };
+        string done = null;
+        StandInHttp.Base = "http://127.0.0.1:" + ClosedPort();
+        try
+        {
+            CountManager.Instance.updateAppDownloadCount(book, msg => done = msg);
+            Assert.True(FrameLoop.RunUntil(() => done != null, 10));
+        }
+        finally { StandInHttp.Base = World.ServerUrl; }
+        Assert.NotEqual("", done);
+        CountBean cached = DBHelper.getAllCountCache().Single(c => c.paramsstr.Contains("cid=t3-app&"));
+        Assert.StartsWith("uploadAppDownloadCount", cached.tag);
+
+        CountManager.Instance.uploadSaveCountInfo();
+        Assert.True(FrameLoop.RunUntil(() => !DBHelper.getAllCountCache().Any(c => c.tag == cached.tag), 10));
+        Assert.Equal(1, (int)StandInServer.StateOf(World.Server).Read("counters")[counter]);
+    }
+
+    static int ClosedPort()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
+    }
+}
