@@ -59,8 +59,9 @@ public abstract class ApplicationController : MonobehaviorListener
     }
 
     /// <summary>
-    /// Turns the screen to nextScene's orientation (asking the user to rotate unless forced),
-    /// waits until it has turned, then calls onScreenOrientationChangeEnd.
+    /// Turns the screen to nextScene's orientation: forced, at once; else the rotate prompt
+    /// (15007) asks the user to turn the device and the screen is turned for them only after
+    /// about 300 frames. Then calls onScreenOrientationChangeEnd.
     /// </summary>
     protected void ChangeScreenOrientation()
     {
@@ -71,11 +72,15 @@ public abstract class ApplicationController : MonobehaviorListener
     {
         if (scene != null && Screen.orientation != scene.screenOrientation)
         {
-            if (!scene.forceScreenOrientation)
+            if (scene.forceScreenOrientation)
             {
+                Screen.orientation = scene.screenOrientation;
+            }
+            else
+            {
+                // the loaded scene's ScreenOrientationPanelUI prompts until the device has turned
                 SendMsg(new ObjectMessage(MessageConst.MSG_UI_UPDATEORIENTATION, scene));
             }
-            Screen.orientation = scene.screenOrientation;
         }
         // lets the load finish first (curScene, isloading)
         yield return null;
@@ -83,6 +88,11 @@ public abstract class ApplicationController : MonobehaviorListener
         while (scene != null && Screen.orientation != scene.screenOrientation && frames++ < 300)
         {
             yield return null;
+        }
+        // not turned in time: turned for the user (the prompt closes itself on it)
+        if (scene != null && Screen.orientation != scene.screenOrientation)
+        {
+            Screen.orientation = scene.screenOrientation;
         }
         if (onScreenOrientationChangeEnd != null)
         {

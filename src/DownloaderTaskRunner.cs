@@ -45,7 +45,9 @@ public class DownloaderTaskRunner : DownTaskRunner
     }
 
     /// <summary>
-    /// Writes on a worker thread and calls back on the main thread (null or the exception).
+    /// Writes at once and calls back (null or the exception) before returning, so a runner never
+    /// rests in its save state, which takes no pause or stop: one sent while a range was being
+    /// written on a worker thread was dropped and the download went on.
     /// data shorter than length is one range of the file: it is written at the range start (or
     /// appended when the start is unknown); otherwise the file is replaced.
     /// </summary>
@@ -57,44 +59,38 @@ public class DownloaderTaskRunner : DownTaskRunner
             offset = rangeStart(data);
         }
         bool whole = data == null || data.Length >= length;
-        ThreadsHelper.StartThread("save" + id, () =>
+        Exception error = null;
+        try
         {
-            Exception error = null;
-            try
+            string dir = Path.GetDirectoryName(path);
+            if (!string.IsNullOrEmpty(dir) && !Directory.Exists(dir))
             {
-                string dir = Path.GetDirectoryName(path);
-                if (!string.IsNullOrEmpty(dir) && !Directory.Exists(dir))
+                Directory.CreateDirectory(dir);
+            }
+            byte[] bytes = data ?? new byte[0];
+            if (whole)
+            {
+                File.WriteAllBytes(path, bytes);
+            }
+            else
+            {
+                using (FileStream fs = new FileStream(path, FileMode.OpenOrCreate, FileAccess.Write))
                 {
-                    Directory.CreateDirectory(dir);
-                }
-                byte[] bytes = data ?? new byte[0];
-                if (whole)
-                {
-                    File.WriteAllBytes(path, bytes);
-                }
-                else
-                {
-                    using (FileStream fs = new FileStream(path, FileMode.OpenOrCreate, FileAccess.Write))
-                    {
-                        long pos = offset >= 0 ? offset : fs.Length;
-                        fs.Seek(pos, SeekOrigin.Begin);
-                        fs.Write(bytes, 0, bytes.Length);
-                        // Drops anything an older file had past this range.
-                        fs.SetLength(pos + bytes.Length);
-                    }
+                    long pos = offset >= 0 ? offset : fs.Length;
+                    fs.Seek(pos, SeekOrigin.Begin);
+                    fs.Write(bytes, 0, bytes.Length);
+                    // Drops anything an older file had past this range.
+                    fs.SetLength(pos + bytes.Length);
                 }
             }
-            catch (Exception e)
-            {
-                error = e;
-                Debug.LogError("saveFile " + path + " " + e.Message);
-            }
-            ThreadsHelper.QueueOnMainThread(() =>
-            {
-                if (onSaved != null)
-                    onSaved(error);
-            }, 0);
-        });
+        }
+        catch (Exception e)
+        {
+            error = e;
+            Debug.LogError("saveFile " + path + " " + e.Message);
+        }
+        if (onSaved != null)
+            onSaved(error);
     }
 
     /// <summary>

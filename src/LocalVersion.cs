@@ -61,13 +61,11 @@ public class LocalVersion
     /// <param name="packetid"></param>
     public void removeGroupVerCache(string packetid)
     {
-        if (packetVerInfos.ContainsKey(packetid))
-        {
-            // Deletes the saved list file and also drops the in-memory entry.
-            if (File.Exists(packetVerInfos[packetid].savepath))
-                File.Delete(packetVerInfos[packetid].savepath);
-            packetVerInfos.Remove(packetid);
-        }
+        // Deletes the saved list file (also when it was not read in this run) and drops the
+        // in-memory entry.
+        if (File.Exists(Config.packetidToVerInfoPath(packetid)))
+            File.Delete(Config.packetidToVerInfoPath(packetid));
+        packetVerInfos.Remove(packetid);
     }
 
     private void ReadLocalVer(string packetid, string urlbase)

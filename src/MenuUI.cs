@@ -91,12 +91,13 @@ public class MenuUI : UIControllerBase
     }
     /// <summary>
     /// Account switch goes through a transaction: onCheck blocks it and moves the queued exit-menu
-    /// message into the confirm tip, so it is sent only if the user confirms.
+    /// and logout (24006) messages into the confirm tip, so they are sent only if the user confirms.
     /// </summary>
     private void logout()
     {
          MsgTransction trans = new MsgTransction();
          trans.AddMessage(new MessageBase((ushort)MessageConst.MSG_UI_EXIT_MENU));
+         trans.AddMessage(new MessageBase(24006));
          trans.onCheck += () =>
          {
              // Setting allow to false stops the transaction from sending its queue itself; the
@@ -151,9 +152,9 @@ public class MenuUI : UIControllerBase
                 ObjectMessage objMsg = msg as ObjectMessage;
                 AppConfigInfo appinfo = objMsg.value as AppConfigInfo;
                 MsgUIBehaviour versionButton = GetUI("buttom/versionButton");
-                // Each config update adds another click listener, so repeated updates open the
-                // download page more than once per click.
                 versionButton.transform.Find("tip").gameObject.SetActive(true);
+                // each check that finds the newer build answers again: one listener, one page
+                versionButton.GetComponent<Button>().onClick.RemoveAllListeners();
                 versionButton.GetComponent<Button>().onClick.AddListener(delegate ()
                 {
                     // Build and platform go into the query string as bare values; a relative path

@@ -20,11 +20,14 @@ public class OpCode
     public const ushort CMD_Cloudappdataupdate = 15034;
     public const ushort Cmd_SubAppResourceChanged = 15038;
     public const ushort CMD_Cloudappdatagetallapps = 15041;
-    public const ushort CMD_UITopViewCtrlCloseLoading = 15056;
+    // sent when the book list comes back empty (request failed or no apps): the bookshelf's
+    // error panel with its refresh button (SubAppUI handles it as MsgID.REFRESHERROR)
+    public const ushort CMD_UITopViewCtrlCloseLoading = MsgID.REFRESHERROR;
     public const ushort CMD_UITopViewCtrlDeleteFinishAction = 15057;
 
     // data (18000)
-    public const ushort CMD_PacketdataNormaladdinfo = 18006;
+    // the finish id of a packet's download order (PacketResCtrl): downloaded, install next (tag 301)
+    public const ushort CMD_PacketdataNormaladdinfo = 18017;
     // sent as 18018 (packet config loaded: installed, tag 303) and 18019 (update order
     // announced by PacketResCtrl: tag 302) and handled under these names
     public const ushort CMD_PacketdataNormaladdfile = 18018;
@@ -45,7 +48,8 @@ public class OpCode
     public const ushort CMD_Systemconfigdataswitch = 18075;
     public const ushort CMD_Systemconfigdatanotreachable = 18076;
     public const ushort CMD_Systemconfigdatareachablewifi = 18077;
-    public const ushort CMD_Cloudappdatastatenetunreachable = 18079;
+    // sent as CMD_Systemconfigdatanotreachable (native network state 0), handled under this name
+    public const ushort CMD_Cloudappdatastatenetunreachable = CMD_Systemconfigdatanotreachable;
     public const ushort CMD_Cloudappdatarequestlocalappdatas = 18082;
     public const ushort CMD_Cloudappdataregisterimportapps = 18083;
     public const ushort CMD_Cloudappdataget_Forhandlebegindown = 18084;

@@ -41,6 +41,12 @@ public class PacketDataController : DataControllerBase
                 {
                     ObjectMessage omsg = new ObjectMessage((ushort)OpCode.CMD_DatasIndexerpackageaddinfo, config);
                     SendMsg(omsg);
+                    // An installed packet (303, or 302: an update found) has a saved version list:
+                    // reading it gives the update check its version and rebuilds an update's order.
+                    if (config.Tags.hasType(303) || config.Tags.hasType(302))
+                    {
+                        SendMsg(new ObjectMessage(6019, config));
+                    }
                     // Packets already tagged 303 are also sent on for handling as soon as they are
                     // loaded.
                     if (config.Tags.hasType(303))

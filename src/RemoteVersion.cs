@@ -201,10 +201,11 @@ public class RemoteVersion
             else
             {
                 Debug.Log("(ver)add:" + item.Key);
-                // New entries get no savepath here, unlike the install path.
                 PacketResInfo lResInfo = new PacketResInfo(packetid, item.Key, item.Value.length);
                 lResInfo.state = ResState.ResState_NeedUpdate;
                 lResInfo.url = new Uri(new Uri(lRemteInfo.urlbase + "/"), item.Key).AbsoluteUri;
+                // Saved where the install path saves it.
+                lResInfo.savepath = lResInfo.compressType != CompressType.none ? Path.Combine(Config.packetidToTempPath(packetid), lResInfo.path) : Path.Combine(llocalInfo.resSavePathBase, lResInfo.path);
                 llocalInfo.listfiles.Add(item.Key, lResInfo);
                 list.Add(lResInfo);
                 addcount++;

@@ -24,7 +24,8 @@ public class ResDownloadOrderCtrl : OrderController
                                  MsgIDs.RESDOWNLOAD_HANDLE_ORDER,
                                  18040,
                                  MsgIDs.QUERY_ORDER_PROGRESS,
-                                 MsgIDs.RESDOWNLOAD_ORDER_CLEAR_ALL_CACHE
+                                 MsgIDs.RESDOWNLOAD_ORDER_CLEAR_ALL_CACHE,
+                                 MsgID.DELADDZIPIDNET
         };
         // Registration must come first so that messages sent during ConvertInstance or Start can
         // reach this controller.
@@ -116,6 +117,15 @@ public class ResDownloadOrderCtrl : OrderController
                 break;
             case MsgIDs.RESDOWNLOAD_ORDER_CLEAR_ALL_CACHE:
                 deleteAlldata();
+                break;
+            case MsgID.DELADDZIPIDNET:
+                // A stop or restart drops the app's download order (6038's install), if one is
+                // left, so the next order for the app is taken.
+                string delid = (msg as StringMessage).value;
+                if (orderTree.ContainsKey(delid))
+                {
+                    DisposeOrder(delid);
+                }
                 break;
 			default:
 				break;

@@ -18,7 +18,8 @@ public class ResModifyOrderCtrl : OrderController {
            18068,
            18072,
            18070,
-           18071
+           18071,
+           MsgID.DELUNLIST
          };
 
         RegisterSelf(this, msgids);
@@ -83,6 +84,18 @@ public class ResModifyOrderCtrl : OrderController {
                 {
                     var cmsg = msg as StringMessage;
                     DisposeOrder(cmsg.value);
+                }
+                break;
+            case MsgID.DELUNLIST:
+                {
+                    // A stop takes the app off the unzip list: its 7z job ends and its decompress
+                    // order, if one is left, is dropped.
+                    var cmsg = msg as StringMessage;
+                    ZIPManager.Instance.Stop(cmsg.value);
+                    if (orderTree.ContainsKey(cmsg.value))
+                    {
+                        DisposeOrder(cmsg.value);
+                    }
                 }
                 break;
             case 18069:

@@ -143,15 +143,17 @@ public enum SubAppOriginType
 }
 
 /// <summary>
-/// SubAppBean.type values used by the data side.
+/// SubAppBean.type values used by the data side: Unzipped is set when a download starts (not yet
+/// unzipped: the panel's and tile's download state), Downloading when the download has ended and
+/// the packet is being installed (tag 301: their unzip state).
 /// </summary>
 public enum SubAppDataType
 {
     download = 1,
     loading = 2,
-    Downloading = 3,
+    Unzipped = 3,
     Pause = 4,
-    Unzipped = 6
+    Downloading = 6
 }
 
 /// <summary>
@@ -161,7 +163,8 @@ public static class AppType
 {
     public const ushort LOCAL = 2;
     public const ushort DOWNLOAD = 3;
-    public const ushort PENDINGDOWN = 5;
+    // the panel's paused state (resume shown): PauseDown marks the bean SubAppType.PAUSE
+    public const ushort PENDINGDOWN = SubAppType.PAUSE;
     public const ushort DECOMPRESS = 6;
     public const ushort ERRPR = 7;
 }

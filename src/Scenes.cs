@@ -57,8 +57,8 @@ public static class Scenes
         string[] info = { "SubApptitle", "subappversion", "subappsize", "subappreleaseid", "subappreleasedate", "subappauthorname" };
         GameObject detail = Make(canvas, "~SubAppPanelCtrl:SubAppPanelCtrl,ScrollRect",
             "title/backButton:MsgUIBehaviour,Button",
-            "bottom/DownButton:MsgUIBehaviour,Button,Text", "bottom/UpdateButton:MsgUIBehaviour,Button",
-            "bottom/StartButton:MsgUIBehaviour,Button,Text",
+            "bottom/DownButton:MsgUIBehaviour,Button,Text", "~bottom/UpdateButton:MsgUIBehaviour,Button",
+            "~bottom/StartButton:MsgUIBehaviour,Button,Text",
             "~bottom/downmodel:MsgUIBehaviour", "bottom/downmodel/pausedownButton:MsgUIBehaviour,Button",
             "bottom/downmodel/resumedownButton:MsgUIBehaviour,Button", "bottom/downmodel/replayButton:MsgUIBehaviour,Button",
             "bottom/downmodel/stopdownButton:MsgUIBehaviour,Button",
@@ -116,7 +116,7 @@ public static class Scenes
     static UnityEngine.Object SubAppTile()
     {
         GameObject tile = Make(null, "subappui:SubAppMsgUI,Button", "icon:RawImage", "name:Text",
-            "downmodel:CustomUIBehaviour,Image", "delmodel:CustomUIBehaviour,Button", "errormodel:CustomUIBehaviour",
+            "downmodel:CustomUIBehaviour,Image", "~delmodel:CustomUIBehaviour,Button", "errormodel:CustomUIBehaviour",
             "errormodel/message:Text");
         return Bind(tile, "button=.", "icon=icon", "nametext=name", "downmodel=downmodel", "progressBar=downmodel",
             "delmodel=delmodel", "errormodel=errormodel");

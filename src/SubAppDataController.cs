@@ -18,6 +18,7 @@ public class SubAppDataController : DataControllerBase
             (ushort)OpCode.CMD_Cloudappdatarequestlocalappdatas,
             18091,
             (ushort)OpCode.CMD_Cloudappdataremoveapp,
+            MsgID.DELADDZIPIDNET,
             (ushort)OpCode.CMD_Cloudappdataclean,
             (ushort)OpCode.CMD_Cloudappdataget,
             (ushort)OpCode.CMD_Cloudappdatarequestapps,
@@ -151,6 +152,9 @@ public class SubAppDataController : DataControllerBase
                 handleAppinfos(importmsg.value as List<AppInfoBean>, SubAppOriginType.import);
                 break;
             case (ushort)OpCode.CMD_Cloudappdataremoveapp:
+            // A stop or restart takes the app off its install (18090): it is back to the cloud
+            // type, so its tile and panel leave the download or error state.
+            case MsgID.DELADDZIPIDNET:
                 string appid = (msg as StringMessage).value;
                 // The app is marked for download and removed from the database but kept in the
                 // dictionary.

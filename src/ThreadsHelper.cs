@@ -110,6 +110,10 @@ public class ThreadsHelper
                 {
                     Debug.Log("threadAbortExcepiton = " + thread.Message);
                 }
+                catch (PlatformNotSupportedException)
+                {
+                    // this runtime cannot abort a thread: it runs to its end
+                }
             }
         }
     }

@@ -144,6 +144,7 @@ public class UpdatePanelUI : PanelUIBehaviour {
             new StringMessage(6022, bean.appid),
             new StringMessage(18021, bean.appid),
             new StringMessage(18031, bean.appid),
+            new StringMessage(18091, bean.appid),
             new ObjectMessage(6038, bean),
             new ObjectMessage(15045, SubAppPanelTranID.download)
         });

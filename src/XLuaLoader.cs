@@ -112,7 +112,7 @@ public class XLuaLoader : MonoBehaviour
 
     public void require()
     {
-        if (luaEnv != null)
+        if (luaEnv == null)
         {
             Debug.LogWarning("Xlua库未被释放，不能重新加载");
             initFailed.Invoke();

@@ -289,9 +289,10 @@ public class ZIPManager
         {
             if (ziparams[i].id.Equals(id))
             {
-                // Stops the thread, then deletes the whole output folder before removing the job.
+                // Stops the thread, then deletes the job's packet folder in the output folder (the
+                // output folder is the whole cache) before removing the job.
                 ThreadsHelper.DestroyThread(id);
-                string path = ziparams[i].outpath;
+                string path = Path.Combine(ziparams[i].outpath, Config.PlatformPacketid(id));
                 if (Directory.Exists(path))
                 {
                     Directory.Delete(path, true);

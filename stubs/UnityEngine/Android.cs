@@ -7,7 +7,8 @@ namespace UnityEngine
 {
     // Answers what the project asks the activity: the network type (STANDIN_NET_TYPE, default 2 =
     // Wi-Fi), enough free space, WeChat installed and a WeChat login code; the last two come back a
-    // frame later as SendMessage to the object "UserInfoController". Every call is recorded.
+    // frame later as SendMessage to the object "UserInfoController". A network change (the "net"
+    // command) is reported to "NativeDataController" the same way. Every call is recorded.
     public class AndroidJavaObject : IDisposable
     {
         // "className.method(arg, ...)" for each call, oldest first.
@@ -24,6 +25,8 @@ namespace UnityEngine
         public void Call(string methodName, params object[] args)
         {
             Record(methodName, args);
+            // a device action (copy, dial, settings...): on the log, so a run can see it
+            Debug.Log("Android: " + methodName + "(" + string.Join(", ", args ?? new object[0]) + ")");
             switch (methodName)
             {
                 case "isWXAppInstalled":
@@ -68,13 +71,23 @@ namespace UnityEngine
             lock (Calls) Calls.Add(line);
         }
 
+        /// <summary>
+        /// The phone's network changes to a type (0 none, 1 or 3 carrier data, 2 Wi-Fi): getNetworkType
+        /// answers it from now on and the Java side reports it to the object "NativeDataController".
+        /// </summary>
+        public static void ChangeNetwork(string type)
+        {
+            Environment.SetEnvironmentVariable("STANDIN_NET_TYPE", type);
+            Answer("receiveNativeNetWorkState", type, "NativeDataController");
+        }
+
         // Like UnitySendMessage from Java: delivered on the main thread at the next frame.
-        static void Answer(string method, string arg)
+        static void Answer(string method, string arg, string objectName = "UserInfoController")
         {
             FrameLoop.Post(() =>
             {
-                var target = GameObject.Find("UserInfoController");
-                if (target == null) Debug.LogWarning("Android: no object UserInfoController for " + method + "(" + arg + ")");
+                var target = GameObject.Find(objectName);
+                if (target == null) Debug.LogWarning("Android: no object " + objectName + " for " + method + "(" + arg + ")");
                 else target.SendMessage(method, arg);
             });
         }

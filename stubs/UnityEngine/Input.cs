@@ -43,7 +43,7 @@ namespace UnityEngine
     // The console user: one command a line. Call it on the main thread (between Ticks or via FrameLoop.Post).
     public static class StandInInput
     {
-        // "click <path>", "key <KeyCode>", "text <path> <value>"; "quit" returns false.
+        // "click <path>", "press <path> <seconds>", "key <KeyCode>", "text <path> <value>", "drag <path> <dx> <dy>", "net <type>", "rotate <ScreenOrientation>"; "quit" returns false.
         public static bool Execute(string line)
         {
             line = (line ?? "").Trim();
@@ -62,8 +62,22 @@ namespace UnityEngine
                 case "click":
                     Click(rest);
                     return true;
+                case "press":
+                    Press(rest);
+                    return true;
                 case "text":
                     SetText(rest);
+                    return true;
+                case "drag":
+                    Drag(rest);
+                    return true;
+                case "net":
+                    AndroidJavaObject.ChangeNetwork(rest);
+                    return true;
+                case "rotate":
+                    // the device turned and auto-rotation followed it
+                    if (Enum.TryParse(rest, true, out ScreenOrientation turned)) Screen.orientation = turned;
+                    else Say("unknown orientation: " + rest);
                     return true;
                 default:
                     Say("unknown command: " + line);
@@ -94,6 +108,71 @@ namespace UnityEngine
             Send<IPointerDownHandler>(go, h => h.OnPointerDown(data));
             Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
             Send<IPointerClickHandler>(go, h => h.OnPointerClick(data));
+        }
+
+        // A held touch: pointer down now, then pointer up and click (the finger lifted on the object,
+        // as the event system does) once that many seconds of game time have passed.
+        static void Press(string rest)
+        {
+            int space = rest.LastIndexOf(' ');
+            if (space < 0 || !float.TryParse(rest.Substring(space + 1), System.Globalization.NumberStyles.Float,
+                    System.Globalization.CultureInfo.InvariantCulture, out float seconds))
+            {
+                Say("usage: press <path> <seconds>");
+                return;
+            }
+            string path = rest.Substring(0, space).Trim();
+            var go = StandIn.FindPath(path);
+            if (go == null)
+            {
+                Say("no active object at " + path);
+                return;
+            }
+            var data = new PointerEventData();
+            Send<IPointerDownHandler>(go, h => h.OnPointerDown(data));
+            float end = Time.time + seconds;
+            Action release = null;
+            release = () =>
+            {
+                if (go != null && Time.time < end) return;
+                FrameLoop.OnFrame -= release;
+                if (go == null) return;
+                Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
+                Send<IPointerClickHandler>(go, h => h.OnPointerClick(data));
+            };
+            FrameLoop.OnFrame += release;
+        }
+
+        // "drag <path> <dx> <dy>": a finger drags the scroll view at that path (or the nearest one above it) by
+        // (dx, dy) and lets go: its content moves by that much (a pull down is a negative dy), then the
+        // drag handlers get OnDrag with that delta and OnEndDrag.
+        static void Drag(string rest)
+        {
+            string[] parts = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length < 3 || !float.TryParse(parts[parts.Length - 2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float dx)
+                || !float.TryParse(parts[parts.Length - 1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float dy))
+            {
+                Say("drag needs <path> <dx> <dy>");
+                return;
+            }
+            string path = string.Join(" ", parts, 0, parts.Length - 2);
+            var go = StandIn.FindPath(path);
+            if (go == null)
+            {
+                Say("no active object at " + path);
+                return;
+            }
+            for (var t = go.transform; t != null; t = t.parent)
+            {
+                var scroll = t.GetComponent<ScrollRect>();
+                if (scroll == null || scroll.content == null) continue;
+                var p = scroll.content.localPosition;
+                scroll.content.localPosition = new Vector3(p.x + dx, p.y + dy, p.z);
+                break;
+            }
+            var data = new PointerEventData { delta = new Vector2(dx, dy) };
+            Send<IDragHandler>(go, h => h.OnDrag(data));
+            Send<IEndDragHandler>(go, h => h.OnEndDrag(data));
         }
 
         // Like the event system: the nearest object (self, then parents) with a handler gets the event.

@@ -97,6 +97,12 @@ namespace UnityEngine.SceneManagement
                 Debug.LogError("Scene to unload is invalid: " + sceneName);
                 return null;
             }
+            // as in Unity: the last loaded scene is never unloaded (a reload of the same name keeps the new one)
+            if (scenes.Count < 2)
+            {
+                Debug.LogError("Unloading the last loaded scene " + sceneName + " is not supported.");
+                return null;
+            }
             var op = new AsyncOperation();
             pending.Add(new Pending { name = sceneName, unload = true, op = op });
             return op;

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI (Unity UI): graphics, selectables, scroll and layout components, and CanvasGroup; Text changes and alpha show/hide go to the screen.
+// Stand-in for UnityEngine.UI (Unity UI): graphics, selectables, scroll and layout components, and CanvasGroup; Text and RawImage changes and alpha show/hide go to the screen.
 using System;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
@@ -46,7 +46,20 @@ namespace UnityEngine.UI
 
     public class RawImage : MaskableGraphic
     {
-        public Texture texture { get; set; }
+        Texture shown;
+
+        // Every change of the picture is printed on the screen with its size ("none" when cleared).
+        public Texture texture
+        {
+            get => shown;
+            set
+            {
+                if (ReferenceEquals(value, shown)) return;
+                shown = value;
+                if (go != null && !go.RootObject.asset)
+                    StandInScreen.Print(StandIn.PathOf(go), "texture = " + (value == null ? "none" : value.width + "x" + value.height));
+            }
+        }
     }
 
     public class Text : MaskableGraphic

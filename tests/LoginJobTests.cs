@@ -1,0 +1,182 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Xunit;
+
+// J3 WeChat log-in, J4 admin log-in, J5 WeChat resume, J6 switch account and J25 network change, from
+// the start command (J1 new user, J2 guest and J5 guest resume are in StartJobTests).
+public class LoginJobTests
+{
+    const string WXButton = "Canvas/MainLayerUI/Panel/WXLoginButton";
+    const string GuestButton = "Canvas/MainLayerUI/Panel/GuestLoginButton";
+    // The device stand-in's first WeChat code names the sign-in stand-in's "default" profile.
+    const string WXName = "Canvas/MenuUI/title/username: text = \"Stand-in User\"";
+
+    static string Db(string dir) => Path.Combine(dir, "run", "persistent", "ARBrowser3");
+
+    static int Count(AppRun app, string text) => app.Lines.Count(l => l.Contains(text));
+
+    static bool WaitCount(AppRun app, string text, int n, int seconds = 30)
+    {
+        DateTime end = DateTime.UtcNow.AddSeconds(seconds);
+        while (Count(app, text) < n)
+        {
+            if (DateTime.UtcNow > end) return false;
+            Thread.Sleep(100);
+        }
+        return true;
+    }
+
+    static string Dump(AppRun app) => string.Join("\n", app.Lines);
+
+    /// <summary>A work folder whose store holds a WeChat user signed in through the button (J3's path).</summary>
+    static string DirWithWXUser()
+    {
+        string dir = AppRun.NewDir();
+        AppRun.SetExtConfig(dir, "open_reporter", "1");
+        using (AppRun app = new AppRun(dir))
+        {
+            Assert.True(app.WaitFor(WXButton + ": shown"), Dump(app));
+            app.Send("click " + WXButton);
+            Assert.True(app.WaitFor(WXName), Dump(app));
+            Assert.True(app.Quit());
+        }
+        return dir;
+    }
+
+    static (string unionid, string token, string lasttime, int type) LastUser(string dir)
+    {
+        using (var db = new SQLite.SQLiteConnection(Db(dir)))
+        {
+            var row = db.Query<UserRow>("select unionid, refreshtoken, lasttime, type from userinfos order by id desc limit 1").Single();
+            return (row.unionid, row.refreshtoken, row.lasttime, row.type);
+        }
+    }
+
+    public class UserRow
+    {
+        public string unionid { get; set; }
+        public string refreshtoken { get; set; }
+        public string lasttime { get; set; }
+        public int type { get; set; }
+    }
+
+    [Fact]
+    public void WeChatLogInStoresTheUserAndAResumeRefreshesItsToken()
+    {
+        string dir = DirWithWXUser();
+        var stored = LastUser(dir);
+        Assert.Equal(("unionid-1", 2), (stored.unionid, stored.type));
+        Assert.StartsWith("rt-", stored.token);
+
+        using (AppRun again = new AppRun(dir))
+        {
+            Assert.True(again.WaitFor(WXName), Dump(again));
+            Assert.True(again.WaitFor("saveUserinfo"), Dump(again));
+            Assert.Contains(again.Lines, l => l.Contains("/sns/oauth2/refresh_token?") && l.Contains(stored.token));
+            Assert.DoesNotContain(again.Lines, l => l.Contains(WXButton + ": shown"));
+            Assert.True(again.Quit());
+        }
+        var refreshed = LastUser(dir);
+        Assert.Equal((stored.unionid, stored.token), (refreshed.unionid, refreshed.token));
+        Assert.True(double.Parse(refreshed.lasttime) >= double.Parse(stored.lasttime));
+    }
+
+    [Fact]
+    public void AdminChannelLogsInAtStart()
+    {
+        string dir = AppRun.NewDir();
+        AppRun.SetExtConfig(dir, "channelid", "-1");
+        using (AppRun app = new AppRun(dir))
+        {
+            Assert.True(app.WaitFor("Canvas/MenuUI/title/username: text"), Dump(app));
+            Assert.DoesNotContain(app.Lines, l => l.Contains("LoginButton: shown"));
+            Assert.True(app.Quit());
+        }
+        Assert.Equal(("admin", 0), (LastUser(dir).unionid, LastUser(dir).type));
+    }
+
+    [Fact]
+    public void SwitchAccountLogsOutToTheLogInScene()
+    {
+        string dir = AppRun.NewDir();
+        AppRun.SetExtConfig(dir, "open_reporter", "1");
+        using (AppRun app = new AppRun(dir))
+        {
+            Assert.True(app.WaitFor(GuestButton + ": shown"), Dump(app));
+            app.Send("click " + GuestButton);
+            // A scene load asked for while one is still running is dropped: wait for the bookshelf.
+            Assert.True(app.WaitFor("BrowserSceneActiveState DoEnter"), Dump(app));
+
+            app.Send("click Canvas/MenuUI/content/userdomain/LogoutButton");
+            Assert.True(app.WaitFor("Canvas/DialogTipUI/div/errortitle: text = \"确认切换？\""), Dump(app));
+            Assert.True(app.WaitFor("Canvas/DialogTipUI: shown"), Dump(app));
+            app.Send("click Canvas/DialogTipUI/div/YesButton");
+            // Back on the log-in scene with both buttons offered again; the other account signs in.
+            Assert.True(WaitCount(app, WXButton + ": shown", 2), Dump(app));
+            Assert.True(WaitCount(app, GuestButton + ": shown", 2), Dump(app));
+            app.Send("click " + WXButton);
+            Assert.True(app.WaitFor(WXName), Dump(app));
+            Assert.True(app.Quit());
+        }
+        Assert.Equal(("unionid-1", 2), (LastUser(dir).unionid, LastUser(dir).type));
+    }
+
+    [Fact]
+    public void NetworkChangesRunTheirHandlers()
+    {
+        string dir = DirWithWXUser();
+        const string saved = "[log] saveUserinfo", refresh = "urlstring = https://api.weixin.qq.com/sns/oauth2/refresh_token?";
+        using (AppRun app = new AppRun(dir))
+        {
+            Assert.True(app.WaitFor(WXName), Dump(app));
+            Assert.True(WaitCount(app, saved, 1), Dump(app));   // the resume's own refresh
+
+            // Carrier data (1, 3) and Wi-Fi (2) each make the WeChat user's info be fetched again.
+            int n = 1;
+            foreach (string state in new[] { "1", "2", "3" })
+            {
+                app.Send("net " + state);
+                Assert.True(WaitCount(app, saved, ++n), "state " + state + "\n" + Dump(app));
+            }
+            Assert.Equal(n, Count(app, refresh));
+
+            // No network (0) goes to the sub-app data's pause of installs: no sign-in request.
+            app.Send("net 0");
+            app.Send("net 2");
+            Assert.True(WaitCount(app, saved, n + 1), Dump(app));
+            Assert.Equal(n + 1, Count(app, refresh));
+            Assert.DoesNotContain(app.Lines, l => l.StartsWith("[error]"));
+            Assert.True(app.Quit());
+        }
+    }
+
+    [Fact]
+    public void ResumeWhoseTokenIsRejectedStillOpensTheBookshelfAndKeepsTheUser()
+    {
+        string dir = AppRun.NewDir();
+        AppRun.SetExtConfig(dir, "open_reporter", "1");
+        using (AppRun first = new AppRun(dir))
+        {
+            Assert.True(first.WaitFor(GuestButton + ": shown"), Dump(first));
+            Assert.True(first.Quit());
+        }
+        // A WeChat user whose refresh token the sign-in service never issued.
+        string now = ((long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds).ToString();
+        using (var db = new SQLite.SQLiteConnection(Db(dir)))
+            db.Execute("insert into userinfos (unionid,username,headimgurl,refreshtoken,lasttime,type,lastuser) values (?,?,?,?,?,?,?)",
+                "unionid-gone", "Gone Reader", "", "rt-never-issued", now, 2, 1);
+
+        using (AppRun app = new AppRun(dir))
+        {
+            // The session counts as resumed before the renewal, which the sign-in service refuses.
+            Assert.True(app.WaitFor("Canvas/MenuUI/title/username: text = \"Gone Reader\""), Dump(app));
+            Assert.True(app.WaitFor("\"errcode\":40030"), Dump(app));
+            Assert.True(app.WaitFor("BrowserSceneActiveState DoEnter"), Dump(app));
+            Assert.DoesNotContain(app.Lines, l => l.Contains("LoginButton: shown"));
+            Assert.True(app.Quit());
+        }
+        Assert.Equal(("unionid-gone", "rt-never-issued"), (LastUser(dir).unionid, LastUser(dir).token));
+    }
+}

@@ -1,0 +1,353 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using QUAROVEL;
+using Xunit;
+
+// Issues 6 and 7, jobs J21, J23, J24, J26-J30: update notice, help/QA, Wi-Fi-only switch,
+// orientation, AR errors, usage statistics, error tips and log upload, purchase.
+public class SettingsAndServiceJobTests
+{
+    // Records what it hears on the ids and lets every message go on.
+    class Probe : IMessageListener
+    {
+        public readonly List<MessageBase> heard = new List<MessageBase>();
+        readonly ushort[] ids;
+        public Probe(params ushort[] ids) { this.ids = ids; MessageCenter.Instance.RegisterMessage(this, ids); }
+        public bool HandleMessage(MessageBase msg) { heard.Add(msg); return true; }
+        public int MessagePriority() { return 1000; }
+        public void Stop() { MessageCenter.Instance.UnRegisterMessage(this, ids); }
+    }
+
+    const string Guest = "click Canvas/MainLayerUI/Panel/GuestLoginButton";
+
+    static string Prefs(string dir) { return File.ReadAllText(Path.Combine(dir, "run", "persistent", "playerprefs.json")); }
+
+    static void InBrowserScene()
+    {
+        World.Boot();
+        if (SceneManager.GetActiveScene().name == "BrowserSceneugui") return;
+        MessageCenter.Instance.SendMsg(new MessageBase(27018));
+        Assert.True(FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == "BrowserSceneugui" && GameObject.Find("Canvas/DialogTipUI") != null, 20));
+        FrameLoop.RunFrames(5);
+    }
+
+    static CanvasGroup Group(string path) { return GameObject.Find(path).GetComponent<CanvasGroup>(); }
+
+    // J21: a higher build in config/appinfo.txt shows the version button's tip; its click opens the download page.
+    [Fact]
+    public void NewerLauncherBuildShowsTheTipAndItsClickOpensTheDownloadPage()
+    {
+        string dir = AppRun.NewDir();
+        AppRun.SetExtConfig(dir, "APP_CHECK_UPDATE_SPAN", "1");
+        AppRun.SetExtConfig(dir, "open_reporter", "1");
+        using (AppRun first = new AppRun(dir))
+        {
+            Assert.True(first.WaitFor("GuestLoginButton: shown"), string.Join("\n", first.Lines));
+            first.Send(Guest);
+            Assert.True(first.WaitFor("Canvas/MenuUI/title/username"), string.Join("\n", first.Lines));
+            Assert.True(first.Quit());
+        }
+        // the span read from extconfig.json is in PlayerPrefs now: the timer of this run uses it
+        using (AppRun app = new AppRun(dir))
+        {
+            Assert.True(app.WaitFor("Canvas/MenuUI/buttom/versionButton/tip: shown"), string.Join("\n", app.Lines));
+            Assert.True(app.WaitFor("app CheckUpdate"));
+            app.Send("click Canvas/MenuUI/buttom/versionButton");
+            string page = "UniWebView url = http://cdn.bucket.example/webview/download/index.html?2&android";
+            Assert.True(app.WaitFor(page), string.Join("\n", app.Lines));
+            app.Quit();
+            // checks repeat, the click opens the page once
+            Assert.Single(app.Lines, l => l.Contains(page));
+        }
+    }
+
+    // J23: help and QA panels open from the menu; copy and call reach the phone.
+    [Fact]
+    public void HelpAndQaPanelsOpenAndCopyAndCallReachThePhone()
+    {
+        string dir = AppRun.NewDir();
+        AppRun.SetExtConfig(dir, "QA_QQ", "\"12345\"");
+        AppRun.SetExtConfig(dir, "QA_TEL", "\"400-000-0000\"");
+        AppRun.SetExtConfig(dir, "open_reporter", "1");
+        using (AppRun app = new AppRun(dir))
+        {
+            Assert.True(app.WaitFor("GuestLoginButton: shown"), string.Join("\n", app.Lines));
+            app.Send(Guest);
+            Assert.True(app.WaitFor("Canvas/MenuUI/buttom/versionButton: text"), string.Join("\n", app.Lines));
+            app.Send("click Canvas/MenuUI/content/userdomain/helpButton");
+            Assert.True(app.WaitFor("Canvas/HelpPanelUI: shown"), string.Join("\n", app.Lines));
+            app.Send("click Canvas/MenuUI/content/userdomain/QAButton");
+            Assert.True(app.WaitFor("Canvas/QAPanelUI: shown"), string.Join("\n", app.Lines));
+            app.Send("click Canvas/QAPanelUI/CopyButton");
+            Assert.True(app.WaitFor("Android: CopyText(12345)"), string.Join("\n", app.Lines));
+            app.Send("click Canvas/QAPanelUI/CallButton");
+            Assert.True(app.WaitFor("Android: CallPhone(400-000-0000)"), string.Join("\n", app.Lines));
+        }
+    }
+
+    // J24: the switch stores the setting for the user, on carrier data too.
+    [Fact]
+    public void WifiOnlySwitchStoresTheSettingForTheUser()
+    {
+        string dir = AppRun.NewDir();
+        AppRun.SetExtConfig(dir, "open_reporter", "1");
+        using (AppRun app = new AppRun(dir, null, "STANDIN_NET_TYPE", "1"))
+        {
+            Assert.True(app.WaitFor("GuestLoginButton: shown"), string.Join("\n", app.Lines));
+            app.Send(Guest);
+            // the switch's start position is saved once (off)
+            Assert.True(app.WaitFor("isonleywifi  setting = guestONLYWIFI"), string.Join("\n", app.Lines));
+            app.Send("click Canvas/OnlyWiFiDown");
+            int seen = 0;
+            Assert.True(FrameWait(() => (seen = app.Lines.Count(l => l.Contains("isonleywifi  setting = guestONLYWIFI"))) >= 2), "switch not saved " + seen);
+            Assert.True(app.Quit());
+        }
+        string prefs = Prefs(dir).Replace(" ", "");
+        Assert.Contains("\"OnlyWiFiDown\":1", prefs);
+        Assert.Contains("\"guestONLYWIFI\":1", prefs);
+    }
+
+    static bool FrameWait(Func<bool> done, int seconds = 20)
+    {
+        DateTime end = DateTime.UtcNow.AddSeconds(seconds);
+        while (DateTime.UtcNow < end) { if (done()) return true; System.Threading.Thread.Sleep(100); }
+        return done();
+    }
+
+    // J24: turning the switch on while on carrier data pauses the app that is downloading, not the others.
+    [Fact]
+    public void WifiOnlyOnCarrierDataPausesTheDownloadingApp()
+    {
+        InBrowserScene();
+        string net = Environment.GetEnvironmentVariable("STANDIN_NET_TYPE");
+        var pause = new Probe(OpCode.CMD_Cloudappdatastatepause);
+        try
+        {
+            var apps = new List<AppInfoBean>
+            {
+                new AppInfoBean { Cid = "j24-down", Cname = "down", Url = World.ServerUrl + "/vercache" },
+                new AppInfoBean { Cid = "j24-idle", Cname = "idle", Url = World.ServerUrl + "/vercache" },
+            };
+            MessageCenter.Instance.SendMsg(new ObjectMessage(OpCode.CMD_Cloudappdataregisterimportapps, apps));
+            // the download of j24-down begins, as the panel's DownButton starts it
+            MessageCenter.Instance.SendMsg(new StringMessage(MsgID.SUBAPPADDSUBBEAN, "j24-down"));
+            FrameLoop.RunFrames(3);
+
+            Environment.SetEnvironmentVariable("STANDIN_NET_TYPE", "2");
+            MessageCenter.Instance.SendMsg(new ObjectMessage(MsgID.SAVEPLAYERPREFS, new PlayerPrefsBean("OnlyWiFiDown", 1)));
+            Assert.Empty(pause.heard);
+
+            Environment.SetEnvironmentVariable("STANDIN_NET_TYPE", "1");
+            MessageCenter.Instance.SendMsg(new ObjectMessage(MsgID.SAVEPLAYERPREFS, new PlayerPrefsBean("OnlyWiFiDown", 1)));
+            Assert.Equal(new[] { "j24-down" }, pause.heard.Select(m => ((StringMessage)m).value));
+        }
+        finally
+        {
+            pause.Stop();
+            Environment.SetEnvironmentVariable("STANDIN_NET_TYPE", net);
+            MessageCenter.Instance.SendMsg(new StringMessage(OpCode.CMD_Cloudappdataremoveapp, "j24-down"));
+            MessageCenter.Instance.SendMsg(new StringMessage(OpCode.CMD_Cloudappdataremoveapp, "j24-idle"));
+            FrameLoop.RunFrames(5);
+        }
+    }
+
+    // J26: a scene wanting another orientation prompts until the device is turned, then the canvas refits.
+    [Fact]
+    public void OtherOrientationPromptsUntilTurnedThenTheCanvasRefits()
+    {
+        InBrowserScene();
+        var seen = new Probe(MessageConst.MSG_UI_UPDATEORIENTATION, 15025, 21002);
+        try
+        {
+            var scene = new SceneBean { name = "BrowserSceneugui", screenOrientation = ScreenOrientation.LandscapeRight };
+            MessageCenter.Instance.SendMsg(new ObjectMessage(MessageConst.CMD_SWITCH_SCENE_BEGIN, scene));
+            // the loaded scene's panel prompts
+            Assert.True(FrameLoop.RunUntil(() => seen.heard.Count > 0 && GameObject.Find("Canvas/ScreenOrientationPanelUI") != null
+                && Group("Canvas/ScreenOrientationPanelUI").alpha == 1, 20), "heard " + string.Join(",", seen.heard.Select(m => m.msgID)));
+            Assert.EndsWith(" 切换横屏", GameObject.Find("Canvas/ScreenOrientationPanelUI/Text").GetComponent<Text>().text);
+            FrameLoop.RunFrames(20);
+            Assert.Equal(1, Group("Canvas/ScreenOrientationPanelUI").alpha);
+            Assert.Equal(new ushort[] { MessageConst.MSG_UI_UPDATEORIENTATION }, seen.heard.Select(m => m.msgID));
+
+            Assert.True(StandInInput.Execute("rotate LandscapeRight"));
+            Assert.True(FrameLoop.RunUntil(() => seen.heard.Any(m => m.msgID == 21002), 10));
+            Assert.Contains(seen.heard, m => m.msgID == 15025);
+            FrameLoop.RunFrames(2);
+            Assert.Equal(0, Group("Canvas/ScreenOrientationPanelUI").alpha);
+            var canvas = GameObject.Find("Canvas");
+            Assert.Equal(canvas.GetComponent<CanvasUIBehaviour>().matchWidth, canvas.GetComponent<CanvasScaler>().matchWidthOrHeight);
+        }
+        finally
+        {
+            seen.Stop();
+            // back to the portrait bookshelf, forced: no prompt
+            var back = new SceneBean { name = "BrowserSceneugui", screenOrientation = ScreenOrientation.Portrait, forceScreenOrientation = true };
+            MessageCenter.Instance.SendMsg(new ObjectMessage(MessageConst.CMD_SWITCH_SCENE_BEGIN, back));
+            FrameLoop.RunUntil(() => Screen.orientation == ScreenOrientation.Portrait && GameObject.Find("Canvas/DialogTipUI") != null, 20);
+            FrameLoop.RunFrames(10);
+        }
+    }
+
+    // J27: an AR init error other than the camera's: the dialog whose button quits.
+    [Fact]
+    public void ArInitErrorShowsTheDialogWhoseButtonQuits()
+    {
+        InBrowserScene();
+        var group = Group("Canvas/DialogTipUI");
+        if (group.blocksRaycasts) { group.GetComponent<DialogTipUI>().close(true); FrameLoop.RunUntil(() => !group.blocksRaycasts, 5); }
+        try
+        {
+            Vuforia.VuforiaRuntime.RaiseInitError(Vuforia.VuforiaUnity.InitError.INIT_LICENSE_ERROR_INVALID_KEY);
+            Assert.True(FrameLoop.RunUntil(() => group.alpha == 1 && group.blocksRaycasts, 5));
+            FrameLoop.RunFrames(6);
+            Assert.Equal("AR功能出错啦，请重启应用", GameObject.Find("Canvas/DialogTipUI/div/errormsg").GetComponent<Text>().text);
+            Assert.True(StandInInput.Execute("click Canvas/DialogTipUI/div/YesButton"));
+            Assert.True(FrameLoop.RunUntil(() => Application.quitRequested, 5));
+        }
+        finally
+        {
+            Application.quitRequested = false;
+            FrameLoop.RunUntil(() => !group.blocksRaycasts, 5);
+        }
+    }
+
+    // J27: camera refused: the permission panel, not the dialog.
+    [Fact]
+    public void CameraRefusedAsksForThePermissionPanelNotTheDialog()
+    {
+        InBrowserScene();
+        var seen = new Probe(15080, 15004);
+        try
+        {
+            Vuforia.VuforiaRuntime.RaiseInitError(Vuforia.VuforiaUnity.InitError.INIT_NO_CAMERA_ACCESS);
+            Assert.Equal(new ushort[] { 15080 }, seen.heard.Select(m => m.msgID));
+        }
+        finally { seen.Stop(); }
+    }
+
+    // J28: share counts and the user's usage record reach the server.
+    [Fact]
+    public void ShareCountsAndUsageReachTheServer()
+    {
+        InBrowserScene();
+        StandInState state = StandInServer.StateOf(World.Server);
+        int Counter(string name) { var v = state.Read("counters")[name]; return v == null ? 0 : (int)v; }
+        int video = Counter("share/heph/1"), image = Counter("share/heph/0");
+        bool hadUser = new DataBase("userbean").Value != null;
+        if (!hadUser) DataManager.Instance.RegisterData("userbean", new UserInfoBean { unionid = "j28-user", type = 1 });
+        try
+        {
+            CountManager.Instance.updateShareVideoCount(null);
+            CountManager.Instance.updateShareImgCount(null);
+            Assert.True(FrameLoop.RunUntil(() => Counter("share/heph/1") == video + 1 && Counter("share/heph/0") == image + 1, 10));
+
+            string got = "pending";
+            CountManager.Instance.getAppUserInfo(msg => got = msg);
+            Assert.True(FrameLoop.RunUntil(() => got != "pending", 10));
+            Assert.Null(got);
+            string unionid = (new DataBase("userbean").Value as UserInfoBean).unionid;
+            CountManager.Instance.countUsedTime(Time.time);
+            CountManager.Instance.updateAppUserInfo();
+            Assert.True(FrameLoop.RunUntil(() => state.Read("usage")["heph/" + unionid + "/"]?["lastUseTime"]?.ToString().Length > 0, 10));
+            Assert.Equal("1", state.Read("usage")["heph/" + unionid + "/"]["usedTime"].ToString());
+        }
+        finally
+        {
+            if (!hadUser) DataManager.Instance.UnRegisterData("userbean");
+        }
+    }
+
+    // J29: a net-band failure of the app lists gets the custom tip (id -870986).
+    [Fact]
+    public void AppListFailureGetsTheCustomTip()
+    {
+        World.Boot();
+        var tip = new Probe(15005, 15004, MessageConst.MSG_UI_SHOW_CANCEL);
+        try
+        {
+            var e = new MessageException("list failed") { errorentry = new ErrorHandleEntry { errormsg = new MessageBase(9014) } };
+            MessageCenter.Instance.SendMsg(new ObjectMessage(MsgIDs.ERROR_CENTER_HANDLENET_ERROR, e));
+            MessageBase shown = Assert.Single(tip.heard);
+            Assert.Equal(15005, shown.msgID);
+            Assert.Equal(-870986, ((TipsBean)((ObjectMessage)shown).value).id);
+        }
+        finally { tip.Stop(); }
+    }
+
+    // J29: a data-band exception (a listener throwing) reaches the error centre and its dialog.
+    [Fact]
+    public void ListenerExceptionInTheDataBandReachesTheErrorDialog()
+    {
+        World.Boot();
+        var thrower = new Thrower(18199);
+        var tip = new Probe(15004, 15005, MessageConst.MSG_UI_SHOW_CANCEL, 12007);
+        try
+        {
+            DataManager.Instance.SendMsg(new MessageBase(18199));
+            Assert.Contains(tip.heard, m => m.msgID == 12007);
+            MessageBase shown = tip.heard.Last();
+            Assert.Equal(15004, shown.msgID);
+            Assert.Equal(TipString.errors.SYSTEM_ERROR, ((TipsBean)((ObjectMessage)shown).value).message);
+        }
+        finally
+        {
+            tip.Stop();
+            MessageCenter.Instance.UnRegisterMessage(thrower, 18199);
+            var group = GameObject.Find("Canvas/DialogTipUI")?.GetComponent<CanvasGroup>();
+            FrameLoop.RunFrames(10);
+            if (group != null && group.blocksRaycasts) { group.GetComponent<DialogTipUI>().close(true); FrameLoop.RunUntil(() => !group.blocksRaycasts, 5); }
+        }
+    }
+
+    class Thrower : IMessageListener
+    {
+        public Thrower(ushort id) { MessageCenter.Instance.RegisterMessage(this, id); }
+        public bool HandleMessage(MessageBase msg)
+        {
+            throw new MessageException("thrown") { errorentry = new ErrorHandleEntry { errormsg = msg } };
+        }
+        public int MessagePriority() { return 0; }
+    }
+
+    // J29: the log file is uploaded and its record added.
+    [Fact]
+    public void LogFileIsUploadedAndItsRecordAdded()
+    {
+        InBrowserScene();
+        StandInState state = StandInServer.StateOf(World.Server);
+        int logs() => File.Exists(Path.Combine(state.StateDir, "logs.jsonl")) ? File.ReadAllLines(Path.Combine(state.StateDir, "logs.jsonl")).Length : 0;
+        int before = logs();
+        bool hadUser = new DataBase("userbean").Value != null;
+        if (!hadUser) DataManager.Instance.RegisterData("userbean", new UserInfoBean { unionid = "j29-user", type = 1 });
+        string path = Path.Combine(Application.temporaryCachePath, "j29.log");
+        File.WriteAllText(path, "a log line\n");
+        try
+        {
+            CountManager.Instance.uploadLogFile(path);
+            Assert.True(FrameLoop.RunUntil(() => logs() == before + 1, 10));
+            string last = File.ReadAllLines(Path.Combine(state.StateDir, "logs.jsonl")).Last();
+            Assert.Contains("\"mid\":\"heph\"", last);
+        }
+        finally
+        {
+            if (!hadUser) DataManager.Instance.UnRegisterData("userbean");
+        }
+    }
+
+    // J30: pay and restore end unpaid; IOS_UNLOCK stays unset.
+    [Fact]
+    public void PayAndRestoreEndUnpaid()
+    {
+        World.Boot();
+        PlayerPrefs.DeleteKey("IOS_UNLOCK");
+        MessageCenter.Instance.SendMsg(new StringMessage(MessageConst.CMD_IOS_PAY_IAP, ExtConfig.IOS_FREE_PRODUCT_ID));
+        MessageCenter.Instance.SendMsg(new MessageBase(MessageConst.CMD_IOS_PAY_IAP_RESTORE));
+        FrameLoop.RunFrames(10);
+        Assert.False(PlayerPrefs.HasKey("IOS_UNLOCK"));
+    }
+}
