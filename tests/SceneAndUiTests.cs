@@ -22,6 +22,10 @@ public class SceneAndUiTests
     // scene's controller has sent `last`; returns the scene-chain ids heard on the way.
     static List<ushort> Load(MessageBase ask, string scene, ushort last)
     {
+        // a load still running (an earlier test's) drops a new ask: let it end first
+        BrowserApplicationCtrl app = GameObject.Find("BrowserApplicationCtrl").GetComponent<BrowserApplicationCtrl>();
+        var loading = typeof(BrowserApplicationCtrl).GetField("isloading", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+        Assert.True(FrameLoop.RunUntil(() => !(bool)loading.GetValue(app), 20));
         var probe = new Probe(21003, 15025, 21002, 18082, 18085, last);
         MessageCenter.Instance.SendMsg(ask);
         bool done = FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == scene && probe.heard.Contains(last), 20);
@@ -42,17 +46,16 @@ public class SceneAndUiTests
     {
         InBrowserScene();
         var group = GameObject.Find("Canvas/DialogTipUI").GetComponent<CanvasGroup>();
-        // a tip still open is closed first: one sent over it waits for that close, which leaves
-        // the new one not taking clicks (DialogTipUI._open shows the panel before the wait)
-        if (group.blocksRaycasts)
-        {
-            group.GetComponent<DialogTipUI>().close(true);
-            Assert.True(FrameLoop.RunUntil(() => !group.blocksRaycasts, 5));
-        }
+        // a tip still opening or closing is let finish and closed first: one sent over it waits for
+        // that close, which leaves the new one not taking clicks (_open shows the panel before the wait)
+        DialogTipUI dialog = group.GetComponent<DialogTipUI>();
+        System.Func<string, object> field = name => typeof(DialogTipUI).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(dialog);
+        Assert.True(FrameLoop.RunUntil(() => field("coroutine") == null, 10));
+        if ((bool)field("isopen")) dialog.close(true);
+        Assert.True(FrameLoop.RunUntil(() => !(bool)field("isopen") && !group.blocksRaycasts, 10));
         MessageCenter.Instance.SendMsg(new ObjectMessage(15004, tip));
         // open: the fade-in and the 0.4 s slide of "div" run, then the dialog counts as open
-        Assert.True(FrameLoop.RunUntil(() => group.alpha == 1 && group.blocksRaycasts, 5));
-        FrameLoop.RunFrames(6);
+        Assert.True(FrameLoop.RunUntil(() => (bool)field("isopen") && field("coroutine") == null && group.blocksRaycasts, 5));
         return group.GetComponent<DialogTipUI>();
     }
 

@@ -199,12 +199,16 @@ public class SettingsAndServiceJobTests
     {
         InBrowserScene();
         var group = Group("Canvas/DialogTipUI");
-        if (group.blocksRaycasts) { group.GetComponent<DialogTipUI>().close(true); FrameLoop.RunUntil(() => !group.blocksRaycasts, 5); }
+        // an earlier tip still opening or closing is let finish and closed first
+        DialogTipUI dialog = group.GetComponent<DialogTipUI>();
+        Func<string, object> field = name => typeof(DialogTipUI).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(dialog);
+        Assert.True(FrameLoop.RunUntil(() => field("coroutine") == null, 10));
+        if ((bool)field("isopen")) dialog.close(true);
+        Assert.True(FrameLoop.RunUntil(() => !(bool)field("isopen") && !group.blocksRaycasts, 10));
         try
         {
             Vuforia.VuforiaRuntime.RaiseInitError(Vuforia.VuforiaUnity.InitError.INIT_LICENSE_ERROR_INVALID_KEY);
-            Assert.True(FrameLoop.RunUntil(() => group.alpha == 1 && group.blocksRaycasts, 5));
-            FrameLoop.RunFrames(6);
+            Assert.True(FrameLoop.RunUntil(() => (bool)field("isopen") && field("coroutine") == null && group.blocksRaycasts, 5));
             Assert.Equal("AR功能出错啦，请重启应用", GameObject.Find("Canvas/DialogTipUI/div/errormsg").GetComponent<Text>().text);
             Assert.True(StandInInput.Execute("click Canvas/DialogTipUI/div/YesButton"));
             Assert.True(FrameLoop.RunUntil(() => Application.quitRequested, 5));
