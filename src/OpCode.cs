@@ -32,7 +32,9 @@ public class OpCode
     // announced by PacketResCtrl: tag 302) and handled under these names
     public const ushort CMD_PacketdataNormaladdfile = 18018;
     public const ushort CMD_PacketdataAddconfig = 18019;
-    public const ushort CMD_PacketdataClean = 18009;
+    // sent as MSG_RES_RECORD_DEL (= CMD_Cloudappdataremoveapp) when a book is deleted: its packet
+    // config goes with its record
+    public const ushort CMD_PacketdataClean = 18088;
     public const ushort CMD_PacketconfigChanggestate = 18010;
     public const ushort CMD_DatasIndexerpackageaddinfo = 18011;
     public const ushort CMD_TargethandlerFreshposition = 18012;

@@ -31,7 +31,8 @@ public class SubAppDataController : DataControllerBase
             (ushort)OpCode.CMD_Cloudappdatastatenetunreachable,
             (ushort)OpCode.CMD_Cloudappdispose,
             (ushort)OpCode.CMD_Systemconfigdataswitch,
-            9003
+            9003,
+            18078
         };
         RegisterSelf(this, msgids);
         ConvertInstance();

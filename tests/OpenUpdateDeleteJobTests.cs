@@ -82,7 +82,10 @@ public class OpenUpdateDeleteJobTests
         Assert.False(Directory.Exists(files));
         Assert.False(File.Exists(ver));
         using (var db = new SQLite.SQLiteConnection(Path.Combine(persistent, "ARBrowser3")))
+        {
             Assert.Equal(0, db.ExecuteScalar<int>("select count(*) from bookinfo where appid = ?", "10001"));
+            Assert.Equal(0, db.ExecuteScalar<int>("select count(*) from packetconfig where packetid = ?", "10001"));
+        }
     }
 
     // J31 and J17 in the program's world: the sub-app's scene (its bundle's ARBook) holds an

@@ -156,6 +156,38 @@ public class SettingsAndServiceJobTests
         }
     }
 
+    // J25 with J24: the phone reporting carrier data pauses the downloading app of a Wi-Fi-only user.
+    [Fact]
+    public void CarrierNetworkReportPausesTheDownloadOfAWifiOnlyUser()
+    {
+        InBrowserScene();
+        if (new DataBase("userbean").Value == null)
+        {
+            // a guest logs in (the message the guest button sends)
+            MessageCenter.Instance.SendMsg(new IntegerMessage(24004, (int)UserType.GuestUser));
+            Assert.True(FrameLoop.RunUntil(() => new DataBase("userbean").Value != null && SceneManager.GetActiveScene().name == "BrowserSceneugui", 20));
+            FrameLoop.RunFrames(5);
+        }
+        var pause = new Probe(OpCode.CMD_Cloudappdatastatepause);
+        try
+        {
+            MessageCenter.Instance.SendMsg(new ObjectMessage(OpCode.CMD_Cloudappdataregisterimportapps,
+                new List<AppInfoBean> { new AppInfoBean { Cid = "j25-down", Cname = "down", Url = World.ServerUrl + "/vercache" } }));
+            MessageCenter.Instance.SendMsg(new StringMessage(MsgID.SUBAPPADDSUBBEAN, "j25-down"));
+            MessageCenter.Instance.SendMsg(new ObjectMessage(MsgID.SAVEPLAYERPREFS, new PlayerPrefsBean("OnlyWiFiDown", 1)));
+            Assert.Empty(pause.heard);
+            GameObject.Find("NativeDataController").GetComponent<NativeDataController>().receiveNativeNetWorkState("1");
+            Assert.Contains(pause.heard, m => ((StringMessage)m).value == "j25-down");
+        }
+        finally
+        {
+            pause.Stop();
+            MessageCenter.Instance.SendMsg(new ObjectMessage(MsgID.SAVEPLAYERPREFS, new PlayerPrefsBean("OnlyWiFiDown", 0)));
+            MessageCenter.Instance.SendMsg(new StringMessage(OpCode.CMD_Cloudappdataremoveapp, "j25-down"));
+            FrameLoop.RunFrames(5);
+        }
+    }
+
     // J26: a scene wanting another orientation prompts until the device is turned, then the canvas refits.
     [Fact]
     public void OtherOrientationPromptsUntilTurnedThenTheCanvasRefits()
