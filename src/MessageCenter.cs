@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using QUAROVEL;
 
@@ -12,16 +11,6 @@ public class MessageCenter : MsgManagerBase<MessageCenter>
 {
     private static Dictionary<ushort, List<MessageNodeBase>> table = new Dictionary<ushort, List<MessageNodeBase>>();
     private static List<IMsgManager> managers = new List<IMsgManager>();
-    // the manager of each band, found by class name so this file needs none of them to compile
-    private static Dictionary<MessageID, string> bandManagers = new Dictionary<MessageID, string>
-    {
-        { MessageID.DownMsg, "DownloadManager" },
-        { MessageID.ResourceMsg, "ResourceManager" },
-        { MessageID.UIMsg, "UIManager" },
-        { MessageID.DataMsg, "DataManager" },
-        { MessageID.UserMsg, "UserInfoManager" },
-        { MessageID.AppMsg, "ApplicationManager" },
-    };
 
     internal static void AddManager(IMsgManager manager)
     {
@@ -88,29 +77,16 @@ public class MessageCenter : MsgManagerBase<MessageCenter>
 
     private IMsgManager GetManager(MessageID band)
     {
-        string name;
-        if (!bandManagers.TryGetValue(band, out name))
+        switch (band)
         {
-            return null;
+            case MessageID.DownMsg: return DownloadManager.Instance;
+            case MessageID.ResourceMsg: return ResourceManager.Instance;
+            case MessageID.UIMsg: return UIManager.Instance;
+            case MessageID.DataMsg: return DataManager.Instance;
+            case MessageID.UserMsg: return UserInfoManager.Instance;
+            case MessageID.AppMsg: return ApplicationManager.Instance;
+            default: return null;
         }
-        lock (managers)
-        {
-            for (int i = 0; i < managers.Count; i++)
-            {
-                if (managers[i].GetType().Name == name)
-                {
-                    return managers[i];
-                }
-            }
-        }
-        // not built yet: build it through its Instance
-        Type type = typeof(MessageCenter).Assembly.GetType(name);
-        if (type == null)
-        {
-            return null;
-        }
-        PropertyInfo p = type.GetProperty("Instance", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy);
-        return p == null ? null : p.GetValue(null) as IMsgManager;
     }
 
     internal static void Register(IMessageListener listener, ushort[] msgids)

@@ -26,6 +26,17 @@ public class UpdateJobTests
         }
     }
 
+    // The update panel's UpdateButton pressed (after its 0.3 s slide-in): the panel downloads,
+    // then ends local with StartButton shown.
+    static void PressUpdateUntilInstalled(AppRun app)
+    {
+        System.Threading.Thread.Sleep(500);
+        int clicked = app.Lines.Length;
+        app.Send("click " + Update + "/bottom/UpdateButton");
+        Assert.True(WaitAfter(app, clicked, "Canvas/SubAppPanelCtrl/bottom/downmodel: shown"), Dump(app));
+        Assert.True(WaitAfter(app, clicked, "Canvas/SubAppPanelCtrl/bottom/StartButton: shown"), Dump(app));
+    }
+
     static string SampleFile(string name)
     {
         return Path.Combine(World.RepoRoot, "stubs", "Server", "data", "cdn", "vercache", "10001_android", name);
@@ -107,11 +118,7 @@ public class UpdateJobTests
                 app.Send("click " + Tile);
                 Assert.True(app.WaitFor(Update + ": shown"), Dump(app));
                 Assert.True(app.WaitFor(Update + "/content/insScrollView/Viewport/intruduction: text = \"Version 1.0.1: sample update note."), Dump(app));
-                System.Threading.Thread.Sleep(500); // the panel's 0.3 s slide-in
-                int clicked = app.Lines.Length;
-                app.Send("click " + Update + "/bottom/UpdateButton");
-                Assert.True(WaitAfter(app, clicked, "Canvas/SubAppPanelCtrl/bottom/downmodel: shown"), Dump(app));
-                Assert.True(WaitAfter(app, clicked, "Canvas/SubAppPanelCtrl/bottom/StartButton: shown"), Dump(app));
+                PressUpdateUntilInstalled(app);
                 Assert.True(app.Quit());
             }
             Assert.Equal(extra, File.ReadAllBytes(Path.Combine(Files(dir), "extra.txt")));
@@ -149,11 +156,7 @@ public class UpdateJobTests
                 app.Send("click " + Tile);
                 Assert.True(app.WaitFor("Canvas/SubAppPanelCtrl/bottom/UpdateButton: shown"), Dump(app));
                 Assert.True(app.WaitFor(Update + "/content/insScrollView/Viewport/intruduction: text = \"子应用版本过旧，请更新到最新版本后使用\""), Dump(app));
-                System.Threading.Thread.Sleep(500); // the panel's 0.3 s slide-in
-                int clicked = app.Lines.Length;
-                app.Send("click " + Update + "/bottom/UpdateButton");
-                Assert.True(WaitAfter(app, clicked, "Canvas/SubAppPanelCtrl/bottom/downmodel: shown"), Dump(app));
-                Assert.True(WaitAfter(app, clicked, "Canvas/SubAppPanelCtrl/bottom/StartButton: shown"), Dump(app));
+                PressUpdateUntilInstalled(app);
                 Assert.True(app.Quit());
             }
             Assert.Equal(config, File.ReadAllBytes(Path.Combine(Files(dir), "subapp_config.json")));
@@ -191,11 +194,7 @@ public class UpdateJobTests
                 Assert.True(app.WaitFor("Subapp CheckUpdate", 30), Dump(app));
                 app.Send("click " + Tile);
                 Assert.True(app.WaitFor(Update + "/content/insScrollView/Viewport/intruduction: text = \"Version 1.0.1: sample update note."), Dump(app));
-                System.Threading.Thread.Sleep(500); // the panel's 0.3 s slide-in
-                int clicked = app.Lines.Length;
-                app.Send("click " + Update + "/bottom/UpdateButton");
-                Assert.True(WaitAfter(app, clicked, "Canvas/SubAppPanelCtrl/bottom/downmodel: shown"), Dump(app));
-                Assert.True(WaitAfter(app, clicked, "Canvas/SubAppPanelCtrl/bottom/StartButton: shown"), Dump(app));
+                PressUpdateUntilInstalled(app);
                 Assert.True(app.Quit());
             }
             Assert.Equal(extra, File.ReadAllBytes(Path.Combine(Files(dir), "extra.txt")));
