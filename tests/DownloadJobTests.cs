@@ -27,11 +27,15 @@ public class DownloadJobTests
     static void OnBookshelf()
     {
         World.Boot();
-        if (SceneManager.GetActiveScene().name == "BrowserSceneugui" && new DataBase("userbean").Value != null) return;
+        World.Assert(FrameLoop.RunUntil(World.SceneSettled, 20), "a scene load does not end");
         // a guest logs in (the message the guest button sends; another test may have left the
         // login scene): the panel's checks read the user's Wi-Fi-only setting
-        MessageCenter.Instance.SendMsg(new IntegerMessage(24004, (int)UserType.GuestUser));
-        World.Assert(FrameLoop.RunUntil(() => new DataBase("userbean").Value != null && SceneManager.GetActiveScene().name == "BrowserSceneugui", 20), "no bookshelf");
+        if (SceneManager.GetActiveScene().name != "BrowserSceneugui" || new DataBase("userbean").Value == null)
+            MessageCenter.Instance.SendMsg(new IntegerMessage(24004, (int)UserType.GuestUser));
+        // the bookshelf's controller active: its ask for the stored books (18082) replaces the
+        // records, so a book is listed after it
+        World.Assert(FrameLoop.RunUntil(() => new DataBase("userbean").Value != null && SceneManager.GetActiveScene().name == "BrowserSceneugui"
+            && World.SceneSettled(), 20), "no bookshelf");
         FrameLoop.RunFrames(5);
     }
 

@@ -23,9 +23,7 @@ public class SceneAndUiTests
     static List<ushort> Load(MessageBase ask, string scene, ushort last)
     {
         // a load still running (an earlier test's) drops a new ask: let it end first
-        BrowserApplicationCtrl app = GameObject.Find("BrowserApplicationCtrl").GetComponent<BrowserApplicationCtrl>();
-        var loading = typeof(BrowserApplicationCtrl).GetField("isloading", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-        Assert.True(FrameLoop.RunUntil(() => !(bool)loading.GetValue(app), 20));
+        Assert.True(FrameLoop.RunUntil(World.SceneSettled, 20));
         var probe = new Probe(21003, 15025, 21002, 18082, 18085, last);
         MessageCenter.Instance.SendMsg(ask);
         bool done = FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == scene && probe.heard.Contains(last), 20);

@@ -43,7 +43,25 @@ public static class World
         booted = true;
         Program.Boot();
         Assert(FrameLoop.RunUntil(() => ExtConfig.VERSION == "1", 20), "the configs were not applied");
+        Assert(FrameLoop.RunUntil(SceneSettled, 20), "the start did not reach its first scene");
         FrameLoop.RunFrames(10);
+    }
+
+    /// <summary>
+    /// No scene load is running and the scene's controller is active (21002, sent after the load
+    /// and the turn of the screen): a scene asked for during a load is dropped.
+    /// </summary>
+    public static bool SceneSettled()
+    {
+        GameObject app = GameObject.Find("BrowserApplicationCtrl");
+        var loading = typeof(BrowserApplicationCtrl).GetField("isloading", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+        if (app == null || (bool)loading.GetValue(app.GetComponent<BrowserApplicationCtrl>())) return false;
+        foreach (string name in new[] { "MainSceneController", "BrowserSceneController", "ExtendSceneController" })
+        {
+            GameObject ctrl = GameObject.Find(name);
+            if (ctrl != null) return ctrl.GetComponent<SceneControllerBase>().curScene != null;
+        }
+        return false;
     }
 
     static string SourceDir([System.Runtime.CompilerServices.CallerFilePath] string file = "")
