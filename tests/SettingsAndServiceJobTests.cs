@@ -30,9 +30,10 @@ public class SettingsAndServiceJobTests
     static void InBrowserScene()
     {
         World.Boot();
+        Assert.True(FrameLoop.RunUntil(World.SceneSettled, 20));
         if (SceneManager.GetActiveScene().name == "BrowserSceneugui") return;
         MessageCenter.Instance.SendMsg(new MessageBase(27018));
-        Assert.True(FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == "BrowserSceneugui" && GameObject.Find("Canvas/DialogTipUI") != null, 20));
+        Assert.True(FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == "BrowserSceneugui" && World.SceneSettled(), 20));
         FrameLoop.RunFrames(5);
     }
 
