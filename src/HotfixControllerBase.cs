@@ -1,35 +1,6 @@
-using System.Linq;
-using UnityEngine;
-
 /// <summary>
 /// Base of the hot-update controllers.
 /// </summary>
-public class HotfixControllerBase : MonobehaviorListener
+public class HotfixControllerBase : MessageCenterListener
 {
-    public ushort[] msgids;
-
-    public void RegisterSelf(IMessageListener listener, params ushort[] msgids)
-    {
-        this.msgids = (this.msgids ?? new ushort[0]).Union(msgids).ToArray();
-        MessageCenter.Instance.RegisterMessage(listener, msgids);
-    }
-
-    public void UnRegisterSelf(IMessageListener listener, params ushort[] msgids)
-    {
-        this.msgids = (this.msgids ?? new ushort[0]).Except(msgids).ToArray();
-        MessageCenter.Instance.UnRegisterMessage(listener, msgids);
-    }
-
-    public void SendMsg(MessageBase msg)
-    {
-        MessageCenter.Instance.SendMsg(msg);
-    }
-
-    void OnDestroy()
-    {
-        if (msgids != null)
-        {
-            UnRegisterSelf(this, msgids);
-        }
-    }
 }

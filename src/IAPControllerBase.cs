@@ -1,4 +1,3 @@
-using System.Linq;
 using UnityEngine;
 using UnityEngine.Purchasing;
 
@@ -6,29 +5,11 @@ using UnityEngine.Purchasing;
 /// Base of the in-app purchase controller: keeps the store after initialisation and starts
 /// purchases.
 /// </summary>
-public class IAPControllerBase : MonobehaviorListener, IStoreListener
+public class IAPControllerBase : MessageCenterListener, IStoreListener
 {
-    public ushort[] msgids;
     protected IStoreController m_StoreController;
     protected IExtensionProvider m_StoreExtensionProvider;
     protected ProductCatalog catalog;
-
-    public void RegisterSelf(IMessageListener listener, params ushort[] msgids)
-    {
-        this.msgids = (this.msgids ?? new ushort[0]).Union(msgids).ToArray();
-        MessageCenter.Instance.RegisterMessage(listener, msgids);
-    }
-
-    public void UnRegisterSelf(IMessageListener listener, params ushort[] msgids)
-    {
-        this.msgids = (this.msgids ?? new ushort[0]).Except(msgids).ToArray();
-        MessageCenter.Instance.UnRegisterMessage(listener, msgids);
-    }
-
-    public void SendMsg(MessageBase msg)
-    {
-        MessageCenter.Instance.SendMsg(msg);
-    }
 
     public bool IsInitialized()
     {
@@ -76,13 +57,5 @@ public class IAPControllerBase : MonobehaviorListener, IStoreListener
     public void OnPurchaseFailed(Product product, PurchaseFailureReason reason)
     {
         Debug.Log("OnPurchaseFailed: " + (product != null ? product.definition.id : "") + " " + reason);
-    }
-
-    void OnDestroy()
-    {
-        if (msgids != null)
-        {
-            UnRegisterSelf(this, msgids);
-        }
     }
 }

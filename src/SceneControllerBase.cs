@@ -1,10 +1,9 @@
-using System.Linq;
 using UnityEngine;
 
 /// <summary>
 /// Base of the scene controllers: registers their scene messages and runs their state machine.
 /// </summary>
-public class SceneControllerBase : MonobehaviorListener
+public class SceneControllerBase : MessageCenterListener
 {
     // state ids, equal to the SceneTranID values that lead to them
     public enum SceneState
@@ -16,27 +15,9 @@ public class SceneControllerBase : MonobehaviorListener
         Active = 206,
     }
 
-    public ushort[] msgids;
     public SceneBean curScene;
     // exists before Start, so messages that arrive earlier find no states and are ignored
     protected FSMSystem fsm = new FSMSystem();
-
-    public void RegisterSelf(IMessageListener listener, params ushort[] msgids)
-    {
-        this.msgids = (this.msgids ?? new ushort[0]).Union(msgids).ToArray();
-        MessageCenter.Instance.RegisterMessage(listener, msgids);
-    }
-
-    public void UnRegisterSelf(IMessageListener listener, params ushort[] msgids)
-    {
-        this.msgids = (this.msgids ?? new ushort[0]).Except(msgids).ToArray();
-        MessageCenter.Instance.UnRegisterMessage(listener, msgids);
-    }
-
-    public void SendMsg(MessageBase msg)
-    {
-        MessageCenter.Instance.SendMsg(msg);
-    }
 
     // work to finish before the controller registers; none by default
     protected virtual void preload()
@@ -72,14 +53,6 @@ public class SceneControllerBase : MonobehaviorListener
         {
             fsm.CurrentState.Reason();
             fsm.CurrentState.Act();
-        }
-    }
-
-    void OnDestroy()
-    {
-        if (msgids != null)
-        {
-            UnRegisterSelf(this, msgids);
         }
     }
 }
