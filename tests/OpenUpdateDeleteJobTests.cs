@@ -14,7 +14,7 @@ public class OpenUpdateDeleteJobTests
     static string Dump(AppRun app) { return string.Join("\n", app.Lines); }
 
     // WeChat log-in lists the portal's book 10001; the detail panel's DownButton installs it.
-    static void LogInAndInstall(AppRun app)
+    internal static void LogInAndInstall(AppRun app)
     {
         Assert.True(app.WaitFor("Canvas/MainLayerUI/Panel/WXLoginButton: shown"), Dump(app));
         app.Send("click Canvas/MainLayerUI/Panel/WXLoginButton");

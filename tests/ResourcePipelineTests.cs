@@ -10,27 +10,7 @@ using Xunit;
 // Issue 4: resources, orders, downloads, unzip and Lua, driven through the messages the program sends.
 public class ResourcePipelineTests
 {
-    class Probe : IMessageListener
-    {
-        public readonly List<MessageBase> got = new List<MessageBase>();
-        public bool HandleMessage(MessageBase msg) { lock (got) got.Add(msg); return true; }
-        public int MessagePriority() { return 1000; }
-        public bool Has(ushort id) { lock (got) return got.Any(m => m.msgID == id); }
-    }
-
     static Probe bootProbe;
-
-    static Probe Listen(params ushort[] ids)
-    {
-        var p = new Probe();
-        foreach (ushort id in ids) MessageCenter.Instance.RegisterMessage(p, id);
-        return p;
-    }
-
-    static void Unlisten(Probe p, params ushort[] ids)
-    {
-        foreach (ushort id in ids) MessageCenter.Instance.UnRegisterMessage(p, id);
-    }
 
     static SubAppBean Bean(string appid, string dlurl)
     {
@@ -84,14 +64,14 @@ public class ResourcePipelineTests
     public void BootLoadsTheFourConfigsThroughOneOrder()
     {
         World.Configure();
-        if (ExtConfig.VERSION != "1" && bootProbe == null) bootProbe = Listen(18005);
+        if (ExtConfig.VERSION != "1" && bootProbe == null) bootProbe = new Probe(18005);
         World.Boot();
         Assert.Equal("1", ExtConfig.VERSION);
         Assert.Equal("ARBrowser3", ExtConfig.sqlversion);
         Assert.Equal(15, WebConfig.TIME_OUT);
-        if (bootProbe != null && bootProbe.got.Count > 0)
+        if (bootProbe != null && bootProbe.heard.Count > 0)
         {
-            var order = (OrderBase)((ObjectMessage)bootProbe.got[0]).value;
+            var order = (OrderBase)((ObjectMessage)bootProbe.heard[0]).value;
             var names = order.needhandleRes.Select(i => ((ResloadInfo)i).resname).ToList();
             Assert.Equal(new[] { "supportConfig", "extconfig", "httpconfig", "errorstr" }, names);
             Assert.All(order.needhandleRes, i => Assert.False(string.IsNullOrEmpty(((ResloadInfo)i).data as string)));
@@ -104,7 +84,7 @@ public class ResourcePipelineTests
         World.Boot();
         int minsize = WebConfig.STREAM_RES_MINSIZE;
         WebConfig.STREAM_RES_MINSIZE = 16;
-        var probe = Listen(18020);
+        var probe = new Probe(18020);
         try
         {
             string cache = Path.Combine(Application.persistentDataPath, "vercache");
@@ -141,7 +121,7 @@ public class ResourcePipelineTests
         finally
         {
             WebConfig.STREAM_RES_MINSIZE = minsize;
-            Unlisten(probe, 18020);
+            probe.Stop();
         }
     }
 
@@ -149,7 +129,7 @@ public class ResourcePipelineTests
     public void MissingFileEndsInTheDownloadErrorPath()
     {
         World.Boot();
-        var probe = Listen(MsgIDs.DOWNLOAD_ERROR, MsgIDs.ERROR_CENTER_HANDLEDOWNLOAD_ERROR);
+        var probe = new Probe(MsgIDs.DOWNLOAD_ERROR, MsgIDs.ERROR_CENTER_HANDLEDOWNLOAD_ERROR);
         var requests = new StringWriter();
         try
         {
@@ -164,13 +144,13 @@ public class ResourcePipelineTests
             // the first try and the runner's retries, then the error
             int tries = requests.ToString().Split('\n').Count(l => l.StartsWith("GET /vercache/10002_android/missing.bin -> 404"));
             Assert.Equal(1 + TaskRunnerFactory.DOWNLOAD_RETRIES, tries);
-            var task = (DownResTask)((ObjectMessage)probe.got.First(m => m.msgID == MsgIDs.DOWNLOAD_ERROR)).value;
+            var task = (DownResTask)((ObjectMessage)probe.heard.First(m => m.msgID == MsgIDs.DOWNLOAD_ERROR)).value;
             Assert.Equal("10002", task.CreatorID);
             Assert.False(File.Exists(Path.Combine(Application.persistentDataPath, "vercache", "10002_android", "missing.bin")));
         }
         finally
         {
-            Unlisten(probe, MsgIDs.DOWNLOAD_ERROR, MsgIDs.ERROR_CENTER_HANDLEDOWNLOAD_ERROR);
+            probe.Stop();
         }
     }
 
@@ -179,7 +159,7 @@ public class ResourcePipelineTests
     {
         World.Boot();
         string config = "{\"appid\":\"10003\",\"appname\":\"Update Book\",\"template\":\"ARBook\",\"icon\":\"\",\"maxver\":1,\"minver\":1}";
-        var probe = Listen(18018, MsgIDs.STREAMDOWNLOAD_VERCONFIG);
+        var probe = new Probe(18018, MsgIDs.STREAMDOWNLOAD_VERCONFIG);
         try
         {
             WithCdn(root =>
@@ -213,7 +193,7 @@ public class ResourcePipelineTests
         }
         finally
         {
-            Unlisten(probe, 18018, MsgIDs.STREAMDOWNLOAD_VERCONFIG);
+            probe.Stop();
         }
     }
 
@@ -224,13 +204,13 @@ public class ResourcePipelineTests
         string bundle = Config.appidToHotfixFile("10005");
         Directory.CreateDirectory(Path.GetDirectoryName(bundle));
         File.Copy(SampleFile("xlua.bundle"), bundle, true);
-        var probe = Listen(MsgIDs.XLUA_HANDLE_ORDER);
+        var probe = new Probe(MsgIDs.XLUA_HANDLE_ORDER);
         GameObject go = null;
         try
         {
             MessageCenter.Instance.SendMsg(new OrderMessage(6034, "10005", new ushort[0]));
             Assert.True(FrameLoop.RunUntil(() => probe.Has(MsgIDs.XLUA_HANDLE_ORDER), 20), "the xlua order did not finish");
-            var order = (OrderBase)((ObjectMessage)probe.got[0]).value;
+            var order = (OrderBase)((ObjectMessage)probe.heard[0]).value;
             Assert.Equal("10005&xlua", ((XluaLoadInfo)order.needhandleRes[0]).dataid);
 
             go = new GameObject("Reader");
@@ -243,7 +223,7 @@ public class ResourcePipelineTests
         }
         finally
         {
-            Unlisten(probe, MsgIDs.XLUA_HANDLE_ORDER);
+            probe.Stop();
             if (go != null) UnityEngine.Object.DestroyImmediate(go);
             var xluaGo = GameObject.Find("XluaHotfixCtrl"); var xlua = xluaGo == null ? null : xluaGo.GetComponent<XluaHotfixCtrl>();
             if (xlua != null) xlua.Dispose();

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -7,17 +8,6 @@ using Xunit;
 // The scenes the start builds, and the UI code running on them.
 public class SceneAndUiTests
 {
-    // Records the ids it hears and lets every message go on.
-    class Probe : IMessageListener
-    {
-        public readonly List<ushort> heard = new List<ushort>();
-        readonly ushort[] ids;
-        public Probe(params ushort[] ids) { this.ids = ids; MessageCenter.Instance.RegisterMessage(this, ids); }
-        public bool HandleMessage(MessageBase msg) { heard.Add(msg.msgID); return true; }
-        public int MessagePriority() { return 1000; }
-        public void Stop() { MessageCenter.Instance.UnRegisterMessage(this, ids); }
-    }
-
     // Sends the message that asks BrowserApplicationCtrl for a scene and runs frames until that
     // scene's controller has sent `last`; returns the scene-chain ids heard on the way.
     static List<ushort> Load(MessageBase ask, string scene, ushort last)
@@ -26,11 +16,11 @@ public class SceneAndUiTests
         Assert.True(FrameLoop.RunUntil(World.SceneSettled, 20));
         var probe = new Probe(21003, 15025, 21002, 18082, 18085, last);
         MessageCenter.Instance.SendMsg(ask);
-        bool done = FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == scene && probe.heard.Contains(last), 20);
+        bool done = FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == scene && probe.Has(last), 20);
         FrameLoop.RunFrames(3);
         probe.Stop();
         Assert.True(done, "the scene " + scene + " did not reach its active state");
-        return probe.heard;
+        return probe.Ids().ToList();
     }
 
     static void InBrowserScene()
@@ -97,7 +87,7 @@ public class SceneAndUiTests
         Assert.Empty(probe.heard);
         StandInInput.Execute("click Canvas/DialogTipUI/div/YesButton");
         probe.Stop();
-        Assert.Equal(new ushort[] { 30931, 30932 }, probe.heard.ToArray());
+        Assert.Equal(new ushort[] { 30931, 30932 }, probe.Ids());
     }
 
     [Fact]

@@ -12,16 +12,6 @@ using Xunit;
 // orientation, AR errors, usage statistics, error tips and log upload, purchase.
 public class SettingsAndServiceJobTests
 {
-    // Records what it hears on the ids and lets every message go on.
-    class Probe : IMessageListener
-    {
-        public readonly List<MessageBase> heard = new List<MessageBase>();
-        readonly ushort[] ids;
-        public Probe(params ushort[] ids) { this.ids = ids; MessageCenter.Instance.RegisterMessage(this, ids); }
-        public bool HandleMessage(MessageBase msg) { heard.Add(msg); return true; }
-        public int MessagePriority() { return 1000; }
-        public void Stop() { MessageCenter.Instance.UnRegisterMessage(this, ids); }
-    }
 
     const string Guest = "click Canvas/MainLayerUI/Panel/GuestLoginButton";
 

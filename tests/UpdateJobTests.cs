@@ -78,18 +78,12 @@ public class UpdateJobTests
     static string Files(string dir) { return Path.Combine(Persistent(dir), "vercache", "10001_android"); }
     static string VerFile(string dir) { return Path.Combine(Persistent(dir), "vercache", "10001_android.ver.txt"); }
 
-    // WeChat log-in lists the portal's book 10001; the detail panel's DownButton installs it.
+    // The book installed in a run of its own (WeChat log-in, DownButton).
     static void LogInAndInstall(string dir, string url)
     {
         using (AppRun app = new AppRun(dir, url))
         {
-            Assert.True(app.WaitFor("Canvas/MainLayerUI/Panel/WXLoginButton: shown"), Dump(app));
-            app.Send("click Canvas/MainLayerUI/Panel/WXLoginButton");
-            Assert.True(app.WaitFor(Tile + "/name: text = \"Sample AR Book\""), Dump(app));
-            app.Send("click " + Tile);
-            Assert.True(app.WaitFor("Canvas/SubAppPanelCtrl: shown"), Dump(app));
-            app.Send("click Canvas/SubAppPanelCtrl/bottom/DownButton");
-            Assert.True(app.WaitFor("Canvas/SubAppPanelCtrl/bottom/StartButton: shown", 60), Dump(app));
+            OpenUpdateDeleteJobTests.LogInAndInstall(app);
             Assert.True(app.Quit());
         }
         Assert.True(File.Exists(Path.Combine(Files(dir), "scene.unity3d")));
