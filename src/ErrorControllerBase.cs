@@ -1,4 +1,3 @@
-using System.Linq;
 using UnityEngine;
 using QUAROVEL;
 
@@ -6,15 +5,13 @@ using QUAROVEL;
 /// Base of the error centre. Besides the subclass's ids it listens for SHOW_TIP and passes the
 /// tip to the panel its tip type names.
 /// </summary>
-public class ErrorControllerBase : MonobehaviorListener
+public class ErrorControllerBase : MessageCenterListener
 {
-    public ushort[] msgids;
     private TipDispatcher tipDispatcher;
 
-    public void RegisterSelf(IMessageListener listener, params ushort[] msgids)
+    public new void RegisterSelf(IMessageListener listener, params ushort[] msgids)
     {
-        this.msgids = (this.msgids ?? new ushort[0]).Union(msgids).ToArray();
-        MessageCenter.Instance.RegisterMessage(listener, msgids);
+        base.RegisterSelf(listener, msgids);
         if (tipDispatcher == null)
         {
             tipDispatcher = new TipDispatcher();
@@ -22,23 +19,9 @@ public class ErrorControllerBase : MonobehaviorListener
         }
     }
 
-    public void UnRegisterSelf(IMessageListener listener, params ushort[] msgids)
+    protected override void OnDestroy()
     {
-        this.msgids = (this.msgids ?? new ushort[0]).Except(msgids).ToArray();
-        MessageCenter.Instance.UnRegisterMessage(listener, msgids);
-    }
-
-    public void SendMsg(MessageBase msg)
-    {
-        MessageCenter.Instance.SendMsg(msg);
-    }
-
-    void OnDestroy()
-    {
-        if (msgids != null)
-        {
-            UnRegisterSelf(this, msgids);
-        }
+        base.OnDestroy();
         if (tipDispatcher != null)
         {
             MessageCenter.Instance.UnRegisterMessage(tipDispatcher, MsgIDs.SHOW_TIP);

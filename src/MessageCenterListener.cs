@@ -2,8 +2,8 @@ using System.Linq;
 using UnityEngine;
 
 /// <summary>
-/// Base of the controllers that register and send through MessageCenter (scene, net, hot-update
-/// and purchase controllers): keeps the ids it registered and releases them on destroy.
+/// Base of the controllers that register and send through MessageCenter (scene, net, error,
+/// hot-update and purchase controllers): keeps the ids it registered and releases them on destroy.
 /// </summary>
 public class MessageCenterListener : MonobehaviorListener
 {
@@ -26,7 +26,7 @@ public class MessageCenterListener : MonobehaviorListener
         MessageCenter.Instance.SendMsg(msg);
     }
 
-    void OnDestroy()
+    protected virtual void OnDestroy()
     {
         if (msgids != null)
         {
