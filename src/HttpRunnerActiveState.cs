@@ -143,10 +143,10 @@ public class HttpRunnerActiveState : FSMStateBase
 			httprequest.SetRangeHeader(range.FirstBytePos, range.LastBytePos);
 			httprequest.DisableCache = true;
 			httprequest.OnProgress = onProgress;
-			httprequest.Send();
-
-			// Kept so the error state can abort every part that is still running.
+			// Kept so the error state can abort every part that is still running, and so the save
+			// state finds the part: it is listed before it is sent, as its callback may run first.
 			target.rangeRequests.Add(httprequest);
+			httprequest.Send();
 			ThreadsHelper.QueueOnMainThread(() =>
 			{
 				// The next chunk starts one byte after this one's inclusive end.
