@@ -60,8 +60,7 @@ public class DialogTipUI : PanelUIBehaviour
                 // no.
                 this.yesbutton.GetComponentInChildren<UnityEngine.UI.Text>().text = tipsBean.buttonNames[0];
                 this.nobutton.GetComponentInChildren<UnityEngine.UI.Text>().text = tipsBean.buttonNames[1];
-                // The buttons only send the listed messages; closing the dialog is left to those
-                // messages.
+                // Each button sends its listed messages, then closes the dialog.
                 this.yesbutton.onClick.AddListener(delegate ()
                 {
                     if (tipsBean.yesmsgs != null)
@@ -71,6 +70,7 @@ public class DialogTipUI : PanelUIBehaviour
                             base.SendMsg(tipsBean.yesmsgs[i]);
                         }
                     }
+                    this.close(true);
                 });
                 this.nobutton.onClick.AddListener(delegate ()
                 {
@@ -81,6 +81,7 @@ public class DialogTipUI : PanelUIBehaviour
                             base.SendMsg(tipsBean.nomsgs[i]);
                         }
                     }
+                    this.close(true);
                 });
                 base.GetUI("div/errortitle").GetComponent<Text>().text = tipsBean.title;
                 base.GetUI("div/errormsg").GetComponent<Text>().text = tipsBean.message;
@@ -100,10 +101,10 @@ public class DialogTipUI : PanelUIBehaviour
 
     private IEnumerator _open()
     {
-        // The panel is shown before the wait, unlike CustomTipsUI, so it is visible while a
-        // previous close finishes.
-        base.open(true);
+        // Waits until a running close has cleared isopen, so that close's OnComplete cannot hide
+        // this dialog after it is shown.
         yield return new WaitWhile(() => this.isopen);
+        base.open(true);
         DOTween.To(() => 0f, delegate (float x)
         {
             base.GetComponent<CanvasGroup>().alpha = x;

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -72,11 +73,33 @@ public class OpenUpdateDeleteJobTests
             // held past 0.8 s: every installed tile and the title bar enter delete mode (15036)
             app.Send("press " + Tile + " 1.2");
             Assert.True(app.WaitFor("Canvas/BrowserMainPanelUI/titlePanel/text: text = \"删除\""), Dump(app));
+            int mark = app.Lines.Length;
+            bool After(string text)
+            {
+                bool seen = FrameLoopWait(() => IndexOf(app.Lines, text, mark) >= 0);
+                mark = IndexOf(app.Lines, text, mark) + 1;
+                return seen;
+            }
             app.Send("click " + Tile + "/delmodel");
-            Assert.True(app.WaitFor("Canvas/DialogTipUI/div/errortitle: text = \"卸载子应用？\""), Dump(app));
+            Assert.True(After("Canvas/DialogTipUI/div/errortitle: text = \"卸载子应用？\""), Dump(app));
+            // taps land after the 0.4 s slide-in (a close asked before it ends is ignored); 取消 closes it
+            Thread.Sleep(1000);
+            app.Send("click Canvas/DialogTipUI/div/NoButton");
+            Assert.True(After("Canvas/DialogTipUI: hidden"), Dump(app));
+            // asked again, then cancelled and asked once more at once: the dialog raised while the
+            // cancelled one closes is shown after that close and takes the tap
+            app.Send("click " + Tile + "/delmodel");
+            Assert.True(After("Canvas/DialogTipUI: shown"), Dump(app));
+            Thread.Sleep(1000);
+            app.Send("click Canvas/DialogTipUI/div/NoButton");
+            app.Send("click " + Tile + "/delmodel");
+            Assert.True(After("Canvas/DialogTipUI: hidden"), Dump(app));
+            Assert.True(After("Canvas/DialogTipUI: shown"), Dump(app));
+            Thread.Sleep(1000);
             app.Send("click Canvas/DialogTipUI/div/YesButton");
-            // the tile leaves the delete state for cloud (its delete button hides)
-            Assert.True(app.WaitFor(Tile + "/delmodel: hidden"), Dump(app));
+            // the tile leaves the delete state for cloud (its delete button hides); 删除 closes the dialog
+            Assert.True(After(Tile + "/delmodel: hidden"), Dump(app));
+            Assert.True(After("Canvas/DialogTipUI: hidden"), Dump(app));
             Assert.True(app.Quit());
         }
         Assert.False(Directory.Exists(files));

@@ -34,8 +34,7 @@ public class SceneAndUiTests
     {
         InBrowserScene();
         var group = GameObject.Find("Canvas/DialogTipUI").GetComponent<CanvasGroup>();
-        // a tip still opening or closing is let finish and closed first: one sent over it waits for
-        // that close, which leaves the new one not taking clicks (_open shows the panel before the wait)
+        // a tip still opening or closing is let finish and closed first, so this one opens from rest
         DialogTipUI dialog = group.GetComponent<DialogTipUI>();
         System.Func<string, object> field = name => typeof(DialogTipUI).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(dialog);
         Assert.True(FrameLoop.RunUntil(() => field("coroutine") == null, 10));
