@@ -87,7 +87,8 @@ public static class Scenes
             "list/UriInputField:MsgUIBehaviour,InputField", "list/SubAppidInputField:MsgUIBehaviour,InputField",
             "SubmitButton:MsgUIBehaviour,Button");
         // the sub-app error tip (SubAppPanelErrorState closes tip 32944 = MsgIDs.SUBSCENE_COMMAND_DELETE)
-        Bind(Make(canvas, "~CustomTipsUI:CustomTipsUI", "anim:CanvasGroup"), "animctrl=anim", "id=32944");
+        Bind(Make(canvas, "~CustomTipsUI:CustomTipsUI", "anim:CanvasGroup", "anim/title:Text", "anim/message:Text"),
+            "animctrl=anim", "title=anim/title", "message=anim/message", "id=32944");
         Tips(canvas);
     }
 

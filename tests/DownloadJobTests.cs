@@ -297,8 +297,8 @@ public class DownloadJobTests
             Assert.Equal("发生错误", Text(Down + "progresssize"));
             Assert.Equal(Color.red, GameObject.Find(Down + "downloadProgressBar/FillArea").GetComponent<Image>().color);
             // the error centre's tip for the book (CustomTipsUI, tip id 32944), not the system dialog
-            Assert.Equal("配置文件下载错误", bean.errorbean.title);
             Assert.True(FrameLoop.RunUntil(() => GameObject.Find("Canvas/CustomTipsUI").GetComponent<CanvasGroup>().alpha == 1, 5), "no tip");
+            Assert.Equal("配置文件下载错误", Text("Canvas/CustomTipsUI/anim/title"));
 
             // the file is back on the server: replay tears the order down and installs afresh
             string ver = Path.Combine(root, "vercache", "10001_android.ver.txt");
