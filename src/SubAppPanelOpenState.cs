@@ -16,6 +16,7 @@ public class SubAppPanelOpenState : FSMStateBase
 
     public override void DoEnter()
     {
+        CreateSubAppConfigdataOrder(target.curAppbean);
         // The choice waits for the 18015 config because the update branch needs it; it can be
         // null, so that branch checks first.
         target.SendMsg(new EventMessage(18015, configdata =>
@@ -99,7 +100,7 @@ public class SubAppPanelOpenState : FSMStateBase
         {
             for (int i = bean.previewImageUrls.Length; i < prelists.Length; i++)
             {
-                GameObject.DestroyImmediate(prelists[i]);
+                GameObject.DestroyImmediate(prelists[i].gameObject);
             }
         }
         target.SendMsg(new MessageBase(15014));

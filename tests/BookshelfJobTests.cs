@@ -82,7 +82,7 @@ public class BookshelfJobTests
         }
     }
 
-    // A tap on a tile opens the detail panel with the book's info; a book not installed is in the
+    // A tap on a tile opens the detail panel with the book's info and preview; a book not installed is in the
     // cloud state: the download button is offered, start and update are not.
     [Fact]
     public void TappingATileShowsTheBooksDetails()
@@ -103,6 +103,7 @@ public class BookshelfJobTests
                 Info + "subappreleasedate: text = \"出版时间:2020-01-01\"", Info + "subappauthorname: text = \"作者:Stand-in Press\"",
                 "Canvas/SubAppPanelCtrl/viewport/content/insScrollView/Viewport/intruduction: text = \"A small sample AR book",
                 "Canvas/SubAppPanelCtrl/viewport/content/info/icon: texture = 64x64",
+                "Canvas/SubAppPanelCtrl/preview/list/SteamDataImage(Clone): texture = 64x64",
             };
             foreach (string e in expected) Assert.True(app.WaitFor(e, 5), e + "\n" + string.Join("\n", app.Lines));
             Thread.Sleep(1000);
