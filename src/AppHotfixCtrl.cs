@@ -30,7 +30,6 @@ public class AppHotfixCtrl : HotfixControllerBase
         // Until extconfig.json has been read once, the key is unset and the default span applies.
         update_span = PlayerPrefs.GetFloat(PlayerPrefsKey.APP_CHECK_UPDATE_SPAN, ExtConfig.APP_CHECK_UPDATE_SPAN);
         info = new AppConfigInfo();
-        info.Build = PlayerPrefs.GetInt("buildVersionCode", 1);
         info.platform = Config.DEVICE;
         if (autoCheckUpdate)
         {
@@ -54,7 +53,8 @@ public class AppHotfixCtrl : HotfixControllerBase
                 AppConfigInfo newbean = objmsg.value as AppConfigInfo;
                 newbean.handleText();
                 // Only a strictly higher build than the stored buildVersionCode (default 1)
-                // triggers the prompt.
+                // triggers the prompt; it is read now, since supportConfig.json is read after Start.
+                info.Build = PlayerPrefs.GetInt("buildVersionCode", 1);
                 if (newbean.Build > info.Build)
                 {
                     SendMsg(new ObjectMessage(MsgIDs.GAMEOBJECT_ACTIVE, newbean));

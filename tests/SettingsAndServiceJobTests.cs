@@ -29,7 +29,7 @@ public class SettingsAndServiceJobTests
 
     static CanvasGroup Group(string path) { return GameObject.Find(path).GetComponent<CanvasGroup>(); }
 
-    // J21: a higher build in config/appinfo.txt shows the version button's tip; its click opens the download page.
+    // J21: a higher build in config/appinfo.txt shows the version button's tip; its click opens the download page; an equal build shows none.
     [Fact]
     public void NewerLauncherBuildShowsTheTipAndItsClickOpensTheDownloadPage()
     {
@@ -54,6 +54,19 @@ public class SettingsAndServiceJobTests
             app.Quit();
             // checks repeat, the click opens the page once
             Assert.Single(app.Lines, l => l.Contains(page));
+        }
+        // an upgrade shipping the CDN's build: its supportConfig.json is read after the controller's
+        // Start, and the checks compare with that build: no tip
+        string support = Path.Combine(dir, "StreamingAssets", "supportConfig.json");
+        File.WriteAllText(support, File.ReadAllText(support).Replace("\"build\": 1", "\"build\": 2"));
+        using (AppRun app = new AppRun(dir))
+        {
+            Assert.True(app.WaitFor("Canvas/MenuUI/title/username"), string.Join("\n", app.Lines));
+            int shelf = app.Lines.Length;
+            DateTime end = DateTime.UtcNow.AddSeconds(20);
+            while (app.Lines.Skip(shelf).Count(l => l.Contains("app CheckUpdate")) < 3 && DateTime.UtcNow < end) System.Threading.Thread.Sleep(100);
+            Assert.True(app.Lines.Skip(shelf).Count(l => l.Contains("app CheckUpdate")) >= 3, string.Join("\n", app.Lines));
+            Assert.DoesNotContain(app.Lines, l => l.Contains("versionButton/tip: shown"));
         }
     }
 
