@@ -80,7 +80,7 @@ public static class Scenes
             "title/username:MsgUIBehaviour,Text,Button", "title/userimg/img:MsgUIBehaviour,RawImage",
             "content/userdomain/LogoutButton:MsgUIBehaviour,Button", "content/userdomain/helpButton:Button",
             "content/userdomain/QAButton:Button", "buttom/versionButton:MsgUIBehaviour,Button,Text", "!buttom/versionButton/tip");
-        Bind(Make(canvas, "OnlyWiFiDown:SwitchMsgUI,Button", "slider"), "slider=slider", "key=OnlyWiFiDown", "maxOn=True");
+        Bind(Make(canvas, "OnlyWiFiDown:SwitchMsgUI,Button", "slider"), "slider=slider", "key=OnlyWiFiDown", "maxOn=True", "defaultValue=1");
         Make(canvas, "~HelpPanelUI:HelpPanelUI");
         Make(canvas, "~QAPanelUI:QAPanelUI", "CopyButton:Button", "CallButton:Button");
         Make(canvas, "~CustomSubAppPanelUI:CustomSubAppPanelUI",

@@ -104,7 +104,7 @@ public class SettingsAndServiceJobTests
         {
             Assert.True(app.WaitFor("GuestLoginButton: shown"), string.Join("\n", app.Lines));
             app.Send(Guest);
-            // the switch's start position is saved once (off)
+            // the switch's start position is saved once: on, the user controllers' default
             Assert.True(app.WaitFor("isonleywifi  setting = guestONLYWIFI"), string.Join("\n", app.Lines));
             app.Send("click Canvas/OnlyWiFiDown");
             int seen = 0;
@@ -112,8 +112,9 @@ public class SettingsAndServiceJobTests
             Assert.True(app.Quit());
         }
         string prefs = Prefs(dir).Replace(" ", "");
-        Assert.Contains("\"OnlyWiFiDown\":1", prefs);
-        Assert.Contains("\"guestONLYWIFI\":1", prefs);
+        // the tap turned it off
+        Assert.Contains("\"OnlyWiFiDown\":0", prefs);
+        Assert.Contains("\"guestONLYWIFI\":0", prefs);
     }
 
     static bool FrameWait(Func<bool> done, int seconds = 20)
