@@ -77,6 +77,7 @@ public class UpdatePanelUI : PanelUIBehaviour {
 
         ResloadInfo info = new ResloadInfo();
         info.url = bean.dlurl + "/" + Config.packetidToConfig(bean.appid) + "/relese_note.txt";
+        info.resname = "relese_note.txt";
         info.dataid = bean.appid;
         // The tag gets the appid so replies for different sub-apps can be told apart.
         info.Tag += "&releasenote&" + bean.appid;

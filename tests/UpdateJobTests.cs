@@ -116,6 +116,8 @@ public class UpdateJobTests
                 Assert.True(app.Quit());
             }
             Assert.Equal(extra, File.ReadAllBytes(Path.Combine(Files(dir), "extra.txt")));
+            // the release note is cached under its file name
+            Assert.StartsWith("Version 1.0.1", File.ReadAllText(Path.Combine(Persistent(dir), "res_cache", "streamdata", "10001", "relese_note.txt")));
             string[] list = File.ReadAllLines(VerFile(dir));
             Assert.StartsWith("Ver:2|", list[0]);
             Assert.All(list.Skip(1), l => Assert.EndsWith("|10", l));
