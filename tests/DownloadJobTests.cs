@@ -169,6 +169,19 @@ public class DownloadJobTests
         WithBook("10001", root =>
         {
             SubAppBean bean = OpenBook("10001");
+            // with no network the dialog's 检查设置 opens the phone's network settings
+            string net = Environment.GetEnvironmentVariable("STANDIN_NET_TYPE");
+            Environment.SetEnvironmentVariable("STANDIN_NET_TYPE", "0");
+            try
+            {
+                StandInInput.Execute("click " + Panel + "/bottom/DownButton");
+                Assert.True(FrameLoop.RunUntil(() => Text("Canvas/DialogTipUI/div/errortitle") == "无法连接网络"
+                    && GameObject.Find("Canvas/DialogTipUI").GetComponent<CanvasGroup>().blocksRaycasts, 5));
+                FrameLoop.RunUntil(() => false, 0.6f); // its 0.4 s slide-in ends
+                StandInInput.Execute("click Canvas/DialogTipUI/div/YesButton");
+                Assert.Contains(AndroidJavaObject.Calls, c => c.EndsWith(".openNetSetting()"));
+            }
+            finally { Environment.SetEnvironmentVariable("STANDIN_NET_TYPE", net); }
             var texts = new List<string>();
             ClickDown();
             bool local = FrameLoop.RunUntil(() =>

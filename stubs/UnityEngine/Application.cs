@@ -9,7 +9,8 @@ namespace UnityEngine
         static string persistent, streaming, data, tempCache;
         static string ensured;
 
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
+        // the build is the Android player (UNITY_ANDROID)
+        public static RuntimePlatform platform => RuntimePlatform.Android;
 
         // Set by the start (or a test) before any project type reads it; the folder is created on first use.
         public static string persistentDataPath
