@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -83,22 +84,26 @@ public class BookshelfJobTests
     }
 
     // A tap on a tile opens the detail panel with the book's info and preview; a book not installed is in the
-    // cloud state: the download button is offered, start and update are not.
+    // cloud state: the download button is offered, start and update are not. The second of the
+    // same-named tiles is named and tapped as subappui(Clone)#2.
     [Fact]
     public void TappingATileShowsTheBooksDetails()
     {
         string dir = AppRun.NewDir();
-        AppRun.SetExtConfig(dir, "customappid", "\"10001\"");
+        string books = Path.Combine(dir, "StreamingAssets", "customsubapp", "vercache");
+        World.CopyDir(Path.Combine(books, "10001_config"), Path.Combine(books, "10002_config"));
+        File.WriteAllText(Path.Combine(books, "10002_config", "appinfo.txt"), File.ReadAllText(Path.Combine(books, "10001_config", "appinfo.txt")).Replace("Sample AR Book", "Second Book"));
+        AppRun.SetExtConfig(dir, "customappid", "\"10001,10002\"");
         using (AppRun app = new AppRun(dir))
         {
             GuestLogin(app);
-            Assert.True(app.WaitFor(Tile + "/icon: texture = 64x64"), string.Join("\n", app.Lines));
-            Assert.True(app.WaitFor(Tile + "/name: text = \"Sample AR Book\""), string.Join("\n", app.Lines));
-            app.Send("click " + Tile);
+            Assert.True(app.WaitFor(Tile + "#2/icon: texture = 64x64"), string.Join("\n", app.Lines));
+            Assert.True(app.WaitFor(Tile + "#2/name: text = \"Second Book\""), string.Join("\n", app.Lines));
+            app.Send("click " + Tile + "#2");
             Assert.True(app.WaitFor("Canvas/SubAppPanelCtrl: shown"), string.Join("\n", app.Lines));
             string[] expected =
             {
-                Info + "SubApptitle: text = \"Sample AR Book\"", Info + "subappversion: text = \"1.0.0\"",
+                Info + "SubApptitle: text = \"Second Book\"", Info + "subappversion: text = \"1.0.0\"",
                 Info + "subappsize: text = \"1.2MB\"", Info + "subappreleaseid: text = \"书号:ISBN 000-0-00-000000-0\"",
                 Info + "subappreleasedate: text = \"出版时间:2020-01-01\"", Info + "subappauthorname: text = \"作者:Stand-in Press\"",
                 "Canvas/SubAppPanelCtrl/viewport/content/insScrollView/Viewport/intruduction: text = \"A small sample AR book",

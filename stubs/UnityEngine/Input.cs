@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine (Unity engine): Input, plus the stand-in's own console input, screen output and object paths.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -240,13 +241,32 @@ namespace UnityEngine
 
     public static class StandIn
     {
-        // "root/child/leaf".
+        // "root/child/leaf"; the n-th (n >= 2) of same-named active siblings is "name#n".
         public static string PathOf(GameObject go)
         {
             if (go == null) return "";
-            var sb = new StringBuilder(go.name);
-            for (var t = go.transform.parent; t != null; t = t.parent) sb.Insert(0, t.gameObject.name + "/");
+            var sb = new StringBuilder(Named(go));
+            for (var t = go.transform.parent; t != null; t = t.parent) sb.Insert(0, Named(t.gameObject) + "/");
             return sb.ToString();
+        }
+
+        static string Named(GameObject go)
+        {
+            int n = Nth(go);
+            return n > 1 ? go.name + "#" + n : go.name;
+        }
+
+        // 1 + the active siblings (the roots, for a root) of the same name before it.
+        static int Nth(GameObject go)
+        {
+            int n = 1;
+            var parent = go.transform.parent;
+            foreach (var s in parent != null ? parent.children.Select(c => c.gameObject) : SceneManager.AllRoots())
+            {
+                if (ReferenceEquals(s, go)) break;
+                if (s.name == go.name && s.activeSelf) n++;
+            }
+            return n;
         }
 
         // An active object by its path from a root of any loaded scene.
@@ -256,11 +276,22 @@ namespace UnityEngine
             string[] parts = path.Split('/');
             foreach (var root in SceneManager.AllRoots())
             {
-                if (root.name != parts[0] || !root.activeSelf) continue;
+                if (!Matches(root, parts[0])) continue;
                 var found = Walk(root.transform, parts, 1);
                 if (found != null) return found.gameObject;
             }
             return null;
+        }
+
+        // An active object named by a path part: "name" (the first one the rest of the path is
+        // found under) or "name#n" (the n-th of that name).
+        static bool Matches(GameObject go, string part)
+        {
+            if (!go.activeSelf) return false;
+            int hash = part.LastIndexOf('#');
+            if (hash > 0 && go.name == part.Substring(0, hash) && int.TryParse(part.Substring(hash + 1), out int n))
+                return Nth(go) == n;
+            return go.name == part;
         }
 
         static Transform Walk(Transform t, string[] parts, int i)
@@ -268,7 +299,7 @@ namespace UnityEngine
             if (i == parts.Length) return t;
             foreach (var child in t.children)
             {
-                if (child.gameObject.name != parts[i] || !child.gameObject.activeSelf) continue;
+                if (!Matches(child.gameObject, parts[i])) continue;
                 var found = Walk(child, parts, i + 1);
                 if (found != null) return found;
             }
