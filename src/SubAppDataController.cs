@@ -325,11 +325,11 @@ public class SubAppDataController : DataControllerBase
                 break;
 #pragma warning restore CS0618
             case 18078:
-                // Reads the current user through a new DataBase holder; a user must already be
-                // stored, or userinfo is null.
+                // Reads the current user through a new DataBase holder; with no user yet (the
+                // log-in scene) there is nothing to pause.
                 DataBase data = new DataBase("userbean");
                 UserInfoBean userinfo = data.Value as UserInfoBean;
-                if (userinfo.isonlywifi == 1)
+                if (userinfo != null && userinfo.isonlywifi == 1)
                 {
                     PauseInstallOrder();
                 }

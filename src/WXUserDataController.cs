@@ -35,10 +35,15 @@ public class WXUserDataController : DataControllerBase {
                 ObjectMessage msgobj = msg as ObjectMessage;
                 UserInfoBean bean = msgobj.value as UserInfoBean;
                 saveUserInfo(bean);
+                // A new log-in gets the switch and network ids too, as a resumed user does.
+                RegisterSelf(this, new ushort[] { (ushort)OpCode.CMD_Systemconfigdataswitch,
+                18078,
+                (ushort)OpCode.CMD_Systemconfigdatareachablewifi});
                 break;
             case (ushort)OpCode.CMD_Wxuserdataclean:
                 clearCurUserInfo();
-                // These ids are registered only in initUserInfo, so this undoes that registration.
+                // These ids are registered once a user is loaded or saved, so this undoes that
+                // registration.
                 UnRegisterSelf(this, new ushort[] { (ushort)OpCode.CMD_Systemconfigdataswitch,
                 18078,
                 (ushort)OpCode.CMD_Systemconfigdatareachablewifi});

@@ -126,12 +126,22 @@ public class LoginJobTests
     [Fact]
     public void NetworkChangesRunTheirHandlers()
     {
-        string dir = DirWithWXUser();
+        string dir = AppRun.NewDir();
+        AppRun.SetExtConfig(dir, "open_reporter", "1");
         const string saved = "[log] saveUserinfo", refresh = "urlstring = https://api.weixin.qq.com/sns/oauth2/refresh_token?";
+        const string wifiOnly = "isonleywifi  setting = unionid-1ONLYWIFI";
         using (AppRun app = new AppRun(dir))
         {
+            // On the log-in scene nobody is logged in yet: carrier data has nothing to pause.
+            Assert.True(app.WaitFor(WXButton + ": shown"), Dump(app));
+            app.Send("net 1");
+            app.Send("net 3");
+            // A user who has just logged in gets the reports and the switch, as a resumed one does.
+            app.Send("click " + WXButton);
             Assert.True(app.WaitFor(WXName), Dump(app));
-            Assert.True(WaitCount(app, saved, 1), Dump(app));   // the resume's own refresh
+            Assert.True(WaitCount(app, saved, 1), Dump(app));
+            // the switch's start position is saved once
+            Assert.True(WaitCount(app, wifiOnly, 1), Dump(app));
 
             // Carrier data (1, 3) and Wi-Fi (2) each make the WeChat user's info be fetched again.
             int n = 1;
@@ -140,13 +150,16 @@ public class LoginJobTests
                 app.Send("net " + state);
                 Assert.True(WaitCount(app, saved, ++n), "state " + state + "\n" + Dump(app));
             }
-            Assert.Equal(n, Count(app, refresh));
+            Assert.Equal(n - 1, Count(app, refresh));
 
             // No network (0) goes to the sub-app data's pause of installs: no sign-in request.
             app.Send("net 0");
             app.Send("net 2");
             Assert.True(WaitCount(app, saved, n + 1), Dump(app));
-            Assert.Equal(n + 1, Count(app, refresh));
+            Assert.Equal(n, Count(app, refresh));
+
+            app.Send("click Canvas/OnlyWiFiDown");
+            Assert.True(WaitCount(app, wifiOnly, 2), Dump(app));
             Assert.DoesNotContain(app.Lines, l => l.StartsWith("[error]"));
             Assert.True(app.Quit());
         }
