@@ -135,6 +135,7 @@ public class AdminUserDataController : DataControllerBase
     {
         // Throws if called before any user was initialised or saved, since data is then null.
         UserInfoBean mbean = data.Value as UserInfoBean;
+        DBHelper.DelUserinfo(mbean.unionid);
         data.Value = null;
         data = null;
     }

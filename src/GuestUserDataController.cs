@@ -145,6 +145,7 @@ public class GuestUserDataController : DataControllerBase {
     {
         // Expects a user to have been loaded or saved first; data must not be null here.
         UserInfoBean bean = data.Value as UserInfoBean;
+        DBHelper.DelUserinfo(bean.unionid);
         data.Value = null;
         data = null;
     }

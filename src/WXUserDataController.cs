@@ -183,6 +183,7 @@ public class WXUserDataController : DataControllerBase {
         if (data == null)
             return;
         UserInfoBean bean = data.Value as UserInfoBean;
+        DBHelper.DelUserinfo(bean.unionid);
         data.Value = null;
         data = null;
     }

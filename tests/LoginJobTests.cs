@@ -98,7 +98,7 @@ public class LoginJobTests
     }
 
     [Fact]
-    public void SwitchAccountLogsOutToTheLogInScene()
+    public void SwitchAccountLogsOutToTheLogInSceneAndTheNextStartStaysThere()
     {
         string dir = AppRun.NewDir();
         AppRun.SetExtConfig(dir, "open_reporter", "1");
@@ -106,21 +106,36 @@ public class LoginJobTests
         {
             Assert.True(app.WaitFor(GuestButton + ": shown"), Dump(app));
             app.Send("click " + GuestButton);
-            // A scene load asked for while one is still running is dropped: wait for the bookshelf.
-            Assert.True(app.WaitFor("BrowserSceneActiveState DoEnter"), Dump(app));
-
-            app.Send("click Canvas/MenuUI/content/userdomain/LogoutButton");
-            Assert.True(app.WaitFor("Canvas/DialogTipUI/div/errortitle: text = \"确认切换？\""), Dump(app));
-            Assert.True(app.WaitFor("Canvas/DialogTipUI: shown"), Dump(app));
-            app.Send("click Canvas/DialogTipUI/div/YesButton");
-            // Back on the log-in scene with both buttons offered again; the other account signs in.
-            Assert.True(WaitCount(app, WXButton + ": shown", 2), Dump(app));
-            Assert.True(WaitCount(app, GuestButton + ": shown", 2), Dump(app));
-            app.Send("click " + WXButton);
-            Assert.True(app.WaitFor(WXName), Dump(app));
+            // Back on the log-in scene with both buttons offered again; the other account signs in
+            // and logs out too.
+            for (int n = 1; n <= 2; n++)
+            {
+                // A scene load asked for while one is still running is dropped: wait for the
+                // bookshelf.
+                Assert.True(WaitCount(app, "BrowserSceneActiveState DoEnter", n), Dump(app));
+                app.Send("click Canvas/MenuUI/content/userdomain/LogoutButton");
+                Assert.True(WaitCount(app, "Canvas/DialogTipUI/div/errortitle: text = \"确认切换？\"", n), Dump(app));
+                Assert.True(WaitCount(app, "Canvas/DialogTipUI: shown", n), Dump(app));
+                app.Send("click Canvas/DialogTipUI/div/YesButton");
+                Assert.True(WaitCount(app, WXButton + ": shown", n + 1), Dump(app));
+                Assert.True(WaitCount(app, GuestButton + ": shown", n + 1), Dump(app));
+                if (n == 1)
+                {
+                    app.Send("click " + WXButton);
+                    Assert.True(app.WaitFor(WXName), Dump(app));
+                }
+            }
             Assert.True(app.Quit());
         }
-        Assert.Equal(("unionid-1", 2), (LastUser(dir).unionid, LastUser(dir).type));
+        // The log-outs are kept: the next start shows the log-in scene, no user is stored.
+        using (AppRun again = new AppRun(dir))
+        {
+            Assert.True(again.WaitFor(WXButton + ": shown"), Dump(again));
+            Assert.DoesNotContain(again.Lines, l => l.Contains("Canvas/MenuUI/title/username"));
+            Assert.True(again.Quit());
+        }
+        using (var db = new SQLite.SQLiteConnection(Db(dir)))
+            Assert.Equal(0, db.ExecuteScalar<int>("select count(*) from userinfos"));
     }
 
     [Fact]
