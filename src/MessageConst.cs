@@ -39,7 +39,8 @@ public class MessageConst
     public const ushort MSG_UI_OPENURL = 15009;
     public const ushort MSG_UI_UPDATEUSERINFO_NOLOGIN = 15010;
     public const ushort MSG_UI_EXIT_MENU = 15012;
-    public const ushort MSG_UI_OPEN_LOGIN = 15013;
+    // the log-out's 24006: UserInfoController logs the user out to the log-in scene
+    public const ushort MSG_UI_OPEN_LOGIN = 24006;
     public const ushort RESP_DATAM_SHOW_BASE64ICON = 15014;
     public const ushort MSG_UI_UpdatePlaceMgr = 15015;
     public const ushort MSG_UI_DOWNSUBAPP_NOW = 15016;

@@ -28,12 +28,14 @@ namespace QUAROVEL
         public const ushort ERROR_CENTER_HANDLERES_ERROR = 12012;
         public const ushort ERROR_CENTER_HANDLENET_ERROR = 12013;
         public const ushort ERROR_CENTER_HANDLEBASIC_ERROR = 12014;
-        public const ushort LOGIN = 12020;
-        public const ushort PROGRAM_LOGIN = 12021;
+        // the menu's "not logged in" and the log-in scene's "show the log-in buttons again"
+        public const ushort LOGIN = MessageConst.MSG_UI_UPDATEUSERINFO_NOLOGIN;
+        public const ushort PROGRAM_LOGIN = 15051;
         public const ushort SHOW_GALLERY = 12022;
-        public const ushort LOGIN_ERROR = 12023;
-        public const ushort BASIC_DATA_ERROR = 12024;
-        public const ushort TOKENEXPIRE_CODE = 12025;
+        // the failed WeChat request the net error carries: access token, user info, refresh
+        public const ushort LOGIN_ERROR = MessageConst.CMD_NET_REQ_ACCESS_TOKEN_WX_SUCCESS;
+        public const ushort BASIC_DATA_ERROR = MessageConst.CMD_NET_REQ_USERINFO_WX;
+        public const ushort TOKENEXPIRE_CODE = MessageConst.CMD_NET_REFRESH_TOKEN_WX;
         public const ushort LOGIN_STATE_ERROR = 12026;
         public const ushort PROGRAM_LOGIN_STATE_ERROR = 12027;
         public const ushort APP_MANAGER_LOGIN_STATE_ERROR = 12028;

@@ -4,8 +4,9 @@ using System.Linq;
 using System.Threading;
 using Xunit;
 
-// J3 WeChat log-in, J4 admin log-in, J5 WeChat resume, J6 switch account and J25 network change, from
-// the start command (J1 new user, J2 guest and J5 guest resume are in StartJobTests).
+// J3 WeChat log-in and its refused code, J4 admin log-in, J5 WeChat resume, J6 switch account, J22 tap
+// to log in, J24/J25 network change and switch, from the start command (J1 new user, J2 guest and J5
+// guest resume are in StartJobTests).
 public class LoginJobTests
 {
     const string WXButton = "Canvas/MainLayerUI/Panel/WXLoginButton";
@@ -181,7 +182,7 @@ public class LoginJobTests
     }
 
     [Fact]
-    public void ResumeWhoseTokenIsRejectedStillOpensTheBookshelfAndKeepsTheUser()
+    public void ResumeWhoseTokenIsRejectedOpensTheBookshelfMarkedExpiredAndItsTapLeadsToTheLogIn()
     {
         string dir = AppRun.NewDir();
         AppRun.SetExtConfig(dir, "open_reporter", "1");
@@ -198,13 +199,41 @@ public class LoginJobTests
 
         using (AppRun app = new AppRun(dir))
         {
-            // The session counts as resumed before the renewal, which the sign-in service refuses.
-            Assert.True(app.WaitFor("Canvas/MenuUI/title/username: text = \"Gone Reader\""), Dump(app));
+            // The session counts as resumed before the renewal, which the sign-in service refuses:
+            // the token is marked expired and the menu offers to log in.
             Assert.True(app.WaitFor("\"errcode\":40030"), Dump(app));
             Assert.True(app.WaitFor("BrowserSceneActiveState DoEnter"), Dump(app));
+            Assert.True(app.WaitFor("Canvas/MenuUI/title/username: text = \"点击登录\""), Dump(app));
             Assert.DoesNotContain(app.Lines, l => l.Contains("LoginButton: shown"));
+            Assert.Equal(("unionid-gone", "rt-never-issued"), (LastUser(dir).unionid, LastUser(dir).token));
+            // The tap leads to the log-in scene, as a log-out does.
+            app.Send("click Canvas/MenuUI/title/username");
+            Assert.True(app.WaitFor(WXButton + ": shown"), Dump(app));
             Assert.True(app.Quit());
         }
-        Assert.Equal(("unionid-gone", "rt-never-issued"), (LastUser(dir).unionid, LastUser(dir).token));
+    }
+
+    [Fact]
+    public void RefusedCodeShowsTheLogInFailedTipWhoseButtonsRetryOrOfferTheButtonsAgain()
+    {
+        // The sign-in service refuses the code's exchange when the app's secret is empty.
+        string dir = AppRun.NewDir();
+        AppRun.SetExtConfig(dir, "open_reporter", "1");
+        AppRun.SetExtConfig(dir, "WX_SECRET", "\"\"");
+        const string exchange = "urlstring = https://api.weixin.qq.com/sns/oauth2/access_token?";
+        foreach (string button in new[] { "YesButton", "NoButton" })
+            using (AppRun app = new AppRun(dir))
+            {
+                Assert.True(app.WaitFor(WXButton + ": shown"), Dump(app));
+                app.Send("click " + WXButton);
+                Assert.True(app.WaitFor("Canvas/DialogTipUI/div/errortitle: text = \"登陆失败\""), Dump(app));
+                Assert.True(app.WaitFor("Canvas/DialogTipUI/div/YesButton: text = \"重试\""), Dump(app));
+                Assert.True(app.WaitFor("Canvas/DialogTipUI: shown"), Dump(app));
+                app.Send("click Canvas/DialogTipUI/div/" + button);
+                // "重试" sends the code again; "取消" offers the log-in buttons again.
+                if (button == "YesButton") Assert.True(WaitCount(app, exchange, 2), Dump(app));
+                else Assert.True(WaitCount(app, WXButton + ": shown", 2), Dump(app));
+                Assert.True(app.Quit());
+            }
     }
 }
