@@ -84,7 +84,11 @@ public class ResDownloadOrderCtrl : OrderController
 
             case MsgIDs.RESDOWNLOAD_DISPOSE_ORDER:
                 StringMessage dstrmsg = msg as StringMessage;
-                DisposeOrder(dstrmsg.value);
+                // A delete cancels the book's order whether or not one is live: none is left alone.
+                if (orderTree.ContainsKey(dstrmsg.value))
+                {
+                    DisposeOrder(dstrmsg.value);
+                }
                 
                 break;
 

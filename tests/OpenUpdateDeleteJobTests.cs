@@ -56,6 +56,7 @@ public class OpenUpdateDeleteJobTests
     public void LongPressDeleteRemovesTheInstalledBook()
     {
         string dir = AppRun.NewDir();
+        AppRun.SetExtConfig(dir, "open_reporter", "1");
         using (AppRun app = new AppRun(dir))
         {
             LogInAndInstall(app);
@@ -78,6 +79,7 @@ public class OpenUpdateDeleteJobTests
             // the tile leaves the delete state for cloud (its delete button hides)
             Assert.True(app.WaitFor(Tile + "/delmodel: hidden"), Dump(app));
             Assert.True(app.Quit());
+            Assert.DoesNotContain(app.Lines, l => l.StartsWith("[error]"));
         }
         Assert.False(Directory.Exists(files));
         Assert.False(File.Exists(ver));
