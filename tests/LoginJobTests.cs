@@ -4,8 +4,9 @@ using System.Linq;
 using System.Threading;
 using Xunit;
 
-// J3 WeChat log-in, J4 admin log-in, J5 WeChat resume, J6 switch account and J25 network change, from
-// the start command (J1 new user, J2 guest and J5 guest resume are in StartJobTests).
+// J3 WeChat log-in and its refused code, J4 admin log-in, J5 WeChat resume, J6 switch account, J22 tap
+// to log in, J24/J25 network change and switch, from the start command (J1 new user, J2 guest and J5
+// guest resume are in StartJobTests).
 public class LoginJobTests
 {
     const string WXButton = "Canvas/MainLayerUI/Panel/WXLoginButton";
@@ -98,7 +99,7 @@ public class LoginJobTests
     }
 
     [Fact]
-    public void SwitchAccountLogsOutToTheLogInScene()
+    public void SwitchAccountLogsOutToTheLogInSceneAndTheNextStartStaysThere()
     {
         string dir = AppRun.NewDir();
         AppRun.SetExtConfig(dir, "open_reporter", "1");
@@ -106,32 +107,57 @@ public class LoginJobTests
         {
             Assert.True(app.WaitFor(GuestButton + ": shown"), Dump(app));
             app.Send("click " + GuestButton);
-            // A scene load asked for while one is still running is dropped: wait for the bookshelf.
-            Assert.True(app.WaitFor("BrowserSceneActiveState DoEnter"), Dump(app));
-
-            app.Send("click Canvas/MenuUI/content/userdomain/LogoutButton");
-            Assert.True(app.WaitFor("Canvas/DialogTipUI/div/errortitle: text = \"确认切换？\""), Dump(app));
-            Assert.True(app.WaitFor("Canvas/DialogTipUI: shown"), Dump(app));
-            app.Send("click Canvas/DialogTipUI/div/YesButton");
-            // Back on the log-in scene with both buttons offered again; the other account signs in.
-            Assert.True(WaitCount(app, WXButton + ": shown", 2), Dump(app));
-            Assert.True(WaitCount(app, GuestButton + ": shown", 2), Dump(app));
-            app.Send("click " + WXButton);
-            Assert.True(app.WaitFor(WXName), Dump(app));
+            // Back on the log-in scene with both buttons offered again; the other account signs in
+            // and logs out too.
+            for (int n = 1; n <= 2; n++)
+            {
+                // A scene load asked for while one is still running is dropped: wait for the
+                // bookshelf.
+                Assert.True(WaitCount(app, "BrowserSceneActiveState DoEnter", n), Dump(app));
+                app.Send("click Canvas/MenuUI/content/userdomain/LogoutButton");
+                Assert.True(WaitCount(app, "Canvas/DialogTipUI/div/errortitle: text = \"确认切换？\"", n), Dump(app));
+                Assert.True(WaitCount(app, "Canvas/DialogTipUI: shown", n), Dump(app));
+                app.Send("click Canvas/DialogTipUI/div/YesButton");
+                Assert.True(WaitCount(app, WXButton + ": shown", n + 1), Dump(app));
+                Assert.True(WaitCount(app, GuestButton + ": shown", n + 1), Dump(app));
+                if (n == 1)
+                {
+                    app.Send("click " + WXButton);
+                    Assert.True(app.WaitFor(WXName), Dump(app));
+                }
+            }
             Assert.True(app.Quit());
         }
-        Assert.Equal(("unionid-1", 2), (LastUser(dir).unionid, LastUser(dir).type));
+        // The log-outs are kept: the next start shows the log-in scene, no user is stored.
+        using (AppRun again = new AppRun(dir))
+        {
+            Assert.True(again.WaitFor(WXButton + ": shown"), Dump(again));
+            Assert.DoesNotContain(again.Lines, l => l.Contains("Canvas/MenuUI/title/username"));
+            Assert.True(again.Quit());
+        }
+        using (var db = new SQLite.SQLiteConnection(Db(dir)))
+            Assert.Equal(0, db.ExecuteScalar<int>("select count(*) from userinfos"));
     }
 
     [Fact]
     public void NetworkChangesRunTheirHandlers()
     {
-        string dir = DirWithWXUser();
+        string dir = AppRun.NewDir();
+        AppRun.SetExtConfig(dir, "open_reporter", "1");
         const string saved = "[log] saveUserinfo", refresh = "urlstring = https://api.weixin.qq.com/sns/oauth2/refresh_token?";
+        const string wifiOnly = "isonleywifi  setting = unionid-1ONLYWIFI";
         using (AppRun app = new AppRun(dir))
         {
+            // On the log-in scene nobody is logged in yet: carrier data has nothing to pause.
+            Assert.True(app.WaitFor(WXButton + ": shown"), Dump(app));
+            app.Send("net 1");
+            app.Send("net 3");
+            // A user who has just logged in gets the reports and the switch, as a resumed one does.
+            app.Send("click " + WXButton);
             Assert.True(app.WaitFor(WXName), Dump(app));
-            Assert.True(WaitCount(app, saved, 1), Dump(app));   // the resume's own refresh
+            Assert.True(WaitCount(app, saved, 1), Dump(app));
+            // the switch's start position is saved once
+            Assert.True(WaitCount(app, wifiOnly, 1), Dump(app));
 
             // Carrier data (1, 3) and Wi-Fi (2) each make the WeChat user's info be fetched again.
             int n = 1;
@@ -140,20 +166,23 @@ public class LoginJobTests
                 app.Send("net " + state);
                 Assert.True(WaitCount(app, saved, ++n), "state " + state + "\n" + Dump(app));
             }
-            Assert.Equal(n, Count(app, refresh));
+            Assert.Equal(n - 1, Count(app, refresh));
 
             // No network (0) goes to the sub-app data's pause of installs: no sign-in request.
             app.Send("net 0");
             app.Send("net 2");
             Assert.True(WaitCount(app, saved, n + 1), Dump(app));
-            Assert.Equal(n + 1, Count(app, refresh));
+            Assert.Equal(n, Count(app, refresh));
+
+            app.Send("click Canvas/OnlyWiFiDown");
+            Assert.True(WaitCount(app, wifiOnly, 2), Dump(app));
             Assert.DoesNotContain(app.Lines, l => l.StartsWith("[error]"));
             Assert.True(app.Quit());
         }
     }
 
     [Fact]
-    public void ResumeWhoseTokenIsRejectedStillOpensTheBookshelfAndKeepsTheUser()
+    public void ResumeWhoseTokenIsRejectedOpensTheBookshelfMarkedExpiredAndItsTapLeadsToTheLogIn()
     {
         string dir = AppRun.NewDir();
         AppRun.SetExtConfig(dir, "open_reporter", "1");
@@ -170,13 +199,41 @@ public class LoginJobTests
 
         using (AppRun app = new AppRun(dir))
         {
-            // The session counts as resumed before the renewal, which the sign-in service refuses.
-            Assert.True(app.WaitFor("Canvas/MenuUI/title/username: text = \"Gone Reader\""), Dump(app));
+            // The session counts as resumed before the renewal, which the sign-in service refuses:
+            // the token is marked expired and the menu offers to log in.
             Assert.True(app.WaitFor("\"errcode\":40030"), Dump(app));
             Assert.True(app.WaitFor("BrowserSceneActiveState DoEnter"), Dump(app));
+            Assert.True(app.WaitFor("Canvas/MenuUI/title/username: text = \"点击登录\""), Dump(app));
             Assert.DoesNotContain(app.Lines, l => l.Contains("LoginButton: shown"));
+            Assert.Equal(("unionid-gone", "rt-never-issued"), (LastUser(dir).unionid, LastUser(dir).token));
+            // The tap leads to the log-in scene, as a log-out does.
+            app.Send("click Canvas/MenuUI/title/username");
+            Assert.True(app.WaitFor(WXButton + ": shown"), Dump(app));
             Assert.True(app.Quit());
         }
-        Assert.Equal(("unionid-gone", "rt-never-issued"), (LastUser(dir).unionid, LastUser(dir).token));
+    }
+
+    [Fact]
+    public void RefusedCodeShowsTheLogInFailedTipWhoseButtonsRetryOrOfferTheButtonsAgain()
+    {
+        // The sign-in service refuses the code's exchange when the app's secret is empty.
+        string dir = AppRun.NewDir();
+        AppRun.SetExtConfig(dir, "open_reporter", "1");
+        AppRun.SetExtConfig(dir, "WX_SECRET", "\"\"");
+        const string exchange = "urlstring = https://api.weixin.qq.com/sns/oauth2/access_token?";
+        foreach (string button in new[] { "YesButton", "NoButton" })
+            using (AppRun app = new AppRun(dir))
+            {
+                Assert.True(app.WaitFor(WXButton + ": shown"), Dump(app));
+                app.Send("click " + WXButton);
+                Assert.True(app.WaitFor("Canvas/DialogTipUI/div/errortitle: text = \"登陆失败\""), Dump(app));
+                Assert.True(app.WaitFor("Canvas/DialogTipUI/div/YesButton: text = \"重试\""), Dump(app));
+                Assert.True(app.WaitFor("Canvas/DialogTipUI: shown"), Dump(app));
+                app.Send("click Canvas/DialogTipUI/div/" + button);
+                // "重试" sends the code again; "取消" offers the log-in buttons again.
+                if (button == "YesButton") Assert.True(WaitCount(app, exchange, 2), Dump(app));
+                else Assert.True(WaitCount(app, WXButton + ": shown", 2), Dump(app));
+                Assert.True(app.Quit());
+            }
     }
 }

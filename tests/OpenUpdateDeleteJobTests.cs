@@ -57,6 +57,7 @@ public class OpenUpdateDeleteJobTests
     public void LongPressDeleteRemovesTheInstalledBook()
     {
         string dir = AppRun.NewDir();
+        AppRun.SetExtConfig(dir, "open_reporter", "1");
         using (AppRun app = new AppRun(dir))
         {
             LogInAndInstall(app);
@@ -101,6 +102,7 @@ public class OpenUpdateDeleteJobTests
             Assert.True(After(Tile + "/delmodel: hidden"), Dump(app));
             Assert.True(After("Canvas/DialogTipUI: hidden"), Dump(app));
             Assert.True(app.Quit());
+            Assert.DoesNotContain(app.Lines, l => l.StartsWith("[error]"));
         }
         Assert.False(Directory.Exists(files));
         Assert.False(File.Exists(ver));
