@@ -1,17 +1,13 @@
-using System;
-using System.Reflection;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using static UnityEngine.SceneManagement.SceneSpec;
 
 // The engine's part of the scenes: the builders of the three scenes the code loads and the five
 // Resources paths it reads. Blank placeholders only, at the paths the code looks up (GetUI,
 // transform.Find, GameObject.Find, serialized fields), with the components it takes from them.
-//
-// A spec is "[~|!]path[:Component,Component...]", the path relative to the object it is built
-// under; missing parents are made blank. "~" starts the object hidden through its CanvasGroup
-// (alpha 0, no clicks: a panel or widget the code shows later); "!" starts it inactive.
+// Each is made from specs and binds (SceneSpec in the engine stand-in, which reads a bundle's
+// scene the same way).
 public static class Scenes
 {
     public static void Register()
@@ -120,89 +116,5 @@ public static class Scenes
             "errormodel/message:Text");
         return Bind(tile, "button=.", "icon=icon", "nametext=name", "downmodel=downmodel", "progressBar=downmodel",
             "delmodel=delmodel", "errormodel=errormodel");
-    }
-
-    /// <summary>
-    /// Makes specs[0] under parent (a root when null), then specs[1..] under that object; returns it.
-    /// </summary>
-    public static GameObject Make(GameObject parent, params string[] specs)
-    {
-        GameObject self = Spec(parent, specs[0]);
-        for (int i = 1; i < specs.Length; i++) Spec(self, specs[i]);
-        return self;
-    }
-
-    static GameObject Spec(GameObject parent, string spec)
-    {
-        char flag = spec[0];
-        if (flag == '~' || flag == '!') spec = spec.Substring(1);
-        string[] parts = spec.Split(':');
-        GameObject go = null;
-        Transform at = parent != null ? parent.transform : null;
-        foreach (string name in parts[0].Split('/'))
-        {
-            Transform next = at != null ? at.Find(name) : null;
-            if (next == null)
-            {
-                go = new GameObject(name);
-                if (at != null) go.transform.SetParent(at);
-                next = go.transform;
-            }
-            at = next;
-        }
-        go = at.gameObject;
-        if (parts.Length > 1)
-        {
-            foreach (string type in parts[1].Split(','))
-            {
-                Component c = go.AddComponent(TypeOf(type));
-                // the serializer never leaves a UnityEvent field null
-                foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
-                    if (typeof(UnityEventBase).IsAssignableFrom(f.FieldType) && f.GetValue(c) == null)
-                        f.SetValue(c, Activator.CreateInstance(f.FieldType));
-            }
-        }
-        if (flag == '~')
-        {
-            CanvasGroup group = go.GetComponent<CanvasGroup>() ?? go.AddComponent<CanvasGroup>();
-            group.alpha = 0;
-            group.interactable = false;
-            group.blocksRaycasts = false;
-        }
-        if (flag == '!') go.SetActive(false);
-        return go;
-    }
-
-    // Serialized fields of the object's project component: "field=path" takes the object at that
-    // path ("." = itself) or its component of the field's type; a plain field takes the value.
-    static GameObject Bind(GameObject go, params string[] binds)
-    {
-        foreach (string b in binds)
-        {
-            string[] kv = b.Split('=');
-            foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
-            {
-                FieldInfo f = mb.GetType().GetField(kv[0]);
-                if (f == null) continue;
-                object value;
-                if (typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType))
-                {
-                    GameObject target = kv[1] == "." ? go : go.transform.Find(kv[1]).gameObject;
-                    value = f.FieldType == typeof(GameObject) ? target : (object)target.GetComponent(f.FieldType);
-                }
-                else value = Convert.ChangeType(kv[1], f.FieldType);
-                f.SetValue(mb, value);
-            }
-        }
-        return go;
-    }
-
-    static Type TypeOf(string name)
-    {
-        Type t = typeof(Scenes).Assembly.GetType(name);
-        foreach (string ns in new[] { "UnityEngine.", "UnityEngine.UI.", "UnityEngine.UI.Extensions." })
-            t = t ?? typeof(GameObject).Assembly.GetType(ns + name);
-        if (t == null) throw new ArgumentException("no component type " + name);
-        return t;
     }
 }

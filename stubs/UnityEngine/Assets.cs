@@ -49,9 +49,12 @@ namespace UnityEngine
     }
 
     // The bundle's bytes are a zip archive: each entry is an asset named after the file (without its
-    // last extension); entries named <scene>.unity are the bundle's scenes.
+    // last extension); an entry named <scene>.unity is a scene of the bundle, its text the scene's
+    // spec lines (SceneSpec.Build), built when a scene of that name loads.
     public class AssetBundle : Object
     {
+        // Every asset a bundle has loaded, kept while it lives (Unload(false) keeps them).
+        static readonly List<Object> loadedAssets = new List<Object>();
         readonly List<Object> assets = new List<Object>();
         readonly List<string> assetNames = new List<string>();
         readonly List<string> scenePaths = new List<string>();
@@ -66,17 +69,19 @@ namespace UnityEngine
                     foreach (var entry in zip.Entries)
                     {
                         if (entry.FullName.EndsWith("/")) continue;
-                        if (entry.FullName.EndsWith(".unity", StringComparison.OrdinalIgnoreCase))
-                        {
-                            bundle.scenePaths.Add(entry.FullName);
-                            continue;
-                        }
                         byte[] content;
                         using (var s = entry.Open())
                         using (var m = new MemoryStream())
                         {
                             s.CopyTo(m);
                             content = m.ToArray();
+                        }
+                        if (entry.FullName.EndsWith(".unity", StringComparison.OrdinalIgnoreCase))
+                        {
+                            string spec = new TextAsset(content).text;
+                            SceneManagement.SceneManager.RegisterBuilder(Path.GetFileNameWithoutExtension(entry.Name), () => SceneManagement.SceneSpec.Build(spec));
+                            bundle.scenePaths.Add(entry.FullName);
+                            continue;
                         }
                         string ext = Path.GetExtension(entry.Name).ToLowerInvariant();
                         Object asset;
@@ -89,6 +94,7 @@ namespace UnityEngine
                         else asset = new TextAsset(content);
                         asset.name = Path.GetFileNameWithoutExtension(entry.Name);
                         bundle.assets.Add(asset);
+                        lock (loadedAssets) loadedAssets.Add(asset);
                         bundle.assetNames.Add(entry.FullName.ToLowerInvariant());
                     }
                 }
@@ -118,6 +124,16 @@ namespace UnityEngine
                 if (string.Equals(assets[i].name, name, StringComparison.OrdinalIgnoreCase) || assetNames[i] == name?.ToLowerInvariant()) return t;
             }
             return null;
+        }
+
+        // The latest loaded asset of that name and type still alive (a scene file's asset reference).
+        internal static Object LoadedAsset(string name, Type type)
+        {
+            lock (loadedAssets)
+            {
+                loadedAssets.RemoveAll(a => a == null);
+                return loadedAssets.FindLast(a => type.IsInstanceOfType(a) && a.name == name);
+            }
         }
 
         public string[] GetAllAssetNames() => assetNames.ToArray();

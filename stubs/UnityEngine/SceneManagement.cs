@@ -1,6 +1,9 @@
-// Stand-in for UnityEngine.SceneManagement (Unity engine): scenes built by registered builders, loads completing on a later frame.
+// Stand-in for UnityEngine.SceneManagement (Unity engine): scenes built by registered builders, loads completing on a later frame;
+// and for the scene files themselves: SceneSpec builds objects from plain spec lines (a bundle's <scene>.unity entry, src/Scenes.cs).
 using System;
 using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine.Events;
 
 namespace UnityEngine
 {
@@ -67,6 +70,9 @@ namespace UnityEngine.SceneManagement
 
         // The builder creates the scene's objects when a scene of that name loads.
         public static void RegisterBuilder(string sceneName, Action builder) => builders[sceneName] = builder;
+
+        // A root of that name in the scene being built (null outside a build).
+        internal static Transform BuildingRoot(string name) => building?.roots.Find(r => r.name == name)?.transform;
 
         public static int sceneCount => scenes.Count;
 
@@ -220,6 +226,123 @@ namespace UnityEngine.SceneManagement
             pending.Clear();
             active = null;
             building = null;
+        }
+    }
+}
+
+namespace UnityEngine.SceneManagement
+{
+    /// <summary>
+    /// A spec is "[~|!]path[:Component,Component...]", the path relative to the object it is built
+    /// under (a root of the scene being built when none); missing parents are made blank. "~" starts
+    /// the object hidden through its CanvasGroup (alpha 0, no clicks: a panel or widget the code
+    /// shows later); "!" starts it inactive. A bind "field=value" sets a serialized field of the
+    /// object's components: an object path ("." = itself) for a GameObject or component field, an
+    /// asset name (loaded from a bundle) for another Object field, else the value itself.
+    /// </summary>
+    public static class SceneSpec
+    {
+        /// <summary>
+        /// Makes specs[0] under parent (a root when null), then specs[1..] under that object; returns it.
+        /// </summary>
+        public static GameObject Make(GameObject parent, params string[] specs)
+        {
+            GameObject self = Spec(parent, specs[0]);
+            for (int i = 1; i < specs.Length; i++) Spec(self, specs[i]);
+            return self;
+        }
+
+        /// <summary>
+        /// A scene file: one spec a line, or a bind line "path:field=value" for the object at that path.
+        /// </summary>
+        public static void Build(string text)
+        {
+            foreach (string raw in text.Split('\n'))
+            {
+                string line = raw.Trim();
+                if (line.Length == 0) continue;
+                int eq = line.IndexOf('=');
+                if (eq < 0) { Spec(null, line); continue; }
+                int colon = line.LastIndexOf(':', eq);
+                Bind(Spec(null, line.Substring(0, colon)), line.Substring(colon + 1));
+            }
+        }
+
+        static GameObject Spec(GameObject parent, string spec)
+        {
+            char flag = spec[0];
+            if (flag == '~' || flag == '!') spec = spec.Substring(1);
+            string[] parts = spec.Split(':');
+            GameObject go = null;
+            Transform at = parent != null ? parent.transform : null;
+            foreach (string name in parts[0].Split('/'))
+            {
+                Transform next = at != null ? at.Find(name) : SceneManager.BuildingRoot(name);
+                if (next == null)
+                {
+                    go = new GameObject(name);
+                    if (at != null) go.transform.SetParent(at);
+                    next = go.transform;
+                }
+                at = next;
+            }
+            go = at.gameObject;
+            if (parts.Length > 1)
+            {
+                foreach (string type in parts[1].Split(','))
+                {
+                    Component c = go.AddComponent(TypeOf(type));
+                    // the serializer never leaves a UnityEvent field null
+                    foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+                        if (typeof(UnityEventBase).IsAssignableFrom(f.FieldType) && f.GetValue(c) == null)
+                            f.SetValue(c, Activator.CreateInstance(f.FieldType));
+                }
+            }
+            if (flag == '~')
+            {
+                CanvasGroup group = go.GetComponent<CanvasGroup>() ?? go.AddComponent<CanvasGroup>();
+                group.alpha = 0;
+                group.interactable = false;
+                group.blocksRaycasts = false;
+            }
+            if (flag == '!') go.SetActive(false);
+            return go;
+        }
+
+        /// <summary>Sets serialized fields of the object's components from "field=value" binds.</summary>
+        public static GameObject Bind(GameObject go, params string[] binds)
+        {
+            foreach (string b in binds)
+            {
+                string[] kv = b.Split('=', 2);
+                foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
+                {
+                    FieldInfo f = mb.GetType().GetField(kv[0]);
+                    if (f == null) continue;
+                    object value;
+                    if (f.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(f.FieldType))
+                    {
+                        GameObject target = kv[1] == "." ? go : go.transform.Find(kv[1]).gameObject;
+                        value = f.FieldType == typeof(GameObject) ? target : (object)target.GetComponent(f.FieldType);
+                    }
+                    else if (typeof(Object).IsAssignableFrom(f.FieldType)) value = AssetBundle.LoadedAsset(kv[1], f.FieldType);
+                    else value = Convert.ChangeType(kv[1], f.FieldType);
+                    f.SetValue(mb, value);
+                }
+            }
+            return go;
+        }
+
+        // A component type by its name, in the global namespace or the engine's, in any loaded assembly.
+        static Type TypeOf(string name)
+        {
+            foreach (string ns in new[] { "", "UnityEngine.", "UnityEngine.UI.", "UnityEngine.UI.Extensions." })
+                foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+                {
+                    Type t = a.GetType(ns + name);
+                    if (t != null && typeof(Component).IsAssignableFrom(t)) return t;
+                }
+            throw new ArgumentException("no component type " + name);
         }
     }
 }
