@@ -28,7 +28,7 @@ namespace XLua
         public LuaException(string message, Exception inner) : base(message, inner) { }
     }
 
-    /// <summary>One Lua state (a MoonSharp Script). C# objects handed to Lua are exposed by MoonSharp's automatic UserData registration.</summary>
+    /// <summary>One Lua state (a MoonSharp Script). C# objects handed to Lua, and the types scripts reach through CS, are exposed by MoonSharp's automatic UserData registration.</summary>
     public class LuaEnv : IDisposable
     {
         public delegate byte[] CustomLoader(ref string filepath);
@@ -56,7 +56,33 @@ namespace XLua
             package["path"] = "./?.lua;./?/init.lua";
             package["loaded"] = new Table(script);
             script.Globals["package"] = package;
+            script.Call(script.LoadString(CS, null, "CS"), (Func<string, DynValue>)TypeNamed);
             Global = new LuaTable(this, script.Globals);
+        }
+
+        // xLua's CS table: CS.Namespace.Type is the type's static userdata (static members; calling it
+        // constructs, through MoonSharp's __new); any other name is a namespace to go on with.
+        const string CS = @"local typeNamed = ...
+local function namespace(path)
+    return setmetatable({}, { __index = function(t, name)
+        local full = path and path .. '.' .. name or name
+        local static = typeNamed(full)
+        local v = static and setmetatable({}, { __index = static, __newindex = static,
+            __call = function(_, ...) return static.__new(...) end }) or namespace(full)
+        rawset(t, name, v)
+        return v
+    end })
+end
+CS = namespace(nil)";
+
+        static DynValue TypeNamed(string name)
+        {
+            foreach (var a in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                Type t = a.GetType(name);
+                if (t != null) return UserData.CreateStatic(t);
+            }
+            return DynValue.Nil;
         }
 
         public LuaTable Global { get; }
