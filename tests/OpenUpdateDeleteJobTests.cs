@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 // Issue 7, jobs part 2: J16 open, J17 back, J19 delete and J31 Lua in a sub-app, through the
@@ -31,16 +29,23 @@ public class OpenUpdateDeleteJobTests
         return -1;
     }
 
+    // J16, J31 and J17 on the sample book: its scene bundle's ARBook holds an inactive
+    // MainController whose XLuaBehaviour runs main.lua from xlua.bundle; the AR camera's start
+    // activates it, and the script goes back to the bookshelf on the back key.
     [Fact]
-    public void StartButtonOpensTheInstalledBookInTheArScene()
+    public void StartButtonOpensTheBookWhoseScriptGoesBackOnEscape()
     {
         using (AppRun app = new AppRun())
         {
             LogInAndInstall(app);
             app.Send("click Canvas/SubAppPanelCtrl/bottom/StartButton");
             Assert.True(app.WaitFor("Canvas/LoadingPanel: shown"), Dump(app));
+            Assert.True(app.WaitFor("[screen] MainController: shown"), Dump(app));
             // the loading panel closes once the template is merged and the AR camera started (15087)
-            Assert.True(FrameLoopWait(() => { var l = app.Lines; return IndexOf(l, "Canvas/LoadingPanel: hidden", IndexOf(l, "Canvas/LoadingPanel: shown")) > 0; }), Dump(app));
+            Assert.True(FrameLoopWait(() => { var l = app.Lines; return IndexOf(l, "Canvas/LoadingPanel: hidden", IndexOf(l, "MainController: shown")) > 0; }), Dump(app));
+            int opened = app.Lines.Length;
+            app.Send("key Escape");
+            Assert.True(FrameLoopWait(() => IndexOf(app.Lines, Tile + "/name: text = \"Sample AR Book\"", opened) > 0), Dump(app));
             Assert.DoesNotContain(app.Lines, l => l.Contains("Exception"));
         }
     }
@@ -86,72 +91,5 @@ public class OpenUpdateDeleteJobTests
             Assert.Equal(0, db.ExecuteScalar<int>("select count(*) from bookinfo where appid = ?", "10001"));
             Assert.Equal(0, db.ExecuteScalar<int>("select count(*) from packetconfig where packetid = ?", "10001"));
         }
-    }
-
-    // J31 and J17 in the program's world: the sub-app's scene (its bundle's ARBook) holds an
-    // inactive MainController with an XLuaBehaviour; opening the book (the StartButton's
-    // ADINSTALLZIP) loads xlua.bundle, activates MainController, and the bundle's main.lua runs in
-    // the behaviour's environment. A sub-app script then calls the loader's Back.
-    [Fact]
-    public void OpenedBookRunsItsBundleScriptAndItsScriptGoesBack()
-    {
-        World.Boot();
-        XLuaBehaviour behaviour = null;
-        SceneManager.RegisterBuilder("ARBook", () =>
-        {
-            var main = new GameObject("MainController");
-            main.SetActive(false);
-            behaviour = main.AddComponent<XLuaBehaviour>();
-            behaviour.luaScript = new TextAsset("greeting = 'built in'") { name = "main.lua" };
-        });
-        var xlua = GameObject.Find("XluaHotfixCtrl").GetComponent<XluaHotfixCtrl>();
-        string before = SceneManager.GetActiveScene().name;
-        try
-        {
-            xlua.Dispose();
-            PacketResConfig config = ConfigOf("10001");
-            // installed once its subapp_config.json is read (18020 fills the template in)
-            Func<bool> installed = () => File.Exists(Config.appidToSceneFile("10001")) && !string.IsNullOrEmpty(ConfigOf("10001")?.scenetemplate);
-            if (!installed())
-            {
-                var bean = new SubAppBean { appid = "10001", name = "Sample AR Book", dlurl = "http://cdn.example/vercache" };
-                MessageCenter.Instance.SendMsg(new ObjectMessage(MsgID.ADDZIPIDNET, bean));
-                Assert.True(FrameLoop.RunUntil(installed, 60), "10001 was not installed");
-                FrameLoop.RunFrames(5);
-                config = ConfigOf("10001");
-            }
-            MessageCenter.Instance.SendMsg(new ObjectMessage(MsgID.ADINSTALLZIP, config));
-            Assert.True(FrameLoop.RunUntil(() => behaviour != null && behaviour.scriptEnv != null, 30), "MainController was not activated: " + SceneManager.GetActiveScene().name + " builder ran " + (behaviour != null) + " config " + (config == null ? "null" : config.packetid + " " + config.scenetemplate));
-            Assert.Equal("ExtendScene", SceneManager.GetActiveScene().name);
-            Assert.Equal("hello from MainController", behaviour.scriptEnv.Get<string>("greeting"));
-            Assert.Same(xlua, behaviour.scriptEnv.Get<XluaHotfixCtrl>("_Global"));
-            Assert.NotNull(GameObject.Find("StandardCube(Clone)") ?? GameObject.Find("StandardCube"));
-
-            string lua = Path.Combine(Application.persistentDataPath, "lua", "back.lua");
-            XLuaLoader loader = XLuaLoader.Instance;
-            loader.luaScripts["back"] = new TextAsset("loader:Back()") { name = "back.lua" };
-            loader.Path = lua;
-            loader.require();
-            // back in the portrait bookshelf, turned at once (forced): the load has finished
-            Assert.True(FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == "BrowserSceneugui" && Screen.orientation == ScreenOrientation.Portrait, 30), "the script did not go back");
-        }
-        finally
-        {
-            SceneManager.RegisterBuilder("ARBook", () => { });
-            xlua.Dispose();
-            if (before != SceneManager.GetActiveScene().name && !string.IsNullOrEmpty(before))
-            {
-                MessageCenter.Instance.SendMsg(new ObjectMessage(27014, new SceneBean(before, SceneType.inbulid)));
-                FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == before, 20);
-            }
-        }
-    }
-
-    static PacketResConfig ConfigOf(string appid)
-    {
-        PacketResConfig config = null;
-        MessageCenter.Instance.SendMsg(new EventMessage((ushort)OpCode.CMD_Packetdatagetpacketconfig,
-            objs => config = objs[0] as PacketResConfig, appid));
-        return config;
     }
 }

@@ -203,7 +203,10 @@ public class ResourcePipelineTests
         World.Boot();
         string bundle = Config.appidToHotfixFile("10005");
         Directory.CreateDirectory(Path.GetDirectoryName(bundle));
-        File.Copy(SampleFile("xlua.bundle"), bundle, true);
+        File.Delete(bundle);
+        using (var zip = System.IO.Compression.ZipFile.Open(bundle, System.IO.Compression.ZipArchiveMode.Create))
+        using (var lua = new StreamWriter(zip.CreateEntry("main.lua.txt").Open()))
+            lua.Write("greeting = 'hello from ' .. self.name");
         var probe = new Probe(MsgIDs.XLUA_HANDLE_ORDER);
         GameObject go = null;
         try
