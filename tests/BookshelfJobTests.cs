@@ -68,6 +68,7 @@ public class BookshelfJobTests
     {
         string dir = AppRun.NewDir();
         AppRun.SetExtConfig(dir, "ISTEST", "1");
+        AppRun.SetExtConfig(dir, "customappid", "\"\"");
         using (AppRun app = new AppRun(dir))
         {
             GuestLogin(app);
@@ -82,14 +83,13 @@ public class BookshelfJobTests
         }
     }
 
-    // A tap on a tile opens the detail panel with the book's info; a book not installed is in the
-    // cloud state: the download button is offered, start and update are not.
+    // A tap on a guest's tile (the shipped sample book) opens the detail panel with the book's
+    // info; a book not installed is in the cloud state: the download button is offered, start and
+    // update are not; the download button installs it from the shipped files.
     [Fact]
-    public void TappingATileShowsTheBooksDetails()
+    public void TappingATileShowsTheBooksDetailsAndItsDownButtonInstallsIt()
     {
-        string dir = AppRun.NewDir();
-        AppRun.SetExtConfig(dir, "customappid", "\"10001\"");
-        using (AppRun app = new AppRun(dir))
+        using (AppRun app = new AppRun())
         {
             GuestLogin(app);
             Assert.True(app.WaitFor(Tile + "/icon: texture = 64x64"), string.Join("\n", app.Lines));
@@ -109,6 +109,8 @@ public class BookshelfJobTests
             Assert.NotEqual("hidden", LastShowOrHide(app, "Canvas/SubAppPanelCtrl/bottom/DownButton"));
             Assert.Equal("hidden", LastShowOrHide(app, "Canvas/SubAppPanelCtrl/bottom/StartButton"));
             Assert.Equal("hidden", LastShowOrHide(app, "Canvas/SubAppPanelCtrl/bottom/UpdateButton"));
+            app.Send("click Canvas/SubAppPanelCtrl/bottom/DownButton");
+            Assert.True(app.WaitFor("Canvas/SubAppPanelCtrl/bottom/StartButton: shown"), string.Join("\n", app.Lines));
         }
     }
 
@@ -209,6 +211,7 @@ public class BookshelfJobTests
     public void StoredBooksAreListedAndOneWithoutItsConfigIsDropped()
     {
         string dir = AppRun.NewDir();
+        AppRun.SetExtConfig(dir, "customappid", "\"\"");
         using (AppRun first = new AppRun(dir))
         {
             GuestLogin(first);
@@ -242,7 +245,9 @@ public class BookshelfJobTests
     [Fact]
     public void WithoutNetworkTheErrorPanelOffersTheNetworkSettings()
     {
-        using (AppRun app = new AppRun(null, null, "STANDIN_NET_TYPE", "0"))
+        string dir = AppRun.NewDir();
+        AppRun.SetExtConfig(dir, "customappid", "\"\"");
+        using (AppRun app = new AppRun(dir, null, "STANDIN_NET_TYPE", "0"))
         {
             GuestLogin(app);
             Assert.True(app.WaitFor("Canvas/SubAppUI/Viewport/error: shown"), string.Join("\n", app.Lines));
