@@ -216,45 +216,38 @@ public class SettingsAndServiceJobTests
         }
     }
 
-    // J27: an AR init error other than the camera's: the dialog whose button quits.
+    // J27 through the AR scene, the error from the environment: camera refused shows the
+    // permission panel, whose SettingButton opens the settings and quits; any other init error the
+    // restart dialog, whose button quits.
     [Fact]
-    public void ArInitErrorShowsTheDialogWhoseButtonQuits()
+    public void ArInitErrorsShowThePermissionPanelOrTheRestartDialogAndQuit()
     {
-        InBrowserScene();
-        var group = Group("Canvas/DialogTipUI");
-        // an earlier tip still opening or closing is let finish and closed first
-        DialogTipUI dialog = group.GetComponent<DialogTipUI>();
-        Func<string, object> field = name => typeof(DialogTipUI).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(dialog);
-        Assert.True(FrameLoop.RunUntil(() => field("coroutine") == null, 10));
-        if ((bool)field("isopen")) dialog.close(true);
-        Assert.True(FrameLoop.RunUntil(() => !(bool)field("isopen") && !group.blocksRaycasts, 10));
-        try
+        string dir = AppRun.NewDir();
+        AppRun.SetExtConfig(dir, "open_reporter", "1");
+        using (AppRun app = new AppRun(dir, null, "STANDIN_AR_ERROR", "INIT_NO_CAMERA_ACCESS"))
         {
-            Vuforia.VuforiaRuntime.RaiseInitError(Vuforia.VuforiaUnity.InitError.INIT_LICENSE_ERROR_INVALID_KEY);
-            Assert.True(FrameLoop.RunUntil(() => (bool)field("isopen") && field("coroutine") == null && group.blocksRaycasts, 5));
-            Assert.Equal("AR功能出错啦，请重启应用", GameObject.Find("Canvas/DialogTipUI/div/errormsg").GetComponent<Text>().text);
-            Assert.True(StandInInput.Execute("click Canvas/DialogTipUI/div/YesButton"));
-            Assert.True(FrameLoop.RunUntil(() => Application.quitRequested, 5));
+            OpenUpdateDeleteJobTests.LogInAndInstall(app);
+            app.Send("click Canvas/SubAppPanelCtrl/bottom/StartButton");
+            Assert.True(app.WaitFor("Canvas/AuthPanelUI: shown"), string.Join("\n", app.Lines));
+            System.Threading.Thread.Sleep(500);
+            app.Send("click Canvas/AuthPanelUI/buttom/SettingButton");
+            Assert.True(app.WaitFor("Application.Quit"), string.Join("\n", app.Lines));
+            Assert.Contains(app.Lines, l => l.Contains("Android: openAuthSetting()"));
+            Assert.DoesNotContain(app.Lines, l => l.Contains("Canvas/DialogTipUI: shown"));
         }
-        finally
+        using (AppRun app = new AppRun(dir, null, "STANDIN_AR_ERROR", "INIT_LICENSE_ERROR_INVALID_KEY"))
         {
-            Application.quitRequested = false;
-            FrameLoop.RunUntil(() => !group.blocksRaycasts, 5);
+            const string Tile = "Canvas/SubAppUI/Viewport/content/subappui(Clone)";
+            Assert.True(app.WaitFor(Tile + "/name: text = \"Sample AR Book\""), string.Join("\n", app.Lines));
+            app.Send("click " + Tile);
+            Assert.True(app.WaitFor("Canvas/SubAppPanelCtrl/bottom/StartButton: shown"), string.Join("\n", app.Lines));
+            app.Send("click Canvas/SubAppPanelCtrl/bottom/StartButton");
+            Assert.True(app.WaitFor("Canvas/DialogTipUI/div/errormsg: text = \"AR功能出错啦，请重启应用\""), string.Join("\n", app.Lines));
+            System.Threading.Thread.Sleep(500);
+            app.Send("click Canvas/DialogTipUI/div/YesButton");
+            Assert.True(app.WaitFor("Application.Quit"), string.Join("\n", app.Lines));
+            Assert.DoesNotContain(app.Lines, l => l.Contains("Canvas/AuthPanelUI: shown"));
         }
-    }
-
-    // J27: camera refused: the permission panel, not the dialog.
-    [Fact]
-    public void CameraRefusedAsksForThePermissionPanelNotTheDialog()
-    {
-        InBrowserScene();
-        var seen = new Probe(15080, 15004);
-        try
-        {
-            Vuforia.VuforiaRuntime.RaiseInitError(Vuforia.VuforiaUnity.InitError.INIT_NO_CAMERA_ACCESS);
-            Assert.Equal(new ushort[] { 15080 }, seen.heard.Select(m => m.msgID));
-        }
-        finally { seen.Stop(); }
     }
 
     // J28: share counts and the user's usage record reach the server.

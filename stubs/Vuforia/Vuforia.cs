@@ -1,4 +1,4 @@
-// Stands in for the Vuforia AR engine: no camera or tracking; InitVuforia succeeds, CameraDevice.Start fires the started callbacks on the next frame, tests can raise an InitError.
+// Stands in for the Vuforia AR engine: no camera or tracking; InitVuforia succeeds unless STANDIN_AR_ERROR names an InitError (e.g. INIT_NO_CAMERA_ACCESS), which it reports to the init-error callbacks; CameraDevice.Start fires the started callbacks on the next frame.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -21,15 +21,16 @@ namespace Vuforia
         readonly List<Action<VuforiaUnity.InitError>> initErrorCallbacks = new List<Action<VuforiaUnity.InitError>>();
 
         public bool HasInitialized { get; private set; }
-        public void InitVuforia() { HasInitialized = true; }
+        public void InitVuforia()
+        {
+            string error = Environment.GetEnvironmentVariable("STANDIN_AR_ERROR");
+            if (string.IsNullOrEmpty(error)) { HasInitialized = true; return; }
+            var e = (VuforiaUnity.InitError)Enum.Parse(typeof(VuforiaUnity.InitError), error);
+            foreach (var cb in initErrorCallbacks.ToArray()) cb(e);
+        }
+
         public void RegisterVuforiaInitErrorCallback(Action<VuforiaUnity.InitError> callback) { if (callback != null) initErrorCallbacks.Add(callback); }
         public void UnregisterVuforiaInitErrorCallback(Action<VuforiaUnity.InitError> callback) => initErrorCallbacks.Remove(callback);
-
-        /// <summary>Test hook: calls every registered init-error callback with the error, at once.</summary>
-        public static void RaiseInitError(VuforiaUnity.InitError error)
-        {
-            foreach (var cb in Instance.initErrorCallbacks.ToArray()) cb(error);
-        }
 
         /// <summary>Test hook: forgets the init state, the registered callbacks and the AR camera object.</summary>
         public static void ResetForTest()
