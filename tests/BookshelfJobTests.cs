@@ -160,6 +160,26 @@ public class BookshelfJobTests
         Assert.False(view.Shown);
     }
 
+    // A shop page the server doesn't have: the web view reports the error, the error panel shows,
+    // and its button loads the page again (and fails again).
+    [Fact]
+    public void ShopPageThatCannotBeLoadedShowsTheErrorPanelWhoseButtonRetries()
+    {
+        string dir = AppRun.NewDir();
+        AppRun.SetExtConfig(dir, "WEBVIEWURL", "\"https://www.baidu.com/no-such-page\"");
+        using (AppRun app = new AppRun(dir))
+        {
+            GuestLogin(app);
+            Assert.True(app.WaitFor("Canvas/MenuUI/title/username"), string.Join("\n", app.Lines));
+            app.Send("click Canvas/BrowserMainPanelUI/bottomPanel/ShopButton");
+            Assert.True(app.WaitFor("Canvas/UniWebViewUI/error: shown"), string.Join("\n", app.Lines));
+            int before = app.Lines.Length;
+            app.Send("click Canvas/UniWebViewUI/error/Button");
+            Assert.True(WaitAfter(app, before, "Canvas/UniWebViewUI/error: hidden"), string.Join("\n", app.Lines));
+            Assert.True(WaitAfter(app, before, "Canvas/UniWebViewUI/error: shown"), string.Join("\n", app.Lines));
+        }
+    }
+
     static void InBookshelf()
     {
         World.Boot();

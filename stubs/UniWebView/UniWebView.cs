@@ -1,5 +1,6 @@
-// Stands in for the UniWebView plug-in (no web view): Load records the URL, raises OnPageStarted, then OnPageFinished(200) on the next frame; tests can raise a page error or a message.
+// Stands in for the UniWebView plug-in (no web view): Load records the URL, raises OnPageStarted, reads the page as WWW does (http(s) through STANDIN_HTTP's routing), then raises OnPageFinished(200) or, when it can't be read, OnPageErrorReceived; tests can raise a message.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -64,10 +65,19 @@ public class UniWebView : MonoBehaviour
         Url = url; LoadedUrls.Add(url);
         int gen = ++loadGeneration;
         OnPageStarted?.Invoke(this, url);
-        FrameLoop.Post(() => { if (this != null && gen == loadGeneration) OnPageFinished?.Invoke(this, 200, url); });
+        StartCoroutine(LoadPage(url, gen));
     }
 
-    /// <summary>Stops the current load: a pending OnPageFinished is not raised.</summary>
+    IEnumerator LoadPage(string url, int gen)
+    {
+        WWW page = new WWW(url);
+        yield return page;
+        if (gen != loadGeneration) yield break;
+        if (page.error == null) OnPageFinished?.Invoke(this, 200, url);
+        else OnPageErrorReceived?.Invoke(this, int.TryParse(page.error.Split(' ')[0], out int code) ? code : -1, page.error);
+    }
+
+    /// <summary>Stops the current load: its OnPageFinished or OnPageErrorReceived is not raised.</summary>
     public void Stop() { loadGeneration++; }
 
     public bool Show(bool fade = false, UniWebViewTransitionEdge transitionType = UniWebViewTransitionEdge.None, float duration = 0.4f, Action completionHandler = null)
