@@ -250,22 +250,65 @@ public class SettingsAndServiceJobTests
         }
     }
 
-    // J28: share counts and the user's usage record reach the server.
+    // J28 from a book's own script: on start a share count reaches the server; the first back
+    // key's share count, sent while the server is down, is cached; the second back key's
+    // uploadSaveCountInfo sends it again once the server is back.
     [Fact]
-    public void ShareCountsAndUsageReachTheServer()
+    public void BookScriptsCountsReachTheServerOrAreCachedAndSentAgain()
+    {
+        const string script = @"local presses = 0
+function start() CS.CountManager.Instance:updateShareVideoCount(nil) end
+function update()
+    if CS.UnityEngine.Input.GetKeyUp(CS.UnityEngine.KeyCode.Escape) then
+        presses = presses + 1
+        if presses == 1 then CS.CountManager.Instance:updateShareImgCount(nil) else CS.CountManager.Instance:uploadSaveCountInfo() end
+    end
+end";
+        var bundle = new MemoryStream();
+        using (var zip = new System.IO.Compression.ZipArchive(bundle, System.IO.Compression.ZipArchiveMode.Create, true))
+        using (var lua = new StreamWriter(zip.CreateEntry("main.lua.txt").Open()))
+            lua.Write(script);
+        string dir = AppRun.NewDir();
+        string db = Path.Combine(dir, "run", "persistent", "ARBrowser3");
+        Func<int> cached = () => { using (var c = new SQLite.SQLiteConnection(db)) return c.ExecuteScalar<int>("select count(*) from countcache where tag like 'uploadShareImgCount%'"); };
+        Func<Microsoft.AspNetCore.Builder.WebApplication, string, int> counter = (server, name) => (int?)StandInServer.StateOf(server).Read("counters")[name] ?? 0;
+        using (var cdn = new UpdateJobTests.Cdn())
+        {
+            cdn.Publish("vercache", 1, ("scene.unity3d", File.ReadAllBytes(UpdateJobTests.SampleFile("scene.unity3d"))),
+                ("xlua.bundle", bundle.ToArray()), ("data.7z", File.ReadAllBytes(UpdateJobTests.SampleFile("data.7z"))));
+            string url = cdn.Url;
+            using (AppRun app = new AppRun(dir, url))
+            {
+                OpenUpdateDeleteJobTests.LogInAndInstall(app);
+                app.Send("click Canvas/SubAppPanelCtrl/bottom/StartButton");
+                Assert.True(app.WaitFor("[screen] MainController: shown"), string.Join("\n", app.Lines));
+                Assert.True(FrameWait(() => counter(cdn.Server, "share/heph/1") == 1), string.Join("\n", app.Lines));
+
+                cdn.Server.StopAsync().Wait();
+                app.Send("key Escape");
+                Assert.True(FrameWait(() => cached() == 1), string.Join("\n", app.Lines));
+
+                var again = StandInServer.Start(url, null, cdn.Root);
+                try
+                {
+                    app.Send("key Escape");
+                    Assert.True(FrameWait(() => counter(again, "share/heph/0") == 1 && cached() == 0), string.Join("\n", app.Lines));
+                }
+                finally { again.StopAsync().Wait(); }
+            }
+        }
+    }
+
+    // J28: the user's usage record reaches the server.
+    [Fact]
+    public void UsageRecordReachesTheServer()
     {
         InBrowserScene();
         StandInState state = StandInServer.StateOf(World.Server);
-        int Counter(string name) { var v = state.Read("counters")[name]; return v == null ? 0 : (int)v; }
-        int video = Counter("share/heph/1"), image = Counter("share/heph/0");
         bool hadUser = new DataBase("userbean").Value != null;
         if (!hadUser) DataManager.Instance.RegisterData("userbean", new UserInfoBean { unionid = "j28-user", type = 1 });
         try
         {
-            CountManager.Instance.updateShareVideoCount(null);
-            CountManager.Instance.updateShareImgCount(null);
-            Assert.True(FrameLoop.RunUntil(() => Counter("share/heph/1") == video + 1 && Counter("share/heph/0") == image + 1, 10));
-
             string got = "pending";
             CountManager.Instance.getAppUserInfo(msg => got = msg);
             Assert.True(FrameLoop.RunUntil(() => got != "pending", 10));

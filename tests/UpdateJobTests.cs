@@ -37,24 +37,24 @@ public class UpdateJobTests
         Assert.True(WaitAfter(app, clicked, "Canvas/SubAppPanelCtrl/bottom/StartButton: shown"), Dump(app));
     }
 
-    static string SampleFile(string name)
+    internal static string SampleFile(string name)
     {
         return Path.Combine(World.RepoRoot, "stubs", "Server", "data", "cdn", "vercache", "10001_android", name);
     }
 
     // A copy of the stand-in's CDN (book 10001, version 1), served with the stand-in's portal.
-    sealed class Cdn : IDisposable
+    internal sealed class Cdn : IDisposable
     {
         public readonly string Root;
-        readonly WebApplication server;
-        public string Url { get { return server.Urls.First(); } }
+        public readonly WebApplication Server;
+        public string Url { get { return Server.Urls.First(); } }
 
         public Cdn()
         {
             World.Configure();
             Root = Path.Combine(World.Root, "cdn-" + Guid.NewGuid().ToString("N"));
             World.CopyDir(Path.Combine(World.RepoRoot, "stubs", "Server", "data", "cdn"), Root);
-            server = StandInServer.Start("http://127.0.0.1:0", null, Root);
+            Server = StandInServer.Start("http://127.0.0.1:0", null, Root);
         }
 
         // Writes <tree>/10001_android.ver.txt listing the files (name, content) at version ver.
@@ -71,7 +71,7 @@ public class UpdateJobTests
             File.WriteAllText(Path.Combine(Root, tree, "10001_android.ver.txt"), list);
         }
 
-        public void Dispose() { server.StopAsync().Wait(); }
+        public void Dispose() { Server.StopAsync().Wait(); }
     }
 
     static string Persistent(string dir) { return Path.Combine(dir, "run", "persistent"); }
