@@ -30,11 +30,6 @@ public abstract class FSMStateBase
         AddTransition(Convert.ToUInt16(trans), Convert.ToUInt16(stateId));
     }
 
-    public void DeleteTransition(ushort trans)
-    {
-        transitions.Remove(trans);
-    }
-
     /// <summary>
     /// The target state of trans, or false if this state does not list it.
     /// </summary>

@@ -45,11 +45,6 @@ public class FSMSystem
         }
     }
 
-    public void DeleteState(ushort id)
-    {
-        states.RemoveAll(x => x.ID == id);
-    }
-
     /// <summary>
     /// DoBeforeLeaving(old), current = new, CopyStateData(old), DoEnter.
     /// </summary>

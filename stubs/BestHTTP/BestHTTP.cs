@@ -51,7 +51,6 @@ namespace BestHTTP
         int rangeFrom = -1, rangeTo = -1;
         List<KeyValuePair<string, string>> fields;
         List<KeyValuePair<string, byte[]>> binaries;
-        readonly Dictionary<string, string> headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
         public Uri Uri { get; private set; }
         public HTTPMethods MethodType { get; set; }
@@ -85,7 +84,6 @@ namespace BestHTTP
 
         public void AddField(string fieldName, string value) => (fields ??= new List<KeyValuePair<string, string>>()).Add(new KeyValuePair<string, string>(fieldName, value));
         public void AddBinaryData(string fieldName, byte[] content) => (binaries ??= new List<KeyValuePair<string, byte[]>>()).Add(new KeyValuePair<string, byte[]>(fieldName, content));
-        public void SetHeader(string name, string value) => headers[name] = value;
         public void SetRangeHeader(int firstBytePos, int lastBytePos) { rangeFrom = firstBytePos; rangeTo = lastBytePos; }
 
         public HTTPRequest Send()
@@ -141,8 +139,6 @@ namespace BestHTTP
             }
             else if (fields != null) msg.Content = new FormUrlEncodedContent(fields);
             else if (RawData != null) msg.Content = new ByteArrayContent(RawData);
-            foreach (var h in headers)
-                if (!msg.Headers.TryAddWithoutValidation(h.Key, h.Value) && msg.Content != null) msg.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
             return msg;
         }
 
@@ -235,7 +231,6 @@ namespace BestHTTP
 
         public List<string> GetHeaderValues(string name) => headers.TryGetValue(name, out var l) ? l : null;
         public string GetFirstHeaderValue(string name) => GetHeaderValues(name)?.FirstOrDefault();
-        public bool HasHeader(string name) => headers.ContainsKey(name);
         public bool HasHeaderWithValue(string headerName, string value) =>
             GetHeaderValues(headerName)?.Any(v => string.Equals(v?.Trim(), value, StringComparison.OrdinalIgnoreCase)) == true;
         public List<byte[]> GetStreamedFragments() => Data == null ? null : new List<byte[]> { Data };

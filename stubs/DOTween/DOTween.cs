@@ -37,7 +37,7 @@ namespace DG.Tweening
 
     public abstract class Tween
     {
-        internal float duration, delay, delayLeft, elapsed;
+        internal float duration, elapsed;
         internal int loops = 1;
         internal LoopType loopType;
         internal Ease ease = Ease.OutQuad;
@@ -69,7 +69,6 @@ namespace DG.Tweening
         internal void Update(float dt)
         {
             if (killed || !playing || complete) return;
-            if (delayLeft > 0) { delayLeft -= dt; if (delayLeft > 0) return; dt = -delayLeft; delayLeft = 0; }
             elapsed += dt;
             bool done = elapsed >= FullDuration;
             if (done) elapsed = FullDuration;
@@ -95,13 +94,13 @@ namespace DG.Tweening
             if (t == null) return;
             DOTween.Remove(t); t.nested = true;
             children.Add((t, at));
-            duration = Math.Max(duration, at + t.delay + (t.loops < 0 ? t.duration : t.FullDuration));
+            duration = Math.Max(duration, at + (t.loops < 0 ? t.duration : t.FullDuration));
         }
         internal override void Apply(float local)
         {
             foreach (var (t, at) in children)
             {
-                float p = local - at - t.delay;
+                float p = local - at;
                 if (p < 0 && !t.started) continue;
                 t.Render(Math.Max(0, Math.Min(p, t.loops < 0 ? t.duration : t.FullDuration)));
             }
@@ -129,15 +128,6 @@ namespace DG.Tweening
                 try { t.Update(dt); }
                 catch (Exception e) { Debug.LogWarning("DOTween: tween killed after an error in its target: " + e.Message); t.killed = true; Remove(t); }
             }
-        }
-
-        /// <summary>Kills every running tween (optionally completing it first); returns how many.</summary>
-        public static int KillAll(bool complete = false)
-        {
-            var all = active.ToArray();
-            foreach (var t in all) t.Kill(complete);
-            active.Clear();
-            return all.Length;
         }
 
         public static Sequence Sequence() => Add(new Sequence());
@@ -177,7 +167,6 @@ namespace DG.Tweening
         public static T SetEase<T>(this T t, Ease ease) where T : Tween { if (t != null) t.ease = ease; return t; }
         public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween
         { if (t != null) { t.loops = loops == 0 ? 1 : loops; t.loopType = loopType; } return t; }
-        public static T SetDelay<T>(this T t, float delay) where T : Tween { if (t != null) t.delay = t.delayLeft = delay; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { if (t != null) t.onComplete = action; return t; }
         public static Sequence Append(this Sequence s, Tween t) { s.Add(t, s.duration); return s; }
         public static Sequence Insert(this Sequence s, float atPosition, Tween t) { s.Add(t, atPosition); return s; }
@@ -198,14 +187,13 @@ namespace DG.Tweening
             if (t == null || t.killed) return;
             if (t.started) t.Render(0);
             t.elapsed = 0; t.complete = false; t.playing = false;
-            if (includeDelay) t.delayLeft = t.delay;
         }
         /// <summary>Moves to a position in seconds (negative is 0) and pauses unless andPlay.</summary>
         public static void Goto(this Tween t, float to, bool andPlay = false)
         {
             if (t == null || t.killed) return;
             to = Math.Clamp(to, 0, t.FullDuration);
-            t.elapsed = to; t.delayLeft = 0;
+            t.elapsed = to;
             t.complete = false; t.playing = andPlay;
             t.Render(to);
             if (andPlay && !t.nested && !float.IsInfinity(t.FullDuration) && to < t.FullDuration) { DOTween.Remove(t); DOTween.Add(t); }

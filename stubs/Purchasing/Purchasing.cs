@@ -58,7 +58,6 @@ namespace UnityEngine.Purchasing
         readonly List<Product> list;
         public ProductCollection(IEnumerable<Product> products) { list = products.ToList(); }
         public Product WithID(string id) => list.FirstOrDefault(p => p.definition.id == id);
-        public Product WithStoreSpecificID(string id) => list.FirstOrDefault(p => p.definition.storeSpecificId == id);
         public Product[] all => list.ToArray();
         public HashSet<Product> set => new HashSet<Product>(list);
     }

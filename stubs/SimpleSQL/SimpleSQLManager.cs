@@ -100,7 +100,6 @@ namespace SimpleSQL
 
         public void BeginTransaction() => Db.BeginTransaction();
         public void Commit() => Db.Commit();
-        public void Rollback() => Db.Rollback();
 
         public void Close()
         {

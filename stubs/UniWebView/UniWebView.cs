@@ -48,8 +48,6 @@ public class UniWebView : MonoBehaviour
 
     /// <summary>The last URL given to Load.</summary>
     public string Url { get; private set; }
-    /// <summary>Every URL given to Load, in order.</summary>
-    public List<string> LoadedUrls { get; } = new List<string>();
     public bool Shown { get; private set; }
     public bool BackButtonEnabled { get; private set; }
     public bool ImmersiveModeEnabled { get; private set; }
@@ -62,7 +60,7 @@ public class UniWebView : MonoBehaviour
 
     public void Load(string url, bool cleanCache = false)
     {
-        Url = url; LoadedUrls.Add(url);
+        Url = url;
         int gen = ++loadGeneration;
         OnPageStarted?.Invoke(this, url);
         StartCoroutine(LoadPage(url, gen));
@@ -90,25 +88,10 @@ public class UniWebView : MonoBehaviour
         Shown = false; completionHandler?.Invoke(); return true;
     }
 
-    /// <summary>Test hook: the page failed to load (cancels the pending OnPageFinished).</summary>
-    public void RaisePageError(int errorCode, string errorMessage)
-    {
-        loadGeneration++;
-        OnPageErrorReceived?.Invoke(this, errorCode, errorMessage);
-    }
-
     /// <summary>Test hook: the page sent a message, e.g. "uniwebview://close" or just "close".</summary>
     public void RaiseMessage(string message)
     {
         if (message != null && !message.Contains("://")) message = "uniwebview://" + message;
         OnMessageReceived?.Invoke(this, new UniWebViewMessage(message));
-    }
-
-    /// <summary>Test hook: the user pressed back; returns what OnShouldClose answered (true when nobody listens).</summary>
-    public bool RaiseShouldClose()
-    {
-        bool close = OnShouldClose?.Invoke(this) ?? true;
-        if (close) Destroy(this);
-        return close;
     }
 }

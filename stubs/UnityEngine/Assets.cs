@@ -56,8 +56,6 @@ namespace UnityEngine
         // Every asset a bundle has loaded, kept while it lives (Unload(false) keeps them).
         static readonly List<Object> loadedAssets = new List<Object>();
         readonly List<Object> assets = new List<Object>();
-        readonly List<string> assetNames = new List<string>();
-        readonly List<string> scenePaths = new List<string>();
 
         public static AssetBundle LoadFromMemory(byte[] binary)
         {
@@ -80,7 +78,6 @@ namespace UnityEngine
                         {
                             string spec = new TextAsset(content).text;
                             SceneManagement.SceneManager.RegisterBuilder(Path.GetFileNameWithoutExtension(entry.Name), () => SceneManagement.SceneSpec.Build(spec));
-                            bundle.scenePaths.Add(entry.FullName);
                             continue;
                         }
                         string ext = Path.GetExtension(entry.Name).ToLowerInvariant();
@@ -95,7 +92,6 @@ namespace UnityEngine
                         asset.name = Path.GetFileNameWithoutExtension(entry.Name);
                         bundle.assets.Add(asset);
                         lock (loadedAssets) loadedAssets.Add(asset);
-                        bundle.assetNames.Add(entry.FullName.ToLowerInvariant());
                     }
                 }
                 return bundle;
@@ -115,17 +111,6 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        // By asset name or entry path, ignoring case.
-        public T LoadAsset<T>(string name) where T : Object
-        {
-            for (int i = 0; i < assets.Count; i++)
-            {
-                if (!(assets[i] is T t)) continue;
-                if (string.Equals(assets[i].name, name, StringComparison.OrdinalIgnoreCase) || assetNames[i] == name?.ToLowerInvariant()) return t;
-            }
-            return null;
-        }
-
         // The latest loaded asset of that name and type still alive (a scene file's asset reference).
         internal static Object LoadedAsset(string name, Type type)
         {
@@ -135,9 +120,6 @@ namespace UnityEngine
                 return loadedAssets.FindLast(a => type.IsInstanceOfType(a) && a.name == name);
             }
         }
-
-        public string[] GetAllAssetNames() => assetNames.ToArray();
-        public string[] GetAllScenePaths() => scenePaths.ToArray();
 
         public void Unload(bool unloadAllLoadedObjects)
         {

@@ -186,13 +186,6 @@ namespace UnityEngine
                 if (ReferenceEquals(t.owner, owner) && (name == null || t.name == name)) t.cancelled = true;
         }
 
-        internal static bool HasTimer(MonoBehaviour owner, string name)
-        {
-            foreach (var t in timers)
-                if (!t.cancelled && ReferenceEquals(t.owner, owner) && t.name == name) return true;
-            return false;
-        }
-
         static void RunTimers()
         {
             foreach (var t in timers.ToArray())

@@ -15,8 +15,6 @@ namespace UnityEngine
 
         // A key given by `key <KeyCode>` is down and up within the next frame only.
         public static bool GetKeyUp(KeyCode key) => thisFrame.Contains(key);
-        public static bool GetKeyDown(KeyCode key) => thisFrame.Contains(key);
-        public static bool GetKey(KeyCode key) => thisFrame.Contains(key);
 
         internal static void Press(KeyCode key)
         {

@@ -119,7 +119,6 @@ namespace UnityEngine
         public void StopCoroutine(IEnumerator routine) => Coroutines.Stop(this, c => ReferenceEquals(c.root, routine));
         public void StopCoroutine(Coroutine routine) => Coroutines.Stop(this, c => ReferenceEquals(c, routine));
         public void StopCoroutine(string methodName) => Coroutines.Stop(this, c => c.methodName == methodName);
-        public void StopAllCoroutines() => Coroutines.StopAll(this);
 
         public void Invoke(string methodName, float time) => Schedule(methodName, time, 0);
 
@@ -141,7 +140,6 @@ namespace UnityEngine
 
         public void CancelInvoke() => FrameLoop.CancelTimers(this, null);
         public void CancelInvoke(string methodName) => FrameLoop.CancelTimers(this, methodName ?? "");
-        public bool IsInvoking(string methodName) => FrameLoop.HasTimer(this, methodName);
     }
 
     // Finds Unity messages by name on the type and its bases (non-public included, most derived first,

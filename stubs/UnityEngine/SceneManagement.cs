@@ -85,8 +85,6 @@ namespace UnityEngine.SceneManagement
             return default;
         }
 
-        public static void LoadScene(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
-
         // Single unloads every scene (DontDestroyOnLoad roots survive); Additive adds one. Either way
         // the scene is built at the start of the next Tick, and the operation is then done.
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)

@@ -17,7 +17,7 @@ namespace Vuforia
 
     public class VuforiaRuntime
     {
-        public static VuforiaRuntime Instance { get; private set; } = new VuforiaRuntime();
+        public static VuforiaRuntime Instance { get; } = new VuforiaRuntime();
         readonly List<Action<VuforiaUnity.InitError>> initErrorCallbacks = new List<Action<VuforiaUnity.InitError>>();
 
         public bool HasInitialized { get; private set; }
@@ -30,22 +30,12 @@ namespace Vuforia
         }
 
         public void RegisterVuforiaInitErrorCallback(Action<VuforiaUnity.InitError> callback) { if (callback != null) initErrorCallbacks.Add(callback); }
-        public void UnregisterVuforiaInitErrorCallback(Action<VuforiaUnity.InitError> callback) => initErrorCallbacks.Remove(callback);
-
-        /// <summary>Test hook: forgets the init state, the registered callbacks and the AR camera object.</summary>
-        public static void ResetForTest()
-        {
-            Instance = new VuforiaRuntime();
-            VuforiaARController.Instance = new VuforiaARController();
-            VideoBackgroundManager.Instance = new VideoBackgroundManager();
-            VuforiaManager.Instance = new VuforiaManager();
-        }
     }
 
     /// <summary>Holds the stand-in AR camera object (created on first use, kept across scene loads).</summary>
     public class VuforiaManager
     {
-        public static VuforiaManager Instance { get; internal set; } = new VuforiaManager();
+        public static VuforiaManager Instance { get; } = new VuforiaManager();
         GameObject camera;
 
         internal GameObject Camera
@@ -72,14 +62,14 @@ namespace Vuforia
 
     public class VideoBackgroundManager
     {
-        public static VideoBackgroundManager Instance { get; internal set; } = new VideoBackgroundManager();
+        public static VideoBackgroundManager Instance { get; } = new VideoBackgroundManager();
         public bool VideoBackgroundEnabled { get; private set; }
         public void SetVideoBackgroundEnabled(bool enable) { VideoBackgroundEnabled = enable; }
     }
 
     public class VuforiaARController
     {
-        public static VuforiaARController Instance { get; internal set; } = new VuforiaARController();
+        public static VuforiaARController Instance { get; } = new VuforiaARController();
         readonly List<Action> started = new List<Action>();
 
         public void RegisterVuforiaStartedCallback(Action callback) { if (callback != null) started.Add(callback); }

@@ -99,8 +99,6 @@ CS = namespace(nil)";
         public LuaTable NewTable() { Check(); return new LuaTable(this, new Table(script)); }
         public void AddLoader(CustomLoader loader) { Check(); loaders.Add(loader); }
         public void Tick() { }
-        public void GC() { }
-        public void FullGc() { }
         public void Dispose() { disposed = true; }
         void Check() { if (disposed) throw new InvalidOperationException("LuaEnv has been disposed"); }
 
@@ -187,33 +185,7 @@ CS = namespace(nil)";
         public void Get<TKey, TValue>(TKey key, out TValue value) => value = Get<TKey, TValue>(key);
         public bool ContainsKey<TKey>(TKey key) => !table.Get(env.ToLua(key)).IsNil();
 
-        /// <summary>Walks a dotted path ("a.b.c") through nested tables.</summary>
-        public T GetInPath<T>(string path)
-        {
-            DynValue cur = DynValue.NewTable(table);
-            foreach (var part in path.Split('.'))
-            {
-                if (cur.Type != DataType.Table) return (T)env.ToClr(DynValue.Nil, typeof(T));
-                cur = cur.Table.Get(part);
-            }
-            return (T)env.ToClr(cur, typeof(T));
-        }
-
-        public void SetInPath<T>(string path, T value)
-        {
-            var parts = path.Split('.');
-            Table cur = table;
-            for (int i = 0; i < parts.Length - 1; i++)
-            {
-                var next = cur.Get(parts[i]);
-                if (next.Type != DataType.Table) throw new LuaException("no table at " + parts[i] + " in " + path);
-                cur = next.Table;
-            }
-            cur.Set(parts[parts.Length - 1], env.ToLua(value));
-        }
-
         public void SetMetaTable(LuaTable metaTable) => table.MetaTable = metaTable?.table;
-        public LuaTable GetMetaTable() => table.MetaTable == null ? null : new LuaTable(env, table.MetaTable);
         public int Length => table.Length;
         public override string ToString() => "table :" + table.GetHashCode();
     }
