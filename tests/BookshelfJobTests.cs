@@ -69,6 +69,7 @@ public class BookshelfJobTests
     {
         string dir = AppRun.NewDir();
         AppRun.SetExtConfig(dir, "ISTEST", "1");
+        AppRun.SetExtConfig(dir, "customappid", "\"\"");
         using (AppRun app = new AppRun(dir))
         {
             GuestLogin(app);
@@ -83,27 +84,28 @@ public class BookshelfJobTests
         }
     }
 
-    // A tap on a tile opens the detail panel with the book's info and preview; a book not installed is in the
-    // cloud state: the download button is offered, start and update are not. The second of the
-    // same-named tiles is named and tapped as subappui(Clone)#2.
+    // A tap on a guest's tile opens the detail panel with the book's info and preview; a book not
+    // installed is in the cloud state: the download button is offered, start and update are not;
+    // the download button installs it from the shipped files. The shipped sample book is listed
+    // second, so its tile is named and tapped as subappui(Clone)#2.
     [Fact]
-    public void TappingATileShowsTheBooksDetails()
+    public void TappingATileShowsTheBooksDetailsAndItsDownButtonInstallsIt()
     {
         string dir = AppRun.NewDir();
         string books = Path.Combine(dir, "StreamingAssets", "customsubapp", "vercache");
         World.CopyDir(Path.Combine(books, "10001_config"), Path.Combine(books, "10002_config"));
-        File.WriteAllText(Path.Combine(books, "10002_config", "appinfo.txt"), File.ReadAllText(Path.Combine(books, "10001_config", "appinfo.txt")).Replace("Sample AR Book", "Second Book"));
-        AppRun.SetExtConfig(dir, "customappid", "\"10001,10002\"");
+        File.WriteAllText(Path.Combine(books, "10002_config", "appinfo.txt"), File.ReadAllText(Path.Combine(books, "10001_config", "appinfo.txt")).Replace("Sample AR Book", "Other Book"));
+        AppRun.SetExtConfig(dir, "customappid", "\"10002,10001\"");
         using (AppRun app = new AppRun(dir))
         {
             GuestLogin(app);
             Assert.True(app.WaitFor(Tile + "#2/icon: texture = 64x64"), string.Join("\n", app.Lines));
-            Assert.True(app.WaitFor(Tile + "#2/name: text = \"Second Book\""), string.Join("\n", app.Lines));
+            Assert.True(app.WaitFor(Tile + "#2/name: text = \"Sample AR Book\""), string.Join("\n", app.Lines));
             app.Send("click " + Tile + "#2");
             Assert.True(app.WaitFor("Canvas/SubAppPanelCtrl: shown"), string.Join("\n", app.Lines));
             string[] expected =
             {
-                Info + "SubApptitle: text = \"Second Book\"", Info + "subappversion: text = \"1.0.0\"",
+                Info + "SubApptitle: text = \"Sample AR Book\"", Info + "subappversion: text = \"1.0.0\"",
                 Info + "subappsize: text = \"1.2MB\"", Info + "subappreleaseid: text = \"书号:ISBN 000-0-00-000000-0\"",
                 Info + "subappreleasedate: text = \"出版时间:2020-01-01\"", Info + "subappauthorname: text = \"作者:Stand-in Press\"",
                 "Canvas/SubAppPanelCtrl/viewport/content/insScrollView/Viewport/intruduction: text = \"A small sample AR book",
@@ -115,6 +117,8 @@ public class BookshelfJobTests
             Assert.NotEqual("hidden", LastShowOrHide(app, "Canvas/SubAppPanelCtrl/bottom/DownButton"));
             Assert.Equal("hidden", LastShowOrHide(app, "Canvas/SubAppPanelCtrl/bottom/StartButton"));
             Assert.Equal("hidden", LastShowOrHide(app, "Canvas/SubAppPanelCtrl/bottom/UpdateButton"));
+            app.Send("click Canvas/SubAppPanelCtrl/bottom/DownButton");
+            Assert.True(app.WaitFor("Canvas/SubAppPanelCtrl/bottom/StartButton: shown"), string.Join("\n", app.Lines));
         }
     }
 
@@ -162,6 +166,26 @@ public class BookshelfJobTests
         Assert.False(view.Shown);
         FrameLoop.RunFrames(3);
         Assert.False(view.Shown);
+    }
+
+    // A shop page the server doesn't have: the web view reports the error, the error panel shows,
+    // and its button loads the page again (and fails again).
+    [Fact]
+    public void ShopPageThatCannotBeLoadedShowsTheErrorPanelWhoseButtonRetries()
+    {
+        string dir = AppRun.NewDir();
+        AppRun.SetExtConfig(dir, "WEBVIEWURL", "\"https://www.baidu.com/no-such-page\"");
+        using (AppRun app = new AppRun(dir))
+        {
+            GuestLogin(app);
+            Assert.True(app.WaitFor("Canvas/MenuUI/title/username"), string.Join("\n", app.Lines));
+            app.Send("click Canvas/BrowserMainPanelUI/bottomPanel/ShopButton");
+            Assert.True(app.WaitFor("Canvas/UniWebViewUI/error: shown"), string.Join("\n", app.Lines));
+            int before = app.Lines.Length;
+            app.Send("click Canvas/UniWebViewUI/error/Button");
+            Assert.True(WaitAfter(app, before, "Canvas/UniWebViewUI/error: hidden"), string.Join("\n", app.Lines));
+            Assert.True(WaitAfter(app, before, "Canvas/UniWebViewUI/error: shown"), string.Join("\n", app.Lines));
+        }
     }
 
     static void InBookshelf()
@@ -215,6 +239,7 @@ public class BookshelfJobTests
     public void StoredBooksAreListedAndOneWithoutItsConfigIsDropped()
     {
         string dir = AppRun.NewDir();
+        AppRun.SetExtConfig(dir, "customappid", "\"\"");
         using (AppRun first = new AppRun(dir))
         {
             GuestLogin(first);
@@ -248,7 +273,9 @@ public class BookshelfJobTests
     [Fact]
     public void WithoutNetworkTheErrorPanelOffersTheNetworkSettings()
     {
-        using (AppRun app = new AppRun(null, null, "STANDIN_NET_TYPE", "0"))
+        string dir = AppRun.NewDir();
+        AppRun.SetExtConfig(dir, "customappid", "\"\"");
+        using (AppRun app = new AppRun(dir, null, "STANDIN_NET_TYPE", "0"))
         {
             GuestLogin(app);
             Assert.True(app.WaitFor("Canvas/SubAppUI/Viewport/error: shown"), string.Join("\n", app.Lines));

@@ -230,63 +230,99 @@ public class SettingsAndServiceJobTests
         }
     }
 
-    // J27: an AR init error other than the camera's: the dialog whose button quits.
+    // J27 through the AR scene, the error from the environment: camera refused shows the
+    // permission panel, whose SettingButton opens the settings and quits; any other init error the
+    // restart dialog, whose button quits.
     [Fact]
-    public void ArInitErrorShowsTheDialogWhoseButtonQuits()
+    public void ArInitErrorsShowThePermissionPanelOrTheRestartDialogAndQuit()
     {
-        InBrowserScene();
-        var group = Group("Canvas/DialogTipUI");
-        // an earlier tip still opening or closing is let finish and closed first
-        DialogTipUI dialog = group.GetComponent<DialogTipUI>();
-        Func<string, object> field = name => typeof(DialogTipUI).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(dialog);
-        Assert.True(FrameLoop.RunUntil(() => field("coroutine") == null, 10));
-        if ((bool)field("isopen")) dialog.close(true);
-        Assert.True(FrameLoop.RunUntil(() => !(bool)field("isopen") && !group.blocksRaycasts, 10));
-        try
+        string dir = AppRun.NewDir();
+        AppRun.SetExtConfig(dir, "open_reporter", "1");
+        using (AppRun app = new AppRun(dir, null, "STANDIN_AR_ERROR", "INIT_NO_CAMERA_ACCESS"))
         {
-            Vuforia.VuforiaRuntime.RaiseInitError(Vuforia.VuforiaUnity.InitError.INIT_LICENSE_ERROR_INVALID_KEY);
-            Assert.True(FrameLoop.RunUntil(() => (bool)field("isopen") && field("coroutine") == null && group.blocksRaycasts, 5));
-            Assert.Equal("AR功能出错啦，请重启应用", GameObject.Find("Canvas/DialogTipUI/div/errormsg").GetComponent<Text>().text);
-            Assert.True(StandInInput.Execute("click Canvas/DialogTipUI/div/YesButton"));
-            Assert.True(FrameLoop.RunUntil(() => Application.quitRequested, 5));
+            OpenUpdateDeleteJobTests.LogInAndInstall(app);
+            app.Send("click Canvas/SubAppPanelCtrl/bottom/StartButton");
+            Assert.True(app.WaitFor("Canvas/AuthPanelUI: shown"), string.Join("\n", app.Lines));
+            System.Threading.Thread.Sleep(500);
+            app.Send("click Canvas/AuthPanelUI/buttom/SettingButton");
+            Assert.True(app.WaitFor("Application.Quit"), string.Join("\n", app.Lines));
+            Assert.Contains(app.Lines, l => l.Contains("Android: openAuthSetting()"));
+            Assert.DoesNotContain(app.Lines, l => l.Contains("Canvas/DialogTipUI: shown"));
         }
-        finally
+        using (AppRun app = new AppRun(dir, null, "STANDIN_AR_ERROR", "INIT_LICENSE_ERROR_INVALID_KEY"))
         {
-            Application.quitRequested = false;
-            FrameLoop.RunUntil(() => !group.blocksRaycasts, 5);
+            const string Tile = "Canvas/SubAppUI/Viewport/content/subappui(Clone)";
+            Assert.True(app.WaitFor(Tile + "/name: text = \"Sample AR Book\""), string.Join("\n", app.Lines));
+            app.Send("click " + Tile);
+            Assert.True(app.WaitFor("Canvas/SubAppPanelCtrl/bottom/StartButton: shown"), string.Join("\n", app.Lines));
+            app.Send("click Canvas/SubAppPanelCtrl/bottom/StartButton");
+            Assert.True(app.WaitFor("Canvas/DialogTipUI/div/errormsg: text = \"AR功能出错啦，请重启应用\""), string.Join("\n", app.Lines));
+            System.Threading.Thread.Sleep(500);
+            app.Send("click Canvas/DialogTipUI/div/YesButton");
+            Assert.True(app.WaitFor("Application.Quit"), string.Join("\n", app.Lines));
+            Assert.DoesNotContain(app.Lines, l => l.Contains("Canvas/AuthPanelUI: shown"));
         }
     }
 
-    // J27: camera refused: the permission panel, not the dialog.
+    // J28 from a book's own script: on start a share count reaches the server; the first back
+    // key's share count, sent while the server is down, is cached; the second back key's
+    // uploadSaveCountInfo sends it again once the server is back.
     [Fact]
-    public void CameraRefusedAsksForThePermissionPanelNotTheDialog()
+    public void BookScriptsCountsReachTheServerOrAreCachedAndSentAgain()
     {
-        InBrowserScene();
-        var seen = new Probe(15080, 15004);
-        try
+        const string script = @"local presses = 0
+function start() CS.CountManager.Instance:updateShareVideoCount(nil) end
+function update()
+    if CS.UnityEngine.Input.GetKeyUp(CS.UnityEngine.KeyCode.Escape) then
+        presses = presses + 1
+        if presses == 1 then CS.CountManager.Instance:updateShareImgCount(nil) else CS.CountManager.Instance:uploadSaveCountInfo() end
+    end
+end";
+        var bundle = new MemoryStream();
+        using (var zip = new System.IO.Compression.ZipArchive(bundle, System.IO.Compression.ZipArchiveMode.Create, true))
+        using (var lua = new StreamWriter(zip.CreateEntry("main.lua.txt").Open()))
+            lua.Write(script);
+        string dir = AppRun.NewDir();
+        string db = Path.Combine(dir, "run", "persistent", "ARBrowser3");
+        Func<int> cached = () => { using (var c = new SQLite.SQLiteConnection(db)) return c.ExecuteScalar<int>("select count(*) from countcache where tag like 'uploadShareImgCount%'"); };
+        Func<Microsoft.AspNetCore.Builder.WebApplication, string, int> counter = (server, name) => (int?)StandInServer.StateOf(server).Read("counters")[name] ?? 0;
+        using (var cdn = new UpdateJobTests.Cdn())
         {
-            Vuforia.VuforiaRuntime.RaiseInitError(Vuforia.VuforiaUnity.InitError.INIT_NO_CAMERA_ACCESS);
-            Assert.Equal(new ushort[] { 15080 }, seen.heard.Select(m => m.msgID));
+            cdn.Publish("vercache", 1, ("scene.unity3d", File.ReadAllBytes(UpdateJobTests.SampleFile("scene.unity3d"))),
+                ("xlua.bundle", bundle.ToArray()), ("data.7z", File.ReadAllBytes(UpdateJobTests.SampleFile("data.7z"))));
+            string url = cdn.Url;
+            using (AppRun app = new AppRun(dir, url))
+            {
+                OpenUpdateDeleteJobTests.LogInAndInstall(app);
+                app.Send("click Canvas/SubAppPanelCtrl/bottom/StartButton");
+                Assert.True(app.WaitFor("[screen] MainController: shown"), string.Join("\n", app.Lines));
+                Assert.True(FrameWait(() => counter(cdn.Server, "share/heph/1") == 1), string.Join("\n", app.Lines));
+
+                cdn.Server.StopAsync().Wait();
+                app.Send("key Escape");
+                Assert.True(FrameWait(() => cached() == 1), string.Join("\n", app.Lines));
+
+                var again = StandInServer.Start(url, null, cdn.Root);
+                try
+                {
+                    app.Send("key Escape");
+                    Assert.True(FrameWait(() => counter(again, "share/heph/0") == 1 && cached() == 0), string.Join("\n", app.Lines));
+                }
+                finally { again.StopAsync().Wait(); }
+            }
         }
-        finally { seen.Stop(); }
     }
 
-    // J28: share counts and the user's usage record reach the server.
+    // J28: the user's usage record reaches the server.
     [Fact]
-    public void ShareCountsAndUsageReachTheServer()
+    public void UsageRecordReachesTheServer()
     {
         InBrowserScene();
         StandInState state = StandInServer.StateOf(World.Server);
-        int Counter(string name) { var v = state.Read("counters")[name]; return v == null ? 0 : (int)v; }
-        int video = Counter("share/heph/1"), image = Counter("share/heph/0");
         bool hadUser = new DataBase("userbean").Value != null;
         if (!hadUser) DataManager.Instance.RegisterData("userbean", new UserInfoBean { unionid = "j28-user", type = 1 });
         try
         {
-            CountManager.Instance.updateShareVideoCount(null);
-            CountManager.Instance.updateShareImgCount(null);
-            Assert.True(FrameLoop.RunUntil(() => Counter("share/heph/1") == video + 1 && Counter("share/heph/0") == image + 1, 10));
-
             string got = "pending";
             CountManager.Instance.getAppUserInfo(msg => got = msg);
             Assert.True(FrameLoop.RunUntil(() => got != "pending", 10));

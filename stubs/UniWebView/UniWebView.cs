@@ -1,5 +1,6 @@
-// Stands in for the UniWebView plug-in (no web view): Load records the URL, raises OnPageStarted, then OnPageFinished(200) on the next frame; tests can raise a page error or a message.
+// Stands in for the UniWebView plug-in (no web view): Load records the URL, raises OnPageStarted, reads the page as WWW does (http(s) through STANDIN_HTTP's routing), then raises OnPageFinished(200) or, when it can't be read, OnPageErrorReceived; tests can raise a message.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -47,8 +48,6 @@ public class UniWebView : MonoBehaviour
 
     /// <summary>The last URL given to Load.</summary>
     public string Url { get; private set; }
-    /// <summary>Every URL given to Load, in order.</summary>
-    public List<string> LoadedUrls { get; } = new List<string>();
     public bool Shown { get; private set; }
     public bool BackButtonEnabled { get; private set; }
     public bool ImmersiveModeEnabled { get; private set; }
@@ -61,13 +60,22 @@ public class UniWebView : MonoBehaviour
 
     public void Load(string url, bool cleanCache = false)
     {
-        Url = url; LoadedUrls.Add(url);
+        Url = url;
         int gen = ++loadGeneration;
         OnPageStarted?.Invoke(this, url);
-        FrameLoop.Post(() => { if (this != null && gen == loadGeneration) OnPageFinished?.Invoke(this, 200, url); });
+        StartCoroutine(LoadPage(url, gen));
     }
 
-    /// <summary>Stops the current load: a pending OnPageFinished is not raised.</summary>
+    IEnumerator LoadPage(string url, int gen)
+    {
+        WWW page = new WWW(url);
+        yield return page;
+        if (gen != loadGeneration) yield break;
+        if (page.error == null) OnPageFinished?.Invoke(this, 200, url);
+        else OnPageErrorReceived?.Invoke(this, int.TryParse(page.error.Split(' ')[0], out int code) ? code : -1, page.error);
+    }
+
+    /// <summary>Stops the current load: its OnPageFinished or OnPageErrorReceived is not raised.</summary>
     public void Stop() { loadGeneration++; }
 
     public bool Show(bool fade = false, UniWebViewTransitionEdge transitionType = UniWebViewTransitionEdge.None, float duration = 0.4f, Action completionHandler = null)
@@ -80,25 +88,10 @@ public class UniWebView : MonoBehaviour
         Shown = false; completionHandler?.Invoke(); return true;
     }
 
-    /// <summary>Test hook: the page failed to load (cancels the pending OnPageFinished).</summary>
-    public void RaisePageError(int errorCode, string errorMessage)
-    {
-        loadGeneration++;
-        OnPageErrorReceived?.Invoke(this, errorCode, errorMessage);
-    }
-
     /// <summary>Test hook: the page sent a message, e.g. "uniwebview://close" or just "close".</summary>
     public void RaiseMessage(string message)
     {
         if (message != null && !message.Contains("://")) message = "uniwebview://" + message;
         OnMessageReceived?.Invoke(this, new UniWebViewMessage(message));
-    }
-
-    /// <summary>Test hook: the user pressed back; returns what OnShouldClose answered (true when nobody listens).</summary>
-    public bool RaiseShouldClose()
-    {
-        bool close = OnShouldClose?.Invoke(this) ?? true;
-        if (close) Destroy(this);
-        return close;
     }
 }

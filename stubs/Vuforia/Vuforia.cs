@@ -1,4 +1,4 @@
-// Stands in for the Vuforia AR engine: no camera or tracking; InitVuforia succeeds, CameraDevice.Start fires the started callbacks on the next frame, tests can raise an InitError.
+// Stands in for the Vuforia AR engine: no camera or tracking; InitVuforia succeeds unless STANDIN_AR_ERROR names an InitError (e.g. INIT_NO_CAMERA_ACCESS), which it reports to the init-error callbacks; CameraDevice.Start fires the started callbacks on the next frame.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -17,34 +17,25 @@ namespace Vuforia
 
     public class VuforiaRuntime
     {
-        public static VuforiaRuntime Instance { get; private set; } = new VuforiaRuntime();
+        public static VuforiaRuntime Instance { get; } = new VuforiaRuntime();
         readonly List<Action<VuforiaUnity.InitError>> initErrorCallbacks = new List<Action<VuforiaUnity.InitError>>();
 
         public bool HasInitialized { get; private set; }
-        public void InitVuforia() { HasInitialized = true; }
+        public void InitVuforia()
+        {
+            string error = Environment.GetEnvironmentVariable("STANDIN_AR_ERROR");
+            if (string.IsNullOrEmpty(error)) { HasInitialized = true; return; }
+            var e = (VuforiaUnity.InitError)Enum.Parse(typeof(VuforiaUnity.InitError), error);
+            foreach (var cb in initErrorCallbacks.ToArray()) cb(e);
+        }
+
         public void RegisterVuforiaInitErrorCallback(Action<VuforiaUnity.InitError> callback) { if (callback != null) initErrorCallbacks.Add(callback); }
-        public void UnregisterVuforiaInitErrorCallback(Action<VuforiaUnity.InitError> callback) => initErrorCallbacks.Remove(callback);
-
-        /// <summary>Test hook: calls every registered init-error callback with the error, at once.</summary>
-        public static void RaiseInitError(VuforiaUnity.InitError error)
-        {
-            foreach (var cb in Instance.initErrorCallbacks.ToArray()) cb(error);
-        }
-
-        /// <summary>Test hook: forgets the init state, the registered callbacks and the AR camera object.</summary>
-        public static void ResetForTest()
-        {
-            Instance = new VuforiaRuntime();
-            VuforiaARController.Instance = new VuforiaARController();
-            VideoBackgroundManager.Instance = new VideoBackgroundManager();
-            VuforiaManager.Instance = new VuforiaManager();
-        }
     }
 
     /// <summary>Holds the stand-in AR camera object (created on first use, kept across scene loads).</summary>
     public class VuforiaManager
     {
-        public static VuforiaManager Instance { get; internal set; } = new VuforiaManager();
+        public static VuforiaManager Instance { get; } = new VuforiaManager();
         GameObject camera;
 
         internal GameObject Camera
@@ -71,14 +62,14 @@ namespace Vuforia
 
     public class VideoBackgroundManager
     {
-        public static VideoBackgroundManager Instance { get; internal set; } = new VideoBackgroundManager();
+        public static VideoBackgroundManager Instance { get; } = new VideoBackgroundManager();
         public bool VideoBackgroundEnabled { get; private set; }
         public void SetVideoBackgroundEnabled(bool enable) { VideoBackgroundEnabled = enable; }
     }
 
     public class VuforiaARController
     {
-        public static VuforiaARController Instance { get; internal set; } = new VuforiaARController();
+        public static VuforiaARController Instance { get; } = new VuforiaARController();
         readonly List<Action> started = new List<Action>();
 
         public void RegisterVuforiaStartedCallback(Action callback) { if (callback != null) started.Add(callback); }

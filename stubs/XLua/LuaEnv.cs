@@ -28,7 +28,7 @@ namespace XLua
         public LuaException(string message, Exception inner) : base(message, inner) { }
     }
 
-    /// <summary>One Lua state (a MoonSharp Script). C# objects handed to Lua are exposed by MoonSharp's automatic UserData registration.</summary>
+    /// <summary>One Lua state (a MoonSharp Script). C# objects handed to Lua, and the types scripts reach through CS, are exposed by MoonSharp's automatic UserData registration.</summary>
     public class LuaEnv : IDisposable
     {
         public delegate byte[] CustomLoader(ref string filepath);
@@ -56,7 +56,33 @@ namespace XLua
             package["path"] = "./?.lua;./?/init.lua";
             package["loaded"] = new Table(script);
             script.Globals["package"] = package;
+            script.Call(script.LoadString(CS, null, "CS"), (Func<string, DynValue>)TypeNamed);
             Global = new LuaTable(this, script.Globals);
+        }
+
+        // xLua's CS table: CS.Namespace.Type is the type's static userdata (static members; calling it
+        // constructs, through MoonSharp's __new); any other name is a namespace to go on with.
+        const string CS = @"local typeNamed = ...
+local function namespace(path)
+    return setmetatable({}, { __index = function(t, name)
+        local full = path and path .. '.' .. name or name
+        local static = typeNamed(full)
+        local v = static and setmetatable({}, { __index = static, __newindex = static,
+            __call = function(_, ...) return static.__new(...) end }) or namespace(full)
+        rawset(t, name, v)
+        return v
+    end })
+end
+CS = namespace(nil)";
+
+        static DynValue TypeNamed(string name)
+        {
+            foreach (var a in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                Type t = a.GetType(name);
+                if (t != null) return UserData.CreateStatic(t);
+            }
+            return DynValue.Nil;
         }
 
         public LuaTable Global { get; }
@@ -73,8 +99,6 @@ namespace XLua
         public LuaTable NewTable() { Check(); return new LuaTable(this, new Table(script)); }
         public void AddLoader(CustomLoader loader) { Check(); loaders.Add(loader); }
         public void Tick() { }
-        public void GC() { }
-        public void FullGc() { }
         public void Dispose() { disposed = true; }
         void Check() { if (disposed) throw new InvalidOperationException("LuaEnv has been disposed"); }
 
@@ -161,33 +185,7 @@ namespace XLua
         public void Get<TKey, TValue>(TKey key, out TValue value) => value = Get<TKey, TValue>(key);
         public bool ContainsKey<TKey>(TKey key) => !table.Get(env.ToLua(key)).IsNil();
 
-        /// <summary>Walks a dotted path ("a.b.c") through nested tables.</summary>
-        public T GetInPath<T>(string path)
-        {
-            DynValue cur = DynValue.NewTable(table);
-            foreach (var part in path.Split('.'))
-            {
-                if (cur.Type != DataType.Table) return (T)env.ToClr(DynValue.Nil, typeof(T));
-                cur = cur.Table.Get(part);
-            }
-            return (T)env.ToClr(cur, typeof(T));
-        }
-
-        public void SetInPath<T>(string path, T value)
-        {
-            var parts = path.Split('.');
-            Table cur = table;
-            for (int i = 0; i < parts.Length - 1; i++)
-            {
-                var next = cur.Get(parts[i]);
-                if (next.Type != DataType.Table) throw new LuaException("no table at " + parts[i] + " in " + path);
-                cur = next.Table;
-            }
-            cur.Set(parts[parts.Length - 1], env.ToLua(value));
-        }
-
         public void SetMetaTable(LuaTable metaTable) => table.MetaTable = metaTable?.table;
-        public LuaTable GetMetaTable() => table.MetaTable == null ? null : new LuaTable(env, table.MetaTable);
         public int Length => table.Length;
         public override string ToString() => "table :" + table.GetHashCode();
     }
