@@ -264,18 +264,33 @@ public class SettingsAndServiceJobTests
         }
     }
 
-    // J28 from a book's own script: on start a share count reaches the server; the first back
-    // key's share count, sent while the server is down, is cached; the second back key's
-    // uploadSaveCountInfo sends it again once the server is back.
+    // J28 from a book's own script, which hands CountManager its own functions: on start a share
+    // count and a download count reach the server, and the download's function runs the usage
+    // record chain, which adds the session's minute to the server's total and sends the progress
+    // file's value; the first back key's share count, sent while the server is down, is cached;
+    // the second back key's uploadSaveCountInfo sends it again once the server is back.
     [Fact]
     public void BookScriptsCountsReachTheServerOrAreCachedAndSentAgain()
     {
         const string script = @"local presses = 0
-function start() CS.CountManager.Instance:updateShareVideoCount(nil) end
+local counts = CS.CountManager.Instance
+function start()
+    counts:updateShareVideoCount(nil)
+    local book = CS.SubAppBean()
+    book.appid = 'j28-book'
+    local began = CS.UnityEngine.Time.time
+    counts:updateAppDownloadCount(book, function(msg)
+        if msg ~= '' then return end
+        counts:getAppUserInfo(function(msg)
+            counts:countUsedTime(began)
+            counts:countUserProgress(function() counts:updateAppUserInfo() end)
+        end)
+    end)
+end
 function update()
     if CS.UnityEngine.Input.GetKeyUp(CS.UnityEngine.KeyCode.Escape) then
         presses = presses + 1
-        if presses == 1 then CS.CountManager.Instance:updateShareImgCount(nil) else CS.CountManager.Instance:uploadSaveCountInfo() end
+        if presses == 1 then counts:updateShareImgCount(nil) else counts:uploadSaveCountInfo() end
     end
 end";
         var bundle = new MemoryStream();
@@ -284,6 +299,8 @@ end";
             lua.Write(script);
         string dir = AppRun.NewDir();
         string db = Path.Combine(dir, "run", "persistent", "ARBrowser3");
+        Directory.CreateDirectory(Path.Combine(dir, "run", "persistent", "vercache", "_android"));
+        File.WriteAllText(Path.Combine(dir, "run", "persistent", "vercache", "_android", "temp.txt"), "0.75\n");
         Func<int> cached = () => { using (var c = new SQLite.SQLiteConnection(db)) return c.ExecuteScalar<int>("select count(*) from countcache where tag like 'uploadShareImgCount%'"); };
         Func<Microsoft.AspNetCore.Builder.WebApplication, string, int> counter = (server, name) => (int?)StandInServer.StateOf(server).Read("counters")[name] ?? 0;
         using (var cdn = new UpdateJobTests.Cdn())
@@ -291,12 +308,18 @@ end";
             cdn.Publish("vercache", 1, ("scene.unity3d", File.ReadAllBytes(UpdateJobTests.SampleFile("scene.unity3d"))),
                 ("xlua.bundle", bundle.ToArray()), ("data.7z", File.ReadAllBytes(UpdateJobTests.SampleFile("data.7z"))));
             string url = cdn.Url;
+            StandInState state = StandInServer.StateOf(cdn.Server);
             using (AppRun app = new AppRun(dir, url))
             {
                 OpenUpdateDeleteJobTests.LogInAndInstall(app);
+                string usage = "heph/" + state.Read("users").Single().Key + "/";
+                state.Update("usage", doc => doc[usage] = new System.Text.Json.Nodes.JsonObject { ["usedTime"] = "5", ["useProgress"] = "0.5" });
                 app.Send("click Canvas/SubAppPanelCtrl/bottom/StartButton");
                 Assert.True(app.WaitFor("[screen] MainController: shown"), string.Join("\n", app.Lines));
                 Assert.True(FrameWait(() => counter(cdn.Server, "share/heph/1") == 1), string.Join("\n", app.Lines));
+                Assert.True(FrameWait(() => counter(cdn.Server, "down_count/heph/j28-book") == 1), string.Join("\n", app.Lines));
+                Assert.True(FrameWait(() => state.Read("usage")[usage]?["lastUseTime"] != null), string.Join("\n", app.Lines));
+                Assert.Equal(("6", "0.75"), (state.Read("usage")[usage]["usedTime"].ToString(), state.Read("usage")[usage]["useProgress"].ToString()));
 
                 cdn.Server.StopAsync().Wait();
                 app.Send("key Escape");
@@ -310,32 +333,6 @@ end";
                 }
                 finally { again.StopAsync().Wait(); }
             }
-        }
-    }
-
-    // J28: the user's usage record reaches the server.
-    [Fact]
-    public void UsageRecordReachesTheServer()
-    {
-        InBrowserScene();
-        StandInState state = StandInServer.StateOf(World.Server);
-        bool hadUser = new DataBase("userbean").Value != null;
-        if (!hadUser) DataManager.Instance.RegisterData("userbean", new UserInfoBean { unionid = "j28-user", type = 1 });
-        try
-        {
-            string got = "pending";
-            CountManager.Instance.getAppUserInfo(msg => got = msg);
-            Assert.True(FrameLoop.RunUntil(() => got != "pending", 10));
-            Assert.Null(got);
-            string unionid = (new DataBase("userbean").Value as UserInfoBean).unionid;
-            CountManager.Instance.countUsedTime(Time.time);
-            CountManager.Instance.updateAppUserInfo();
-            Assert.True(FrameLoop.RunUntil(() => state.Read("usage")["heph/" + unionid + "/"]?["lastUseTime"]?.ToString().Length > 0, 10));
-            Assert.Equal("1", state.Read("usage")["heph/" + unionid + "/"]["usedTime"].ToString());
-        }
-        finally
-        {
-            if (!hadUser) DataManager.Instance.UnRegisterData("userbean");
         }
     }
 

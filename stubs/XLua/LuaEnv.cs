@@ -7,6 +7,7 @@ using System.Linq.Expressions;
 using System.Text;
 using MoonSharp.Interpreter;
 using MoonSharp.Interpreter.Interop;
+using MoonSharp.Interpreter.Interop.RegistrationPolicies;
 using MoonSharp.Interpreter.Loaders;
 
 namespace XLua
@@ -40,8 +41,31 @@ namespace XLua
             // is first touched; the scripts get a plain .NET platform and this stand-in's own loader.
             typeof(MoonSharp.Interpreter.Platforms.PlatformAutoDetector).GetField("m_AutoDetectionsDone", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)?.SetValue(null, true);
             Script.GlobalOptions.Platform = new MoonSharp.Interpreter.Platforms.DotNetCorePlatformAccessor();
-            UserData.RegistrationPolicy = InteropRegistrationPolicy.Automatic;
+            UserData.RegistrationPolicy = new DelegateArguments(InteropRegistrationPolicy.Automatic);
         }
+
+        /// <summary>
+        /// Automatic registration that, as xLua does, lets a Lua function stand where a registered type's
+        /// method takes a delegate: MoonSharp converts a function to a delegate type only through a custom
+        /// converter, so one is set for each delegate parameter type when the type is registered.
+        /// </summary>
+        sealed class DelegateArguments : IRegistrationPolicy
+        {
+            readonly IRegistrationPolicy inner;
+            public DelegateArguments(IRegistrationPolicy inner) { this.inner = inner; }
+            public bool AllowTypeAutoRegistration(Type type) => inner.AllowTypeAutoRegistration(type);
+            public IUserDataDescriptor HandleRegistration(IUserDataDescriptor newDescriptor, IUserDataDescriptor oldDescriptor)
+            {
+                var delegates = newDescriptor?.Type.GetMethods().SelectMany(m => m.GetParameters()).Select(p => p.ParameterType)
+                    .Where(t => t.IsSubclassOf(typeof(MulticastDelegate))) ?? Enumerable.Empty<Type>();
+                foreach (Type t in delegates.Distinct())
+                    Script.GlobalOptions.CustomConverters.SetScriptToClrCustomConversion(DataType.Function, t,
+                        v => envs.TryGetValue(v.Function.OwnerScript, out LuaEnv env) ? new LuaFunction(env, v).Cast(t) : null);
+                return inner.HandleRegistration(newDescriptor, oldDescriptor);
+            }
+        }
+
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Script, LuaEnv> envs = new System.Runtime.CompilerServices.ConditionalWeakTable<Script, LuaEnv>();
 
         internal readonly Script script;
         readonly List<CustomLoader> loaders = new List<CustomLoader>();
@@ -50,6 +74,7 @@ namespace XLua
         public LuaEnv()
         {
             script = new Script(CoreModules.Preset_Complete);
+            envs.Add(script, this);
             script.Options.DebugPrint = s => UnityEngine.Debug.Log(s);
             script.Options.ScriptLoader = new Loader(this);
             var package = new Table(script);
