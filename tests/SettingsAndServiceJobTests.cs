@@ -319,7 +319,8 @@ end";
                 Assert.True(FrameWait(() => counter(cdn.Server, "share/heph/1") == 1), string.Join("\n", app.Lines));
                 Assert.True(FrameWait(() => counter(cdn.Server, "down_count/heph/j28-book") == 1), string.Join("\n", app.Lines));
                 Assert.True(FrameWait(() => state.Read("usage")[usage]?["lastUseTime"] != null), string.Join("\n", app.Lines));
-                Assert.Equal(("6", "0.75"), (state.Read("usage")[usage]["usedTime"].ToString(), state.Read("usage")[usage]["useProgress"].ToString()));
+                var record = state.Read("usage")[usage];
+                Assert.Equal(("6", "0.75"), (record["usedTime"].ToString(), record["useProgress"].ToString()));
 
                 cdn.Server.StopAsync().Wait();
                 app.Send("key Escape");
