@@ -13,33 +13,33 @@ public class SubAppConfigInfo : ConfigInfo
         string[] txts = context.Split(new string[] { "\n", "\r" }, System.StringSplitOptions.RemoveEmptyEntries);
         foreach (string item in txts)
         {
-            // Keys must start the line; the value is the rest of it, so an empty value leaves temp
-            // empty and temp[0] throws.
+            // Keys must start the line; the value is the rest of it, and a key with nothing after it
+            // reads as an empty value.
             if (item.IndexOf("appname:") == 0)
             {
                 string[] temp = item.Split(new string[] { "appname:" }, System.StringSplitOptions.RemoveEmptyEntries);
-                this.appname = temp[0];
+                this.appname = temp.Length > 0 ? temp[0] : string.Empty;
             }
             if (item.IndexOf("appver:") == 0)
             {
                 string[] temp = item.Split(new string[] { "appver:" }, System.StringSplitOptions.RemoveEmptyEntries);
-                this.Version = temp[0];
+                this.Version = temp.Length > 0 ? temp[0] : string.Empty;
             }
             if (item.IndexOf("appsize:") == 0)
             {
                 string[] temp = item.Split(new string[] { "appsize:" }, System.StringSplitOptions.RemoveEmptyEntries);
-                this.sizeinfo = temp[0];
+                this.sizeinfo = temp.Length > 0 ? temp[0] : string.Empty;
             }
             // Whichever of appsize and android_size comes later wins.
             if (item.IndexOf("android_size:") == 0)
             {
                 string[] temp = item.Split(new string[] { "android_size:" }, System.StringSplitOptions.RemoveEmptyEntries);
-                this.sizeinfo = temp[0];
+                this.sizeinfo = temp.Length > 0 ? temp[0] : string.Empty;
             }
             if (item.IndexOf("preview_imageurls:") == 0)
             {
                 string[] temp = item.Split(new string[] { "preview_imageurls:" }, System.StringSplitOptions.RemoveEmptyEntries);
-                string context2 = temp[0];
+                string context2 = temp.Length > 0 ? temp[0] : string.Empty;
                 // A trailing semicolon leaves an empty last URL.
                 this.previewImageUrls = context2.Split(';');
             }
@@ -64,18 +64,18 @@ public class SubAppReleaseInfo : ConfigInfo
             if (item.IndexOf("authorname:") == 0)
             {
                 string[] temp = item.Split(new string[] { "authorname:" }, System.StringSplitOptions.RemoveEmptyEntries);
-                this.authorname = temp[0];
+                this.authorname = temp.Length > 0 ? temp[0] : string.Empty;
             }
             // The key is spelled "releasedata:", so that is the key read into releasedate.
             if (item.IndexOf("releasedata:") == 0)
             {
                 string[] temp = item.Split(new string[] { "releasedata:" }, System.StringSplitOptions.RemoveEmptyEntries);
-                this.releasedate = temp[0];
+                this.releasedate = temp.Length > 0 ? temp[0] : string.Empty;
             }
             if (item.IndexOf("releaseid:") == 0)
             {
                 string[] temp = item.Split(new string[] { "releaseid:" }, System.StringSplitOptions.RemoveEmptyEntries);
-                this.releaseid = temp[0];
+                this.releaseid = temp.Length > 0 ? temp[0] : string.Empty;
             }
         }
     }

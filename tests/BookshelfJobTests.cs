@@ -94,13 +94,15 @@ public class BookshelfJobTests
         string dir = AppRun.NewDir();
         string books = Path.Combine(dir, "StreamingAssets", "customsubapp", "vercache");
         World.CopyDir(Path.Combine(books, "10001_config"), Path.Combine(books, "10002_config"));
-        File.WriteAllText(Path.Combine(books, "10002_config", "appinfo.txt"), File.ReadAllText(Path.Combine(books, "10001_config", "appinfo.txt")).Replace("Sample AR Book", "Other Book"));
+        File.WriteAllText(Path.Combine(books, "10002_config", "appinfo.txt"), File.ReadAllText(Path.Combine(books, "10001_config", "appinfo.txt")).Replace("Sample AR Book", "Other Book").Replace("1.0.0", ""));
         AppRun.SetExtConfig(dir, "customappid", "\"10002,10001\"");
         using (AppRun app = new AppRun(dir))
         {
             GuestLogin(app);
             Assert.True(app.WaitFor(Tile + "#2/icon: texture = 64x64"), string.Join("\n", app.Lines));
             Assert.True(app.WaitFor(Tile + "#2/name: text = \"Sample AR Book\""), string.Join("\n", app.Lines));
+            // the other book's info has a key with no value (appver:), and its lines are read on
+            Assert.True(app.WaitFor(Tile + "/name: text = \"Other Book\"", 5), string.Join("\n", app.Lines));
             app.Send("click " + Tile + "#2");
             Assert.True(app.WaitFor("Canvas/SubAppPanelCtrl: shown"), string.Join("\n", app.Lines));
             string[] expected =
