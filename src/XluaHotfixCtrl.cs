@@ -79,8 +79,8 @@ public class XluaHotfixCtrl : HotfixControllerBase
             // The part after the last '.' is stripped from the name. For example, "main.lua"
             // becomes "main". A name with no '.' makes Substring throw.
             string name = scripts[i].name.Substring(0, scripts[i].name.LastIndexOf('.'));
-            // Add throws on a duplicate name, so loading the same script twice fails.
-            luaScripts.Add(name, scripts[i]);
+            // A script loaded again, or one a behaviour registered first, is replaced by the loaded one.
+            luaScripts[name] = scripts[i];
         }
     }
     public void UnRegisterScript(XLuaBehaviour behaviour)

@@ -203,10 +203,15 @@ public class ResourcePipelineTests
         World.Boot();
         string bundle = Config.appidToHotfixFile("10005");
         Directory.CreateDirectory(Path.GetDirectoryName(bundle));
-        File.Delete(bundle);
-        using (var zip = System.IO.Compression.ZipFile.Open(bundle, System.IO.Compression.ZipArchiveMode.Create))
-        using (var lua = new StreamWriter(zip.CreateEntry("main.lua.txt").Open()))
-            lua.Write("greeting = 'hello from ' .. self.name");
+        Action<string[]> writeBundle = scripts =>
+        {
+            File.Delete(bundle);
+            using (var zip = System.IO.Compression.ZipFile.Open(bundle, System.IO.Compression.ZipArchiveMode.Create))
+                for (int i = 0; i < scripts.Length; i += 2)
+                    using (var lua = new StreamWriter(zip.CreateEntry(scripts[i]).Open()))
+                        lua.Write(scripts[i + 1]);
+        };
+        writeBundle(new[] { "main.lua.txt", "greeting = 'hello from ' .. self.name" });
         var probe = new Probe(MsgIDs.XLUA_HANDLE_ORDER);
         GameObject go = null;
         try
@@ -223,6 +228,15 @@ public class ResourcePipelineTests
             go.SetActive(true);
             Assert.NotNull(behaviour.scriptEnv);
             Assert.Equal("hello from Reader", behaviour.scriptEnv.Get<string>("greeting"));
+
+            // loaded again while the behaviour holds main: the new bundle's scripts replace and join
+            writeBundle(new[] { "main.lua.txt", "greeting = 'updated'", "page.lua.txt", "page = 2" });
+            probe.heard.Clear();
+            MessageCenter.Instance.SendMsg(new OrderMessage(6034, "10005", new ushort[0]));
+            Assert.True(FrameLoop.RunUntil(() => probe.Has(MsgIDs.XLUA_HANDLE_ORDER), 20), "the second xlua order did not finish");
+            var scripts = GameObject.Find("XluaHotfixCtrl").GetComponent<XluaHotfixCtrl>().luaScripts;
+            Assert.Equal("greeting = 'updated'", scripts["main"].text);
+            Assert.True(scripts.ContainsKey("page"));
         }
         finally
         {
