@@ -25,10 +25,10 @@ public class LocalVersion
         {
             Directory.CreateDirectory(datapath);
         }
-        // If the read fails no entry is stored, and the lookup below then throws
-        // KeyNotFoundException.
+        // If the file is missing or the read fails no entry is stored, and there is nothing to hand on.
         ReadLocalVer(packetid, urlbase);
-        onInit(this.packetVerInfos[packetid]);
+        if (this.packetVerInfos.ContainsKey(packetid))
+            onInit(this.packetVerInfos[packetid]);
     }
 
     public void Save(IEnumerable<string> groups)
@@ -72,7 +72,7 @@ public class LocalVersion
     {
         PacketVerInfo lLocalInfo = new PacketVerInfo(packetid);
         lLocalInfo.Rooturl = urlbase;
-        bool flag = lLocalInfo.ReadLocal(lLocalInfo.savepath);
+        bool flag = File.Exists(lLocalInfo.savepath) && lLocalInfo.ReadLocal(lLocalInfo.savepath);
         if (flag)
         {
             packetVerInfos[packetid] = lLocalInfo;
@@ -94,8 +94,8 @@ public class LocalVersion
         bool flag = lLocalInfo.ReadLocal(tmppath);
         if (flag)
         {
-            // Union is lazy and its result is discarded, so this line leaves listfiles unchanged.
-            packetVerInfos[packetid].listfiles.Union(lLocalInfo.listfiles);
+            // Files new in the list are added; those already listed keep their entries.
+            packetVerInfos[packetid].listfiles = packetVerInfos[packetid].listfiles.UnionBy(lLocalInfo.listfiles, item => item.Key).ToDictionary(item => item.Key, item => item.Value);
 
             SaveGroup(packetid);
             Debug.Log("(ver)更新packetid:" + packetid);

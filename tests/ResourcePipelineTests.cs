@@ -154,6 +154,31 @@ public class ResourcePipelineTests
         }
     }
 
+    // An installed book whose list file is gone, or holds no file, on a start: its 6019 reads
+    // nothing and hands nothing on.
+    [Fact]
+    public void InstalledBookWithoutAReadableListStartsNoOrder()
+    {
+        World.Boot();
+        var config = new PacketResConfig();
+        config.packetid = "10009";
+        config.url = "http://cdn.example/vercache";
+        var packetRes = GameObject.Find("PacketResCtrl").GetComponent<PacketResCtrl>();
+        var probe = new Probe(18024);
+        try
+        {
+            packetRes.HandleMessage(new ObjectMessage(6019, config));
+            Write(Config.packetidToVerInfoPath("10009"), "Ver:1|FileCount:0\n");
+            packetRes.HandleMessage(new ObjectMessage(6019, config));
+            Assert.False(probe.Has(18024));
+        }
+        finally
+        {
+            probe.Stop();
+            File.Delete(Config.packetidToVerInfoPath("10009"));
+        }
+    }
+
     [Fact]
     public void HigherRemoteVersionTagsTheConfigForUpdate()
     {
