@@ -122,7 +122,7 @@ public class ZIPManager
         }
         else
         {
-            DecompressFile(zipparam);
+            CompressFile(zipparam);
         }
     }
 
@@ -194,19 +194,23 @@ public class ZIPManager
             switch (p.type)
             {
                 case ZipType.lzma:
-                    // This branch decompresses rather than compresses, then deletes the input.
-                    lzma.doDecompress7zip(p.inpath, p.outpath, p.progess,true,true);
+                    p.state = lzma.LzmaUtilEncode(p.inpath, p.outpath);
                     break;
                 default:
                     break;
             }
-            File.Delete(p.inpath);
+            // The input goes only once it is compressed.
+            if (p.state == 1)
+                File.Delete(p.inpath);
 
         }
         catch (Exception e)
         {
             Debug.Log("EXCEPTION = " + e.Message);
+            p.state = -1;
         }
+        // Reported and taken off the list on the main thread, as a decompress job is.
+        ThreadsHelper.QueueOnMainThread(()=> { decompressFinish(p); }, 0);
     }
 
     public int getProgress(string id)
@@ -298,6 +302,19 @@ public class ZIPManager
                     Directory.Delete(path, true);
                 }
                 ziparams.Remove(ziparams[i]);
+                // A stopped running job gives its place to the first one still queued.
+                if (i == 0 && ziparams.Count > 0)
+                {
+                    ZIPParam nextparam = ziparams[0];
+                    if (nextparam.isAsync)
+                    {
+                        ThreadsHelper.StartThread(nextparam.id, AsyncDecompressFile, nextparam, false);
+                    }
+                    else
+                    {
+                        DecompressFile(nextparam);
+                    }
+                }
                 break;
             }
         }
@@ -306,8 +323,9 @@ public class ZIPManager
     private void  decompressFinish(ZIPParam zipparam)
     {
 
-        // State 0 returns early, leaving the job in the list and the next job unstarted.
-        if (zipparam.state == 0)
+        // State 0 returns early, leaving the job in the list and the next job unstarted; a stopped
+        // job, already off the list, neither reports nor starts the next one.
+        if (zipparam.state == 0 || !ziparams.Contains(zipparam))
         {
             return;
         }

@@ -1,8 +1,9 @@
-// Stands in for the native 7-Zip/LZMA plug-in class `lzma` (ZipManager): 7z and zip extraction over SharpCompress; 1 = success, negative = failure, never 0.
+// Stands in for the native 7-Zip/LZMA plug-in class `lzma` (ZipManager): 7z and zip extraction and LZMA file compression over SharpCompress; 1 = success, negative = failure, never 0.
 using System;
 using System.IO;
 using SharpCompress.Archives;
 using SharpCompress.Common;
+using SharpCompress.Compressors.LZMA;
 using SharpCompress.Readers;
 
 public static class lzma
@@ -53,6 +54,23 @@ public static class lzma
         catch (IOException) { return -2; }
         catch (UnauthorizedAccessException) { return -2; }
         catch (Exception) { return -1; }
+    }
+
+    /// <summary>Compresses one file into an LZMA stream file (the 5 property bytes, the 8-byte length, the data). Returns 1, or -2 (read or write error).</summary>
+    public static int LzmaUtilEncode(string inFile, string outFile)
+    {
+        try
+        {
+            using var input = File.OpenRead(inFile);
+            using var output = File.Create(outFile);
+            using var encoder = new LzmaStream(new LzmaEncoderProperties(), false, output);
+            output.Write(encoder.Properties, 0, encoder.Properties.Length);
+            output.Write(BitConverter.GetBytes(input.Length), 0, 8);
+            input.CopyTo(encoder);
+            return 1;
+        }
+        catch (IOException) { return -2; }
+        catch (UnauthorizedAccessException) { return -2; }
     }
 
     /// <summary>Writes one entry under root; false when its path would leave root.</summary>
