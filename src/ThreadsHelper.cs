@@ -29,6 +29,9 @@ public class ThreadsHelper
 
     private static List<ThreadTask> taskfinish = new List<ThreadTask>();
     private static List<ThreadTask> curtask = new List<ThreadTask>();
+    // Time.time as of the main loop's last Update, since the engine's time can't be read off the
+    // main thread.
+    private static float now = 0;
     public static void StartThread(string threadname, Action<object> action, object param, bool isjoin = false)
     {
         lock (threadGroup)
@@ -42,8 +45,14 @@ public class ThreadsHelper
             Interlocked.Increment(ref numThreads);
             Thread thread = new Thread((obj) =>
             {
-                action(obj);
-                Interlocked.Decrement(ref numThreads);
+                try
+                {
+                    action(obj);
+                }
+                finally
+                {
+                    Interlocked.Decrement(ref numThreads);
+                }
             });
             // On a duplicate name the new thread still starts, but the name keeps referring to the
             // first thread.
@@ -70,8 +79,14 @@ public class ThreadsHelper
             Interlocked.Increment(ref numThreads);
             Thread thread = new Thread(() =>
             {
-                action();
-                Interlocked.Decrement(ref numThreads);
+                try
+                {
+                    action();
+                }
+                finally
+                {
+                    Interlocked.Decrement(ref numThreads);
+                }
             });
             if (!threadGroup.ContainsKey(threadname))
             {
@@ -122,10 +137,10 @@ public class ThreadsHelper
         lock (taskfinish)
         {
             // Zero means due on the next Update; otherwise the delay becomes an absolute time:
-            // delay 2 at Time.time 10 is due at 12.
+            // delay 2 at a last Update's Time.time of 10 is due at 12.
             if (time != 0)
             {
-                time = Time.time + time;
+                time = now + time;
             }
             ThreadTask task = new ThreadTask(time, action);
               taskfinish.Add(task);
@@ -137,6 +152,7 @@ public class ThreadsHelper
     /// </summary>
     public static void Update()
     {
+        now = Time.time;
         lock (taskfinish)
         {
             if(taskfinish.Count==0)
