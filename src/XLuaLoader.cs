@@ -213,6 +213,12 @@ public class XLuaLoader : MonoBehaviour
     void OnDestroy()
     {
         Dispose();
+        // The environment Instance created goes with the loader.
+        if (luaEnv != null)
+        {
+            luaEnv.Dispose();
+            luaEnv = null;
+        }
     }
 
 }
