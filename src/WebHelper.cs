@@ -109,11 +109,9 @@ public class WebHelper
                 break;
             case RequestType.post:
                 request = new HTTPRequest(new Uri(urlstring), HTTPMethods.Post, ofd);
-                // For post the fields are only appended to the local string after the Uri is
-                // built, so they never reach the request.
                 for (int i = 0; i < fis.Length; i++)
                 {
-                    urlstring += fis[i].Name + "=" + fis[i].GetValue(param) + "&";
+                    request.AddField(fis[i].Name, fis[i].GetValue(param) + string.Empty);
                 }
                 break;
             case RequestType.rawpost:
@@ -130,7 +128,8 @@ public class WebHelper
     }
 
     /// <summary>
-    /// Reads public properties of param's runtime type, which is always string here.
+    /// Reads public properties of param's runtime type, which is always string here; its indexer
+    /// takes an index and is left out.
     /// </summary>
     public static HTTPRequest quickRequest<T>(string param, RequestType rqtype, System.Object tag, string urlstring, Action<List<T>> onreponse)
     {
@@ -141,7 +140,7 @@ public class WebHelper
 
 
         HTTPRequest request = null;
-        PropertyInfo[] pfs = param.GetType().GetProperties();
+        PropertyInfo[] pfs = Array.FindAll(param.GetType().GetProperties(), p => p.GetIndexParameters().Length == 0);
         switch (rqtype)
         {
             case RequestType.get:

@@ -111,6 +111,21 @@ public class StoreAndHttpTests
         Assert.Equal(("10001", "ganzhi", "Sample AR Book", World.ServerUrl + "/vercache", false), (app.Cid, app.Mid, app.Cname, app.Url, app.Has));
     }
 
+    // The free app list asked for as a form post (the bean's fields) and with the string overload
+    // on a get (the string's own properties; its indexer is left out).
+    [Fact]
+    public void FreeAppListIsFetchedByPostAndByTheStringOverload()
+    {
+        List<ResponseBean.getFreeUserAppBean> posted = null, got = null;
+        WebHelper.quickRequest<RequestBean.FreeAppBean, ResponseBean.getFreeUserAppBean>(new RequestBean.FreeAppBean(),
+            WebHelper.RequestType.post, null, WebConfig.getFreeUserApp.rooturl, list => posted = list);
+        WebHelper.quickRequest<ResponseBean.getFreeUserAppBean>(ExtConfig.FREEBUCKET, WebHelper.RequestType.get, null,
+            WebConfig.getFreeUserApp.rooturl + "?mid=" + ExtConfig.FREEBUCKET + "&", list => got = list);
+        Assert.True(FrameLoop.RunUntil(() => posted != null && got != null, 10));
+        Assert.Equal("10001", Assert.Single(posted).cid);
+        Assert.Equal("10001", Assert.Single(got).cid);
+    }
+
     [Fact]
     public void FailedDownloadCountIsCachedAndReplayed()
     {
