@@ -172,13 +172,14 @@ public class WebHelper
     }
 
     /// <summary>
-    /// Always invokes onfinish, with an empty list when the request did not finish.
+    /// Always invokes onfinish, with an empty list when the request did not finish or the server
+    /// answered an error status.
     /// </summary>
     public static void quickResponse<T>(HTTPRequest req, HTTPResponse resp, Action<List<T>> onfinish)
     {
         T t = default(T);
         List<T> rets = new List<T>();
-        if (req.State == HTTPRequestStates.Finished)
+        if (req.State == HTTPRequestStates.Finished && resp.IsSuccess)
         {
             Debug.Log("resp data" + resp.DataAsText);
 
@@ -190,11 +191,11 @@ public class WebHelper
             JsonData jdatas = null;
             // Items are taken from "data", else "datas", else the whole reply; an array gives one
             // item per element, anything else gives one item.
-            if (((IDictionary)jd).Contains("data"))
+            if (jd.IsObject && ((IDictionary)jd).Contains("data"))
             {
                 jdatas = jd["data"];
             }
-            else if (((IDictionary)jd).Contains("datas"))
+            else if (jd.IsObject && ((IDictionary)jd).Contains("datas"))
             {
                 jdatas = jd["datas"];
             }

@@ -126,6 +126,28 @@ public class StoreAndHttpTests
         Assert.Equal("10001", Assert.Single(got).cid);
     }
 
+    // A reply that is a JSON array gives one item per element; an error status gives an empty list.
+    [Fact]
+    public void ArrayReplyGivesItsItemsAndAnErrorStatusAnEmptyList()
+    {
+        List<ResponseBean.getFreeUserAppBean> items = null, missing = null;
+        using (var cdn = new UpdateJobTests.Cdn())
+        {
+            File.WriteAllText(Path.Combine(cdn.Root, "apps.json"), "[{\"mid\":\"m\",\"cid\":\"a\"},{\"mid\":\"m\",\"cid\":\"b\"}]");
+            StandInHttp.Base = cdn.Url;
+            try
+            {
+                var free = new RequestBean.FreeAppBean();
+                WebHelper.quickRequest<RequestBean.FreeAppBean, ResponseBean.getFreeUserAppBean>(free, WebHelper.RequestType.get, null, "http://cdn.example/apps.json?", list => items = list);
+                WebHelper.quickRequest<RequestBean.FreeAppBean, ResponseBean.getFreeUserAppBean>(free, WebHelper.RequestType.get, null, "http://cdn.example/gone.json?", list => missing = list);
+                Assert.True(FrameLoop.RunUntil(() => items != null && missing != null, 10));
+            }
+            finally { StandInHttp.Base = World.ServerUrl; }
+        }
+        Assert.Equal(new[] { "a", "b" }, items.Select(a => a.cid));
+        Assert.Empty(missing);
+    }
+
     [Fact]
     public void FailedDownloadCountIsCachedAndReplayed()
     {

@@ -240,7 +240,7 @@ internal static class StandInHttpUtil
         return f.TryGetValue(key, out string v) && v != null ? v : "";
     }
 
-    /// <summary>Writes a JSON object reply (always an object: the client cannot parse a top-level array).</summary>
+    /// <summary>Writes a JSON object reply (always an object, as the portal and the sign-in service answer).</summary>
     public static Task Reply(HttpContext ctx, JsonObject body)
     {
         ctx.Response.ContentType = "application/json; charset=utf-8";
