@@ -225,12 +225,13 @@ public class WebHelper
         Debug.Log("request finish");
         onfinish.Invoke(rets);
     }
-    public static HTTPRequest quickGetHttpStreamingRes(string url, RequestBean rb, Action onGetRes,Action onfinish)
+    public static HTTPRequest quickGetHttpStreamingRes(string url, RequestBean rb, Action<List<byte[]>> onGetRes,Action onfinish)
     {
         HTTPRequest request;
         request = new HTTPRequest(new Uri(url), (req, resp) =>{
-        // Fragments are read here but not used; onGetRes is told to fetch them itself.
-        List<byte[]> fragments = resp.GetStreamedFragments();
+        // Reading the fragments takes them from the response, so they are handed to onGetRes; a
+        // request that failed has no response.
+        List<byte[]> fragments = resp != null ? resp.GetStreamedFragments() : null;
         string error = string.Empty;
         switch (req.State)
         {
@@ -250,12 +251,12 @@ public class WebHelper
                     Debug.Log("accept -ragnes");
                 }
                 // Called for every streamed chunk while processing, whatever the status code.
-                onGetRes();
+                onGetRes(fragments);
                 break;
             case HTTPRequestStates.Finished:
                 if (resp.IsSuccess)
                 {
-                    onGetRes();
+                    onGetRes(fragments);
                     // onfinish runs only once the last fragment has arrived on a successful
                     // response.
                     if (resp.IsStreamingFinished)
