@@ -176,7 +176,7 @@ public class CountManager
             cb.url = url;
             cb.paramsstr = param;
             cb.requesttype = 0;
-            cb.errormsg = request.Exception.Message;
+            cb.errormsg = request.Exception != null ? request.Exception.Message : request.State.ToString();
             saveCache(cb);
         }
         else
@@ -244,7 +244,7 @@ public class CountManager
             cb.url = url;
             cb.paramsstr = param;
             cb.requesttype = 0;
-            cb.errormsg = request.Exception.Message;
+            cb.errormsg = request.Exception != null ? request.Exception.Message : request.State.ToString();
             saveCache(cb);
         }
         else
@@ -361,7 +361,7 @@ public class CountManager
         yield return request;
         if (request.State != HTTPRequestStates.Finished)
         {
-            onfinish(request.Exception.Message);
+            onfinish(request.Exception != null ? request.Exception.Message : request.State.ToString());
         }
         else
         {
@@ -434,6 +434,7 @@ public class CountManager
             catch (Exception e)
             {
                 Debug.Log(e.Message);
+                onfinish(e.Message);
             }
         }
     }
@@ -480,7 +481,7 @@ public class CountManager
             // The JSON body is cached as is and posted again later, so a retry sends the same
             // usage totals that were computed here.
             cb.requesttype = 1;
-            cb.errormsg = request.Exception.Message;
+            cb.errormsg = request.Exception != null ? request.Exception.Message : request.State.ToString();
             saveCache(cb);
         }
         else
@@ -558,7 +559,7 @@ public class CountManager
         yield return request;
         if (request.State != HTTPRequestStates.Finished)
         {
-            Debug.Log("update count faild = " + request.Exception.Message);
+            Debug.Log("update count faild = " + (request.Exception != null ? request.Exception.Message : request.State.ToString()));
         }
         else
         {
@@ -615,7 +616,7 @@ public class CountManager
             yield return request;
             if (request.State != HTTPRequestStates.Finished)
             {
-                Debug.Log("update log faild = " + request.Exception.Message);
+                Debug.Log("update log faild = " + (request.Exception != null ? request.Exception.Message : request.State.ToString()));
             }
             else
             {
@@ -702,7 +703,7 @@ public class CountManager
         yield return request;
         if (request.State != HTTPRequestStates.Finished)
         {
-            Debug.Log("save update log faild = " + request.Exception.Message);
+            Debug.Log("save update log faild = " + (request.Exception != null ? request.Exception.Message : request.State.ToString()));
         }
         else
         {

@@ -170,6 +170,33 @@ public class StoreAndHttpTests
         Assert.Equal(1, (int)StandInServer.StateOf(World.Server).Read("counters")[counter]);
     }
 
+    // A user info reply whose usedTime is a number, not a string: the call ends with the error.
+    [Fact]
+    public void UserInfoReplyWithANumberForUsedTimeEndsWithTheError()
+    {
+        bool hadUser = new DataBase("userbean").Value != null;
+        if (!hadUser) DataManager.Instance.RegisterData("userbean", new UserInfoBean { unionid = "t3-user", type = 1 });
+        string answer = null;
+        using (var cdn = new UpdateJobTests.Cdn())
+        {
+            string reply = Path.Combine(cdn.Root, "portal", "api", "weixin", "getOneAppInfo");
+            Directory.CreateDirectory(Path.GetDirectoryName(reply));
+            File.WriteAllText(reply, "{\"errno\":0,\"data\":{\"usedTime\":5}}");
+            StandInHttp.Base = cdn.Url + "/portal";
+            try
+            {
+                CountManager.Instance.getAppUserInfo(msg => answer = msg);
+                Assert.True(FrameLoop.RunUntil(() => answer != null, 10));
+            }
+            finally
+            {
+                StandInHttp.Base = World.ServerUrl;
+                if (!hadUser) DataManager.Instance.UnRegisterData("userbean");
+            }
+        }
+        Assert.NotEqual("", answer);
+    }
+
     static int ClosedPort()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
