@@ -36,7 +36,7 @@ public class WXUserWidget : UserWidgetBase {
 
     public override void getToken() {
         SendMsg(new NetMessage(9008, wxcode, (System.Action<System.Object>)((data) => {
-            foreach(ResponseBean.refreshTokenBean temp in (data as List<ResponseBean.refreshTokenBean>)) {
+            foreach(ResponseBean.wxAccessTokenBean temp in (data as List<ResponseBean.wxAccessTokenBean>)) {
                 EventMessage block = new EventMessage(18102, (object[] datas) => {
                     UserInfoBean userinfo = datas[0] as UserInfoBean;
                     refreshtoken = temp.refresh_token;

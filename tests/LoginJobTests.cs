@@ -2,11 +2,13 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 // J3 WeChat log-in and its refused code, J4 admin log-in, J5 WeChat resume, J6 switch account, J22 tap
 // to log in, J24/J25 network change and switch, from the start command (J1 new user, J2 guest and J5
-// guest resume are in StartJobTests).
+// guest resume are in StartJobTests); the token request, in the test's own program world.
 public class LoginJobTests
 {
     const string WXButton = "Canvas/MainLayerUI/Panel/WXLoginButton";
@@ -61,6 +63,36 @@ public class LoginJobTests
         public string refreshtoken { get; set; }
         public string lasttime { get; set; }
         public int type { get; set; }
+    }
+
+    /// <summary>The in-process world with nobody logged in: a user an earlier test left is logged out (24006).</summary>
+    static void LoggedOutInWorld()
+    {
+        World.Boot();
+        Assert.True(FrameLoop.RunUntil(World.SceneSettled, 20));
+        int type = 0;
+        MessageCenter.Instance.SendMsg(new EventMessage(24009, d => type = (int)d[0]));
+        if (type == -999) return;
+        MessageCenter.Instance.SendMsg(new MessageBase(24006));
+        Assert.True(FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == "mainSceneugui" && World.SceneSettled(), 20));
+    }
+
+    // J3's token request (24002) after a WeChat log-in: the code's new refresh token goes to the user.
+    [Fact]
+    public void TokenRequestAfterAWeChatLogInGivesTheUserItsNewRefreshToken()
+    {
+        LoggedOutInWorld();
+        try
+        {
+            MessageCenter.Instance.SendMsg(new IntegerMessage(24004, (int)UserType.ThirdPartyUser));
+            Assert.True(FrameLoop.RunUntil(() => (new DataBase("userbean").Value as UserInfoBean)?.type == 2 && World.SceneSettled(), 20));
+            UserInfoBean user = (UserInfoBean)new DataBase("userbean").Value;
+            string first = user.refreshtoken;
+            MessageCenter.Instance.SendMsg(new IntegerMessage(24002, (int)UserType.ThirdPartyUser));
+            Assert.True(FrameLoop.RunUntil(() => user.refreshtoken != first, 10));
+            Assert.NotNull(StandInServer.StateOf(World.Server).Read("tokens")["refresh:" + user.refreshtoken]);
+        }
+        finally { LoggedOutInWorld(); }
     }
 
     [Fact]
