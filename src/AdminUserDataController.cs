@@ -50,9 +50,9 @@ public class AdminUserDataController : DataControllerBase
                 break;
             case 18124:
                 EventMessage eventmsg = msg as EventMessage;
-                // Assumes datas has at least one slot; returns the current user bean to the
-                // caller's callback.
-                eventmsg.datas[0] = data.Value;
+                // Assumes datas has at least one slot; returns the current user bean, null when
+                // none is stored, to the caller's callback.
+                eventmsg.datas[0] = data != null ? data.Value : null;
                 eventmsg.callback.Invoke(eventmsg.datas);
                 break;
             case 18126:

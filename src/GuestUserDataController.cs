@@ -51,9 +51,9 @@ public class GuestUserDataController : DataControllerBase {
                 break;
             case (ushort)OpCode.CMD_Guestuserdataget:
                 EventMessage getevent = msg as EventMessage;
-                // The reply overwrites the request's first slot with the stored user and sends the
-                // same array back.
-                getevent.datas[0] = data.Value;
+                // The reply overwrites the request's first slot with the stored user, null when
+                // there is none, and sends the same array back.
+                getevent.datas[0] = data != null ? data.Value : null;
                 getevent.callback(getevent.datas);
                 break;
             case (ushort)OpCode.CMD_GuestUserdataupdate:

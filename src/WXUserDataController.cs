@@ -79,8 +79,9 @@ public class WXUserDataController : DataControllerBase {
                 break;
             case (ushort)OpCode.CMD_Wxuserdataget:
                 EventMessage getevent = msg as EventMessage;
-                // data is set only by initUserInfo or saveUserInfo; before either runs it is null.
-                getevent.datas[0] = data.Value;
+                // data is set only by initUserInfo or saveUserInfo; before either runs there is no
+                // user to send.
+                getevent.datas[0] = data != null ? data.Value : null;
                 getevent.callback(getevent.datas);
                 break;
             // Both reachable-Wi-Fi and 18078 send the same 24003 message.

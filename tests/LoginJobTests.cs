@@ -8,7 +8,8 @@ using Xunit;
 
 // J3 WeChat log-in and its refused code, J4 admin log-in, J5 WeChat resume, J6 switch account, J22 tap
 // to log in, J24/J25 network change and switch, from the start command (J1 new user, J2 guest and J5
-// guest resume are in StartJobTests); the token request, in the test's own program world.
+// guest resume are in StartJobTests); the token request and the user data asked for, in the test's
+// own program world.
 public class LoginJobTests
 {
     const string WXButton = "Canvas/MainLayerUI/Panel/WXLoginButton";
@@ -93,6 +94,21 @@ public class LoginJobTests
             Assert.NotNull(StandInServer.StateOf(World.Server).Read("tokens")["refresh:" + user.refreshtoken]);
         }
         finally { LoggedOutInWorld(); }
+    }
+
+    // The user data asked for with nobody logged in (none stored at the start, or logged out): each
+    // kind of user answers none.
+    [Fact]
+    public void UserDataAskedForWithNobodyLoggedInAnswersNone()
+    {
+        LoggedOutInWorld();
+        foreach (UserType kind in new[] { UserType.GuestUser, UserType.ThirdPartyUser, UserType.AdminUser })
+        {
+            object[] answer = null;
+            UserInfoManager.Instance.GetUserWidget((int)kind).getUserData(d => answer = d, "asked");
+            Assert.NotNull(answer);
+            Assert.Null(answer[0]);
+        }
     }
 
     [Fact]
