@@ -49,7 +49,7 @@ public class NetAppInfoController : NetControllerBase
             ResponseBean.getallUserAppBean getallUserAppBean = userapps[i];
             if (getallUserAppBean == null || string.IsNullOrEmpty(getallUserAppBean.mid))
             {
-                return list;
+                continue;
             }
             AppInfoBean appinfo = new AppInfoBean();
             appinfo.Cid = getallUserAppBean.cid;
@@ -91,7 +91,7 @@ public class NetAppInfoController : NetControllerBase
             ResponseBean.getFreeUserAppBean appfreebean = freeapps[i];
             if (appfreebean == null || string.IsNullOrEmpty(appfreebean.mid))
             {
-                return list;
+                continue;
             }
             AppInfoBean appinfo = new AppInfoBean();
             appinfo.Cid = appfreebean.cid;
