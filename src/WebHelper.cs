@@ -109,11 +109,9 @@ public class WebHelper
                 break;
             case RequestType.post:
                 request = new HTTPRequest(new Uri(urlstring), HTTPMethods.Post, ofd);
-                // For post the fields are only appended to the local string after the Uri is
-                // built, so they never reach the request.
                 for (int i = 0; i < fis.Length; i++)
                 {
-                    urlstring += fis[i].Name + "=" + fis[i].GetValue(param) + "&";
+                    request.AddField(fis[i].Name, fis[i].GetValue(param) + string.Empty);
                 }
                 break;
             case RequestType.rawpost:
@@ -130,7 +128,8 @@ public class WebHelper
     }
 
     /// <summary>
-    /// Reads public properties of param's runtime type, which is always string here.
+    /// Reads public properties of param's runtime type, which is always string here; its indexer
+    /// takes an index and is left out.
     /// </summary>
     public static HTTPRequest quickRequest<T>(string param, RequestType rqtype, System.Object tag, string urlstring, Action<List<T>> onreponse)
     {
@@ -141,7 +140,7 @@ public class WebHelper
 
 
         HTTPRequest request = null;
-        PropertyInfo[] pfs = param.GetType().GetProperties();
+        PropertyInfo[] pfs = Array.FindAll(param.GetType().GetProperties(), p => p.GetIndexParameters().Length == 0);
         switch (rqtype)
         {
             case RequestType.get:
@@ -173,13 +172,14 @@ public class WebHelper
     }
 
     /// <summary>
-    /// Always invokes onfinish, with an empty list when the request did not finish.
+    /// Always invokes onfinish, with an empty list when the request did not finish or the server
+    /// answered an error status.
     /// </summary>
     public static void quickResponse<T>(HTTPRequest req, HTTPResponse resp, Action<List<T>> onfinish)
     {
         T t = default(T);
         List<T> rets = new List<T>();
-        if (req.State == HTTPRequestStates.Finished)
+        if (req.State == HTTPRequestStates.Finished && resp.IsSuccess)
         {
             Debug.Log("resp data" + resp.DataAsText);
 
@@ -191,11 +191,11 @@ public class WebHelper
             JsonData jdatas = null;
             // Items are taken from "data", else "datas", else the whole reply; an array gives one
             // item per element, anything else gives one item.
-            if (((IDictionary)jd).Contains("data"))
+            if (jd.IsObject && ((IDictionary)jd).Contains("data"))
             {
                 jdatas = jd["data"];
             }
-            else if (((IDictionary)jd).Contains("datas"))
+            else if (jd.IsObject && ((IDictionary)jd).Contains("datas"))
             {
                 jdatas = jd["datas"];
             }
@@ -225,12 +225,13 @@ public class WebHelper
         Debug.Log("request finish");
         onfinish.Invoke(rets);
     }
-    public static HTTPRequest quickGetHttpStreamingRes(string url, RequestBean rb, Action onGetRes,Action onfinish)
+    public static HTTPRequest quickGetHttpStreamingRes(string url, RequestBean rb, Action<List<byte[]>> onGetRes,Action onfinish)
     {
         HTTPRequest request;
         request = new HTTPRequest(new Uri(url), (req, resp) =>{
-        // Fragments are read here but not used; onGetRes is told to fetch them itself.
-        List<byte[]> fragments = resp.GetStreamedFragments();
+        // Reading the fragments takes them from the response, so they are handed to onGetRes; a
+        // request that failed has no response.
+        List<byte[]> fragments = resp != null ? resp.GetStreamedFragments() : null;
         string error = string.Empty;
         switch (req.State)
         {
@@ -250,12 +251,12 @@ public class WebHelper
                     Debug.Log("accept -ragnes");
                 }
                 // Called for every streamed chunk while processing, whatever the status code.
-                onGetRes();
+                onGetRes(fragments);
                 break;
             case HTTPRequestStates.Finished:
                 if (resp.IsSuccess)
                 {
-                    onGetRes();
+                    onGetRes(fragments);
                     // onfinish runs only once the last fragment has arrived on a successful
                     // response.
                     if (resp.IsStreamingFinished)

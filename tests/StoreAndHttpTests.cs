@@ -111,6 +111,43 @@ public class StoreAndHttpTests
         Assert.Equal(("10001", "ganzhi", "Sample AR Book", World.ServerUrl + "/vercache", false), (app.Cid, app.Mid, app.Cname, app.Url, app.Has));
     }
 
+    // The free app list asked for as a form post (the bean's fields) and with the string overload
+    // on a get (the string's own properties; its indexer is left out).
+    [Fact]
+    public void FreeAppListIsFetchedByPostAndByTheStringOverload()
+    {
+        List<ResponseBean.getFreeUserAppBean> posted = null, got = null;
+        WebHelper.quickRequest<RequestBean.FreeAppBean, ResponseBean.getFreeUserAppBean>(new RequestBean.FreeAppBean(),
+            WebHelper.RequestType.post, null, WebConfig.getFreeUserApp.rooturl, list => posted = list);
+        WebHelper.quickRequest<ResponseBean.getFreeUserAppBean>(ExtConfig.FREEBUCKET, WebHelper.RequestType.get, null,
+            WebConfig.getFreeUserApp.rooturl + "?mid=" + ExtConfig.FREEBUCKET + "&", list => got = list);
+        Assert.True(FrameLoop.RunUntil(() => posted != null && got != null, 10));
+        Assert.Equal("10001", Assert.Single(posted).cid);
+        Assert.Equal("10001", Assert.Single(got).cid);
+    }
+
+    // A reply that is a JSON array gives one item per element; an error status gives an empty list.
+    [Fact]
+    public void ArrayReplyGivesItsItemsAndAnErrorStatusAnEmptyList()
+    {
+        List<ResponseBean.getFreeUserAppBean> items = null, missing = null;
+        using (var cdn = new UpdateJobTests.Cdn())
+        {
+            File.WriteAllText(Path.Combine(cdn.Root, "apps.json"), "[{\"mid\":\"m\",\"cid\":\"a\"},{\"mid\":\"m\",\"cid\":\"b\"}]");
+            StandInHttp.Base = cdn.Url;
+            try
+            {
+                var free = new RequestBean.FreeAppBean();
+                WebHelper.quickRequest<RequestBean.FreeAppBean, ResponseBean.getFreeUserAppBean>(free, WebHelper.RequestType.get, null, "http://cdn.example/apps.json?", list => items = list);
+                WebHelper.quickRequest<RequestBean.FreeAppBean, ResponseBean.getFreeUserAppBean>(free, WebHelper.RequestType.get, null, "http://cdn.example/gone.json?", list => missing = list);
+                Assert.True(FrameLoop.RunUntil(() => items != null && missing != null, 10));
+            }
+            finally { StandInHttp.Base = World.ServerUrl; }
+        }
+        Assert.Equal(new[] { "a", "b" }, items.Select(a => a.cid));
+        Assert.Empty(missing);
+    }
+
     [Fact]
     public void FailedDownloadCountIsCachedAndReplayed()
     {
@@ -131,6 +168,33 @@ public class StoreAndHttpTests
         CountManager.Instance.uploadSaveCountInfo();
         Assert.True(FrameLoop.RunUntil(() => !DBHelper.getAllCountCache().Any(c => c.tag == cached.tag), 10));
         Assert.Equal(1, (int)StandInServer.StateOf(World.Server).Read("counters")[counter]);
+    }
+
+    // A user info reply whose usedTime is a number, not a string: the call ends with the error.
+    [Fact]
+    public void UserInfoReplyWithANumberForUsedTimeEndsWithTheError()
+    {
+        bool hadUser = new DataBase("userbean").Value != null;
+        if (!hadUser) DataManager.Instance.RegisterData("userbean", new UserInfoBean { unionid = "t3-user", type = 1 });
+        string answer = null;
+        using (var cdn = new UpdateJobTests.Cdn())
+        {
+            string reply = Path.Combine(cdn.Root, "portal", "api", "weixin", "getOneAppInfo");
+            Directory.CreateDirectory(Path.GetDirectoryName(reply));
+            File.WriteAllText(reply, "{\"errno\":0,\"data\":{\"usedTime\":5}}");
+            StandInHttp.Base = cdn.Url + "/portal";
+            try
+            {
+                CountManager.Instance.getAppUserInfo(msg => answer = msg);
+                Assert.True(FrameLoop.RunUntil(() => answer != null, 10));
+            }
+            finally
+            {
+                StandInHttp.Base = World.ServerUrl;
+                if (!hadUser) DataManager.Instance.UnRegisterData("userbean");
+            }
+        }
+        Assert.NotEqual("", answer);
     }
 
     static int ClosedPort()
