@@ -763,11 +763,18 @@ public class StreamDataHttpRunnerPauseState : FSMStateBase
     }
 
     /// <summary>
-    /// Only aborts the request; the runner stays registered so it can be resumed.
+    /// Only aborts the request; the runner stays registered so it can be resumed. The callback is
+    /// replaced before Abort so the aborted request does not run the active state's finish handling.
     /// </summary>
     public override void DoEnter()
     {
+        target.request.Callback = new OnRequestFinishedDelegate(pauseCallback);
         target.request.Abort();
+    }
+
+    public void pauseCallback(HTTPRequest req, HTTPResponse resp)
+    {
+        Debug.Log("pause");
     }
 }
 public class StreamDataHttpRunnerStopState : FSMStateBase
@@ -791,9 +798,23 @@ public class StreamDataHttpRunnerStopState : FSMStateBase
     {
     }
 
+    /// <summary>
+    /// A request still running is aborted, its callback replaced first, so it cannot finish the
+    /// stopped task later.
+    /// </summary>
     public override void DoEnter()
     {
+        if (target.request != null)
+        {
+            target.request.Callback = new OnRequestFinishedDelegate(stopCallback);
+            target.request.Abort();
+        }
         target.ChangeState(DownloaderTranID.downfinish);
+    }
+
+    public void stopCallback(HTTPRequest req, HTTPResponse resp)
+    {
+        Debug.Log("stop");
     }
 }
 public class WWWDownTaskRunner : DownloaderTaskRunner

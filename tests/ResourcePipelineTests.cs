@@ -125,6 +125,63 @@ public class ResourcePipelineTests
         }
     }
 
+    // A book's info file fetched as stream data (StreamDownOrderCtrl's orders): a pause and a
+    // resume at once while the request runs, then a stop while the next one runs.
+    [Fact]
+    public void StreamDataPausedAndResumedFinishesAndAStoppedOneStaysUnfinished()
+    {
+        World.Boot();
+        var probe = new Probe(MsgIDs.DOWNLOAD_ASSIGN_TASK, MsgIDs.RESDOWNLOAD_ORDER_FINISHED, MsgIDs.STREAMRESDOWNLOAD_DISPOSE_ORDER);
+        byte[] big = new byte[8 * 1024 * 1024];
+        new System.Random(3).NextBytes(big);
+        StreamDataTask Start(string creator)
+        {
+            var order = new StreamDataOrder();
+            order.CreatorID = creator;
+            order.needhandleRes.Add(new ResloadInfo { url = "http://cdn.example/stream/big.bin", resname = "big.bin", type = InfoType.StreamInfo, dataid = creator });
+            MessageCenter.Instance.SendMsg(new ObjectMessage(18024, order));
+            StreamDataTask task = null;
+            Assert.True(FrameLoop.RunUntil(() => { lock (probe.heard) return (task = probe.heard.Select(m => (m as ObjectMessage)?.value as StreamDataTask)
+                .FirstOrDefault(t => t != null && t.CreatorID == creator)) != null; }, 5), "the stream order was not taken");
+            return task;
+        }
+        // the order's end: finished (its order) or failed (its creator id)
+        ushort[] Ends(string creator)
+        {
+            lock (probe.heard)
+                return probe.heard.Where(m => m.msgID != MsgIDs.DOWNLOAD_ASSIGN_TASK && ((m as StringMessage)?.value ?? ((m as ObjectMessage)?.value as OrderBase)?.CreatorID) == creator)
+                    .Select(m => m.msgID).ToArray();
+        }
+        try
+        {
+            WithCdn(root =>
+            {
+                Directory.CreateDirectory(Path.Combine(root, "stream"));
+                File.WriteAllBytes(Path.Combine(root, "stream", "big.bin"), big);
+            }, () =>
+            {
+                StreamDataTask paused = Start("stream-10091");
+                MessageCenter.Instance.SendMsg(new StringMessage(MsgIDs.STREAMRESDOWNLOAD_PAUSE_ORDER, "stream-10091"));
+                MessageCenter.Instance.SendMsg(new StringMessage(MsgIDs.STREAMRESDOWNLOAD_START_ORDER, "stream-10091"));
+                Assert.True(FrameLoop.RunUntil(() => Ends("stream-10091").Length > 0, 20), "the order did not end");
+                Assert.Equal(new[] { MsgIDs.RESDOWNLOAD_ORDER_FINISHED }, Ends("stream-10091"));
+                Assert.True(paused.successful);
+                Assert.Equal(big, paused.data);
+
+                StreamDataTask stopped = Start("stream-10092");
+                MessageCenter.Instance.SendMsg(new ObjectMessage(OpCode.CMD_DowmloadControllerStopTask, stopped));
+                Assert.Equal(new[] { MsgIDs.STREAMRESDOWNLOAD_DISPOSE_ORDER }, Ends("stream-10092"));
+                // the stopped request does not finish the task later
+                Assert.False(FrameLoop.RunUntil(() => stopped.successful, 3), "the stopped task finished");
+                Assert.Null(stopped.data);
+            });
+        }
+        finally
+        {
+            probe.Stop();
+        }
+    }
+
     [Fact]
     public void MissingFileEndsInTheDownloadErrorPath()
     {
