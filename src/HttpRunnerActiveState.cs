@@ -9,7 +9,8 @@ public class HttpRunnerActiveState : FSMStateBase
 {
 	public HttpDownTaskRunner target;
 	/// <summary>
-	/// Shared cursor for range requests; updated on the main thread after each range starts.
+	/// Shared cursor for range requests; advanced as each range starts, so parallel parts take
+	/// consecutive ranges.
 	/// </summary>
 	Range nextrange;
 	/// <summary>
@@ -48,7 +49,8 @@ public class HttpRunnerActiveState : FSMStateBase
 
 	public override void DoEnter()
 	{
-
+		// Each attempt counts its own finished parts.
+		curNumberParallelOperations = 0;
 		if (resumebroken)
 		{
 			resumebroken = false;
@@ -56,8 +58,6 @@ public class HttpRunnerActiveState : FSMStateBase
 
 			for (int i = 0; i < target.task.numberParallelOperations; i++)
 			{
-				// Every parallel call gets the same nextrange value, since it is only advanced
-				// later on the main thread.
 				startNextRange(url, nextrange);
 				Debug.LogWarning("Range ReStart--" + i);
 			}
@@ -137,6 +137,8 @@ public class HttpRunnerActiveState : FSMStateBase
 			Debug.Log("nextrange.FirstBytePos > target.task.size");
 			return;
 		}
+		// The next chunk starts one byte after this one's inclusive end.
+		nextrange = new Range(range.LastBytePos + 1, range.LastBytePos + 1 + WebConfig.STREAM_RES_MINSIZE);
 		ThreadsHelper.StartThread(target.task.id + string.Empty, () =>
 		{
 			HTTPRequest httprequest = new HTTPRequest(uri, HTTPMethods.Get, true, DownloadCallback);
@@ -147,11 +149,6 @@ public class HttpRunnerActiveState : FSMStateBase
 			// state finds the part: it is listed before it is sent, as its callback may run first.
 			target.rangeRequests.Add(httprequest);
 			httprequest.Send();
-			ThreadsHelper.QueueOnMainThread(() =>
-			{
-				// The next chunk starts one byte after this one's inclusive end.
-				nextrange = new Range(range.LastBytePos + 1, range.LastBytePos + 1 + WebConfig.STREAM_RES_MINSIZE);
-			});
 		});
 	}
 

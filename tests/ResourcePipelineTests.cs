@@ -182,6 +182,41 @@ public class ResourcePipelineTests
         }
     }
 
+    // A file fetched in ranges by two parallel parts: each range is asked for once.
+    [Fact]
+    public void ParallelRangePartsTakeConsecutiveRanges()
+    {
+        World.Boot();
+        int minsize = WebConfig.STREAM_RES_MINSIZE;
+        WebConfig.STREAM_RES_MINSIZE = 16;
+        var requests = new StringWriter();
+        byte[] file = new byte[4 * 17];
+        new System.Random(5).NextBytes(file);
+        string savepath = Path.Combine(World.Root, "parts-" + Guid.NewGuid().ToString("N"), "file.bin");
+        try
+        {
+            WithCdn(root =>
+            {
+                Directory.CreateDirectory(Path.Combine(root, "parts"));
+                File.WriteAllBytes(Path.Combine(root, "parts", "file.bin"), file);
+            }, () =>
+            {
+                var task = new HttpDownTask(new ResInfo { url = "http://cdn.example/parts/file.bin", savepath = savepath, size = file.Length, path = "file.bin", dataid = "parts-10093" });
+                task.CreatorID = "parts-10093";
+                task.numberParallelOperations = 2;
+                MessageCenter.Instance.SendMsg(new ObjectMessage(MsgIDs.DOWNLOAD_ASSIGN_TASK, task));
+                MessageCenter.Instance.SendMsg(new ObjectMessage(MsgIDs.DOWNLOAD_BEGAIN_TASK, task));
+                Assert.True(FrameLoop.RunUntil(() => task.successful, 20), "the download did not finish");
+            }, requests);
+            Assert.Equal(file, File.ReadAllBytes(savepath));
+            Assert.Equal(4, requests.ToString().Split('\n').Count(l => l.StartsWith("GET /parts/file.bin -> 206")));
+        }
+        finally
+        {
+            WebConfig.STREAM_RES_MINSIZE = minsize;
+        }
+    }
+
     [Fact]
     public void MissingFileEndsInTheDownloadErrorPath()
     {
