@@ -26,8 +26,14 @@ public class HttpRunnerErrorState : FSMStateBase
 
     public override void DoEnter()
     {
-        // Aborted parts get a callback that only logs and a progress handler that checks for null,
-        // so late events cannot reach the active state.
+        // Aborted requests (the whole-file one and the parts) get a callback that only logs and a
+        // progress handler that checks for null, so late events cannot reach the active state.
+        if (target.request != null)
+        {
+            target.request.Callback = errorCallback;
+            target.request.OnProgress = onProgress;
+            target.request.Abort();
+        }
         target.request = null;
         for (int i = 0; i < target.rangeRequests.Count; i++)
         {

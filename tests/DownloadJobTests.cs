@@ -297,6 +297,41 @@ public class DownloadJobTests
         }, big: big);
     }
 
+    // J14 with stream resources off: a file whose length is not the listed size is retried, each
+    // try's request dropped with it, and ends in the error state with no exception on the way.
+    [Fact]
+    public void ALengthOtherThanListedEndsInTheErrorState()
+    {
+        const int big = 1024 * 1024;
+        WithBook("10001", root =>
+        {
+            string ver = Path.Combine(root, "vercache", "10001_android.ver.txt");
+            File.WriteAllText(ver, File.ReadAllText(ver).Replace("video.bin|" + big, "video.bin|" + (big + 1)));
+            OpenBook("10001");
+            var log = new StringWriter();
+            TextWriter stderr = Console.Error;
+            bool logging = Debug.unityLogger.logEnabled, stream = WebConfig.SUPPORT_STREAM_RES;
+            WebConfig.SUPPORT_STREAM_RES = false;
+            Console.SetError(TextWriter.Synchronized(log));
+            Debug.unityLogger.logEnabled = true;
+            try
+            {
+                StandInInput.Execute("click " + Panel + "/bottom/DownButton");
+                Assert.True(InState(SubAppPanelTranID.error), "no error state: " + PanelCtrl.getCurState());
+                // the dropped requests' ends
+                FrameLoop.RunUntil(() => false, 1);
+            }
+            finally
+            {
+                Debug.unityLogger.logEnabled = logging;
+                Console.SetError(stderr);
+                WebConfig.SUPPORT_STREAM_RES = stream;
+            }
+            Assert.DoesNotContain("[exception]", log.ToString());
+            Close();
+        }, big: big);
+    }
+
     // J14 error and retry
     [Fact]
     public void AMissingFileEndsInTheErrorStateAndReplayStartsAgain()
