@@ -228,10 +228,18 @@ public class HttpRunnerSaveState : FSMStateBase
 
     /// <summary>
     /// Called once per save; the range check only runs after numberParallelOperations saves have
-    /// completed.
+    /// completed. A range that could not be written sends the runner to its error state, whose
+    /// retry asks again from the last range saved.
     /// </summary>
     void savefinish(Exception e)
     {
+        if (e != null)
+        {
+            curNumberParallelOperations = 0;
+            target.task.errorid = DownloaderErrorID.reserror;
+            target.ChangeState(DownloaderTranID.error);
+            return;
+        }
         curNumberParallelOperations++;
         if (curNumberParallelOperations < target.task.numberParallelOperations)
         {
@@ -287,8 +295,15 @@ public class HttpRunnerSaveState : FSMStateBase
         }
         else
         {
+            // A file that could not be written goes to the error state, not on as a success.
             Action<Exception> savecb = (e =>
             {
+                if (e != null)
+                {
+                    target.task.errorid = DownloaderErrorID.reserror;
+                    target.ChangeState(DownloaderTranID.error);
+                    return;
+                }
                 target.task.successful = true;
                 target.ChangeState(DownloaderTranID.downfinish);
             });
@@ -1168,8 +1183,15 @@ public class WWWDownRunnerSaveState : FSMStateBase
     public override void DoEnter()
     {
         WWW www = target.www;
+        // A file that could not be written goes to the error state, not on as a success.
         Action<Exception> savecb = (e =>
         {
+            if (e != null)
+            {
+                target.task.errorid = DownloaderErrorID.reserror;
+                target.ChangeState(DownloaderTranID.error);
+                return;
+            }
             target.task.successful = true;
             target.ChangeState(DownloaderTranID.downfinish);
         });

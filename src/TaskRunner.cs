@@ -179,8 +179,9 @@ public static class TaskRunnerFactory
         if (save != null)
         {
             save.AddTransition(DownloaderTranID.downfinish, DownloaderTranID.downfinish);
-            // download: the next range of a ranged download.
+            // download: the next range of a ranged download; error: a file that could not be written.
             save.AddTransition(DownloaderTranID.download, DownloaderTranID.download);
+            save.AddTransition(DownloaderTranID.error, DownloaderTranID.error);
         }
 
         // download: a retry; downfinish: a cached copy served after the retries.

@@ -118,11 +118,12 @@ public class DownloadJobTests
     }
 
     // The book listed (the import list feeds the data controller as the portal's list does), its
-    // record fetched and its tile tapped's message sent: the panel opens on it.
-    static SubAppBean OpenBook(string appid)
+    // record fetched and its tile tapped's message sent: the panel opens on it. A url that is not
+    // http(s) is read from disk, as a guest's books are.
+    static SubAppBean OpenBook(string appid, string url = "http://cdn.example/vercache")
     {
         OnBookshelf();
-        var info = new AppInfoBean { Cid = appid, Cname = "Book " + appid, Url = "http://cdn.example/vercache", Has = true };
+        var info = new AppInfoBean { Cid = appid, Cname = "Book " + appid, Url = url, Has = true };
         MessageCenter.Instance.SendMsg(new ObjectMessage((ushort)OpCode.CMD_Cloudappdataregisterimportapps, new List<AppInfoBean> { info }));
         SubAppBean bean = null;
         MessageCenter.Instance.SendMsg(new EventMessage(QUAROVEL.MsgIDs.GET_SUB_APP, objs => bean = objs[0] as SubAppBean, appid));
@@ -330,6 +331,25 @@ public class DownloadJobTests
             Assert.DoesNotContain("[exception]", log.ToString());
             Close();
         }, big: big);
+    }
+
+    // J14 when a downloaded file cannot be written (a folder stands at its path): a whole file, a
+    // range of a big one and a file read from disk end in the error state, not installed.
+    [Fact]
+    public void AFileThatCannotBeWrittenEndsInTheErrorState()
+    {
+        foreach (string name in new[] { "scene.unity3d", "video.bin", "disk:scene.unity3d" })
+        {
+            WithBook("10001", root =>
+            {
+                SubAppBean bean = OpenBook("10001", name.StartsWith("disk:") ? Path.Combine(root, "vercache") : "http://cdn.example/vercache");
+                Directory.CreateDirectory(Path.Combine(Cache("10001"), name.Replace("disk:", "")));
+                ClickDown();
+                Assert.True(InState(SubAppPanelTranID.error), name + ": no error state: " + PanelCtrl.getCurState());
+                Assert.Equal(AppType.ERRPR, bean.type);
+                Close();
+            }, big: 64 * 1024);
+        }
     }
 
     // J14 error and retry
