@@ -51,9 +51,11 @@ public class DownloadCtrlBase : MonobehaviorListener
         DownResTask temptask = task;
         for (int i = 0; temptask != null && i < 1; i++)
         {
-            // GetDownloader returns null for an unknown id, and ChangeState would then throw.
+            // GetDownloader returns null for an unknown id (a runner already finished or stopped
+            // and unregistered): there is nothing left to pause, start or stop.
             DownTaskRunner runner = DownloadManager.Instance.GetDownloader(temptask.runnerid);
-            runner.ChangeState(DownloaderTranID.pause);
+            if (runner != null)
+                runner.ChangeState(DownloaderTranID.pause);
             temptask = temptask.next as DownResTask;
         }
     }
@@ -65,7 +67,8 @@ public class DownloadCtrlBase : MonobehaviorListener
         {
             DownTaskRunner runner = DownloadManager.Instance.GetDownloader(temptask.runnerid);
             Debug.Log("start downloader id" + temptask.CreatorID);
-            runner.ChangeState(DownloaderTranID.download);
+            if (runner != null)
+                runner.ChangeState(DownloaderTranID.download);
             temptask = temptask.next as DownResTask;
         }
 
@@ -77,7 +80,8 @@ public class DownloadCtrlBase : MonobehaviorListener
         for (int i = 0; temptask != null && i < 1; i++)
         {
             DownTaskRunner runner = DownloadManager.Instance.GetDownloader(temptask.runnerid);
-            runner.ChangeState(DownloaderTranID.stop);
+            if (runner != null)
+                runner.ChangeState(DownloaderTranID.stop);
             temptask = temptask.next as DownResTask;
         }
 

@@ -309,26 +309,24 @@ public class DownloadJobTests
             string ver = Path.Combine(root, "vercache", "10001_android.ver.txt");
             File.WriteAllText(ver, File.ReadAllText(ver).Replace("video.bin|" + big, "video.bin|" + (big + 1)));
             OpenBook("10001");
-            var log = new StringWriter();
-            TextWriter stderr = Console.Error;
-            bool logging = Debug.unityLogger.logEnabled, stream = WebConfig.SUPPORT_STREAM_RES;
+            bool stream = WebConfig.SUPPORT_STREAM_RES;
             WebConfig.SUPPORT_STREAM_RES = false;
-            Console.SetError(TextWriter.Synchronized(log));
-            Debug.unityLogger.logEnabled = true;
+            string log;
             try
             {
-                StandInInput.Execute("click " + Panel + "/bottom/DownButton");
-                Assert.True(InState(SubAppPanelTranID.error), "no error state: " + PanelCtrl.getCurState());
-                // the dropped requests' ends
-                FrameLoop.RunUntil(() => false, 1);
+                log = World.Logged(() =>
+                {
+                    StandInInput.Execute("click " + Panel + "/bottom/DownButton");
+                    Assert.True(InState(SubAppPanelTranID.error), "no error state: " + PanelCtrl.getCurState());
+                    // the dropped requests' ends
+                    FrameLoop.RunUntil(() => false, 1);
+                });
             }
             finally
             {
-                Debug.unityLogger.logEnabled = logging;
-                Console.SetError(stderr);
                 WebConfig.SUPPORT_STREAM_RES = stream;
             }
-            Assert.DoesNotContain("[exception]", log.ToString());
+            Assert.DoesNotContain("[exception]", log);
             Close();
         }, big: big);
     }

@@ -126,9 +126,10 @@ public class ResourcePipelineTests
     }
 
     // A book's info file fetched as stream data (StreamDownOrderCtrl's orders): a pause and a
-    // resume at once while the request runs, then a stop while the next one runs.
+    // resume at once while the request runs, then a stop while the next one runs; a pause, start
+    // or stop of the stopped task (its runner gone) does nothing.
     [Fact]
-    public void StreamDataPausedAndResumedFinishesAndAStoppedOneStaysUnfinished()
+    public void StreamDataPausedAndResumedFinishesAndAStoppedOneStaysStopped()
     {
         World.Boot();
         var probe = new Probe(MsgIDs.DOWNLOAD_ASSIGN_TASK, MsgIDs.RESDOWNLOAD_ORDER_FINISHED, MsgIDs.STREAMRESDOWNLOAD_DISPOSE_ORDER);
@@ -174,6 +175,12 @@ public class ResourcePipelineTests
                 // the stopped request does not finish the task later
                 Assert.False(FrameLoop.RunUntil(() => stopped.successful, 3), "the stopped task finished");
                 Assert.Null(stopped.data);
+                string log = World.Logged(() =>
+                {
+                    foreach (ushort id in new[] { OpCode.CMD_DowmloadControllerPauseTask, OpCode.CMD_DowmloadControllerStartTask, OpCode.CMD_DowmloadControllerStopTask })
+                        MessageCenter.Instance.SendMsg(new ObjectMessage(id, stopped));
+                });
+                Assert.DoesNotContain("Exception", log);
             });
         }
         finally

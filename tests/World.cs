@@ -69,6 +69,25 @@ public static class World
         return Path.GetDirectoryName(file);
     }
 
+    /// <summary>
+    /// Runs the action with the log on (the configs turn it off) and returns what it logged.
+    /// </summary>
+    public static string Logged(Action action)
+    {
+        var log = new StringWriter();
+        TextWriter stderr = Console.Error;
+        bool enabled = Debug.unityLogger.logEnabled;
+        Console.SetError(TextWriter.Synchronized(log));
+        Debug.unityLogger.logEnabled = true;
+        try { action(); }
+        finally
+        {
+            Debug.unityLogger.logEnabled = enabled;
+            Console.SetError(stderr);
+        }
+        return log.ToString();
+    }
+
     public static void Assert(bool condition, string what)
     {
         if (!condition) throw new Exception(what);
