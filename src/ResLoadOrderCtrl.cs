@@ -85,8 +85,12 @@ public class ResLoadOrderCtrl : OrderController
                 break;
             case 18060:
                 {
+                    // An id whose order has finished, or never came, has nothing to dispose.
                     var cmsg = msg as StringMessage;
-                    DisposeOrder(cmsg.value);
+                    if (orderTree.ContainsKey(cmsg.value))
+                    {
+                        DisposeOrder(cmsg.value);
+                    }
 
                 }
                 break;

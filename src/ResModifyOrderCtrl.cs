@@ -82,8 +82,12 @@ public class ResModifyOrderCtrl : OrderController {
                 break;
             case 18070:
                 {
+                    // An id whose order has finished, or never came, has nothing to dispose.
                     var cmsg = msg as StringMessage;
-                    DisposeOrder(cmsg.value);
+                    if (orderTree.ContainsKey(cmsg.value))
+                    {
+                        DisposeOrder(cmsg.value);
+                    }
                 }
                 break;
             case MsgID.DELUNLIST:
@@ -159,8 +163,7 @@ public class ResModifyOrderCtrl : OrderController {
 
     void DisposeOrder(string creatorID)
     {
-        // Throws if creatorID has no active order; the lookup is not guarded like the start, pause
-        // and stop cases.
+        // Throws if creatorID has no active order; callers dispose only orders that exist.
         var fileorder = orderTree[creatorID];
         UnRegisterOrder(orderTree[fileorder.CreatorID], true);
         var finishmsg = new StringMessage(18027, fileorder.CreatorID);

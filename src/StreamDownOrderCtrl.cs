@@ -79,7 +79,11 @@ public class StreamDownOrderCtrl : OrderController
 
             case MsgIDs.STREAMRESDOWNLOAD_DISPOSE_ORDER:
                 StringMessage dstrmsg = msg as StringMessage;
-                DisposeOrder(dstrmsg.value);
+                // An id whose order has finished, or never came, has nothing to dispose.
+                if (orderTree.ContainsKey(dstrmsg.value))
+                {
+                    DisposeOrder(dstrmsg.value);
+                }
                 
                 break;
 

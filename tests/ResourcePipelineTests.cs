@@ -189,6 +189,20 @@ public class ResourcePipelineTests
         }
     }
 
+    // A dispose for a load order that has finished (the boot's configs) or a stream order that
+    // never came is ignored.
+    [Fact]
+    public void ADisposeForAnOrderThatIsGoneDoesNothing()
+    {
+        World.Boot();
+        string log = World.Logged(() =>
+        {
+            MessageCenter.Instance.SendMsg(new StringMessage(18060, "BrowserApplicationData"));
+            MessageCenter.Instance.SendMsg(new StringMessage(MsgIDs.STREAMRESDOWNLOAD_DISPOSE_ORDER, "stream-10094"));
+        });
+        Assert.DoesNotContain("Exception", log);
+    }
+
     // A file fetched in ranges by two parallel parts: each range is asked for once.
     [Fact]
     public void ParallelRangePartsTakeConsecutiveRanges()
