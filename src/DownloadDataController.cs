@@ -192,9 +192,13 @@ public class DownloadDataController : DataControllerBase {
         {
             string key = keys[a];
             // deleteself runs before unregistering, while the order is still reachable through the
-            // dictionary.
-            orderTree[key].deleteself();
-            UnRegisterOrder(orderTree[key]);
+            // dictionary; unregistering the head promotes the next order of the chain, which goes
+            // the same way until the key is gone.
+            while (orderTree.ContainsKey(key))
+            {
+                orderTree[key].deleteself();
+                UnRegisterOrder(orderTree[key]);
+            }
         }
     }
     #endregion

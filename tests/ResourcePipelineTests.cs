@@ -203,6 +203,33 @@ public class ResourcePipelineTests
         Assert.DoesNotContain("Exception", log);
     }
 
+    // The download data kept as chains of orders per creator: deleting all of it deletes and drops
+    // every order of a chain, not only its head.
+    [Fact]
+    public void DeletingAllDownloadDataDropsEveryOrderOfAChain()
+    {
+        World.Boot();
+        var go = new GameObject("DownloadData");
+        try
+        {
+            var data = go.AddComponent<DownloadDataController>();
+            var orders = new[] { new PacketResDownloadOrder(), new PacketResDownloadOrder(), new PacketResDownloadOrder() };
+            foreach (var order in orders)
+            {
+                order.CreatorID = "10095";
+                order.needhandleRes.Add(new PacketResInfo("10095", "scene.unity3d", 186));
+                data.RegisterOrder(order);
+            }
+            data.deleteAlldata();
+            Assert.Empty(data.orderTree);
+            Assert.All(orders, o => Assert.Empty(o.needhandleRes));
+        }
+        finally
+        {
+            UnityEngine.Object.DestroyImmediate(go);
+        }
+    }
+
     // A file fetched in ranges by two parallel parts: each range is asked for once.
     [Fact]
     public void ParallelRangePartsTakeConsecutiveRanges()
