@@ -930,8 +930,8 @@ public class WWWDownRunnerActiveState : FSMStateBase
     }
 
     /// <summary>
-    /// A done download can still go through checkTimeout in the same tick, so both paths may call
-    /// ChangeState.
+    /// A done download is finished, not timed out: only one still running goes through
+    /// checkTimeout.
     /// </summary>
     private void onProgress()
     {
@@ -941,7 +941,7 @@ public class WWWDownRunnerActiveState : FSMStateBase
             onDownloadFinish();
             Debug.Log(target.task.resid + "ISDONE");
         }
-        if (checkTimeout())
+        else if (checkTimeout())
         {
             Debug.Log("Timeout");
         }
@@ -1192,6 +1192,9 @@ public class WWWDownRunnerSaveState : FSMStateBase
                 target.ChangeState(DownloaderTranID.error);
                 return;
             }
+            // Saved: the WWW is done with, before a chained task starts its own.
+            www.Dispose();
+            target.www = null;
             target.task.successful = true;
             target.ChangeState(DownloaderTranID.downfinish);
         });
