@@ -228,10 +228,18 @@ public class HttpRunnerSaveState : FSMStateBase
 
     /// <summary>
     /// Called once per save; the range check only runs after numberParallelOperations saves have
-    /// completed.
+    /// completed. A range that could not be written sends the runner to its error state, whose
+    /// retry asks again from the last range saved.
     /// </summary>
     void savefinish(Exception e)
     {
+        if (e != null)
+        {
+            curNumberParallelOperations = 0;
+            target.task.errorid = DownloaderErrorID.reserror;
+            target.ChangeState(DownloaderTranID.error);
+            return;
+        }
         curNumberParallelOperations++;
         if (curNumberParallelOperations < target.task.numberParallelOperations)
         {
@@ -287,8 +295,15 @@ public class HttpRunnerSaveState : FSMStateBase
         }
         else
         {
+            // A file that could not be written goes to the error state, not on as a success.
             Action<Exception> savecb = (e =>
             {
+                if (e != null)
+                {
+                    target.task.errorid = DownloaderErrorID.reserror;
+                    target.ChangeState(DownloaderTranID.error);
+                    return;
+                }
                 target.task.successful = true;
                 target.ChangeState(DownloaderTranID.downfinish);
             });
@@ -763,11 +778,18 @@ public class StreamDataHttpRunnerPauseState : FSMStateBase
     }
 
     /// <summary>
-    /// Only aborts the request; the runner stays registered so it can be resumed.
+    /// Only aborts the request; the runner stays registered so it can be resumed. The callback is
+    /// replaced before Abort so the aborted request does not run the active state's finish handling.
     /// </summary>
     public override void DoEnter()
     {
+        target.request.Callback = new OnRequestFinishedDelegate(pauseCallback);
         target.request.Abort();
+    }
+
+    public void pauseCallback(HTTPRequest req, HTTPResponse resp)
+    {
+        Debug.Log("pause");
     }
 }
 public class StreamDataHttpRunnerStopState : FSMStateBase
@@ -791,9 +813,23 @@ public class StreamDataHttpRunnerStopState : FSMStateBase
     {
     }
 
+    /// <summary>
+    /// A request still running is aborted, its callback replaced first, so it cannot finish the
+    /// stopped task later.
+    /// </summary>
     public override void DoEnter()
     {
+        if (target.request != null)
+        {
+            target.request.Callback = new OnRequestFinishedDelegate(stopCallback);
+            target.request.Abort();
+        }
         target.ChangeState(DownloaderTranID.downfinish);
+    }
+
+    public void stopCallback(HTTPRequest req, HTTPResponse resp)
+    {
+        Debug.Log("stop");
     }
 }
 public class WWWDownTaskRunner : DownloaderTaskRunner
@@ -894,8 +930,8 @@ public class WWWDownRunnerActiveState : FSMStateBase
     }
 
     /// <summary>
-    /// A done download can still go through checkTimeout in the same tick, so both paths may call
-    /// ChangeState.
+    /// A done download is finished, not timed out: only one still running goes through
+    /// checkTimeout.
     /// </summary>
     private void onProgress()
     {
@@ -905,7 +941,7 @@ public class WWWDownRunnerActiveState : FSMStateBase
             onDownloadFinish();
             Debug.Log(target.task.resid + "ISDONE");
         }
-        if (checkTimeout())
+        else if (checkTimeout())
         {
             Debug.Log("Timeout");
         }
@@ -1147,8 +1183,18 @@ public class WWWDownRunnerSaveState : FSMStateBase
     public override void DoEnter()
     {
         WWW www = target.www;
+        // A file that could not be written goes to the error state, not on as a success.
         Action<Exception> savecb = (e =>
         {
+            if (e != null)
+            {
+                target.task.errorid = DownloaderErrorID.reserror;
+                target.ChangeState(DownloaderTranID.error);
+                return;
+            }
+            // Saved: the WWW is done with, before a chained task starts its own.
+            www.Dispose();
+            target.www = null;
             target.task.successful = true;
             target.ChangeState(DownloaderTranID.downfinish);
         });

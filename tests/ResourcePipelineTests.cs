@@ -125,6 +125,146 @@ public class ResourcePipelineTests
         }
     }
 
+    // A book's info file fetched as stream data (StreamDownOrderCtrl's orders): a pause and a
+    // resume at once while the request runs, then a stop while the next one runs; a pause, start
+    // or stop of the stopped task (its runner gone) does nothing.
+    [Fact]
+    public void StreamDataPausedAndResumedFinishesAndAStoppedOneStaysStopped()
+    {
+        World.Boot();
+        var probe = new Probe(MsgIDs.DOWNLOAD_ASSIGN_TASK, MsgIDs.RESDOWNLOAD_ORDER_FINISHED, MsgIDs.STREAMRESDOWNLOAD_DISPOSE_ORDER);
+        byte[] big = new byte[8 * 1024 * 1024];
+        new System.Random(3).NextBytes(big);
+        StreamDataTask Start(string creator)
+        {
+            var order = new StreamDataOrder();
+            order.CreatorID = creator;
+            order.needhandleRes.Add(new ResloadInfo { url = "http://cdn.example/stream/big.bin", resname = "big.bin", type = InfoType.StreamInfo, dataid = creator });
+            MessageCenter.Instance.SendMsg(new ObjectMessage(18024, order));
+            StreamDataTask task = null;
+            Assert.True(FrameLoop.RunUntil(() => { lock (probe.heard) return (task = probe.heard.Select(m => (m as ObjectMessage)?.value as StreamDataTask)
+                .FirstOrDefault(t => t != null && t.CreatorID == creator)) != null; }, 5), "the stream order was not taken");
+            return task;
+        }
+        // the order's end: finished (its order) or failed (its creator id)
+        ushort[] Ends(string creator)
+        {
+            lock (probe.heard)
+                return probe.heard.Where(m => m.msgID != MsgIDs.DOWNLOAD_ASSIGN_TASK && ((m as StringMessage)?.value ?? ((m as ObjectMessage)?.value as OrderBase)?.CreatorID) == creator)
+                    .Select(m => m.msgID).ToArray();
+        }
+        try
+        {
+            WithCdn(root =>
+            {
+                Directory.CreateDirectory(Path.Combine(root, "stream"));
+                File.WriteAllBytes(Path.Combine(root, "stream", "big.bin"), big);
+            }, () =>
+            {
+                StreamDataTask paused = Start("stream-10091");
+                MessageCenter.Instance.SendMsg(new StringMessage(MsgIDs.STREAMRESDOWNLOAD_PAUSE_ORDER, "stream-10091"));
+                MessageCenter.Instance.SendMsg(new StringMessage(MsgIDs.STREAMRESDOWNLOAD_START_ORDER, "stream-10091"));
+                Assert.True(FrameLoop.RunUntil(() => Ends("stream-10091").Length > 0, 20), "the order did not end");
+                Assert.Equal(new[] { MsgIDs.RESDOWNLOAD_ORDER_FINISHED }, Ends("stream-10091"));
+                Assert.True(paused.successful);
+                Assert.Equal(big, paused.data);
+
+                StreamDataTask stopped = Start("stream-10092");
+                MessageCenter.Instance.SendMsg(new ObjectMessage(OpCode.CMD_DowmloadControllerStopTask, stopped));
+                Assert.Equal(new[] { MsgIDs.STREAMRESDOWNLOAD_DISPOSE_ORDER }, Ends("stream-10092"));
+                // the stopped request does not finish the task later
+                Assert.False(FrameLoop.RunUntil(() => stopped.successful, 3), "the stopped task finished");
+                Assert.Null(stopped.data);
+                string log = World.Logged(() =>
+                {
+                    foreach (ushort id in new[] { OpCode.CMD_DowmloadControllerPauseTask, OpCode.CMD_DowmloadControllerStartTask, OpCode.CMD_DowmloadControllerStopTask })
+                        MessageCenter.Instance.SendMsg(new ObjectMessage(id, stopped));
+                });
+                Assert.DoesNotContain("Exception", log);
+            });
+        }
+        finally
+        {
+            probe.Stop();
+        }
+    }
+
+    // A dispose for a load order that has finished (the boot's configs) or a stream order that
+    // never came is ignored.
+    [Fact]
+    public void ADisposeForAnOrderThatIsGoneDoesNothing()
+    {
+        World.Boot();
+        string log = World.Logged(() =>
+        {
+            MessageCenter.Instance.SendMsg(new StringMessage(18060, "BrowserApplicationData"));
+            MessageCenter.Instance.SendMsg(new StringMessage(MsgIDs.STREAMRESDOWNLOAD_DISPOSE_ORDER, "stream-10094"));
+        });
+        Assert.DoesNotContain("Exception", log);
+    }
+
+    // The download data kept as chains of orders per creator: deleting all of it deletes and drops
+    // every order of a chain, not only its head.
+    [Fact]
+    public void DeletingAllDownloadDataDropsEveryOrderOfAChain()
+    {
+        World.Boot();
+        var go = new GameObject("DownloadData");
+        try
+        {
+            var data = go.AddComponent<DownloadDataController>();
+            var orders = new[] { new PacketResDownloadOrder(), new PacketResDownloadOrder(), new PacketResDownloadOrder() };
+            foreach (var order in orders)
+            {
+                order.CreatorID = "10095";
+                order.needhandleRes.Add(new PacketResInfo("10095", "scene.unity3d", 186));
+                data.RegisterOrder(order);
+            }
+            data.deleteAlldata();
+            Assert.Empty(data.orderTree);
+            Assert.All(orders, o => Assert.Empty(o.needhandleRes));
+        }
+        finally
+        {
+            UnityEngine.Object.DestroyImmediate(go);
+        }
+    }
+
+    // A file fetched in ranges by two parallel parts: each range is asked for once.
+    [Fact]
+    public void ParallelRangePartsTakeConsecutiveRanges()
+    {
+        World.Boot();
+        int minsize = WebConfig.STREAM_RES_MINSIZE;
+        WebConfig.STREAM_RES_MINSIZE = 16;
+        var requests = new StringWriter();
+        byte[] file = new byte[4 * 17];
+        new System.Random(5).NextBytes(file);
+        string savepath = Path.Combine(World.Root, "parts-" + Guid.NewGuid().ToString("N"), "file.bin");
+        try
+        {
+            WithCdn(root =>
+            {
+                Directory.CreateDirectory(Path.Combine(root, "parts"));
+                File.WriteAllBytes(Path.Combine(root, "parts", "file.bin"), file);
+            }, () =>
+            {
+                var task = new HttpDownTask(new ResInfo { url = "http://cdn.example/parts/file.bin", savepath = savepath, size = file.Length, path = "file.bin", dataid = "parts-10093" });
+                task.CreatorID = "parts-10093";
+                task.numberParallelOperations = 2;
+                MessageCenter.Instance.SendMsg(new ObjectMessage(MsgIDs.DOWNLOAD_ASSIGN_TASK, task));
+                MessageCenter.Instance.SendMsg(new ObjectMessage(MsgIDs.DOWNLOAD_BEGAIN_TASK, task));
+                Assert.True(FrameLoop.RunUntil(() => task.successful, 20), "the download did not finish");
+            }, requests);
+            Assert.Equal(file, File.ReadAllBytes(savepath));
+            Assert.Equal(4, requests.ToString().Split('\n').Count(l => l.StartsWith("GET /parts/file.bin -> 206")));
+        }
+        finally
+        {
+            WebConfig.STREAM_RES_MINSIZE = minsize;
+        }
+    }
+
     [Fact]
     public void MissingFileEndsInTheDownloadErrorPath()
     {
