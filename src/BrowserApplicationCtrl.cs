@@ -210,7 +210,8 @@ public class BrowserApplicationCtrl : ApplicationController
             yield return unloadao;
         }
         Resources.UnloadUnusedAssets();
-        yield return new WaitForSeconds(0.1f);
+        // real time, so a load still ends while time is paused (27011)
+        yield return new WaitForSecondsRealtime(0.1f);
         ChangeScreenOrientation();
         // Updated only after loading finishes, so a failing load leaves curScene at the old scene
         // and isloading stuck true.

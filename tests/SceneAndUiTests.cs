@@ -57,6 +57,19 @@ public class SceneAndUiTests
         // (21002), which asks for the local then the cloud book lists (then fits the UI again)
         heard.RemoveAll(id => id == 15048);
         Assert.Equal(new ushort[] { 21003, 15025, 21002, 18082, 18085 }, heard.GetRange(0, 5).ToArray());
+
+        // with time paused (27011) a load still ends, so the next one is not dropped
+        Load(new ObjectMessage(27014, new SceneBean("mainSceneugui", SceneType.inbulid)), "mainSceneugui", 15048);
+        MessageCenter.Instance.SendMsg(new MessageBase(27011));
+        try
+        {
+            Load(new MessageBase(27018), "BrowserSceneugui", 18085);
+            Assert.True(FrameLoop.RunUntil(World.SceneSettled, 20));
+        }
+        finally
+        {
+            Time.timeScale = 1;
+        }
     }
 
     [Fact]

@@ -54,6 +54,14 @@ namespace UnityEngine
         public override bool keepWaiting => predicate();
     }
 
+    // Real time: it ends while timeScale is 0.
+    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
+    {
+        readonly float until;
+        public WaitForSecondsRealtime(float time) { until = Time.realtimeSinceStartup + time; }
+        public override bool keepWaiting => Time.realtimeSinceStartup < until;
+    }
+
     // The scheduler. A yielded IEnumerator (CustomYieldInstruction, an HTTP request...) runs as a
     // nested routine on the same stack; other values decide when the routine is stepped again.
     internal static class Coroutines
