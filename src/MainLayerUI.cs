@@ -95,6 +95,9 @@ public class MainLayerUI : UIControllerBase
 
     public void show()
     {
+        // a listener added by an earlier show is removed first, so one click logs in once
+        ((UnityEngine.UI.Button)base.GetUI("Panel/WXLoginButton").GetComponent<UnityEngine.UI.Button>()).onClick.RemoveListener(new UnityEngine.Events.UnityAction(this.WXLogin));
+        ((UnityEngine.UI.Button)base.GetUI("Panel/GuestLoginButton").GetComponent<UnityEngine.UI.Button>()).onClick.RemoveListener(new UnityEngine.Events.UnityAction(this.GuestLogin));
         ((UnityEngine.UI.Button)base.GetUI("Panel/WXLoginButton").GetComponent<UnityEngine.UI.Button>()).onClick.AddListener(new UnityEngine.Events.UnityAction(this.WXLogin));
         ((UnityEngine.UI.Button)base.GetUI("Panel/GuestLoginButton").GetComponent<UnityEngine.UI.Button>()).onClick.AddListener(new UnityEngine.Events.UnityAction(this.GuestLogin));
 
