@@ -19,9 +19,9 @@ public class SubAppPanelLocalState : FSMStateBase
 
     public override void Reason()
     {
-        // resconfig comes from the 18015 reply sent on entry; until it arrives a null value fails
-        // here.
-        if (target.resconfig.Tags.hasType(ResConfigTag.NET_UPDATE))
+        // resconfig comes from the 18015 reply sent on entry, which holds null for a packet with
+        // no config
+        if (target.resconfig != null && target.resconfig.Tags.hasType(ResConfigTag.NET_UPDATE))
         {
             target.ChangeState(SubAppPanelTranID.update);
         }
