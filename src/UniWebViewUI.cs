@@ -118,6 +118,10 @@ private bool isloading;
     }
 
     void closeWebView() {
+        // no URL has created the view yet: nothing to close
+        if(webview == null) {
+            return;
+        }
         isloading = false;
         // Disabled here and re-enabled on the next open so the back key does nothing while the
         // view is hidden.
