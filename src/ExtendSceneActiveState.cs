@@ -16,6 +16,7 @@ public class ExtendSceneActiveState : FSMStateBase
 
     private GameObject StandardCube;
     private Coroutine mergeSceneCor;
+    private Action startedCallback;
 
     public ExtendSceneActiveState(ExtendSceneController ctrl)
     {
@@ -25,12 +26,17 @@ public class ExtendSceneActiveState : FSMStateBase
 
     public override void DoEnter()
     {
-        // The handle is kept so the coroutine can stop itself when Vuforia fails to initialise.
+        // The handle is kept so the coroutine can stop itself when Vuforia fails to initialise,
+        // and be stopped when the state is left.
         mergeSceneCor = target.StartCoroutine(_MergeSceneAsync(target.curScene));
     }
 
     public override void DoBeforeLeaving()
     {
+        // Left before the AR camera started: the merge stops and its started callback goes, so
+        // neither runs for a scene that is no longer active.
+        target.StopCoroutine(mergeSceneCor);
+        VuforiaARController.Instance.UnregisterVuforiaStartedCallback(startedCallback);
         // The AR camera object is reactivated before Vuforia is disabled, so the next entry finds
         // it active.
         if (!VuforiaManager.Instance.ARCameraTransform.gameObject.activeSelf)
@@ -128,6 +134,7 @@ public class ExtendSceneActiveState : FSMStateBase
             target.SendMsg(new MessageBase(15087));
         };
         // Registered before the camera starts, so the started event is not missed.
+        startedCallback = callback;
         VuforiaARController.Instance.RegisterVuforiaStartedCallback(callback);
 
         yield return null;
