@@ -260,11 +260,14 @@ public class ErrorCenterController : ErrorControllerBase
                             SendMsg(new EventMessage(MsgIDs.GET_SUB_APP, (objs) =>
                             {
 
-                                // Unlike the other GET_SUB_APP callbacks, this one does not check
-                                // for null, so a missing sub-app throws here.
+                                // A missing sub-app is skipped, as in the other GET_SUB_APP
+                                // callbacks.
                                 SubAppBean bean = objs[0] as SubAppBean;
-                                bean.type = 7;
-                                bean.errorbean = errorbean;
+                                if (bean != null)
+                                {
+                                    bean.type = 7;
+                                    bean.errorbean = errorbean;
+                                }
                             }, task.CreatorID.Split('@')[0]));
                             exception.errorentry.tiptype = ErrorTipType.customTip;
                             errorbean.id = MsgIDs.SUBSCENE_COMMAND_DELETE;
