@@ -13,6 +13,7 @@ public class NotifyTipsUI : PanelUIBehaviour
 {
     private bool isopen=false;
     private Coroutine coroutine;
+    private Coroutine autoclose;
     private Tween closeTween;
 
     void Awake()
@@ -64,7 +65,7 @@ public class NotifyTipsUI : PanelUIBehaviour
                 }
                 else
                 {
-                    StartCoroutine(_autoclose());
+                    autoclose = StartCoroutine(_autoclose());
                 }
 
                 break;
@@ -80,9 +81,11 @@ public class NotifyTipsUI : PanelUIBehaviour
     public override void open(bool turnblockedRaycast = true)
 
     {
-        // StopCoroutine is given a new enumerator, not the one started in HandleMessage, so a
-        // running auto-close timer keeps going.
-        StopCoroutine(_autoclose());
+        // An earlier tip's auto-close timer is stopped, so it cannot close this tip early.
+        if (autoclose != null)
+        {
+            StopCoroutine(autoclose);
+        }
         // Only one open sequence runs at a time; calls during a running one are dropped.
         if (coroutine == null)
         {
