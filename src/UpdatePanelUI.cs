@@ -65,6 +65,10 @@ public class UpdatePanelUI : PanelUIBehaviour {
                 // note text.
                 ObjectMessage omsg = (msg as ObjectMessage);
                 ResloadInfo ri = omsg.value as ResloadInfo;
+                // A late reply for another sub-app leaves the shown app's note alone.
+                if(ri.dataid != bean.appid) {
+                    break;
+                }
                 bean.releasenote = ri.data as string;
                 updatetext.text = bean.releasenote;
                 break;
@@ -206,7 +210,7 @@ public class UpdatePanelUI : PanelUIBehaviour {
         });
 
         DOTween.To(() => {
-            return 0f;
+            return 1f;
         }, x => {
             GetComponent<CanvasGroup>().alpha = x;
         }, 0f, 0.5f);
