@@ -169,6 +169,8 @@ public class MenuUI : UIControllerBase
                 break;
             case (ushort)MessageConst.MSG_UI_UPDATEUSERINFO_NOLOGIN:
                 GetUI("title/username").GetComponent<Text>().text = "点击登录";
+                // the listener init or an earlier message added goes first: one click, one login
+                GetUI("title/username").GetComponent<Button>().onClick.RemoveAllListeners();
                 GetUI("title/username").GetComponent<Button>().onClick.AddListener(delegate ()
                 {
                     SendMsg(new MessageBase((ushort)MessageConst.MSG_UI_OPEN_LOGIN));
