@@ -75,7 +75,11 @@ public class ScreenOrientationPanelUI : PanelUIBehaviour
                         break;
                 }
                 // The loop is endless, fading in, rotating for 1.5 s, fading out; close must Kill
-                // it or it runs on.
+                // it or it runs on, as must a prompt asked for while this one is open.
+                if (isopen)
+                {
+                    anim.Kill();
+                }
                 anim = DOTween.Sequence()
                     .Append(rawimage.DOFade(1, 0.5f))
                     .Append(rawimage.transform.DOBlendableLocalRotateBy(rotatemount, 1.5f).SetEase(Ease.InOutExpo))
