@@ -213,7 +213,7 @@ public class UpdatePanelUI : PanelUIBehaviour {
             return 1f;
         }, x => {
             GetComponent<CanvasGroup>().alpha = x;
-        }, 0f, 0.5f);
+        }, 0f, 0.3f);
 
 
     }
