@@ -64,7 +64,17 @@ public sealed class AppRun : IDisposable
             {
                 for (; seen < lines.Count; seen++) if (lines[seen].Contains(text)) return true;
                 TimeSpan left = end - DateTime.UtcNow;
-                if (left <= TimeSpan.Zero || process.HasExited) return false;
+                if (left <= TimeSpan.Zero) return false;
+                if (process.HasExited)
+                {
+                    // lines printed just before the exit may still be on their way: read the
+                    // output to its end, then look once more
+                    Monitor.Exit(lines);
+                    process.WaitForExit();
+                    Monitor.Enter(lines);
+                    for (; seen < lines.Count; seen++) if (lines[seen].Contains(text)) return true;
+                    return false;
+                }
                 Monitor.Wait(lines, left < TimeSpan.FromMilliseconds(200) ? left : TimeSpan.FromMilliseconds(200));
             }
         }
