@@ -2,7 +2,7 @@ using QUAROVEL;
 
 /// <summary>
 /// Message ids by name. A name sent for the same purpose as another name, or as a literal,
-/// has the same value (see the catalogue's id map).
+/// has the same value.
 /// </summary>
 public class MessageConst
 {

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Xunit;
 
-// Message dispatch and the state machine: the rules every job rests on.
+// Message dispatch and the state machine: the rules the rest of the program rests on.
 public class MessagingTests
 {
     class Probe : IMessageListener

@@ -1,6 +1,6 @@
 using Xunit;
 
-// J1 start, J2 guest log-in and J5 resume, from the start command.
+// Start, guest log-in and resume, from the start command.
 public class StartJobTests
 {
     [Fact]
