@@ -122,7 +122,7 @@ public class AppHotfixCtrl : HotfixControllerBase
         // The fixed CreatorID means a new check is refused while the previous one is still live.
         order.CreatorID = name + "@appconfig";
         order.updateOrderTargetMsgID.Add(MsgIDs.APP_VERCONFIG);
-        ObjectMessage addmsg = new ObjectMessage(18024, order);
+        ObjectMessage addmsg = new ObjectMessage(MessageConst.MSG_RES_NEWORDER, order);
         SendMsg(addmsg);
         return order;
     }   

@@ -18,13 +18,13 @@ public class BrowserApplicationCtrl : ApplicationController
         msgids = new ushort[]{27008,
         27009,
         27011,
-        27014,
-        27016,
+        MessageConst.CMD_SWITCH_SCENE_BEGIN,
+        MsgID.ADINSTALLZIP,
         27013,
         27015,
         27010,
         27018,
-        27017
+        MsgID.NETWORKSETTING
         };
         initFSM();
         //持续存在
@@ -64,13 +64,13 @@ public class BrowserApplicationCtrl : ApplicationController
                 // Pauses all time-scaled updates; nothing here resets it to 1.
                 Time.timeScale = 0;
                 break;
-            case 27014:
+            case MessageConst.CMD_SWITCH_SCENE_BEGIN:
                 nextScene = (msg as ObjectMessage).value as SceneBean;
                 LoadSceneAsync();
                 break;
             case 27012:
                 break;
-            case 27016:
+            case MsgID.ADINSTALLZIP:
                 // Only prepares nextScene and asks for the packet; the actual load starts when
                 // 27015 comes back.
                 OpenPacketScene((msg as ObjectMessage).value as PacketResConfig);
@@ -86,7 +86,7 @@ public class BrowserApplicationCtrl : ApplicationController
                     LoadSceneAsync();
                 }
                 break;
-            case 27017:
+            case MsgID.NETWORKSETTING:
                 switch (Application.platform)
                 {
                     case RuntimePlatform.Android:

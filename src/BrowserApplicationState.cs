@@ -117,7 +117,7 @@ public class BrowserApplicationInitState : FSMStateBase
         Debug.LogError("VuforiaUnity.InitError =" + error);
         if (tip.isSystemCtrl)
         {
-            target.SendMsg(new ObjectMessage(15004, tip));
+            target.SendMsg(new ObjectMessage(MessageConst.MSG_UI_SHOW_TIP, tip));
         }
         else
         {

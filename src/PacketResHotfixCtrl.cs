@@ -109,7 +109,7 @@ public class PacketResHotfixCtrl : HotfixControllerBase
         order.CreatorID = bean.packetid;
         order.tag += "@checkupdate";
         order.updateOrderTargetMsgID.Add(MsgIDs.STREAMDOWNLOAD_VERCONFIG);
-        ObjectMessage addmsg = new ObjectMessage(18024, order);
+        ObjectMessage addmsg = new ObjectMessage(MessageConst.MSG_RES_NEWORDER, order);
         SendMsg(addmsg);
         return order;
     }

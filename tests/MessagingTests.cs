@@ -64,12 +64,12 @@ public class MessagingTests
         var errors = new Probe(log, "errors", 1);
         errors.onMessage = m => reported = (m as ObjectMessage).value as MessageException;
         DataManager.Instance.RegisterMessage(thrower, 18999);
-        MessageCenter.Instance.RegisterMessage(errors, 12007);
+        MessageCenter.Instance.RegisterMessage(errors, QUAROVEL.MsgIDs.ERROR_CENTER_HANDLEDATA_ERROR);
         DataManager.Instance.SendMsg(new MessageBase(18999));
         Assert.NotNull(reported);
         Assert.Equal(18999, reported.errorentry.errormsg.msgID);
         DataManager.Instance.UnRegisterMessage(thrower, 18999);
-        MessageCenter.Instance.UnRegisterMessage(errors, 12007);
+        MessageCenter.Instance.UnRegisterMessage(errors, QUAROVEL.MsgIDs.ERROR_CENTER_HANDLEDATA_ERROR);
     }
 
     class Step : FSMStateBase
