@@ -39,10 +39,10 @@ public class BrowserApplicationCtrl : ApplicationController
         curScene = new SceneBean();
 
         BrowserApplicationInitState init = new BrowserApplicationInitState(this);
-        init.AddTransition(152, 152);
+        init.AddTransition(ApplicationTranID.active, ApplicationTranID.active);
 
         BrowserApplicationActiveState active = new BrowserApplicationActiveState(this);
-        active.AddTransition(152, 152);
+        active.AddTransition(ApplicationTranID.active, ApplicationTranID.active);
 
         RegisterState(init, active);
     }

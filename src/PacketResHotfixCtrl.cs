@@ -84,7 +84,7 @@ public class PacketResHotfixCtrl : HotfixControllerBase
             // list without a check.
             if (bean.minver < appver)
             {
-                bean.Tags.AddType(new TypeBase(302));
+                bean.Tags.AddType(new TypeBase(ResConfigTag.NET_UPDATE));
                 updatelist.RemoveAt(i);
                 continue;
             }

@@ -153,7 +153,7 @@ public class PacketVerInfo : VerInfo
                 listfiles[l[0]] = new PacketResInfo(packetid, l[0], int.Parse(l[1]));
                 PacketResInfo linfo = listfiles[l[0]];
                 // Lines without a state column default to 11.
-                int state = 11;
+                int state = (int)ResState.ResState_UseRemote;
                 if (l.Length > 2)
                 {
                     state = int.Parse(l[2]);
@@ -171,7 +171,7 @@ public class PacketVerInfo : VerInfo
                 }
 
                 // A state of 11 with a file already present on disk becomes in-download.
-                if (state == 11)
+                if (state == (int)ResState.ResState_UseRemote)
                 {
                     if (File.Exists(linfo.tmppath) || File.Exists(linfo.savepath))
                     {
@@ -180,7 +180,7 @@ public class PacketVerInfo : VerInfo
                 }
                 // A state of 21 always switches to the update URL, and it also becomes in-update
                 // when a file exists.
-                if (state == 21)
+                if (state == (int)ResState.ResState_NeedUpdate)
                 {
                     if (File.Exists(linfo.tmppath) || File.Exists(linfo.savepath))
                     {

@@ -18,7 +18,7 @@ namespace XLua.CSObjectWrap
 			Utils.EndObjectRegister(typeof(UnityEngine.WaitForSeconds), L, translator, null, null, null, null, null);
             // One static entry, the UnderlyingSystemType field, is added below.
             Utils.BeginClassRegister(typeof(UnityEngine.WaitForSeconds), L, __CreateInstance, 1, 0, 0);
-			Utils.RegisterObject(L, translator, -4, "UnderlyingSystemType", typeof(UnityEngine.WaitForSeconds));
+			Utils.RegisterObject(L, translator, Utils.CLS_IDX, "UnderlyingSystemType", typeof(UnityEngine.WaitForSeconds));
 
 			
 			Utils.EndClassRegister(typeof(UnityEngine.WaitForSeconds), L, translator);
