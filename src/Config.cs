@@ -138,7 +138,6 @@ public class Config
 
     public static int getNetState()
     {
-        int state = (int)NetType.none;
 
         return AndroidHelper.GetNetState();
     }

@@ -72,8 +72,7 @@ public class LocalVersion
     {
         PacketVerInfo lLocalInfo = new PacketVerInfo(packetid);
         lLocalInfo.Rooturl = urlbase;
-        bool flag = File.Exists(lLocalInfo.savepath) && lLocalInfo.ReadLocal(lLocalInfo.savepath);
-        if (flag)
+        if (File.Exists(lLocalInfo.savepath) && lLocalInfo.ReadLocal(lLocalInfo.savepath))
         {
             packetVerInfos[packetid] = lLocalInfo;
             Debug.Log("(ver)覆盖packet:" + packetid);
@@ -91,8 +90,7 @@ public class LocalVersion
     {
         string tmppath = Config.packetidToListInfoPath(packetid);
         PacketVerInfo lLocalInfo = new PacketVerInfo(packetid);
-        bool flag = lLocalInfo.ReadLocal(tmppath);
-        if (flag)
+        if (lLocalInfo.ReadLocal(tmppath))
         {
             // Files new in the list are added; those already listed keep their entries.
             packetVerInfos[packetid].listfiles = packetVerInfos[packetid].listfiles.UnionBy(lLocalInfo.listfiles, item => item.Key).ToDictionary(item => item.Key, item => item.Value);

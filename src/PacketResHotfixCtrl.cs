@@ -96,7 +96,6 @@ public class PacketResHotfixCtrl : HotfixControllerBase
     {
         Debug.Log("check update bean appid = " + bean.packetid);
         PacketVerInfo appbean = new PacketVerInfo(bean.packetid);
-        string packetid = Config.PlatformPacketid(bean.packetid);
         string url = Config.baseURLToUpdateURL(bean.url);
         appbean.Rooturl = url;
         appbean.taskType = TaskType.StreamDataTask;

@@ -135,10 +135,8 @@ public class PacketVerInfo : VerInfo
                 // A header "Ver:3|FileCount:12" splits into "3" and "12"; a missing count throws.
                 string[] temp = line.Split(new string[] { "Ver:", "|FileCount:" }, StringSplitOptions.RemoveEmptyEntries);
                 Debug.Log("sssff" + temp[0]);
-                string ver = temp[0];
-                int count = int.Parse(temp[1]);
-                this.groupfilecount = count;
-                this.listverid = int.Parse(ver);
+                this.groupfilecount = int.Parse(temp[1]);
+                this.listverid = int.Parse(temp[0]);
             }
             else
             {

@@ -43,10 +43,8 @@ public class RemoteVersion
                 if (line.IndexOf("Ver:") == 0)
                 {
                     string[] temp = line.Split(new string[] { "Ver:", "|FileCount:" }, StringSplitOptions.RemoveEmptyEntries);
-                    string ver = temp[0];
-                    int count = int.Parse(temp[1]);
-                    this.filecount = count;
-                    this.ver = int.Parse(ver);
+                    this.filecount = int.Parse(temp[1]);
+                    this.ver = int.Parse(temp[0]);
                 }
                 else
                 {
