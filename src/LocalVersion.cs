@@ -113,7 +113,7 @@ public class LocalVersion
         List<PacketResInfo> list = new List<PacketResInfo>();
         foreach (PacketResInfo item in dic.Values)
         {
-            bool flag = true;
+            bool isMatch = true;
             if (pathlist.Length > 1)
             {
                 for (int i = 1; i < pathlist.Length; i++)
@@ -121,12 +121,12 @@ public class LocalVersion
                     // A file with fewer segments than the query throws an index error here.
                     if (item.PathList[i - 1] != pathlist[i])
                     {
-                        flag = false;
+                        isMatch = false;
                         break;
                     }
                 }
             }
-            if (flag)
+            if (isMatch)
             {
                 list.Add(item);
             }

@@ -39,9 +39,9 @@ public class SubAppConfigInfo : ConfigInfo
             if (item.IndexOf("preview_imageurls:") == 0)
             {
                 string[] temp = item.Split(new string[] { "preview_imageurls:" }, System.StringSplitOptions.RemoveEmptyEntries);
-                string context2 = temp.Length > 0 ? temp[0] : string.Empty;
+                string urlText = temp.Length > 0 ? temp[0] : string.Empty;
                 // A trailing semicolon leaves an empty last URL.
-                this.previewImageUrls = context2.Split(';');
+                this.previewImageUrls = urlText.Split(';');
             }
         }
     }

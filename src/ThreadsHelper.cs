@@ -121,9 +121,9 @@ public class ThreadsHelper
                     Thread thread = threadGroup[threadname];
                     thread.Abort();
                 }
-                catch (ThreadAbortException thread)
+                catch (ThreadAbortException e)
                 {
-                    Debug.Log("threadAbortExcepiton = " + thread.Message);
+                    Debug.Log("threadAbortExcepiton = " + e.Message);
                 }
                 catch (PlatformNotSupportedException)
                 {

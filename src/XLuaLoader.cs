@@ -8,7 +8,7 @@ using XLua;
 public class XLuaLoader : MonoBehaviour
 {
     private static XLuaLoader instance = null;
-    private static readonly object obj = new object();
+    private static readonly object instanceLock = new object();
 
     public static XLuaLoader Instance
     {
@@ -16,7 +16,7 @@ public class XLuaLoader : MonoBehaviour
         {
             if (null == instance)
             {
-                lock (obj)
+                lock (instanceLock)
                 {
                     GameObject obj = GameObject.Find("XLuaLoader");
                     if (obj)
@@ -99,7 +99,7 @@ public class XLuaLoader : MonoBehaviour
 
     }
 
-    private byte[] mm(ref string filename)
+    private byte[] LoadLuaScript(ref string filename)
     {
         if (luaScripts.ContainsKey(filename))
         {
@@ -120,7 +120,7 @@ public class XLuaLoader : MonoBehaviour
         }
         try
         {
-            luaEnv.AddLoader(mm);
+            luaEnv.AddLoader(LoadLuaScript);
             luaEnv.DoString("package.path=package.path ..';" + Path.Substring(0, Path.LastIndexOf('/')) + "/?.lua'");
             luaEnv.Global.Set("loader", this);
             luaEnv.DoString("require '" + System.IO.Path.GetFileNameWithoutExtension(Path) + "'");

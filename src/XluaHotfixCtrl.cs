@@ -37,8 +37,8 @@ public class XluaHotfixCtrl : HotfixControllerBase
                 break;
             case MsgIDs.CUSTOM_LUA_LOAD_HANDLE_ORDER:
                 ObjectMessage objmsg = msg as ObjectMessage;
-                TextAsset[] total = objmsg.value as TextAsset[];
-                Require(total);
+                TextAsset[] scripts = objmsg.value as TextAsset[];
+                Require(scripts);
                 break;
             // The finish id (30003) of the "<appid>&xlua" load order.
             case MsgIDs.XLUA_HANDLE_ORDER:

@@ -52,7 +52,7 @@ public class ZIPManager
     }
 
     private static ZIPManager instance = null;
-    private static readonly object obj = new object();
+    private static readonly object instanceLock = new object();
 
     public static ZIPManager Instance
     {
@@ -61,7 +61,7 @@ public class ZIPManager
             // Double-checked lock so only one instance is created across threads.
             if (instance == null)
             {
-                lock (obj)
+                lock (instanceLock)
                 {
                     if (instance == null)
                     {
@@ -138,11 +138,11 @@ public class ZIPManager
     {
         if (Directory.Exists(inpath))
         {
-            string[] tops = Directory.GetFiles(inpath, "*.7z");
-            for (int i = 0; i < tops.Length; i++)
+            string[] archives = Directory.GetFiles(inpath, "*.7z");
+            for (int i = 0; i < archives.Length; i++)
             {
-                Debug.Log("file.FileName = " + tops[i]);
-                string sevenfile = tops[i];
+                Debug.Log("file.FileName = " + archives[i]);
+                string sevenfile = archives[i];
                 Debug.Log("需要解压缩" + sevenfile);
                 Decompress(ZipType.lzma, sevenfile, outpath, sevenfile, onfinish, isAsync, once);
             }
