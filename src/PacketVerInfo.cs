@@ -133,28 +133,28 @@ public class PacketVerInfo : VerInfo
             {
                 Debug.Log("sssff" + txt);
                 // A header "Ver:3|FileCount:12" splits into "3" and "12"; a missing count throws.
-                string[] temp = line.Split(new string[] { "Ver:", "|FileCount:" }, StringSplitOptions.RemoveEmptyEntries);
-                Debug.Log("sssff" + temp[0]);
-                this.groupfilecount = int.Parse(temp[1]);
-                this.listverid = int.Parse(temp[0]);
+                string[] header = line.Split(new string[] { "Ver:", "|FileCount:" }, StringSplitOptions.RemoveEmptyEntries);
+                Debug.Log("sssff" + header[0]);
+                this.groupfilecount = int.Parse(header[1]);
+                this.listverid = int.Parse(header[0]);
             }
             else
             {
-                string[] l = line.Split('|');
+                string[] fields = line.Split('|');
                 // Rooted paths and paths containing ".." are skipped so a list cannot point
                 // outside the package folders.
-                if (!IsContainedPath(l[0]))
+                if (!IsContainedPath(fields[0]))
                 {
-                    Debug.Log("(ver)skip file:" + l[0]);
+                    Debug.Log("(ver)skip file:" + fields[0]);
                     continue;
                 }
-                listfiles[l[0]] = new PacketResInfo(packetid, l[0], int.Parse(l[1]));
-                PacketResInfo linfo = listfiles[l[0]];
+                listfiles[fields[0]] = new PacketResInfo(packetid, fields[0], int.Parse(fields[1]));
+                PacketResInfo linfo = listfiles[fields[0]];
                 // Lines without a state column default to 11.
                 int state = (int)ResState.ResState_UseRemote;
-                if (l.Length > 2)
+                if (fields.Length > 2)
                 {
-                    state = int.Parse(l[2]);
+                    state = int.Parse(fields[2]);
                 }
 
                 linfo.state = (ResState)state;

@@ -42,21 +42,21 @@ public class RemoteVersion
                 // in it.
                 if (line.IndexOf("Ver:") == 0)
                 {
-                    string[] temp = line.Split(new string[] { "Ver:", "|FileCount:" }, StringSplitOptions.RemoveEmptyEntries);
-                    this.filecount = int.Parse(temp[1]);
-                    this.ver = int.Parse(temp[0]);
+                    string[] header = line.Split(new string[] { "Ver:", "|FileCount:" }, StringSplitOptions.RemoveEmptyEntries);
+                    this.filecount = int.Parse(header[1]);
+                    this.ver = int.Parse(header[0]);
                 }
                 else
                 {
-                    string[] l = line.Split('|');
-                    if (!IsContainedPath(l[0]))
+                    string[] fields = line.Split('|');
+                    if (!IsContainedPath(fields[0]))
                     {
-                        Debug.Log("(ver)skip file:" + l[0]);
+                        Debug.Log("(ver)skip file:" + fields[0]);
                         continue;
                     }
                     // The size column may be "x@len", in which case the part after @ is used;
                     // otherwise the whole column is parsed as an int.
-                    string[] infotemp = l[1].Split('@');
+                    string[] infotemp = fields[1].Split('@');
                     int len = 0;
                     if (infotemp.Length > 1)
                     {
@@ -64,9 +64,9 @@ public class RemoteVersion
                     }
                     else
                     {
-                        len = int.Parse(l[1]);
+                        len = int.Parse(fields[1]);
                     }
-                    files[l[0]] = new FileInfo(l[0], len);
+                    files[fields[0]] = new FileInfo(fields[0], len);
                 }
             }
         }
@@ -188,11 +188,11 @@ public class RemoteVersion
             // the server list are kept unchanged.
             if (llocalInfo.listfiles.ContainsKey(item.Key))
             {
-                PacketResInfo temp = llocalInfo.listfiles[item.Key];
-                temp.size = item.Value.length;
-                temp.state = ResState.ResState_NeedUpdate;
-                temp.url = new Uri(new Uri(lRemteInfo.urlbase + "/"), item.Key).AbsoluteUri;
-                list.Add(temp);
+                PacketResInfo existing = llocalInfo.listfiles[item.Key];
+                existing.size = item.Value.length;
+                existing.state = ResState.ResState_NeedUpdate;
+                existing.url = new Uri(new Uri(lRemteInfo.urlbase + "/"), item.Key).AbsoluteUri;
+                list.Add(existing);
                 updatecount++;
                 Debug.Log("(ver)update:" + item.Key);
             }
