@@ -9,8 +9,6 @@ namespace XLua.CSObjectWrap
     using Utils = XLua.Utils;
     public class UnityEngineEventSystemsPhysics2DRaycasterWrap 
     {
-		private static lua_CSFunction cachedRaycastFunction = null;
-        private static lua_CSFunction cachedCreateInstanceFunction = null;
 
         public UnityEngineEventSystemsPhysics2DRaycasterWrap() { }
 		

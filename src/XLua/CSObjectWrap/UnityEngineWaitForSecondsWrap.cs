@@ -7,7 +7,6 @@ namespace XLua.CSObjectWrap
 {
     public class UnityEngineWaitForSecondsWrap 
     {
-		private static XLua.LuaDLL.lua_CSFunction ctp = null;
         public UnityEngineWaitForSecondsWrap()
         {
         }     
