@@ -105,15 +105,15 @@ public class AppHotfixCtrl : HotfixControllerBase
     StreamDataOrder CreateUpdateAppDownOrder()
     {
         AppConfigInfo appbean = new AppConfigInfo();
-        string oldurl = "config/appinfo.txt";
+        string relativePath = "config/appinfo.txt";
         // Resolves the relative path against the bucket root. For example, a root ending in "/"
         // plus this path gives root + "config/appinfo.txt".
-        string url = new Uri(new Uri(ExtConfig.BUCKETROOTURL), oldurl).AbsoluteUri;
+        string url = new Uri(new Uri(ExtConfig.BUCKETROOTURL), relativePath).AbsoluteUri;
         appbean.url = url;
-        appbean.resname = oldurl;
+        appbean.resname = relativePath;
         appbean.dataid = name;
         appbean.Tag += "&appconfig";
-        appbean.savepath = Path.Combine(Config.CACHE_ROOTPATH, oldurl);
+        appbean.savepath = Path.Combine(Config.CACHE_ROOTPATH, relativePath);
         appbean.taskType = TaskType.StreamDataTask;
         StreamDataOrder order = new StreamDataOrder();
         order.autoStartTask = true;
