@@ -72,8 +72,7 @@ public class LocalVersion
     {
         PacketVerInfo lLocalInfo = new PacketVerInfo(packetid);
         lLocalInfo.Rooturl = urlbase;
-        bool flag = File.Exists(lLocalInfo.savepath) && lLocalInfo.ReadLocal(lLocalInfo.savepath);
-        if (flag)
+        if (File.Exists(lLocalInfo.savepath) && lLocalInfo.ReadLocal(lLocalInfo.savepath))
         {
             packetVerInfos[packetid] = lLocalInfo;
             Debug.Log("(ver)覆盖packet:" + packetid);
@@ -91,8 +90,7 @@ public class LocalVersion
     {
         string tmppath = Config.packetidToListInfoPath(packetid);
         PacketVerInfo lLocalInfo = new PacketVerInfo(packetid);
-        bool flag = lLocalInfo.ReadLocal(tmppath);
-        if (flag)
+        if (lLocalInfo.ReadLocal(tmppath))
         {
             // Files new in the list are added; those already listed keep their entries.
             packetVerInfos[packetid].listfiles = packetVerInfos[packetid].listfiles.UnionBy(lLocalInfo.listfiles, item => item.Key).ToDictionary(item => item.Key, item => item.Value);
@@ -115,7 +113,7 @@ public class LocalVersion
         List<PacketResInfo> list = new List<PacketResInfo>();
         foreach (PacketResInfo item in dic.Values)
         {
-            bool flag = true;
+            bool isMatch = true;
             if (pathlist.Length > 1)
             {
                 for (int i = 1; i < pathlist.Length; i++)
@@ -123,12 +121,12 @@ public class LocalVersion
                     // A file with fewer segments than the query throws an index error here.
                     if (item.PathList[i - 1] != pathlist[i])
                     {
-                        flag = false;
+                        isMatch = false;
                         break;
                     }
                 }
             }
-            if (flag)
+            if (isMatch)
             {
                 list.Add(item);
             }

@@ -84,7 +84,7 @@ public class PacketResHotfixCtrl : HotfixControllerBase
             // list without a check.
             if (bean.minver < appver)
             {
-                bean.Tags.AddType(new TypeBase(302));
+                bean.Tags.AddType(new TypeBase(ResConfigTag.NET_UPDATE));
                 updatelist.RemoveAt(i);
                 continue;
             }
@@ -96,7 +96,6 @@ public class PacketResHotfixCtrl : HotfixControllerBase
     {
         Debug.Log("check update bean appid = " + bean.packetid);
         PacketVerInfo appbean = new PacketVerInfo(bean.packetid);
-        string packetid = Config.PlatformPacketid(bean.packetid);
         string url = Config.baseURLToUpdateURL(bean.url);
         appbean.Rooturl = url;
         appbean.taskType = TaskType.StreamDataTask;
@@ -109,7 +108,7 @@ public class PacketResHotfixCtrl : HotfixControllerBase
         order.CreatorID = bean.packetid;
         order.tag += "@checkupdate";
         order.updateOrderTargetMsgID.Add(MsgIDs.STREAMDOWNLOAD_VERCONFIG);
-        ObjectMessage addmsg = new ObjectMessage(18024, order);
+        ObjectMessage addmsg = new ObjectMessage(MessageConst.MSG_RES_NEWORDER, order);
         SendMsg(addmsg);
         return order;
     }
