@@ -6,10 +6,9 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// J3 WeChat log-in and its refused code, J4 admin log-in, J5 WeChat resume, J6 switch account, J22 tap
-// to log in, J24/J25 network change and switch, from the start command (J1 new user, J2 guest and J5
-// guest resume are in StartJobTests); the token request and the user data asked for, in the test's
-// own program world.
+// WeChat log-in and its refused code, admin log-in, WeChat resume, switch account, tap to log in,
+// network change and switch, from the start command (new user, guest and guest resume are in
+// StartJobTests); the token request and the user data asked for, in the test's own program world.
 public class LoginJobTests
 {
     const string WXButton = "Canvas/MainLayerUI/Panel/WXLoginButton";
@@ -34,7 +33,7 @@ public class LoginJobTests
 
     static string Dump(AppRun app) => string.Join("\n", app.Lines);
 
-    /// <summary>A work folder whose store holds a WeChat user signed in through the button (J3's path).</summary>
+    /// <summary>A work folder whose store holds a WeChat user signed in through the button.</summary>
     static string DirWithWXUser()
     {
         string dir = AppRun.NewDir();
@@ -78,7 +77,7 @@ public class LoginJobTests
         Assert.True(FrameLoop.RunUntil(() => SceneManager.GetActiveScene().name == "mainSceneugui" && World.SceneSettled(), 20));
     }
 
-    // J3's token request (24002) after a WeChat log-in: the code's new refresh token goes to the user.
+    // The token request (24002) after a WeChat log-in: the code's new refresh token goes to the user.
     [Fact]
     public void TokenRequestAfterAWeChatLogInGivesTheUserItsNewRefreshToken()
     {

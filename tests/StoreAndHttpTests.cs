@@ -7,8 +7,8 @@ using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 
-// Issue 3: the local store (DBHelper over the SimpleSQL databases), the portal over HTTP and the
-// count reports that are cached when they fail and replayed later.
+// The local store (DBHelper over the SimpleSQL databases), the portal over HTTP and the count
+// reports that are cached when they fail and replayed later.
 public class StoreAndHttpTests
 {
     public StoreAndHttpTests()
@@ -27,77 +27,77 @@ public class StoreAndHttpTests
     [Fact]
     public void MergeCopiesTheOldDatabasesBooks()
     {
-        DBHelper.olddbManager.Execute("insert into bookinfo (appid,name,isBuy) values (?,?,?)", "t3-old", "Old book", 1);
+        DBHelper.olddbManager.Execute("insert into bookinfo (appid,name,isBuy) values (?,?,?)", "store-old", "Old book", 1);
         try
         {
             DBHelper.mergeDB();
-            SubAppBean merged = DBHelper.GetSingleAppByAppID("t3-old");
+            SubAppBean merged = DBHelper.GetSingleAppByAppID("store-old");
             Assert.NotNull(merged);
             Assert.Equal(("Old book", 1), (merged.name, merged.isBuy));
         }
         finally
         {
-            DBHelper.olddbManager.Execute("delete from bookinfo where appid=?", "t3-old");
+            DBHelper.olddbManager.Execute("delete from bookinfo where appid=?", "store-old");
             DBHelper.olddbManager.Close();
-            DBHelper.DelApp("t3-old");
+            DBHelper.DelApp("store-old");
         }
     }
 
     [Fact]
     public void SavedUserIsTheLastUserOfItsType()
     {
-        var user = new UserInfoBean { unionid = "t3-user", username = "Reader", type = 2, lasttime = "1700000000", refreshtoken = "rt-1" };
+        var user = new UserInfoBean { unionid = "store-user", username = "Reader", type = 2, lasttime = "1700000000", refreshtoken = "rt-1" };
         Assert.True(DBHelper.CreateUserinfo(user));
         try
         {
             UserInfoBean last = DBHelper.GetLastUser(2);
             Assert.NotNull(last);
-            Assert.Equal(("t3-user", "Reader", "1700000000", "rt-1", 1), (last.unionid, last.username, last.lasttime, last.refreshtoken, last.lastuser));
+            Assert.Equal(("store-user", "Reader", "1700000000", "rt-1", 1), (last.unionid, last.username, last.lasttime, last.refreshtoken, last.lastuser));
             Assert.Null(DBHelper.GetLastUser(1));
         }
-        finally { DBHelper.DelUserinfo("t3-user"); }
+        finally { DBHelper.DelUserinfo("store-user"); }
     }
 
     [Fact]
     public void SavedBookIsReadBackByAppId()
     {
-        var book = new SubAppBean { name = "Book", type = 2, money = 5, intruduction = "intro", isBuy = 1, appid = "t3-book", dlurl = "http://cdn.example/b" };
+        var book = new SubAppBean { name = "Book", type = 2, money = 5, intruduction = "intro", isBuy = 1, appid = "store-book", dlurl = "http://cdn.example/b" };
         DBHelper.CreateApp(book);
         try
         {
-            SubAppBean read = DBHelper.GetSingleAppByAppID("t3-book");
+            SubAppBean read = DBHelper.GetSingleAppByAppID("store-book");
             Assert.NotNull(read);
             Assert.Equal(("Book", (ushort)2, 5, "intro", 1, "http://cdn.example/b"), (read.name, read.type, read.money, read.intruduction, read.isBuy, read.dlurl));
             Assert.Equal(book.tag, read.tag);
-            Assert.True(DBHelper.GetAppsDic().ContainsKey("t3-book"));
+            Assert.True(DBHelper.GetAppsDic().ContainsKey("store-book"));
         }
-        finally { DBHelper.DelApp("t3-book"); }
-        Assert.Null(DBHelper.GetSingleAppByAppID("t3-book"));
+        finally { DBHelper.DelApp("store-book"); }
+        Assert.Null(DBHelper.GetSingleAppByAppID("store-book"));
     }
 
     [Fact]
     public void SavedPacketConfigIsReadBack()
     {
-        var config = new PacketResConfig { packetid = "t3-packet", packetname = "Packet", tag = "1|1", url = "http://cdn.example/p", scenetemplate = "tpl", packeticonpath = "icon.png", maxver = 3, minver = 1 };
+        var config = new PacketResConfig { packetid = "store-packet", packetname = "Packet", tag = "1|1", url = "http://cdn.example/p", scenetemplate = "tpl", packeticonpath = "icon.png", maxver = 3, minver = 1 };
         Assert.True(DBHelper.InsertOrReplacePacketConfigInfo(config));
         try
         {
-            PacketResConfig read = DBHelper.GetPacketsDic()["t3-packet"];
+            PacketResConfig read = DBHelper.GetPacketsDic()["store-packet"];
             Assert.Equal(("Packet", config.tag, "http://cdn.example/p", "tpl", "icon.png", 3, 1),
                 (read.packetname, read.tag, read.url, read.scenetemplate, read.packeticonpath, read.maxver, read.minver));
         }
-        finally { DBHelper.DelPacketConfig("t3-packet"); }
+        finally { DBHelper.DelPacketConfig("store-packet"); }
     }
 
     [Fact]
     public void CountCacheRowIsSavedReadAndDeleted()
     {
-        var cb = new CountBean { tag = "t3-count", url = "https://portal.example/api/share/add?", paramsstr = "mid=heph&cid=&type=1", requesttype = 0, errormsg = "connect error" };
+        var cb = new CountBean { tag = "store-count", url = "https://portal.example/api/share/add?", paramsstr = "mid=heph&cid=&type=1", requesttype = 0, errormsg = "connect error" };
         Assert.True(DBHelper.saveCountCache(cb));
-        CountBean read = DBHelper.getAllCountCache().Single(c => c.tag == "t3-count");
+        CountBean read = DBHelper.getAllCountCache().Single(c => c.tag == "store-count");
         Assert.Equal((cb.url, cb.paramsstr, 0, "connect error"), (read.url, read.paramsstr, read.requesttype, read.errormsg));
         Assert.True(DBHelper.DelCountCache(read));
-        Assert.DoesNotContain(DBHelper.getAllCountCache(), c => c.tag == "t3-count");
+        Assert.DoesNotContain(DBHelper.getAllCountCache(), c => c.tag == "store-count");
     }
 
     [Fact]
@@ -151,8 +151,8 @@ public class StoreAndHttpTests
     [Fact]
     public void FailedDownloadCountIsCachedAndReplayed()
     {
-        const string counter = "down_count/heph/t3-app";
-        var book = new SubAppBean { appid = "t3-app" };
+        const string counter = "down_count/heph/store-app";
+        var book = new SubAppBean { appid = "store-app" };
         string done = null;
         StandInHttp.Base = "http://127.0.0.1:" + ClosedPort();
         try
@@ -162,7 +162,7 @@ public class StoreAndHttpTests
         }
         finally { StandInHttp.Base = World.ServerUrl; }
         Assert.NotEqual("", done);
-        CountBean cached = DBHelper.getAllCountCache().Single(c => c.paramsstr.Contains("cid=t3-app&"));
+        CountBean cached = DBHelper.getAllCountCache().Single(c => c.paramsstr.Contains("cid=store-app&"));
         Assert.StartsWith("uploadAppDownloadCount", cached.tag);
 
         CountManager.Instance.uploadSaveCountInfo();
@@ -175,7 +175,7 @@ public class StoreAndHttpTests
     public void UserInfoReplyWithANumberForUsedTimeEndsWithTheError()
     {
         bool hadUser = new DataBase("userbean").Value != null;
-        if (!hadUser) DataManager.Instance.RegisterData("userbean", new UserInfoBean { unionid = "t3-user", type = 1 });
+        if (!hadUser) DataManager.Instance.RegisterData("userbean", new UserInfoBean { unionid = "store-user", type = 1 });
         string answer = null;
         using (var cdn = new UpdateJobTests.Cdn())
         {
