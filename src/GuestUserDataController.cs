@@ -11,14 +11,14 @@ public class GuestUserDataController : DataControllerBase {
     void Awake()
     {
         msgids = new ushort[] {
-            (ushort)OpCode.CMD_Guestuserdatarequest,
-            (ushort)OpCode.CMD_Guestuserdatachange,
-            (ushort)OpCode.CMD_Guestuserdataclean,
-            (ushort)OpCode.CMD_Guestuserdatarefresh,
+            OpCode.CMD_Guestuserdatarequest,
+            OpCode.CMD_Guestuserdatachange,
+            OpCode.CMD_Guestuserdataclean,
+            OpCode.CMD_Guestuserdatarefresh,
             18108,
-            (ushort)OpCode.CMD_Guestuserdataget,
-            (ushort)OpCode.CMD_GuestUserdataupdate,
-            (ushort)OpCode.CMD_Guestuserdataupdatedone
+            OpCode.CMD_Guestuserdataget,
+            OpCode.CMD_GuestUserdataupdate,
+            OpCode.CMD_Guestuserdataupdatedone
         };
         RegisterSelf(this, msgids);
         ConvertInstance();
@@ -29,34 +29,34 @@ public class GuestUserDataController : DataControllerBase {
         #region userdata
         switch (msg.msgID)
         {
-            case (ushort)OpCode.CMD_Guestuserdatarequest:
+            case OpCode.CMD_Guestuserdatarequest:
                 initUserInfo();
                 break;
-            case (ushort)OpCode.CMD_Guestuserdatachange:
+            case OpCode.CMD_Guestuserdatachange:
                 saveUserInfo();
                 // Only after a guest is saved does this controller start receiving the system
                 // config switch, so curUserBean is set when that message arrives.
-                RegisterSelf(this,new ushort[] { (ushort)OpCode.CMD_Systemconfigdataswitch});
+                RegisterSelf(this,new ushort[] { OpCode.CMD_Systemconfigdataswitch});
                 // The guest's type, always 1 from saveUserInfo, is sent as the network result for
                 // the Wi-Fi-only packet setting.
-                SendMsg(new ContextMessage((ushort)OpCode.CMD_PacketresdataOnlywifi, new IntegerMessage((ushort)OpCode.CMD_PacketresdataOnlywifi_ResultNet,curUserBean.type)));
+                SendMsg(new ContextMessage(OpCode.CMD_PacketresdataOnlywifi, new IntegerMessage(OpCode.CMD_PacketresdataOnlywifi_ResultNet,curUserBean.type)));
                 break;
-            case (ushort)OpCode.CMD_Guestuserdataclean:
+            case OpCode.CMD_Guestuserdataclean:
                 clearCurUserInfo();
                 // Stops config switch handling once the user is cleared, since that handler writes
                 // into curUserBean.
-                UnRegisterSelf(this, new ushort[] { (ushort)OpCode.CMD_Systemconfigdataswitch });
+                UnRegisterSelf(this, new ushort[] { OpCode.CMD_Systemconfigdataswitch });
                 break;
-            case (ushort)OpCode.CMD_Guestuserdatarefresh:
+            case OpCode.CMD_Guestuserdatarefresh:
                 break;
-            case (ushort)OpCode.CMD_Guestuserdataget:
+            case OpCode.CMD_Guestuserdataget:
                 EventMessage getevent = msg as EventMessage;
                 // The reply overwrites the request's first slot with the stored user, null when
                 // there is none, and sends the same array back.
                 getevent.datas[0] = data != null ? data.Value : null;
                 getevent.callback(getevent.datas);
                 break;
-            case (ushort)OpCode.CMD_GuestUserdataupdate:
+            case OpCode.CMD_GuestUserdataupdate:
                 StringMessage updateinfo = msg as StringMessage;
                 string setting = updateinfo.value;
                 // The setting string must parse as an integer; it is saved under the key unionid +
@@ -65,7 +65,7 @@ public class GuestUserDataController : DataControllerBase {
                 Debug.LogWarning("isonleywifi  setting = " + setting);
                 PlayerPrefs.SetInt(curUserBean.unionid+"ONLYWIFI", curUserBean.isonlywifi);
                 break;
-            case (ushort)OpCode.CMD_Systemconfigdataswitch:
+            case OpCode.CMD_Systemconfigdataswitch:
                 ObjectMessage objinfo = msg as ObjectMessage;
                 PlayerPrefsBean bean = objinfo.value as PlayerPrefsBean;
                 Debug.LogWarning("SystemConfigDataSwitch");
@@ -77,7 +77,7 @@ public class GuestUserDataController : DataControllerBase {
                     PlayerPrefs.SetInt(curUserBean.unionid + "ONLYWIFI", curUserBean.isonlywifi);
                 }
                 break;
-            case (ushort)OpCode.CMD_Guestuserdataupdatedone:
+            case OpCode.CMD_Guestuserdataupdatedone:
                 ObjectMessage obj = msg as ObjectMessage;
                 ResloadInfo info = obj.value as ResloadInfo;
                 // Only results whose Tag contains "@userhead" are taken as the head image.
@@ -167,9 +167,9 @@ public class GuestUserDataController : DataControllerBase {
         order.needhandleRes.Add(info);
         order.autoAssignTask = true;
         order.autoStartTask = true;
-        order.updateOrderTargetMsgID.Add((ushort)OpCode.CMD_Guestuserdataupdatedone);
-        order.updateOrderTargetMsgID.Add((ushort)OpCode.CMD_TargethandlerFreshposition);
-        ObjectMessage msg = new ObjectMessage((ushort)OpCode.CMD_DowmloadControllerRegisterOrder, order);
+        order.updateOrderTargetMsgID.Add(OpCode.CMD_Guestuserdataupdatedone);
+        order.updateOrderTargetMsgID.Add(OpCode.CMD_TargethandlerFreshposition);
+        ObjectMessage msg = new ObjectMessage(OpCode.CMD_DowmloadControllerRegisterOrder, order);
         SendMsg(msg);
         return order;
     }

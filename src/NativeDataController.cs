@@ -18,13 +18,13 @@ public class NativeDataController : DataControllerBase
         switch (int.Parse(state))
         {
             case 0:
-                SendMsg(new MessageBase((ushort)OpCode.CMD_Systemconfigdatanotreachable));
+                SendMsg(new MessageBase(OpCode.CMD_Systemconfigdatanotreachable));
             break;
             case 1:
                  SendMsg(new MessageBase(18078));
                 break;
              case 2:
-                SendMsg(new MessageBase((ushort)OpCode.CMD_Systemconfigdatareachablewifi)); 
+                SendMsg(new MessageBase(OpCode.CMD_Systemconfigdatareachablewifi)); 
                  break;
             case 3:
                 SendMsg(new MessageBase(18078));

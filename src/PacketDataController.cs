@@ -16,14 +16,14 @@ public class PacketDataController : DataControllerBase
     void Awake()
     {
         msgids = new ushort[] {
-                (ushort)OpCode.CMD_Localpacketinit,
-                (ushort)OpCode.CMD_PacketdataSsaddinfo,
-                (ushort)OpCode.CMD_PacketdataNormaladdinfo,
-                (ushort)OpCode.CMD_PacketdataNormaladdfile,
-            (ushort)OpCode.CMD_PacketdataAddconfig,
-            (ushort)OpCode.CMD_PacketdataUpdateconfig,
-            (ushort)OpCode.CMD_PacketdataClean,
-            (ushort)OpCode.CMD_Packetdatagetpacketconfig
+                OpCode.CMD_Localpacketinit,
+                OpCode.CMD_PacketdataSsaddinfo,
+                OpCode.CMD_PacketdataNormaladdinfo,
+                OpCode.CMD_PacketdataNormaladdfile,
+            OpCode.CMD_PacketdataAddconfig,
+            OpCode.CMD_PacketdataUpdateconfig,
+            OpCode.CMD_PacketdataClean,
+            OpCode.CMD_Packetdatagetpacketconfig
         };
         RegisterSelf(this, msgids);
         ConvertInstance();
@@ -34,12 +34,12 @@ public class PacketDataController : DataControllerBase
     {
         switch (msg.msgID)
         {
-            case (ushort)OpCode.CMD_Localpacketinit:
+            case OpCode.CMD_Localpacketinit:
                 configs = DBHelper.GetPacketsDic();
                 List<PacketResConfig> list = new List<PacketResConfig>(configs.Values);
                 foreach (var config in list)
                 {
-                    ObjectMessage omsg = new ObjectMessage((ushort)OpCode.CMD_DatasIndexerpackageaddinfo, config);
+                    ObjectMessage omsg = new ObjectMessage(OpCode.CMD_DatasIndexerpackageaddinfo, config);
                     SendMsg(omsg);
                     // An installed packet (303, or 302: an update found) has a saved version list:
                     // reading it gives the update check its version and rebuilds an update's order.
@@ -57,7 +57,7 @@ public class PacketDataController : DataControllerBase
                 }
                 list.Clear();
                 break;
-            case (ushort)OpCode.CMD_Packetdatagetpacketconfig:
+            case OpCode.CMD_Packetdatagetpacketconfig:
                 EventMessage emsg = msg as EventMessage;
                 string packetid = emsg.datas[0] as string;
                 // Unknown or empty ids still get a callback, with a one-element array holding
@@ -72,7 +72,7 @@ public class PacketDataController : DataControllerBase
                     Debug.Log("packet configs not have this "+packetid);
                 }
                 break;
-            case (ushort)OpCode.CMD_PacketdataSsaddinfo:
+            case OpCode.CMD_PacketdataSsaddinfo:
                 //根据 service 返回的数据实例化对象
                 ObjectMessage pvermsg = msg as ObjectMessage;
                 PacketVerInfo info = pvermsg.value as PacketVerInfo;
@@ -86,7 +86,7 @@ public class PacketDataController : DataControllerBase
                 config1.Tags.AddType(new TypeBase(306));
                 DBHelper.InsertOrReplacePacketConfigInfo(config1);
                 break;
-            case (ushort)OpCode.CMD_PacketdataNormaladdinfo:
+            case OpCode.CMD_PacketdataNormaladdinfo:
                 ObjectMessage stateContinue = msg as ObjectMessage;
                 OrderBase baseorder = stateContinue.value as OrderBase;
                 // Orders whose CreatorID has no loaded config are ignored in these state cases.
@@ -96,7 +96,7 @@ public class PacketDataController : DataControllerBase
                     DBHelper.InsertOrReplacePacketConfigInfo(configs[baseorder.CreatorID]);
                 }
                 break;
-            case (ushort)OpCode.CMD_PacketdataNormaladdfile:
+            case OpCode.CMD_PacketdataNormaladdfile:
                 ObjectMessage  stateloading = msg as ObjectMessage;
                 OrderBase baseorder1 = stateloading.value as OrderBase;
                 if (configs.ContainsKey(baseorder1.CreatorID))
@@ -105,7 +105,7 @@ public class PacketDataController : DataControllerBase
                     DBHelper.InsertOrReplacePacketConfigInfo(configs[baseorder1.CreatorID]);
                 }
                 break;
-            case (ushort)OpCode.CMD_PacketdataAddconfig:
+            case OpCode.CMD_PacketdataAddconfig:
                 ObjectMessage stateinit= msg as ObjectMessage;
                 OrderBase baseorder2 = stateinit.value as OrderBase;
                 if (configs.ContainsKey(baseorder2.CreatorID))
@@ -114,7 +114,7 @@ public class PacketDataController : DataControllerBase
                     DBHelper.InsertOrReplacePacketConfigInfo(configs[baseorder2.CreatorID]);
                 }
                 break;
-            case (ushort)OpCode.CMD_PacketdataUpdateconfig:
+            case OpCode.CMD_PacketdataUpdateconfig:
                 ObjectMessage datamsg = msg as ObjectMessage;
                 OrderBase ob = datamsg.value as OrderBase;
                 List<InfoBase> needhandlres = ob.needhandleRes;
@@ -129,14 +129,14 @@ public class PacketDataController : DataControllerBase
                     SendMsg(handlemsg);
                 }
                 break;
-            case (ushort)OpCode.CMD_PacketdataClean:
+            case OpCode.CMD_PacketdataClean:
                 StringMessage cleanmsg = msg as StringMessage;
                 // Tag 304 is set and the change is broadcast before the entry is removed, so
                 // listeners still receive the config object.
                 if (configs.ContainsKey(cleanmsg.value))
                 {
                     configs[cleanmsg.value].Tags.AddType(new TypeBase(304));
-                    SendMsg(new ObjectMessage((ushort)OpCode.CMD_PacketconfigChanggestate, configs[cleanmsg.value]));
+                    SendMsg(new ObjectMessage(OpCode.CMD_PacketconfigChanggestate, configs[cleanmsg.value]));
                     configs.Remove(cleanmsg.value);
                     DBHelper.DelPacketConfig(cleanmsg.value);
                 }

@@ -15,22 +15,22 @@ public class SubAppDataController : DataControllerBase
         // Created empty here so later cases can look up keys before any data is loaded.
         datas = new Dictionary<string, SubAppBean>();
         msgids = new ushort[] {
-            (ushort)OpCode.CMD_Cloudappdatarequestlocalappdatas,
+            OpCode.CMD_Cloudappdatarequestlocalappdatas,
             18091,
-            (ushort)OpCode.CMD_Cloudappdataremoveapp,
+            OpCode.CMD_Cloudappdataremoveapp,
             MsgID.DELADDZIPIDNET,
-            (ushort)OpCode.CMD_Cloudappdataclean,
-            (ushort)OpCode.CMD_Cloudappdataget,
-            (ushort)OpCode.CMD_Cloudappdatarequestapps,
-            (ushort)OpCode.CMD_Cloudappdataregisterimportapps,
-            (ushort)OpCode.CMD_Cloudappdatahandleresource,
+            OpCode.CMD_Cloudappdataclean,
+            OpCode.CMD_Cloudappdataget,
+            OpCode.CMD_Cloudappdatarequestapps,
+            OpCode.CMD_Cloudappdataregisterimportapps,
+            OpCode.CMD_Cloudappdatahandleresource,
             18093,
-            (ushort)OpCode.CMD_PacketdataNormaladdinfo,
-            (ushort)OpCode.CMD_PacketdataNormaladdfile,
-            (ushort)OpCode.CMD_PacketdataAddconfig,
-            (ushort)OpCode.CMD_Cloudappdatastatenetunreachable,
-            (ushort)OpCode.CMD_Cloudappdispose,
-            (ushort)OpCode.CMD_Systemconfigdataswitch,
+            OpCode.CMD_PacketdataNormaladdinfo,
+            OpCode.CMD_PacketdataNormaladdfile,
+            OpCode.CMD_PacketdataAddconfig,
+            OpCode.CMD_Cloudappdatastatenetunreachable,
+            OpCode.CMD_Cloudappdispose,
+            OpCode.CMD_Systemconfigdataswitch,
             9003,
             18078
         };
@@ -42,7 +42,7 @@ public class SubAppDataController : DataControllerBase
     {
         switch (msg.msgID)
         {
-            case (ushort)OpCode.CMD_Cloudappdatarequestlocalappdatas:
+            case OpCode.CMD_Cloudappdatarequestlocalappdatas:
                 // Replaces the whole dictionary with the database contents, dropping anything held
                 // only in memory.
                 datas = DBHelper.GetAppsDic();
@@ -51,7 +51,7 @@ public class SubAppDataController : DataControllerBase
                 {
                     // The callback gets the packet config for this app; its state tag sets the app
                     // type, and a missing config marks the app for deletion.
-                    SendMsg(new EventMessage((ushort)OpCode.CMD_Packetdatagetpacketconfig,(object[] configdata)=> {
+                    SendMsg(new EventMessage(OpCode.CMD_Packetdatagetpacketconfig,(object[] configdata)=> {
                         PacketResConfig config = configdata[0] as PacketResConfig;
                         if (config != null)
                         {
@@ -74,7 +74,7 @@ public class SubAppDataController : DataControllerBase
                                 default:
                                     break;
                             }
-                            SendMsg(new ObjectMessage((ushort)OpCode.CMD_Cloudappdatagetallapps, item));
+                            SendMsg(new ObjectMessage(OpCode.CMD_Cloudappdatagetallapps, item));
                         }
                         else
                         {
@@ -96,7 +96,7 @@ public class SubAppDataController : DataControllerBase
                 needRemove.Clear();
                 needRemove = null;
                 break;
-            case (ushort)OpCode.CMD_Cloudappdatarequestapps:
+            case OpCode.CMD_Cloudappdatarequestapps:
                 DataBase userdata = new DataBase("userbean");
                 UserInfoBean userbean = userdata.Value as UserInfoBean;
                 Debug.Log(userbean.type);
@@ -135,7 +135,7 @@ public class SubAppDataController : DataControllerBase
                         ksbean = new RequestBean.FreeAppBean { mid = ExtConfig.FREEBUCKET };
                         break;
                     case (int)OathType.wx:
-                        msgid = (ushort)OpCode.CMD_NetWorkRequestLoginUser;
+                        msgid = OpCode.CMD_NetWorkRequestLoginUser;
                         ksbean = new RequestBean.LoginBean { mid = ExtConfig.APPID, union_id = userbean.unionid };
                         break;
                     default:
@@ -148,11 +148,11 @@ public class SubAppDataController : DataControllerBase
                     handleAppinfos(appinfos, SubAppOriginType.cloud);
                 }));
                 break;
-            case (ushort)OpCode.CMD_Cloudappdataregisterimportapps:
+            case OpCode.CMD_Cloudappdataregisterimportapps:
                 ObjectMessage importmsg = msg as ObjectMessage;
                 handleAppinfos(importmsg.value as List<AppInfoBean>, SubAppOriginType.import);
                 break;
-            case (ushort)OpCode.CMD_Cloudappdataremoveapp:
+            case OpCode.CMD_Cloudappdataremoveapp:
             // A stop or restart takes the app off its install (18090): it is back to the cloud
             // type, so its tile and panel leave the download or error state.
             case MsgID.DELADDZIPIDNET:
@@ -175,7 +175,7 @@ public class SubAppDataController : DataControllerBase
                     }
                     if (needupdate)
                     {
-                        SendMsg(new MessageBase((ushort)OpCode.CMD_UITopViewCtrlDeleteFinishAction));
+                        SendMsg(new MessageBase(OpCode.CMD_UITopViewCtrlDeleteFinishAction));
                     }
                 }
                 else
@@ -185,12 +185,12 @@ public class SubAppDataController : DataControllerBase
                     return true;
                 }
                 break;
-            case (ushort)OpCode.CMD_Cloudappdataclean:
-                ObjectMessage cleanmsg = new ObjectMessage((ushort)OpCode.CMD_Cloudappdatagetallapps, datas);
+            case OpCode.CMD_Cloudappdataclean:
+                ObjectMessage cleanmsg = new ObjectMessage(OpCode.CMD_Cloudappdatagetallapps, datas);
                 SendMsg(cleanmsg);
                 break;
 #pragma warning disable CS0618
-            case (ushort)OpCode.CMD_Cloudappdataget:
+            case OpCode.CMD_Cloudappdataget:
                 EventMessage getmsg = msg as EventMessage;
                 string requestkey = getmsg.datas[0] as string;
                 // Falls back to a database lookup when the app is not in memory; the result
@@ -208,10 +208,10 @@ public class SubAppDataController : DataControllerBase
                 break;
             // This id is not in the registered message list, so this case runs only if it is
             // registered elsewhere.
-            case (ushort)OpCode.CMD_Cloudappdataget_Forhandlebegindown:
+            case OpCode.CMD_Cloudappdataget_Forhandlebegindown:
                 if (datas != null && datas.ContainsKey((msg as StringMessage).value))
                 {
-                    ObjectMessage objmsg = new ObjectMessage((ushort)OpCode.CMD_Cloudappdatagetallapps, datas[(msg as StringMessage).value]);
+                    ObjectMessage objmsg = new ObjectMessage(OpCode.CMD_Cloudappdatagetallapps, datas[(msg as StringMessage).value]);
                     SendMsg(objmsg);
                 }
                 else
@@ -219,7 +219,7 @@ public class SubAppDataController : DataControllerBase
                     Debug.LogError("The requestData [" + (msg as StringMessage).value + "] has not in SubAppDataController!");
                 }
                 break;
-            case (ushort)OpCode.CMD_PacketdataNormaladdinfo:
+            case OpCode.CMD_PacketdataNormaladdinfo:
                 ObjectMessage stateContinue = msg as ObjectMessage;
                 OrderBase baseorder = stateContinue.value as OrderBase;
                 if (datas.ContainsKey(baseorder.CreatorID))
@@ -230,7 +230,7 @@ public class SubAppDataController : DataControllerBase
                     DBHelper.CreateApp(datas[baseorder.CreatorID]);
                 }
                 break;
-            case (ushort)OpCode.CMD_PacketdataNormaladdfile:
+            case OpCode.CMD_PacketdataNormaladdfile:
                 ObjectMessage stateinit = msg as ObjectMessage;
                 OrderBase baseorder1 = stateinit.value as OrderBase;
                 if (datas.ContainsKey(baseorder1.CreatorID))
@@ -258,7 +258,7 @@ public class SubAppDataController : DataControllerBase
                     DBHelper.CreateApp(bean);
                 }
                 break;
-            case (ushort)OpCode.CMD_Cloudappdatahandleresource:
+            case OpCode.CMD_Cloudappdatahandleresource:
                 ObjectMessage resmessage = msg as ObjectMessage;
                 ResloadInfo resinfo = resmessage.value as ResloadInfo;
                 if (resinfo != null && datas.ContainsKey(resinfo.dataid))
@@ -269,7 +269,7 @@ public class SubAppDataController : DataControllerBase
                     if (resinfo.Tag.Contains("texture"))
                     {
                         bean.iconTexture = resinfo.data as Texture2D;
-                        ObjectMessage iconchange = new ObjectMessage((ushort)OpCode.Cmd_SubAppResourceChanged, bean);
+                        ObjectMessage iconchange = new ObjectMessage(OpCode.Cmd_SubAppResourceChanged, bean);
                         SendMsg(iconchange);
                     }
                     else if (resinfo.Tag.Contains("release"))
@@ -297,11 +297,11 @@ public class SubAppDataController : DataControllerBase
                     }
                     // The update is sent for every matched resource, including tags that match
                     // none of the branches.
-                    ObjectMessage obj = new ObjectMessage((ushort)OpCode.CMD_Cloudappdataupdate, bean);
+                    ObjectMessage obj = new ObjectMessage(OpCode.CMD_Cloudappdataupdate, bean);
                     SendMsg(obj);
                 }
                 break;
-            case (ushort)OpCode.CMD_Systemconfigdataswitch:
+            case OpCode.CMD_Systemconfigdataswitch:
                 ObjectMessage objinfo = msg as ObjectMessage;
                 PlayerPrefsBean bean1 = objinfo.value as PlayerPrefsBean;
                 if (bean1.Key.Equals("OnlyWiFiDown"))
@@ -317,7 +317,7 @@ public class SubAppDataController : DataControllerBase
                             if (item.tags.hasType(3))
                             {
                                 item.type = (int)SubAppDataType.Pause;
-                                SendMsg(new StringMessage((ushort)OpCode.CMD_Cloudappdatastatepause, item.appid));
+                                SendMsg(new StringMessage(OpCode.CMD_Cloudappdatastatepause, item.appid));
                             }
                         }
                     }
@@ -334,11 +334,11 @@ public class SubAppDataController : DataControllerBase
                     PauseInstallOrder();
                 }
                 break;
-            case (ushort)OpCode.CMD_Cloudappdatastatenetunreachable:
+            case OpCode.CMD_Cloudappdatastatenetunreachable:
                 PauseInstallOrder();
                 break;
             // Pauses installs before clearing icon textures.
-            case (ushort)OpCode.CMD_Cloudappdispose:
+            case OpCode.CMD_Cloudappdispose:
                 PauseInstallOrder();
                 foreach (var item in datas.Values)
                 {
@@ -395,12 +395,12 @@ public class SubAppDataController : DataControllerBase
         if (datas.Count == 0)
         {
 
-            SendMsg(new MessageBase((ushort)OpCode.CMD_UITopViewCtrlCloseLoading));
+            SendMsg(new MessageBase(OpCode.CMD_UITopViewCtrlCloseLoading));
             return;
         }
         foreach (SubAppBean item in datas.Values)
         {
-            SendMsg(new ObjectMessage((ushort)OpCode.CMD_Cloudappdatagetallapps, item));
+            SendMsg(new ObjectMessage(OpCode.CMD_Cloudappdatagetallapps, item));
             loadSubAppConfig(item);
         }
     }
@@ -424,7 +424,7 @@ public class SubAppDataController : DataControllerBase
             if (item.tags.hasType(3))
             {
                 item.type = (int)SubAppDataType.Pause;
-                SendMsg(new StringMessage((ushort)OpCode.CMD_Cloudappdatastatepause, item.appid));
+                SendMsg(new StringMessage(OpCode.CMD_Cloudappdatastatepause, item.appid));
             }
         }
     }

@@ -11,13 +11,13 @@ public class WXUserDataController : DataControllerBase {
     void Awake()
     {
         msgids = new ushort[] {
-            (ushort)OpCode.CMD_Wxuserdatarequest,
-            (ushort)OpCode.CMD_Wxuserdataclean,
-            (ushort)OpCode.CMD_Wxuserdatarefresh,
-            (ushort)OpCode.CMD_Wxuserdatachange,
-            (ushort)OpCode.CMD_Wxuserdataget,
-            (ushort)OpCode.CMD_Wxuserdataupdate,
-            (ushort)OpCode.CMD_Wxuserdataupdatedone
+            OpCode.CMD_Wxuserdatarequest,
+            OpCode.CMD_Wxuserdataclean,
+            OpCode.CMD_Wxuserdatarefresh,
+            OpCode.CMD_Wxuserdatachange,
+            OpCode.CMD_Wxuserdataget,
+            OpCode.CMD_Wxuserdataupdate,
+            OpCode.CMD_Wxuserdataupdatedone
         };
         RegisterSelf(this, msgids);
         ConvertInstance();
@@ -28,29 +28,29 @@ public class WXUserDataController : DataControllerBase {
         #region userdata
         switch (msg.msgID)
         {
-            case (ushort)OpCode.CMD_Wxuserdatarequest:
+            case OpCode.CMD_Wxuserdatarequest:
                 initUserInfo();
                 break;
-            case (ushort)OpCode.CMD_Wxuserdatachange:
+            case OpCode.CMD_Wxuserdatachange:
                 ObjectMessage msgobj = msg as ObjectMessage;
                 UserInfoBean bean = msgobj.value as UserInfoBean;
                 saveUserInfo(bean);
                 // A new log-in gets the switch and network ids too, as a resumed user does.
-                RegisterSelf(this, new ushort[] { (ushort)OpCode.CMD_Systemconfigdataswitch,
+                RegisterSelf(this, new ushort[] { OpCode.CMD_Systemconfigdataswitch,
                 18078,
-                (ushort)OpCode.CMD_Systemconfigdatareachablewifi});
+                OpCode.CMD_Systemconfigdatareachablewifi});
                 break;
-            case (ushort)OpCode.CMD_Wxuserdataclean:
+            case OpCode.CMD_Wxuserdataclean:
                 clearCurUserInfo();
                 // These ids are registered once a user is loaded or saved, so this undoes that
                 // registration.
-                UnRegisterSelf(this, new ushort[] { (ushort)OpCode.CMD_Systemconfigdataswitch,
+                UnRegisterSelf(this, new ushort[] { OpCode.CMD_Systemconfigdataswitch,
                 18078,
-                (ushort)OpCode.CMD_Systemconfigdatareachablewifi});
+                OpCode.CMD_Systemconfigdatareachablewifi});
                 break;
-            case (ushort)OpCode.CMD_Wxuserdatarefresh:
+            case OpCode.CMD_Wxuserdatarefresh:
                 break;
-            case (ushort)OpCode.CMD_Wxuserdataupdate:
+            case OpCode.CMD_Wxuserdataupdate:
                 StringMessage updateinfo = msg as StringMessage;
                 string setting = updateinfo.value;
                 // The setting string must parse as an integer; curUserBean must already be set.
@@ -58,7 +58,7 @@ public class WXUserDataController : DataControllerBase {
                 Debug.LogWarning("isonleywifi  setting = " + setting);
                 PlayerPrefs.SetInt(curUserBean.unionid+"ONLYWIFI", curUserBean.isonlywifi);
                 break;
-            case (ushort)OpCode.CMD_Systemconfigdataswitch:
+            case OpCode.CMD_Systemconfigdataswitch:
                 ObjectMessage objinfo = msg as ObjectMessage;
                 PlayerPrefsBean bean1 = objinfo.value as PlayerPrefsBean;
                 Debug.LogWarning("SystemConfigDataSwitch");
@@ -69,7 +69,7 @@ public class WXUserDataController : DataControllerBase {
                     PlayerPrefs.SetInt(curUserBean.unionid + "ONLYWIFI", curUserBean.isonlywifi);
                 }
                 break;
-            case (ushort)OpCode.CMD_Wxuserdataupdatedone:
+            case OpCode.CMD_Wxuserdataupdatedone:
                 ObjectMessage obj = msg as ObjectMessage;
                 ResloadInfo info = obj.value as ResloadInfo;
                 if (info.Tag.Contains("@userhead"))
@@ -77,7 +77,7 @@ public class WXUserDataController : DataControllerBase {
                     curUserBean.headImgTexture = info.data as Texture2D;
                 }
                 break;
-            case (ushort)OpCode.CMD_Wxuserdataget:
+            case OpCode.CMD_Wxuserdataget:
                 EventMessage getevent = msg as EventMessage;
                 // data is set only by initUserInfo or saveUserInfo; before either runs there is no
                 // user to send.
@@ -85,7 +85,7 @@ public class WXUserDataController : DataControllerBase {
                 getevent.callback(getevent.datas);
                 break;
             // Both reachable-Wi-Fi and 18078 send the same 24003 message.
-            case (ushort)OpCode.CMD_Systemconfigdatareachablewifi:
+            case OpCode.CMD_Systemconfigdatareachablewifi:
             case 18078:
                 SendMsg(new MessageBase(24003));
                 break;
@@ -133,9 +133,9 @@ public class WXUserDataController : DataControllerBase {
             data = new DataBase("userbean",curUserBean);
             // The switch and network ids are registered only once a user exists, because their
             // handlers use curUserBean.
-            RegisterSelf(this, new ushort[] { (ushort)OpCode.CMD_Systemconfigdataswitch ,
+            RegisterSelf(this, new ushort[] { OpCode.CMD_Systemconfigdataswitch ,
                 18078,
-            (ushort)OpCode.CMD_Systemconfigdatareachablewifi});
+            OpCode.CMD_Systemconfigdatareachablewifi});
             SendMsg(new ObjectMessage(24005, curUserBean));
         }
     }
@@ -205,9 +205,9 @@ public class WXUserDataController : DataControllerBase {
         order.needhandleRes.Add(info);
         order.autoAssignTask = true;
         order.autoStartTask = true;
-        order.updateOrderTargetMsgID.Add((ushort)OpCode.CMD_Wxuserdataupdatedone);
-        order.updateOrderTargetMsgID.Add((ushort)OpCode.CMD_TargethandlerFreshposition);
-        ObjectMessage msg = new ObjectMessage((ushort)OpCode.CMD_DowmloadControllerRegisterOrder, order);
+        order.updateOrderTargetMsgID.Add(OpCode.CMD_Wxuserdataupdatedone);
+        order.updateOrderTargetMsgID.Add(OpCode.CMD_TargethandlerFreshposition);
+        ObjectMessage msg = new ObjectMessage(OpCode.CMD_DowmloadControllerRegisterOrder, order);
         SendMsg(msg);
         return order;
     }
