@@ -578,7 +578,7 @@ public class CountManager
                     {
                         if (((IDictionary)response).Contains("errmsg"))
                         {
-                            Debug.Log("upadta count faild" + ((object)response["errmsg"]).ToString());
+                            Debug.Log("upadta count faild" + response["errmsg"].ToString());
                         }
                     }
                 }
@@ -634,7 +634,7 @@ public class CountManager
 
                             if (((IDictionary)response).Contains("id"))
                             {
-                                Debug.Log("upadta log id" + ((object)response["id"]).ToString());
+                                Debug.Log("upadta log id" + response["id"].ToString());
                                 // The id must be a JSON integer for this cast. If it is absent,
                                 // the id stays at its default and that value is what gets
                                 // registered.
@@ -642,13 +642,13 @@ public class CountManager
                             }
                             if (((IDictionary)response).Contains("size"))
                             {
-                                Debug.Log("upadta log size" + ((object)response["size"]).ToString());
+                                Debug.Log("upadta log size" + response["size"].ToString());
                                 logfilebean.size = (int)response["size"];
                             }
                             if (((IDictionary)response).Contains("md5"))
                             {
-                                Debug.Log("upadta log md5" + ((object)response["md5"]).ToString());
-                                logfilebean.md5 = ((object)response["md5"]).ToString();
+                                Debug.Log("upadta log md5" + response["md5"].ToString());
+                                logfilebean.md5 = response["md5"].ToString();
                             }
 
                             saveUpdatelog(logfilebean);
@@ -657,7 +657,7 @@ public class CountManager
                         {
                             if (((IDictionary)response).Contains("errmsg"))
                             {
-                                Debug.Log("upadta log faild" + ((object)response["errmsg"]).ToString());
+                                Debug.Log("upadta log faild" + response["errmsg"].ToString());
                                 Debug.Log(updatelogurl);
                             }
                         }
@@ -722,7 +722,7 @@ public class CountManager
                     {
                         if (((IDictionary)jd).Contains("errmsg"))
                         {
-                            Debug.Log("upadta log faild" + ((object)jd["errmsg"]).ToString());
+                            Debug.Log("upadta log faild" + jd["errmsg"].ToString());
                         }
                     }
                 }
