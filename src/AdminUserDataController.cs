@@ -38,13 +38,13 @@ public class AdminUserDataController : DataControllerBase
                 saveUserInfo();
                 // Setting-change messages are only handled while a user is saved; 18122
                 // unregisters them again.
-                RegisterSelf(this, new ushort[] { 18075 });
+                RegisterSelf(this, new ushort[] { OpCode.CMD_Systemconfigdataswitch });
                 // Tells listeners the user type; the admin always sends 0.
                 SendMsg(new ContextMessage(24008, new IntegerMessage(24004, curUserBean.type)));
                 break;
             case 18122:
                 clearCurUserInfo();
-                UnRegisterSelf(this, new ushort[] { 18075 });
+                UnRegisterSelf(this, new ushort[] { OpCode.CMD_Systemconfigdataswitch });
                 break;
             case 18123:
                 break;
@@ -65,7 +65,7 @@ public class AdminUserDataController : DataControllerBase
                 PlayerPrefs.SetInt(curUserBean.unionid+"ONLYWIFI",curUserBean.isonlywifi);
                 break;
 
-            case 18075:
+            case OpCode.CMD_Systemconfigdataswitch:
                 ObjectMessage pmsg = msg as ObjectMessage;
                 PlayerPrefsBean value = pmsg.value as PlayerPrefsBean;
                 Debug.LogWarning("SystemConfigDataSwitch");

@@ -14,9 +14,9 @@ public class BrowserDataController : DataControllerBase
         msgids = new ushort[]{
             18001,
             18005,
-            18017,
-            18018,
-            18019
+            OpCode.CMD_PacketdataNormaladdinfo,
+            OpCode.CMD_PacketdataNormaladdfile,
+            OpCode.CMD_PacketdataAddconfig
         };
 
         bean = new AppDataBean();
@@ -40,7 +40,7 @@ public class BrowserDataController : DataControllerBase
         #region Init SQLite
 
         initDataDB();
-        SendMsg(new MessageBase(18014));
+        SendMsg(new MessageBase(OpCode.CMD_Localpacketinit));
         #endregion
         ResLoadOrder order = new ResLoadOrder();
         string extconfigPath = Path.Combine(Application.streamingAssetsPath, "extconfig.json");
@@ -147,7 +147,7 @@ public class BrowserDataController : DataControllerBase
                 // Switches the application to its active state once the configs are applied.
                 SendMsg(new MessageBase(27009));
                 break;
-            case 18017:
+            case OpCode.CMD_PacketdataNormaladdinfo:
                 ObjectMessage recallmsg = msg as ObjectMessage;
                 OrderBase recallorder = recallmsg.value as OrderBase;
                 if (recallorder.CreatorID.Equals(bean.Packetid))
@@ -155,7 +155,7 @@ public class BrowserDataController : DataControllerBase
                     Debug.Log("dec");
                 }
                 break;
-            case 18018:
+            case OpCode.CMD_PacketdataNormaladdfile:
                 ObjectMessage lcallmsg = msg as ObjectMessage;
                 OrderBase lcallorder = lcallmsg.value as OrderBase;
                 if (lcallorder.CreatorID.Equals(bean.Packetid))
@@ -168,7 +168,7 @@ public class BrowserDataController : DataControllerBase
                     SendMsg(new MessageBase(27009));
                 }
                 break;
-            case 18019:
+            case OpCode.CMD_PacketdataAddconfig:
                 ObjectMessage callmsg = msg as ObjectMessage;
                 OrderBase order = callmsg.value as OrderBase;
                 if (order.CreatorID.Equals(bean.Packetid))

@@ -11,12 +11,12 @@ public class GuestUserWidget : UserWidgetBase {
     }
 
     public override void init() {
-        SendMsg(new MessageBase(18107));
+        SendMsg(new MessageBase(OpCode.CMD_Guestuserdatarequest));
         initialized = true;
     }
 
     public override void UpdateUserSetting(string setting) {
-        SendMsg(new StringMessage(18116, setting));
+        SendMsg(new StringMessage(OpCode.CMD_GuestUserdataupdate, setting));
     }
 
     /// <summary>
@@ -34,19 +34,19 @@ public class GuestUserWidget : UserWidgetBase {
 
     public override void login() {
         SendMsg(new MessageBase(15050));
-        SendMsg(new MessageBase(18110));
+        SendMsg(new MessageBase(OpCode.CMD_Guestuserdatachange));
         Debug.Log("Guest Login");
     }
 
     public override void logout() {
-        SendMsg(new MessageBase(18111));
+        SendMsg(new MessageBase(OpCode.CMD_Guestuserdataclean));
     }
 
     public override void logup() {
     }
 
     public override void getUserData(Action<object[]> onfinish, object userdata) {
-        EventMessage emsg = new EventMessage(18113, onfinish, userdata);
+        EventMessage emsg = new EventMessage(OpCode.CMD_Guestuserdataget, onfinish, userdata);
         SendMsg(emsg);
     }
 

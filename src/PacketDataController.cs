@@ -51,7 +51,7 @@ public class PacketDataController : DataControllerBase
                     // loaded.
                     if (config.Tags.hasType(303))
                     {
-                        ObjectMessage handlemsg = new ObjectMessage(30015, config);
+                        ObjectMessage handlemsg = new ObjectMessage(QUAROVEL.MsgIDs.ADD_SUBAPP_TO_UPDATELIST, config);
                         SendMsg(handlemsg);
                     }
                 }
@@ -125,7 +125,7 @@ public class PacketDataController : DataControllerBase
                     // creator, which must be in the dictionary.
                     PacketResConfig config2= JsonHelper.ReadPacketResConfig(info1.data as string, configs[ob.CreatorID]);
                     DBHelper.InsertOrReplacePacketConfigInfo(config2);
-                    ObjectMessage  handlemsg = new ObjectMessage(30015, config2);
+                    ObjectMessage  handlemsg = new ObjectMessage(QUAROVEL.MsgIDs.ADD_SUBAPP_TO_UPDATELIST, config2);
                     SendMsg(handlemsg);
                 }
                 break;

@@ -16,7 +16,7 @@ public class SubAppDataController : DataControllerBase
         datas = new Dictionary<string, SubAppBean>();
         msgids = new ushort[] {
             OpCode.CMD_Cloudappdatarequestlocalappdatas,
-            18091,
+            MsgID.SUBAPPADDSUBBEAN,
             OpCode.CMD_Cloudappdataremoveapp,
             MsgID.DELADDZIPIDNET,
             OpCode.CMD_Cloudappdataclean,
@@ -131,7 +131,7 @@ public class SubAppDataController : DataControllerBase
                         handleAppinfos(appinfosgust, SubAppOriginType.custom);
                         return true;
                     case (int)OathType.free:
-                        msgid = 9014;
+                        msgid = MessageConst.CMD_NET_ALL_CONPANY_APP;
                         ksbean = new RequestBean.FreeAppBean { mid = ExtConfig.FREEBUCKET };
                         break;
                     case (int)OathType.wx:
@@ -240,7 +240,7 @@ public class SubAppDataController : DataControllerBase
                     DBHelper.CreateApp(datas[baseorder1.CreatorID]);
                 }
                 break;
-            case 18091:
+            case MsgID.SUBAPPADDSUBBEAN:
                 string unzippedkey = (msg as StringMessage).value;
                 if (datas.ContainsKey(unzippedkey))
                 {

@@ -16,7 +16,7 @@ public class UserInfoController : UserControllerBase {
             24002,
             24008,
             24004,
-            24006,
+            MessageConst.MSG_UI_OPEN_LOGIN,
             24007,
             24009,
             24005,
@@ -52,11 +52,11 @@ public class UserInfoController : UserControllerBase {
                 // it only on the 24008 confirmation.
                 userType = ubean.type;
                 break;
-            case 24006:
+            case MessageConst.MSG_UI_OPEN_LOGIN:
                 GetUserWidget(userType).logout();
                 // After logout the main scene is reloaded.
                 userType = -999;
-                SendMsg(new ObjectMessage(27014, new SceneBean("mainSceneugui", SceneType.inbulid)));
+                SendMsg(new ObjectMessage(MessageConst.CMD_SWITCH_SCENE_BEGIN, new SceneBean("mainSceneugui", SceneType.inbulid)));
                 break;
             case 24007:
                 GetUserWidget((msg as IntegerMessage).value).logup();

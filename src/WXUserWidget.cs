@@ -22,7 +22,7 @@ public class WXUserWidget : UserWidgetBase {
 
     public override void init() {
         initWeChatLogin();
-        SendMsg(new MessageBase(18096));
+        SendMsg(new MessageBase(OpCode.CMD_Wxuserdatarequest));
         // The answer arrives asynchronously through receiveCode as "INSTALL" or "NOT_INSTALL".
         isInstallWeChat();
         initialized = true;
@@ -35,9 +35,9 @@ public class WXUserWidget : UserWidgetBase {
     }
 
     public override void getToken() {
-        SendMsg(new NetMessage(9008, wxcode, (System.Action<System.Object>)((data) => {
+        SendMsg(new NetMessage(MessageConst.CMD_NET_REQ_ACCESS_TOKEN_WX_SUCCESS, wxcode, (System.Action<System.Object>)((data) => {
             foreach(ResponseBean.wxAccessTokenBean temp in (data as List<ResponseBean.wxAccessTokenBean>)) {
-                EventMessage block = new EventMessage(18102, (object[] datas) => {
+                EventMessage block = new EventMessage(OpCode.CMD_Wxuserdataget, (object[] datas) => {
                     UserInfoBean userinfo = datas[0] as UserInfoBean;
                     refreshtoken = temp.refresh_token;
                     userinfo.refreshtoken = temp.refresh_token;
@@ -48,7 +48,7 @@ public class WXUserWidget : UserWidgetBase {
     }
 
     public override void UpdateUserSetting(string setting) {
-        SendMsg(new StringMessage(18105, setting));
+        SendMsg(new StringMessage(OpCode.CMD_Wxuserdataupdate, setting));
     }
 
     public override void reqUserInfo() {
@@ -56,13 +56,13 @@ public class WXUserWidget : UserWidgetBase {
         if(string.IsNullOrEmpty(refreshtoken)) {
             return; //如果空了就跳过
         }
-        SendMsg(new NetMessage(9009, refreshtoken, (System.Action<System.Object>)((data) => {
+        SendMsg(new NetMessage(MessageConst.CMD_NET_REFRESH_TOKEN_WX, refreshtoken, (System.Action<System.Object>)((data) => {
             foreach(ResponseBean.refreshTokenBean temp in (data as List<ResponseBean.refreshTokenBean>)) {
                 RequestBean.wxreqUserInfo body = new RequestBean.wxreqUserInfo();
                 body.access_token = temp.access_token;
                 body.openid = temp.openid;
                 refreshtoken = temp.refresh_token;
-                SendMsg(new NetMessage(9010, body, (System.Action<System.Object>)((userdata) => {
+                SendMsg(new NetMessage(MessageConst.CMD_NET_REQ_USERINFO_WX, body, (System.Action<System.Object>)((userdata) => {
                     foreach(ResponseBean.wxreqUserInfoBean userinfodata in (userdata as List<ResponseBean.wxreqUserInfoBean>)) {
                         saveUserinfo(userinfodata);
                     }
@@ -79,7 +79,7 @@ public class WXUserWidget : UserWidgetBase {
     }
 
     public override void logout() {
-        SendMsg(new MessageBase(18100));
+        SendMsg(new MessageBase(OpCode.CMD_Wxuserdataclean));
     }
 
     public override void logup() {
@@ -87,7 +87,7 @@ public class WXUserWidget : UserWidgetBase {
 
 
     public override void getUserData(Action<object[]> onfinish, object userdata) {
-        EventMessage emsg = new EventMessage(18102, onfinish, userdata);
+        EventMessage emsg = new EventMessage(OpCode.CMD_Wxuserdataget, onfinish, userdata);
         SendMsg(emsg);
     }
 
@@ -124,22 +124,22 @@ public class WXUserWidget : UserWidgetBase {
         } else if(code.Equals("ERR_AUTH_DENIED")) {//拒绝授权
 
             // Every error code ends the same way, with a single failure message.
-            SendMsg(new MessageBase(15051));
+            SendMsg(new MessageBase(QUAROVEL.MsgIDs.PROGRAM_LOGIN));
         } else if(code.Equals("ERR_USER_CANCEL")) {//取消授权
 
-            SendMsg(new MessageBase(15051));
+            SendMsg(new MessageBase(QUAROVEL.MsgIDs.PROGRAM_LOGIN));
         } else if(code.Equals("ERR_SENT_FAILED")) {//发送失败
 
-            SendMsg(new MessageBase(15051));
+            SendMsg(new MessageBase(QUAROVEL.MsgIDs.PROGRAM_LOGIN));
         } else if(code.Equals("ERR_BAN")) {
 
-            SendMsg(new MessageBase(15051));
+            SendMsg(new MessageBase(QUAROVEL.MsgIDs.PROGRAM_LOGIN));
         } else if(code.Equals("ERR_COMM")) {
 
-            SendMsg(new MessageBase(15051));
+            SendMsg(new MessageBase(QUAROVEL.MsgIDs.PROGRAM_LOGIN));
         } else if(code.Equals("ERR_UNSUPPORT")) {
 
-            SendMsg(new MessageBase(15051));
+            SendMsg(new MessageBase(QUAROVEL.MsgIDs.PROGRAM_LOGIN));
         } else if(code.Equals("") == false && code != null) {
             wxcode = code;
             RequsetWX();
@@ -148,7 +148,7 @@ public class WXUserWidget : UserWidgetBase {
 
     void RequsetWX() {
         Debug.Log("RequsetWX");
-        SendMsg(new NetMessage(9008, wxcode, (System.Action<System.Object>)((data) => {
+        SendMsg(new NetMessage(MessageConst.CMD_NET_REQ_ACCESS_TOKEN_WX_SUCCESS, wxcode, (System.Action<System.Object>)((data) => {
             Debug.Log("reqAccessToken finish");
             foreach(ResponseBean.wxAccessTokenBean temp in (data as List<ResponseBean.wxAccessTokenBean>)) {
                 Debug.Log("datas foreach");
@@ -158,7 +158,7 @@ public class WXUserWidget : UserWidgetBase {
                 refreshtoken = temp.refresh_token;
 
 
-                SendMsg(new NetMessage(9010, body, (System.Action<System.Object>)((userdata) => {
+                SendMsg(new NetMessage(MessageConst.CMD_NET_REQ_USERINFO_WX, body, (System.Action<System.Object>)((userdata) => {
                     Debug.Log("reqUserInfo finish");
                     foreach(ResponseBean.wxreqUserInfoBean userinfodata in (userdata as List<ResponseBean.wxreqUserInfoBean>)) {
 
@@ -186,7 +186,7 @@ public class WXUserWidget : UserWidgetBase {
         SendMsg(new MessageBase(15050));
         SendMsg(new ContextMessage(24008, new IntegerMessage(24004, (int)(UserType.ThirdPartyUser))));
 
-        SendMsg(new NetMessage(9009, refreshtoken, (System.Action<System.Object>)((data) => {
+        SendMsg(new NetMessage(MessageConst.CMD_NET_REFRESH_TOKEN_WX, refreshtoken, (System.Action<System.Object>)((data) => {
             foreach(ResponseBean.refreshTokenBean temp in (data as List<ResponseBean.refreshTokenBean>)) {
                 RequestBean.wxreqUserInfo body = new RequestBean.wxreqUserInfo();
                 body.access_token = temp.access_token;
@@ -194,7 +194,7 @@ public class WXUserWidget : UserWidgetBase {
                 refreshtoken = temp.refresh_token;
 
 
-                SendMsg(new NetMessage(9010, body, (System.Action<System.Object>)((userdata) => {
+                SendMsg(new NetMessage(MessageConst.CMD_NET_REQ_USERINFO_WX, body, (System.Action<System.Object>)((userdata) => {
                     foreach(ResponseBean.wxreqUserInfoBean userinfodata in (userdata as List<ResponseBean.wxreqUserInfoBean>)) {
                         saveUserinfo(userinfodata);
                     }
@@ -224,7 +224,7 @@ public class WXUserWidget : UserWidgetBase {
         for(int i = 0; i < wxub.privilege.Length; i++) {
             userbean.Privilege.Add(wxub.privilege[i]);
         }
-        SendMsg(new ObjectMessage(18098, userbean));
+        SendMsg(new ObjectMessage(OpCode.CMD_Wxuserdatachange, userbean));
     }
 
 
