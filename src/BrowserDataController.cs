@@ -112,8 +112,7 @@ public class BrowserDataController : DataControllerBase
 
                         bean = new AppDataBean();
                         bean.Packetid = "browser";
-                        string filepath = "packets/";
-                        bean.Url = Config.PlatformStreamingAssetPath(filepath);
+                        bean.Url = Config.PlatformStreamingAssetPath("packets/");
 
 
                         // Constructed for its side effect; the reference is not kept here.

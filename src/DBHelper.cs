@@ -155,19 +155,15 @@ public class DBHelper
     /// </summary>
     public static List<ZIPManager.ZIPParam> GetZIPInfos()
     {
-        string sql = string.Empty;
-        sql = "select * from zipinfo";
-        List<ZIPManager.ZIPParam> zipinfos = DBHelper.dbManager.Query<ZIPManager.ZIPParam>(sql);
-        return zipinfos;
+        string sql = "select * from zipinfo";
+        return DBHelper.dbManager.Query<ZIPManager.ZIPParam>(sql);
     }
 
     public static List<SubAppBean> GetApps(int isbuy)
     {
-        string sql = string.Empty;
         // The isbuy int is concatenated straight into the SQL, so only numbers reach it.
-        sql = "select * from bookinfo where isBuy = " + isbuy;
-        List<SubAppBean> applist = DBHelper.dbManager.Query<SubAppBean>(sql);
-        return applist;
+        string sql = "select * from bookinfo where isBuy = " + isbuy;
+        return DBHelper.dbManager.Query<SubAppBean>(sql);
     }
 
     ///<summary>
@@ -175,8 +171,7 @@ public class DBHelper
     /// </summary>
     public static  Dictionary<string, SubAppBean> GetAppsDic()
     {
-        string sql = string.Empty;
-        sql = "select * from bookinfo";
+        string sql = "select * from bookinfo";
         List<SubAppBean> applist = DBHelper.dbManager.Query<SubAppBean>(sql);
         Dictionary<string, SubAppBean> searchApp = new Dictionary<string, SubAppBean>();
         // A ushort counter wraps at 65535, so it only covers lists shorter than that. Duplicate
@@ -194,8 +189,7 @@ public class DBHelper
     /// </summary>
     public static Dictionary<string, PacketResConfig> GetPacketsDic()
     {
-        string sql = string.Empty;
-        sql = "select * from packetconfig";
+        string sql = "select * from packetconfig";
         List<PacketResConfig> packetreslist = DBHelper.dbManager.Query<PacketResConfig>(sql);
         Dictionary<string, PacketResConfig> searchPacket= new Dictionary<string, PacketResConfig>();
         // Same ushort limit as GetAppsDic; a repeated packetid keeps the last row read.
@@ -231,8 +225,7 @@ public class DBHelper
     /// </summary>
     static public Boolean CreateApp(SubAppBean book)
     {
-        int i;
-            i = dbManager.Execute("insert or replace into bookinfo (name,type,tag,money,intruduction,isBuy,appid,dlurl) values (?,?,?,?,?,?,?,?)",
+            dbManager.Execute("insert or replace into bookinfo (name,type,tag,money,intruduction,isBuy,appid,dlurl) values (?,?,?,?,?,?,?,?)",
             book.name, book.type, book.tag, book.money, book.intruduction, book.isBuy, book.appid,book.dlurl);
         return true;
     }
@@ -353,9 +346,7 @@ public class DBHelper
 
     static public List<CountBean> getAllCountCache()
     {
-        string sql = string.Empty;
-        sql = "select * from countcache";
-        List<CountBean> cbs = DBHelper.dbManager.Query<CountBean>(sql);
-        return cbs;
+        string sql = "select * from countcache";
+        return DBHelper.dbManager.Query<CountBean>(sql);
     }
 }

@@ -38,11 +38,9 @@ public class JsonHelper
                     // none.
                     if (((IDictionary)json).Contains(d))
                     {
-                        string val = string.Empty;
                         // The cast needs the value to be a JSON string. A number or object throws,
                         // and the catch below turns that into a null result.
-                        val = (string) json[d];
-                        dic[d] = val;
+                        dic[d] = (string) json[d];
                     }
                     else
                     {
@@ -130,12 +128,12 @@ public class JsonHelper
     public static void loadExtConfigJSON(string text)
     {
         Debug.Log("text = " + text);
-        ExtConfig jsonData = JsonMapper.ToObject<ExtConfig>(text);
+        JsonMapper.ToObject<ExtConfig>(text);
     }
     public static void loadHttpConfigJSON(string text)
     {
         Debug.Log("text = " + text);
-        WebConfig jsonData = JsonMapper.ToObject<WebConfig>(text);       
+        JsonMapper.ToObject<WebConfig>(text);       
 
     }
     public static void loadErrorStrConfigJSON(string text)

@@ -122,8 +122,7 @@ public class SubAppDataController : DataControllerBase
                             {
                                 AppInfoBean appinfo = new AppInfoBean();
                                 appinfo.Cid = appidstr[i];
-                                string tempurl = "customsubapp/vercache/";
-                                appinfo.Url = Config.PlatformStreamingAssetPath(tempurl);
+                                appinfo.Url = Config.PlatformStreamingAssetPath("customsubapp/vercache/");
                                 Debug.Log(" appinfo.Url = " + appinfo.Url);
                                 appinfosgust.Add(appinfo);
                             }

@@ -125,8 +125,7 @@ public class UserInfoController : UserControllerBase {
     /// </summary>
     void handleData(MessageBase msg) {
         ContextMessage cmg = msg as ContextMessage;
-        ushort t = cmg.value.msgID;
-        switch(t) {
+        switch(cmg.value.msgID) {
             case 24004:
                 Debug.Log("login");
                 userType = (cmg.value as IntegerMessage).value;
