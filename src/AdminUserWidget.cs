@@ -50,8 +50,7 @@ public class AdminUserWidget : UserWidgetBase {
     }
 
     public override void getUserData(Action<object[]> onfinish, object userdata) {
-        EventMessage emsg = new EventMessage(18124, onfinish, userdata);
-        SendMsg(emsg);
+        SendMsg(new EventMessage(18124, onfinish, userdata));
     }
 
 

@@ -169,8 +169,7 @@ public class GuestUserDataController : DataControllerBase {
         order.autoStartTask = true;
         order.updateOrderTargetMsgID.Add(OpCode.CMD_Guestuserdataupdatedone);
         order.updateOrderTargetMsgID.Add(OpCode.CMD_TargethandlerFreshposition);
-        ObjectMessage msg = new ObjectMessage(OpCode.CMD_DowmloadControllerRegisterOrder, order);
-        SendMsg(msg);
+        SendMsg(new ObjectMessage(OpCode.CMD_DowmloadControllerRegisterOrder, order));
         return order;
     }
 

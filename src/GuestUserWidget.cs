@@ -46,8 +46,7 @@ public class GuestUserWidget : UserWidgetBase {
     }
 
     public override void getUserData(Action<object[]> onfinish, object userdata) {
-        EventMessage emsg = new EventMessage(OpCode.CMD_Guestuserdataget, onfinish, userdata);
-        SendMsg(emsg);
+        SendMsg(new EventMessage(OpCode.CMD_Guestuserdataget, onfinish, userdata));
     }
 
 

@@ -39,8 +39,7 @@ public class PacketDataController : DataControllerBase
                 List<PacketResConfig> list = new List<PacketResConfig>(configs.Values);
                 foreach (var config in list)
                 {
-                    ObjectMessage omsg = new ObjectMessage(OpCode.CMD_DatasIndexerpackageaddinfo, config);
-                    SendMsg(omsg);
+                    SendMsg(new ObjectMessage(OpCode.CMD_DatasIndexerpackageaddinfo, config));
                     // An installed packet (303, or 302: an update found) has a saved version list:
                     // reading it gives the update check its version and rebuilds an update's order.
                     if (config.Tags.hasType(303) || config.Tags.hasType(302))

@@ -185,8 +185,7 @@ public class SubAppDataController : DataControllerBase
                 }
                 break;
             case OpCode.CMD_Cloudappdataclean:
-                ObjectMessage cleanmsg = new ObjectMessage(OpCode.CMD_Cloudappdatagetallapps, datas);
-                SendMsg(cleanmsg);
+                SendMsg(new ObjectMessage(OpCode.CMD_Cloudappdatagetallapps, datas));
                 break;
 #pragma warning disable CS0618
             case OpCode.CMD_Cloudappdataget:
@@ -210,8 +209,7 @@ public class SubAppDataController : DataControllerBase
             case OpCode.CMD_Cloudappdataget_Forhandlebegindown:
                 if (datas != null && datas.ContainsKey((msg as StringMessage).value))
                 {
-                    ObjectMessage objmsg = new ObjectMessage(OpCode.CMD_Cloudappdatagetallapps, datas[(msg as StringMessage).value]);
-                    SendMsg(objmsg);
+                    SendMsg(new ObjectMessage(OpCode.CMD_Cloudappdatagetallapps, datas[(msg as StringMessage).value]));
                 }
                 else
                 {
@@ -296,8 +294,7 @@ public class SubAppDataController : DataControllerBase
                     }
                     // The update is sent for every matched resource, including tags that match
                     // none of the branches.
-                    ObjectMessage obj = new ObjectMessage(OpCode.CMD_Cloudappdataupdate, bean);
-                    SendMsg(obj);
+                    SendMsg(new ObjectMessage(OpCode.CMD_Cloudappdataupdate, bean));
                 }
                 break;
             case OpCode.CMD_Systemconfigdataswitch:

@@ -207,8 +207,7 @@ public class WXUserDataController : DataControllerBase {
         order.autoStartTask = true;
         order.updateOrderTargetMsgID.Add(OpCode.CMD_Wxuserdataupdatedone);
         order.updateOrderTargetMsgID.Add(OpCode.CMD_TargethandlerFreshposition);
-        ObjectMessage msg = new ObjectMessage(OpCode.CMD_DowmloadControllerRegisterOrder, order);
-        SendMsg(msg);
+        SendMsg(new ObjectMessage(OpCode.CMD_DowmloadControllerRegisterOrder, order));
         return order;
     }
 

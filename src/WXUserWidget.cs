@@ -87,8 +87,7 @@ public class WXUserWidget : UserWidgetBase {
 
 
     public override void getUserData(Action<object[]> onfinish, object userdata) {
-        EventMessage emsg = new EventMessage(OpCode.CMD_Wxuserdataget, onfinish, userdata);
-        SendMsg(emsg);
+        SendMsg(new EventMessage(OpCode.CMD_Wxuserdataget, onfinish, userdata));
     }
 
 
