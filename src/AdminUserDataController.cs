@@ -57,9 +57,9 @@ public class AdminUserDataController : DataControllerBase
                 break;
             case 18126:
                 StringMessage stringmsg = msg as StringMessage;
-                string val = stringmsg.value;
+                string setting = stringmsg.value;
                 // Throws on a non-numeric string; the value is saved per user, keyed by unionid.
-                curUserBean.isonlywifi = System.Convert.ToInt32(val);
+                curUserBean.isonlywifi = System.Convert.ToInt32(setting);
                 // Key is unionid + "ONLYWIFI", e.g. "adminONLYWIFI"; a null unionid gives just
                 // "ONLYWIFI".
                 PlayerPrefs.SetInt(curUserBean.unionid+"ONLYWIFI",curUserBean.isonlywifi);

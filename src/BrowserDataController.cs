@@ -254,12 +254,10 @@ public class BrowserDataController : DataControllerBase
         Debug.Log("jsonstring = " + jsonstring);
 
 
-        string s = string.Empty;
-
         // Always reads the "android" section, whatever the platform.
-        s = "android";
+        string platform = "android";
 
-        PlayerPrefs.SetString("bundleid", (string)jobject[s]["bundle"]);
+        PlayerPrefs.SetString("bundleid", (string)jobject[platform]["bundle"]);
         string  VERSION = PlayerPrefs.GetString("version", "1.0.0");
         // Clears the init flag stored under the previously saved version string before that string
         // is replaced.
@@ -268,9 +266,9 @@ public class BrowserDataController : DataControllerBase
             PlayerPrefs.DeleteKey(VERSION + "INITFINISH");
         }
         
-        PlayerPrefs.SetString("version", (string)jobject[s]["ver"]);
+        PlayerPrefs.SetString("version", (string)jobject[platform]["ver"]);
         // Throws if "build" is missing or not an integer.
-        PlayerPrefs.SetInt("buildVersionCode", int.Parse((jobject[s]["build"]).ToString()));
+        PlayerPrefs.SetInt("buildVersionCode", int.Parse((jobject[platform]["build"]).ToString()));
 
 
     }

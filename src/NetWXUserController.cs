@@ -21,16 +21,16 @@ public class NetWXUserController : NetControllerBase
             case MessageConst.CMD_NET_REQ_ACCESS_TOKEN_WX:
                 break;
             case MessageConst.CMD_NET_REQ_ACCESS_TOKEN_WX_SUCCESS:
-                NetMessage m_msg1 = msg as NetMessage;
-                reqAccessToken(msg, m_msg1.param as string, m_msg1.callback);
+                NetMessage codemsg = msg as NetMessage;
+                reqAccessToken(msg, codemsg.param as string, codemsg.callback);
                 break;
             case MessageConst.CMD_NET_REFRESH_TOKEN_WX:
-                NetMessage m_msg2 = msg as NetMessage;
-                refreshToken(msg, m_msg2.param as string, m_msg2.callback);
+                NetMessage refreshmsg = msg as NetMessage;
+                refreshToken(msg, refreshmsg.param as string, refreshmsg.callback);
                 break;
             case MessageConst.CMD_NET_REQ_USERINFO_WX:
-                NetMessage m_msg3 = msg as NetMessage;
-                reqUserInfo(msg, m_msg3.param as RequestBean.wxreqUserInfo, m_msg3.callback);
+                NetMessage userinfomsg = msg as NetMessage;
+                reqUserInfo(msg, userinfomsg.param as RequestBean.wxreqUserInfo, userinfomsg.callback);
                 break;
             default:
                 break;

@@ -75,15 +75,15 @@ public class PacketDataController : DataControllerBase
                 //根据 service 返回的数据实例化对象
                 ObjectMessage pvermsg = msg as ObjectMessage;
                 PacketVerInfo info = pvermsg.value as PacketVerInfo;
-                PacketResConfig config1 = new PacketResConfig();
-                config1.packetid = info.packetid;
+                PacketResConfig newconfig = new PacketResConfig();
+                newconfig.packetid = info.packetid;
                 // A new config replaces any existing entry for the same packet id in memory, and
                 // the database row is replaced too.
-                configs[info.packetid] = config1;
-                config1.url = info.Rooturl;
+                configs[info.packetid] = newconfig;
+                newconfig.url = info.Rooturl;
                 // Packets added from service data start with state tag 306.
-                config1.Tags.AddType(new TypeBase(306));
-                DBHelper.InsertOrReplacePacketConfigInfo(config1);
+                newconfig.Tags.AddType(new TypeBase(306));
+                DBHelper.InsertOrReplacePacketConfigInfo(newconfig);
                 break;
             case OpCode.CMD_PacketdataNormaladdinfo:
                 ObjectMessage stateContinue = msg as ObjectMessage;
@@ -119,12 +119,12 @@ public class PacketDataController : DataControllerBase
                 List<InfoBase> needhandlres = ob.needhandleRes;
                 for (int i=0;i<needhandlres.Count;i++)
                 {
-                    ResloadInfo info1 = needhandlres[i] as ResloadInfo;
+                    ResloadInfo textinfo = needhandlres[i] as ResloadInfo;
                     // Each downloaded text is parsed into the existing config for the order's
                     // creator, which must be in the dictionary.
-                    PacketResConfig config2= JsonHelper.ReadPacketResConfig(info1.data as string, configs[ob.CreatorID]);
-                    DBHelper.InsertOrReplacePacketConfigInfo(config2);
-                    ObjectMessage  handlemsg = new ObjectMessage(QUAROVEL.MsgIDs.ADD_SUBAPP_TO_UPDATELIST, config2);
+                    PacketResConfig readconfig= JsonHelper.ReadPacketResConfig(textinfo.data as string, configs[ob.CreatorID]);
+                    DBHelper.InsertOrReplacePacketConfigInfo(readconfig);
+                    ObjectMessage  handlemsg = new ObjectMessage(QUAROVEL.MsgIDs.ADD_SUBAPP_TO_UPDATELIST, readconfig);
                     SendMsg(handlemsg);
                 }
                 break;

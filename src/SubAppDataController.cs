@@ -101,7 +101,7 @@ public class SubAppDataController : DataControllerBase
                 UserInfoBean userbean = userdata.Value as UserInfoBean;
                 Debug.Log(userbean.type);
                 ushort msgid = 0;
-                object ksbean = null;
+                object requestbean = null;
 
                 // Guests get apps from the configured custom id list without a network request and
                 // return early.
@@ -131,17 +131,17 @@ public class SubAppDataController : DataControllerBase
                         return true;
                     case (int)OathType.free:
                         msgid = MessageConst.CMD_NET_ALL_CONPANY_APP;
-                        ksbean = new RequestBean.FreeAppBean { mid = ExtConfig.FREEBUCKET };
+                        requestbean = new RequestBean.FreeAppBean { mid = ExtConfig.FREEBUCKET };
                         break;
                     case (int)OathType.wx:
                         msgid = OpCode.CMD_NetWorkRequestLoginUser;
-                        ksbean = new RequestBean.LoginBean { mid = ExtConfig.APPID, union_id = userbean.unionid };
+                        requestbean = new RequestBean.LoginBean { mid = ExtConfig.APPID, union_id = userbean.unionid };
                         break;
                     default:
                         break;
                 }
                 // For a user type not listed above, msgid stays 0 and the request bean stays null.
-                SendMsg(new NetMessage(msgid, ksbean, (object list) =>
+                SendMsg(new NetMessage(msgid, requestbean, (object list) =>
                 {
                     List<AppInfoBean> appinfos = list as List<AppInfoBean>;
                     handleAppinfos(appinfos, SubAppOriginType.cloud);
@@ -299,12 +299,12 @@ public class SubAppDataController : DataControllerBase
                 break;
             case OpCode.CMD_Systemconfigdataswitch:
                 ObjectMessage objinfo = msg as ObjectMessage;
-                PlayerPrefsBean bean1 = objinfo.value as PlayerPrefsBean;
-                if (bean1.Key.Equals("OnlyWiFiDown"))
+                PlayerPrefsBean prefsbean = objinfo.value as PlayerPrefsBean;
+                if (prefsbean.Key.Equals("OnlyWiFiDown"))
                 {
                     // Turning Wi-Fi-only on pauses tagged apps only while the device is on mobile
                     // data.
-                    if (bean1.IntValue == 1 && Config.getNetState() == (int)NetStatus.ReachableViaCarrierDataNetwork)
+                    if (prefsbean.IntValue == 1 && Config.getNetState() == (int)NetStatus.ReachableViaCarrierDataNetwork)
                     {
                         foreach (var item in datas.Values)
                         {

@@ -60,11 +60,11 @@ public class WXUserDataController : DataControllerBase {
                 break;
             case OpCode.CMD_Systemconfigdataswitch:
                 ObjectMessage objinfo = msg as ObjectMessage;
-                PlayerPrefsBean bean1 = objinfo.value as PlayerPrefsBean;
+                PlayerPrefsBean prefsbean = objinfo.value as PlayerPrefsBean;
                 Debug.LogWarning("SystemConfigDataSwitch");
-                if (bean1.Key.Equals("OnlyWiFiDown"))
+                if (prefsbean.Key.Equals("OnlyWiFiDown"))
                 {
-                    curUserBean.isonlywifi = bean1.IntValue;
+                    curUserBean.isonlywifi = prefsbean.IntValue;
                     Debug.LogWarning("isonleywifi  setting = " + curUserBean.unionid + "ONLYWIFI");
                     PlayerPrefs.SetInt(curUserBean.unionid + "ONLYWIFI", curUserBean.isonlywifi);
                 }

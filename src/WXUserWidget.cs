@@ -36,11 +36,11 @@ public class WXUserWidget : UserWidgetBase {
 
     public override void getToken() {
         SendMsg(new NetMessage(MessageConst.CMD_NET_REQ_ACCESS_TOKEN_WX_SUCCESS, wxcode, (System.Action<System.Object>)((data) => {
-            foreach(ResponseBean.wxAccessTokenBean temp in (data as List<ResponseBean.wxAccessTokenBean>)) {
+            foreach(ResponseBean.wxAccessTokenBean tokenbean in (data as List<ResponseBean.wxAccessTokenBean>)) {
                 EventMessage block = new EventMessage(OpCode.CMD_Wxuserdataget, (object[] datas) => {
                     UserInfoBean userinfo = datas[0] as UserInfoBean;
-                    refreshtoken = temp.refresh_token;
-                    userinfo.refreshtoken = temp.refresh_token;
+                    refreshtoken = tokenbean.refresh_token;
+                    userinfo.refreshtoken = tokenbean.refresh_token;
                 }, new object[1]);
                 SendMsg(block);
             }
@@ -57,11 +57,11 @@ public class WXUserWidget : UserWidgetBase {
             return; //如果空了就跳过
         }
         SendMsg(new NetMessage(MessageConst.CMD_NET_REFRESH_TOKEN_WX, refreshtoken, (System.Action<System.Object>)((data) => {
-            foreach(ResponseBean.refreshTokenBean temp in (data as List<ResponseBean.refreshTokenBean>)) {
+            foreach(ResponseBean.refreshTokenBean tokenbean in (data as List<ResponseBean.refreshTokenBean>)) {
                 RequestBean.wxreqUserInfo body = new RequestBean.wxreqUserInfo();
-                body.access_token = temp.access_token;
-                body.openid = temp.openid;
-                refreshtoken = temp.refresh_token;
+                body.access_token = tokenbean.access_token;
+                body.openid = tokenbean.openid;
+                refreshtoken = tokenbean.refresh_token;
                 SendMsg(new NetMessage(MessageConst.CMD_NET_REQ_USERINFO_WX, body, (System.Action<System.Object>)((userdata) => {
                     foreach(ResponseBean.wxreqUserInfoBean userinfodata in (userdata as List<ResponseBean.wxreqUserInfoBean>)) {
                         saveUserinfo(userinfodata);
@@ -113,12 +113,12 @@ public class WXUserWidget : UserWidgetBase {
         } else if(code.Equals("INSTALL")) {//已安装
             isinstalled = true;
             DataBase db = new DataBase("usertypelist");
-            List<UserType> lstu = new List<UserType>();
+            List<UserType> usertypes = new List<UserType>();
             // The chat-app type is appended to the list stored by the controller's init, so it
             // shows only when installed.
-            lstu.AddRange(db.Value as UserType[]);
-            lstu.Add(UserType.ThirdPartyUser);
-            db.Value = lstu.ToArray();
+            usertypes.AddRange(db.Value as UserType[]);
+            usertypes.Add(UserType.ThirdPartyUser);
+            db.Value = usertypes.ToArray();
             SendMsg(new IntegerMessage(15049, 2));
         } else if(code.Equals("ERR_AUTH_DENIED")) {//拒绝授权
 
@@ -149,12 +149,12 @@ public class WXUserWidget : UserWidgetBase {
         Debug.Log("RequsetWX");
         SendMsg(new NetMessage(MessageConst.CMD_NET_REQ_ACCESS_TOKEN_WX_SUCCESS, wxcode, (System.Action<System.Object>)((data) => {
             Debug.Log("reqAccessToken finish");
-            foreach(ResponseBean.wxAccessTokenBean temp in (data as List<ResponseBean.wxAccessTokenBean>)) {
+            foreach(ResponseBean.wxAccessTokenBean tokenbean in (data as List<ResponseBean.wxAccessTokenBean>)) {
                 Debug.Log("datas foreach");
                 RequestBean.wxreqUserInfo body = new RequestBean.wxreqUserInfo();
-                body.access_token = temp.access_token;
-                body.openid = temp.openid;
-                refreshtoken = temp.refresh_token;
+                body.access_token = tokenbean.access_token;
+                body.openid = tokenbean.openid;
+                refreshtoken = tokenbean.refresh_token;
 
 
                 SendMsg(new NetMessage(MessageConst.CMD_NET_REQ_USERINFO_WX, body, (System.Action<System.Object>)((userdata) => {
@@ -186,11 +186,11 @@ public class WXUserWidget : UserWidgetBase {
         SendMsg(new ContextMessage(24008, new IntegerMessage(24004, (int)(UserType.ThirdPartyUser))));
 
         SendMsg(new NetMessage(MessageConst.CMD_NET_REFRESH_TOKEN_WX, refreshtoken, (System.Action<System.Object>)((data) => {
-            foreach(ResponseBean.refreshTokenBean temp in (data as List<ResponseBean.refreshTokenBean>)) {
+            foreach(ResponseBean.refreshTokenBean tokenbean in (data as List<ResponseBean.refreshTokenBean>)) {
                 RequestBean.wxreqUserInfo body = new RequestBean.wxreqUserInfo();
-                body.access_token = temp.access_token;
-                body.openid = temp.openid;
-                refreshtoken = temp.refresh_token;
+                body.access_token = tokenbean.access_token;
+                body.openid = tokenbean.openid;
+                refreshtoken = tokenbean.refresh_token;
 
 
                 SendMsg(new NetMessage(MessageConst.CMD_NET_REQ_USERINFO_WX, body, (System.Action<System.Object>)((userdata) => {

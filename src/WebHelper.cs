@@ -177,7 +177,7 @@ public class WebHelper
     /// </summary>
     public static void quickResponse<T>(HTTPRequest req, HTTPResponse resp, Action<List<T>> onfinish)
     {
-        T t = default(T);
+        T item = default(T);
         List<T> rets = new List<T>();
         if (req.State == HTTPRequestStates.Finished && resp.IsSuccess)
         {
@@ -208,14 +208,14 @@ public class WebHelper
                 jdatas.SetJsonType(JsonType.Array);
                 foreach (JsonData x in (IEnumerable)jdatas)
                 {
-                    t = JsonMapper.ToObject<T>(x.ToJson());
-                    rets.Add(t);
+                    item = JsonMapper.ToObject<T>(x.ToJson());
+                    rets.Add(item);
                 }
             }
             else
             {
-                t = JsonMapper.ToObject<T>(jdatas.ToJson());
-                rets.Add(t);
+                item = JsonMapper.ToObject<T>(jdatas.ToJson());
+                rets.Add(item);
             }
         }
         else
