@@ -35,7 +35,7 @@ public class WXUserWidget : UserWidgetBase {
     }
 
     public override void getToken() {
-        SendMsg(new NetMessage(MessageConst.CMD_NET_REQ_ACCESS_TOKEN_WX_SUCCESS, wxcode, (System.Action<System.Object>)((data) => {
+        SendMsg(new NetMessage(MessageConst.CMD_NET_REQ_ACCESS_TOKEN_WX_SUCCESS, wxcode, (data) => {
             foreach(ResponseBean.wxAccessTokenBean tokenbean in (data as List<ResponseBean.wxAccessTokenBean>)) {
                 EventMessage block = new EventMessage(OpCode.CMD_Wxuserdataget, (object[] datas) => {
                     UserInfoBean userinfo = datas[0] as UserInfoBean;
@@ -44,7 +44,7 @@ public class WXUserWidget : UserWidgetBase {
                 }, new object[1]);
                 SendMsg(block);
             }
-        })));
+        }));
     }
 
     public override void UpdateUserSetting(string setting) {
@@ -56,19 +56,19 @@ public class WXUserWidget : UserWidgetBase {
         if(string.IsNullOrEmpty(refreshtoken)) {
             return; //如果空了就跳过
         }
-        SendMsg(new NetMessage(MessageConst.CMD_NET_REFRESH_TOKEN_WX, refreshtoken, (System.Action<System.Object>)((data) => {
+        SendMsg(new NetMessage(MessageConst.CMD_NET_REFRESH_TOKEN_WX, refreshtoken, (data) => {
             foreach(ResponseBean.refreshTokenBean tokenbean in (data as List<ResponseBean.refreshTokenBean>)) {
                 RequestBean.wxreqUserInfo body = new RequestBean.wxreqUserInfo();
                 body.access_token = tokenbean.access_token;
                 body.openid = tokenbean.openid;
                 refreshtoken = tokenbean.refresh_token;
-                SendMsg(new NetMessage(MessageConst.CMD_NET_REQ_USERINFO_WX, body, (System.Action<System.Object>)((userdata) => {
+                SendMsg(new NetMessage(MessageConst.CMD_NET_REQ_USERINFO_WX, body, (userdata) => {
                     foreach(ResponseBean.wxreqUserInfoBean userinfodata in (userdata as List<ResponseBean.wxreqUserInfoBean>)) {
                         saveUserinfo(userinfodata);
                     }
-                })));
+                }));
             }
-        })));
+        }));
     }
 
     public override void login() {
@@ -147,7 +147,7 @@ public class WXUserWidget : UserWidgetBase {
 
     void RequsetWX() {
         Debug.Log("RequsetWX");
-        SendMsg(new NetMessage(MessageConst.CMD_NET_REQ_ACCESS_TOKEN_WX_SUCCESS, wxcode, (System.Action<System.Object>)((data) => {
+        SendMsg(new NetMessage(MessageConst.CMD_NET_REQ_ACCESS_TOKEN_WX_SUCCESS, wxcode, (data) => {
             Debug.Log("reqAccessToken finish");
             foreach(ResponseBean.wxAccessTokenBean tokenbean in (data as List<ResponseBean.wxAccessTokenBean>)) {
                 Debug.Log("datas foreach");
@@ -157,7 +157,7 @@ public class WXUserWidget : UserWidgetBase {
                 refreshtoken = tokenbean.refresh_token;
 
 
-                SendMsg(new NetMessage(MessageConst.CMD_NET_REQ_USERINFO_WX, body, (System.Action<System.Object>)((userdata) => {
+                SendMsg(new NetMessage(MessageConst.CMD_NET_REQ_USERINFO_WX, body, (userdata) => {
                     Debug.Log("reqUserInfo finish");
                     foreach(ResponseBean.wxreqUserInfoBean userinfodata in (userdata as List<ResponseBean.wxreqUserInfoBean>)) {
 
@@ -167,11 +167,11 @@ public class WXUserWidget : UserWidgetBase {
                         SendMsg(new ContextMessage(24008, new IntegerMessage(24004, (int)(UserType.ThirdPartyUser))));
                     }
 
-                })));
+                }));
             }
 
 
-        })));
+        }));
     }
 
 
@@ -185,7 +185,7 @@ public class WXUserWidget : UserWidgetBase {
         SendMsg(new MessageBase(15050));
         SendMsg(new ContextMessage(24008, new IntegerMessage(24004, (int)(UserType.ThirdPartyUser))));
 
-        SendMsg(new NetMessage(MessageConst.CMD_NET_REFRESH_TOKEN_WX, refreshtoken, (System.Action<System.Object>)((data) => {
+        SendMsg(new NetMessage(MessageConst.CMD_NET_REFRESH_TOKEN_WX, refreshtoken, (data) => {
             foreach(ResponseBean.refreshTokenBean tokenbean in (data as List<ResponseBean.refreshTokenBean>)) {
                 RequestBean.wxreqUserInfo body = new RequestBean.wxreqUserInfo();
                 body.access_token = tokenbean.access_token;
@@ -193,14 +193,14 @@ public class WXUserWidget : UserWidgetBase {
                 refreshtoken = tokenbean.refresh_token;
 
 
-                SendMsg(new NetMessage(MessageConst.CMD_NET_REQ_USERINFO_WX, body, (System.Action<System.Object>)((userdata) => {
+                SendMsg(new NetMessage(MessageConst.CMD_NET_REQ_USERINFO_WX, body, (userdata) => {
                     foreach(ResponseBean.wxreqUserInfoBean userinfodata in (userdata as List<ResponseBean.wxreqUserInfoBean>)) {
                         saveUserinfo(userinfodata);
                     }
 
-                })));
+                }));
             }
-        })));
+        }));
     }
 
     void saveUserinfo(ResponseBean.wxreqUserInfoBean wxub) {
