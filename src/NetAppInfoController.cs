@@ -20,12 +20,12 @@ public class NetAppInfoController : NetControllerBase
                 break;
             case MessageConst.CMD_NET_ALLLOCAL_DATA:
                 //列出全部公司app
-                NetMessage m_msg_alluserapp = msg as NetMessage;
-                getAllUserApp(m_msg_alluserapp, m_msg_alluserapp.param as RequestBean.LoginBean, m_msg_alluserapp.callback);
+                NetMessage alluserappmsg = msg as NetMessage;
+                getAllUserApp(alluserappmsg, alluserappmsg.param as RequestBean.LoginBean, alluserappmsg.callback);
                 break;
             case MessageConst.CMD_NET_ALL_CONPANY_APP:
-                NetMessage m_msg_freeapp = msg as NetMessage;
-                getFreeUserApp(m_msg_freeapp, m_msg_freeapp.param as RequestBean.FreeAppBean, m_msg_freeapp.callback);
+                NetMessage freeappmsg = msg as NetMessage;
+                getFreeUserApp(freeappmsg, freeappmsg.param as RequestBean.FreeAppBean, freeappmsg.callback);
                 break;
         }
         return true;
