@@ -602,8 +602,7 @@ public class CountManager
     IEnumerator _uploadLogFile(string path)
     {
 
-        string filepath = string.Empty;
-        filepath = "file:///" + path;
+        string filepath = "file:///" + path;
         WWW logwww = new WWW(filepath);
 
         yield return logwww;
