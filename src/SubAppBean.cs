@@ -140,10 +140,10 @@ public class SubAppBean : DataBase
     /// </summary>
     public SubAppBean()
     {
-        TypeBase lcolder = new TypeBase(1);
-        TypeBase lpackage = new TypeBase(304);
+        TypeBase apptype = new TypeBase(1);
+        TypeBase resstate = new TypeBase(304);
         // The initial tag is "id|typeID" for type 1, followed by type 304.
-        this.tag = ((ushort)(int)lcolder.getTypeID()) + "|" + lcolder.typeID;
-        this.tags.AddType(lpackage);
+        this.tag = (int)apptype.getTypeID() + "|" + apptype.typeID;
+        this.tags.AddType(resstate);
     }
 }
