@@ -38,13 +38,13 @@ public class AdminUserDataController : DataControllerBase
                 saveUserInfo();
                 // Setting-change messages are only handled while a user is saved; 18122
                 // unregisters them again.
-                RegisterSelf(this, new ushort[] { 18075 });
+                RegisterSelf(this, new ushort[] { OpCode.CMD_Systemconfigdataswitch });
                 // Tells listeners the user type; the admin always sends 0.
                 SendMsg(new ContextMessage(24008, new IntegerMessage(24004, curUserBean.type)));
                 break;
             case 18122:
                 clearCurUserInfo();
-                UnRegisterSelf(this, new ushort[] { 18075 });
+                UnRegisterSelf(this, new ushort[] { OpCode.CMD_Systemconfigdataswitch });
                 break;
             case 18123:
                 break;
@@ -57,15 +57,15 @@ public class AdminUserDataController : DataControllerBase
                 break;
             case 18126:
                 StringMessage stringmsg = msg as StringMessage;
-                string val = stringmsg.value;
+                string setting = stringmsg.value;
                 // Throws on a non-numeric string; the value is saved per user, keyed by unionid.
-                curUserBean.isonlywifi = System.Convert.ToInt32(val);
+                curUserBean.isonlywifi = System.Convert.ToInt32(setting);
                 // Key is unionid + "ONLYWIFI", e.g. "adminONLYWIFI"; a null unionid gives just
                 // "ONLYWIFI".
                 PlayerPrefs.SetInt(curUserBean.unionid+"ONLYWIFI",curUserBean.isonlywifi);
                 break;
 
-            case 18075:
+            case OpCode.CMD_Systemconfigdataswitch:
                 ObjectMessage pmsg = msg as ObjectMessage;
                 PlayerPrefsBean value = pmsg.value as PlayerPrefsBean;
                 Debug.LogWarning("SystemConfigDataSwitch");

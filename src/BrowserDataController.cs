@@ -14,9 +14,9 @@ public class BrowserDataController : DataControllerBase
         msgids = new ushort[]{
             18001,
             18005,
-            18017,
-            18018,
-            18019
+            OpCode.CMD_PacketdataNormaladdinfo,
+            OpCode.CMD_PacketdataNormaladdfile,
+            OpCode.CMD_PacketdataAddconfig
         };
 
         bean = new AppDataBean();
@@ -40,7 +40,7 @@ public class BrowserDataController : DataControllerBase
         #region Init SQLite
 
         initDataDB();
-        SendMsg(new MessageBase(18014));
+        SendMsg(new MessageBase(OpCode.CMD_Localpacketinit));
         #endregion
         ResLoadOrder order = new ResLoadOrder();
         string extconfigPath = Path.Combine(Application.streamingAssetsPath, "extconfig.json");
@@ -112,8 +112,7 @@ public class BrowserDataController : DataControllerBase
 
                         bean = new AppDataBean();
                         bean.Packetid = "browser";
-                        string filepath = "packets/";
-                        bean.Url = Config.PlatformStreamingAssetPath(filepath);
+                        bean.Url = Config.PlatformStreamingAssetPath("packets/");
 
 
                         // Constructed for its side effect; the reference is not kept here.
@@ -147,7 +146,7 @@ public class BrowserDataController : DataControllerBase
                 // Switches the application to its active state once the configs are applied.
                 SendMsg(new MessageBase(27009));
                 break;
-            case 18017:
+            case OpCode.CMD_PacketdataNormaladdinfo:
                 ObjectMessage recallmsg = msg as ObjectMessage;
                 OrderBase recallorder = recallmsg.value as OrderBase;
                 if (recallorder.CreatorID.Equals(bean.Packetid))
@@ -155,7 +154,7 @@ public class BrowserDataController : DataControllerBase
                     Debug.Log("dec");
                 }
                 break;
-            case 18018:
+            case OpCode.CMD_PacketdataNormaladdfile:
                 ObjectMessage lcallmsg = msg as ObjectMessage;
                 OrderBase lcallorder = lcallmsg.value as OrderBase;
                 if (lcallorder.CreatorID.Equals(bean.Packetid))
@@ -168,7 +167,7 @@ public class BrowserDataController : DataControllerBase
                     SendMsg(new MessageBase(27009));
                 }
                 break;
-            case 18019:
+            case OpCode.CMD_PacketdataAddconfig:
                 ObjectMessage callmsg = msg as ObjectMessage;
                 OrderBase order = callmsg.value as OrderBase;
                 if (order.CreatorID.Equals(bean.Packetid))
@@ -255,12 +254,10 @@ public class BrowserDataController : DataControllerBase
         Debug.Log("jsonstring = " + jsonstring);
 
 
-        string s = string.Empty;
-
         // Always reads the "android" section, whatever the platform.
-        s = "android";
+        string platform = "android";
 
-        PlayerPrefs.SetString("bundleid", (string)jobject[s]["bundle"]);
+        PlayerPrefs.SetString("bundleid", (string)jobject[platform]["bundle"]);
         string  VERSION = PlayerPrefs.GetString("version", "1.0.0");
         // Clears the init flag stored under the previously saved version string before that string
         // is replaced.
@@ -269,9 +266,9 @@ public class BrowserDataController : DataControllerBase
             PlayerPrefs.DeleteKey(VERSION + "INITFINISH");
         }
         
-        PlayerPrefs.SetString("version", (string)jobject[s]["ver"]);
+        PlayerPrefs.SetString("version", (string)jobject[platform]["ver"]);
         // Throws if "build" is missing or not an integer.
-        PlayerPrefs.SetInt("buildVersionCode", int.Parse((jobject[s]["build"]).ToString()));
+        PlayerPrefs.SetInt("buildVersionCode", int.Parse((jobject[platform]["build"]).ToString()));
 
 
     }

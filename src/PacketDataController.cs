@@ -16,14 +16,14 @@ public class PacketDataController : DataControllerBase
     void Awake()
     {
         msgids = new ushort[] {
-                (ushort)OpCode.CMD_Localpacketinit,
-                (ushort)OpCode.CMD_PacketdataSsaddinfo,
-                (ushort)OpCode.CMD_PacketdataNormaladdinfo,
-                (ushort)OpCode.CMD_PacketdataNormaladdfile,
-            (ushort)OpCode.CMD_PacketdataAddconfig,
-            (ushort)OpCode.CMD_PacketdataUpdateconfig,
-            (ushort)OpCode.CMD_PacketdataClean,
-            (ushort)OpCode.CMD_Packetdatagetpacketconfig
+                OpCode.CMD_Localpacketinit,
+                OpCode.CMD_PacketdataSsaddinfo,
+                OpCode.CMD_PacketdataNormaladdinfo,
+                OpCode.CMD_PacketdataNormaladdfile,
+            OpCode.CMD_PacketdataAddconfig,
+            OpCode.CMD_PacketdataUpdateconfig,
+            OpCode.CMD_PacketdataClean,
+            OpCode.CMD_Packetdatagetpacketconfig
         };
         RegisterSelf(this, msgids);
         ConvertInstance();
@@ -34,13 +34,12 @@ public class PacketDataController : DataControllerBase
     {
         switch (msg.msgID)
         {
-            case (ushort)OpCode.CMD_Localpacketinit:
+            case OpCode.CMD_Localpacketinit:
                 configs = DBHelper.GetPacketsDic();
                 List<PacketResConfig> list = new List<PacketResConfig>(configs.Values);
                 foreach (var config in list)
                 {
-                    ObjectMessage omsg = new ObjectMessage((ushort)OpCode.CMD_DatasIndexerpackageaddinfo, config);
-                    SendMsg(omsg);
+                    SendMsg(new ObjectMessage(OpCode.CMD_DatasIndexerpackageaddinfo, config));
                     // An installed packet (303, or 302: an update found) has a saved version list:
                     // reading it gives the update check its version and rebuilds an update's order.
                     if (config.Tags.hasType(303) || config.Tags.hasType(302))
@@ -51,13 +50,13 @@ public class PacketDataController : DataControllerBase
                     // loaded.
                     if (config.Tags.hasType(303))
                     {
-                        ObjectMessage handlemsg = new ObjectMessage(30015, config);
+                        ObjectMessage handlemsg = new ObjectMessage(QUAROVEL.MsgIDs.ADD_SUBAPP_TO_UPDATELIST, config);
                         SendMsg(handlemsg);
                     }
                 }
                 list.Clear();
                 break;
-            case (ushort)OpCode.CMD_Packetdatagetpacketconfig:
+            case OpCode.CMD_Packetdatagetpacketconfig:
                 EventMessage emsg = msg as EventMessage;
                 string packetid = emsg.datas[0] as string;
                 // Unknown or empty ids still get a callback, with a one-element array holding
@@ -72,21 +71,21 @@ public class PacketDataController : DataControllerBase
                     Debug.Log("packet configs not have this "+packetid);
                 }
                 break;
-            case (ushort)OpCode.CMD_PacketdataSsaddinfo:
+            case OpCode.CMD_PacketdataSsaddinfo:
                 //根据 service 返回的数据实例化对象
                 ObjectMessage pvermsg = msg as ObjectMessage;
                 PacketVerInfo info = pvermsg.value as PacketVerInfo;
-                PacketResConfig config1 = new PacketResConfig();
-                config1.packetid = info.packetid;
+                PacketResConfig newconfig = new PacketResConfig();
+                newconfig.packetid = info.packetid;
                 // A new config replaces any existing entry for the same packet id in memory, and
                 // the database row is replaced too.
-                configs[info.packetid] = config1;
-                config1.url = info.Rooturl;
+                configs[info.packetid] = newconfig;
+                newconfig.url = info.Rooturl;
                 // Packets added from service data start with state tag 306.
-                config1.Tags.AddType(new TypeBase(306));
-                DBHelper.InsertOrReplacePacketConfigInfo(config1);
+                newconfig.Tags.AddType(new TypeBase(306));
+                DBHelper.InsertOrReplacePacketConfigInfo(newconfig);
                 break;
-            case (ushort)OpCode.CMD_PacketdataNormaladdinfo:
+            case OpCode.CMD_PacketdataNormaladdinfo:
                 ObjectMessage stateContinue = msg as ObjectMessage;
                 OrderBase baseorder = stateContinue.value as OrderBase;
                 // Orders whose CreatorID has no loaded config are ignored in these state cases.
@@ -96,7 +95,7 @@ public class PacketDataController : DataControllerBase
                     DBHelper.InsertOrReplacePacketConfigInfo(configs[baseorder.CreatorID]);
                 }
                 break;
-            case (ushort)OpCode.CMD_PacketdataNormaladdfile:
+            case OpCode.CMD_PacketdataNormaladdfile:
                 ObjectMessage  stateloading = msg as ObjectMessage;
                 OrderBase baseorder1 = stateloading.value as OrderBase;
                 if (configs.ContainsKey(baseorder1.CreatorID))
@@ -105,7 +104,7 @@ public class PacketDataController : DataControllerBase
                     DBHelper.InsertOrReplacePacketConfigInfo(configs[baseorder1.CreatorID]);
                 }
                 break;
-            case (ushort)OpCode.CMD_PacketdataAddconfig:
+            case OpCode.CMD_PacketdataAddconfig:
                 ObjectMessage stateinit= msg as ObjectMessage;
                 OrderBase baseorder2 = stateinit.value as OrderBase;
                 if (configs.ContainsKey(baseorder2.CreatorID))
@@ -114,29 +113,29 @@ public class PacketDataController : DataControllerBase
                     DBHelper.InsertOrReplacePacketConfigInfo(configs[baseorder2.CreatorID]);
                 }
                 break;
-            case (ushort)OpCode.CMD_PacketdataUpdateconfig:
+            case OpCode.CMD_PacketdataUpdateconfig:
                 ObjectMessage datamsg = msg as ObjectMessage;
                 OrderBase ob = datamsg.value as OrderBase;
                 List<InfoBase> needhandlres = ob.needhandleRes;
                 for (int i=0;i<needhandlres.Count;i++)
                 {
-                    ResloadInfo info1 = needhandlres[i] as ResloadInfo;
+                    ResloadInfo textinfo = needhandlres[i] as ResloadInfo;
                     // Each downloaded text is parsed into the existing config for the order's
                     // creator, which must be in the dictionary.
-                    PacketResConfig config2= JsonHelper.ReadPacketResConfig(info1.data as string, configs[ob.CreatorID]);
-                    DBHelper.InsertOrReplacePacketConfigInfo(config2);
-                    ObjectMessage  handlemsg = new ObjectMessage(30015, config2);
+                    PacketResConfig readconfig= JsonHelper.ReadPacketResConfig(textinfo.data as string, configs[ob.CreatorID]);
+                    DBHelper.InsertOrReplacePacketConfigInfo(readconfig);
+                    ObjectMessage  handlemsg = new ObjectMessage(QUAROVEL.MsgIDs.ADD_SUBAPP_TO_UPDATELIST, readconfig);
                     SendMsg(handlemsg);
                 }
                 break;
-            case (ushort)OpCode.CMD_PacketdataClean:
+            case OpCode.CMD_PacketdataClean:
                 StringMessage cleanmsg = msg as StringMessage;
                 // Tag 304 is set and the change is broadcast before the entry is removed, so
                 // listeners still receive the config object.
                 if (configs.ContainsKey(cleanmsg.value))
                 {
                     configs[cleanmsg.value].Tags.AddType(new TypeBase(304));
-                    SendMsg(new ObjectMessage((ushort)OpCode.CMD_PacketconfigChanggestate, configs[cleanmsg.value]));
+                    SendMsg(new ObjectMessage(OpCode.CMD_PacketconfigChanggestate, configs[cleanmsg.value]));
                     configs.Remove(cleanmsg.value);
                     DBHelper.DelPacketConfig(cleanmsg.value);
                 }

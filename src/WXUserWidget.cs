@@ -22,7 +22,7 @@ public class WXUserWidget : UserWidgetBase {
 
     public override void init() {
         initWeChatLogin();
-        SendMsg(new MessageBase(18096));
+        SendMsg(new MessageBase(OpCode.CMD_Wxuserdatarequest));
         // The answer arrives asynchronously through receiveCode as "INSTALL" or "NOT_INSTALL".
         isInstallWeChat();
         initialized = true;
@@ -35,20 +35,20 @@ public class WXUserWidget : UserWidgetBase {
     }
 
     public override void getToken() {
-        SendMsg(new NetMessage(9008, wxcode, (System.Action<System.Object>)((data) => {
-            foreach(ResponseBean.wxAccessTokenBean temp in (data as List<ResponseBean.wxAccessTokenBean>)) {
-                EventMessage block = new EventMessage(18102, (object[] datas) => {
+        SendMsg(new NetMessage(MessageConst.CMD_NET_REQ_ACCESS_TOKEN_WX_SUCCESS, wxcode, (data) => {
+            foreach(ResponseBean.wxAccessTokenBean tokenbean in (data as List<ResponseBean.wxAccessTokenBean>)) {
+                EventMessage block = new EventMessage(OpCode.CMD_Wxuserdataget, (object[] datas) => {
                     UserInfoBean userinfo = datas[0] as UserInfoBean;
-                    refreshtoken = temp.refresh_token;
-                    userinfo.refreshtoken = temp.refresh_token;
+                    refreshtoken = tokenbean.refresh_token;
+                    userinfo.refreshtoken = tokenbean.refresh_token;
                 }, new object[1]);
                 SendMsg(block);
             }
-        })));
+        }));
     }
 
     public override void UpdateUserSetting(string setting) {
-        SendMsg(new StringMessage(18105, setting));
+        SendMsg(new StringMessage(OpCode.CMD_Wxuserdataupdate, setting));
     }
 
     public override void reqUserInfo() {
@@ -56,19 +56,19 @@ public class WXUserWidget : UserWidgetBase {
         if(string.IsNullOrEmpty(refreshtoken)) {
             return; //如果空了就跳过
         }
-        SendMsg(new NetMessage(9009, refreshtoken, (System.Action<System.Object>)((data) => {
-            foreach(ResponseBean.refreshTokenBean temp in (data as List<ResponseBean.refreshTokenBean>)) {
+        SendMsg(new NetMessage(MessageConst.CMD_NET_REFRESH_TOKEN_WX, refreshtoken, (data) => {
+            foreach(ResponseBean.refreshTokenBean tokenbean in (data as List<ResponseBean.refreshTokenBean>)) {
                 RequestBean.wxreqUserInfo body = new RequestBean.wxreqUserInfo();
-                body.access_token = temp.access_token;
-                body.openid = temp.openid;
-                refreshtoken = temp.refresh_token;
-                SendMsg(new NetMessage(9010, body, (System.Action<System.Object>)((userdata) => {
+                body.access_token = tokenbean.access_token;
+                body.openid = tokenbean.openid;
+                refreshtoken = tokenbean.refresh_token;
+                SendMsg(new NetMessage(MessageConst.CMD_NET_REQ_USERINFO_WX, body, (userdata) => {
                     foreach(ResponseBean.wxreqUserInfoBean userinfodata in (userdata as List<ResponseBean.wxreqUserInfoBean>)) {
                         saveUserinfo(userinfodata);
                     }
-                })));
+                }));
             }
-        })));
+        }));
     }
 
     public override void login() {
@@ -79,7 +79,7 @@ public class WXUserWidget : UserWidgetBase {
     }
 
     public override void logout() {
-        SendMsg(new MessageBase(18100));
+        SendMsg(new MessageBase(OpCode.CMD_Wxuserdataclean));
     }
 
     public override void logup() {
@@ -87,8 +87,7 @@ public class WXUserWidget : UserWidgetBase {
 
 
     public override void getUserData(Action<object[]> onfinish, object userdata) {
-        EventMessage emsg = new EventMessage(18102, onfinish, userdata);
-        SendMsg(emsg);
+        SendMsg(new EventMessage(OpCode.CMD_Wxuserdataget, onfinish, userdata));
     }
 
 
@@ -114,32 +113,32 @@ public class WXUserWidget : UserWidgetBase {
         } else if(code.Equals("INSTALL")) {//已安装
             isinstalled = true;
             DataBase db = new DataBase("usertypelist");
-            List<UserType> lstu = new List<UserType>();
+            List<UserType> usertypes = new List<UserType>();
             // The chat-app type is appended to the list stored by the controller's init, so it
             // shows only when installed.
-            lstu.AddRange(db.Value as UserType[]);
-            lstu.Add(UserType.ThirdPartyUser);
-            db.Value = lstu.ToArray();
+            usertypes.AddRange(db.Value as UserType[]);
+            usertypes.Add(UserType.ThirdPartyUser);
+            db.Value = usertypes.ToArray();
             SendMsg(new IntegerMessage(15049, 2));
         } else if(code.Equals("ERR_AUTH_DENIED")) {//拒绝授权
 
             // Every error code ends the same way, with a single failure message.
-            SendMsg(new MessageBase(15051));
+            SendMsg(new MessageBase(QUAROVEL.MsgIDs.PROGRAM_LOGIN));
         } else if(code.Equals("ERR_USER_CANCEL")) {//取消授权
 
-            SendMsg(new MessageBase(15051));
+            SendMsg(new MessageBase(QUAROVEL.MsgIDs.PROGRAM_LOGIN));
         } else if(code.Equals("ERR_SENT_FAILED")) {//发送失败
 
-            SendMsg(new MessageBase(15051));
+            SendMsg(new MessageBase(QUAROVEL.MsgIDs.PROGRAM_LOGIN));
         } else if(code.Equals("ERR_BAN")) {
 
-            SendMsg(new MessageBase(15051));
+            SendMsg(new MessageBase(QUAROVEL.MsgIDs.PROGRAM_LOGIN));
         } else if(code.Equals("ERR_COMM")) {
 
-            SendMsg(new MessageBase(15051));
+            SendMsg(new MessageBase(QUAROVEL.MsgIDs.PROGRAM_LOGIN));
         } else if(code.Equals("ERR_UNSUPPORT")) {
 
-            SendMsg(new MessageBase(15051));
+            SendMsg(new MessageBase(QUAROVEL.MsgIDs.PROGRAM_LOGIN));
         } else if(code.Equals("") == false && code != null) {
             wxcode = code;
             RequsetWX();
@@ -148,17 +147,17 @@ public class WXUserWidget : UserWidgetBase {
 
     void RequsetWX() {
         Debug.Log("RequsetWX");
-        SendMsg(new NetMessage(9008, wxcode, (System.Action<System.Object>)((data) => {
+        SendMsg(new NetMessage(MessageConst.CMD_NET_REQ_ACCESS_TOKEN_WX_SUCCESS, wxcode, (data) => {
             Debug.Log("reqAccessToken finish");
-            foreach(ResponseBean.wxAccessTokenBean temp in (data as List<ResponseBean.wxAccessTokenBean>)) {
+            foreach(ResponseBean.wxAccessTokenBean tokenbean in (data as List<ResponseBean.wxAccessTokenBean>)) {
                 Debug.Log("datas foreach");
                 RequestBean.wxreqUserInfo body = new RequestBean.wxreqUserInfo();
-                body.access_token = temp.access_token;
-                body.openid = temp.openid;
-                refreshtoken = temp.refresh_token;
+                body.access_token = tokenbean.access_token;
+                body.openid = tokenbean.openid;
+                refreshtoken = tokenbean.refresh_token;
 
 
-                SendMsg(new NetMessage(9010, body, (System.Action<System.Object>)((userdata) => {
+                SendMsg(new NetMessage(MessageConst.CMD_NET_REQ_USERINFO_WX, body, (userdata) => {
                     Debug.Log("reqUserInfo finish");
                     foreach(ResponseBean.wxreqUserInfoBean userinfodata in (userdata as List<ResponseBean.wxreqUserInfoBean>)) {
 
@@ -168,11 +167,11 @@ public class WXUserWidget : UserWidgetBase {
                         SendMsg(new ContextMessage(24008, new IntegerMessage(24004, (int)(UserType.ThirdPartyUser))));
                     }
 
-                })));
+                }));
             }
 
 
-        })));
+        }));
     }
 
 
@@ -186,22 +185,22 @@ public class WXUserWidget : UserWidgetBase {
         SendMsg(new MessageBase(15050));
         SendMsg(new ContextMessage(24008, new IntegerMessage(24004, (int)(UserType.ThirdPartyUser))));
 
-        SendMsg(new NetMessage(9009, refreshtoken, (System.Action<System.Object>)((data) => {
-            foreach(ResponseBean.refreshTokenBean temp in (data as List<ResponseBean.refreshTokenBean>)) {
+        SendMsg(new NetMessage(MessageConst.CMD_NET_REFRESH_TOKEN_WX, refreshtoken, (data) => {
+            foreach(ResponseBean.refreshTokenBean tokenbean in (data as List<ResponseBean.refreshTokenBean>)) {
                 RequestBean.wxreqUserInfo body = new RequestBean.wxreqUserInfo();
-                body.access_token = temp.access_token;
-                body.openid = temp.openid;
-                refreshtoken = temp.refresh_token;
+                body.access_token = tokenbean.access_token;
+                body.openid = tokenbean.openid;
+                refreshtoken = tokenbean.refresh_token;
 
 
-                SendMsg(new NetMessage(9010, body, (System.Action<System.Object>)((userdata) => {
+                SendMsg(new NetMessage(MessageConst.CMD_NET_REQ_USERINFO_WX, body, (userdata) => {
                     foreach(ResponseBean.wxreqUserInfoBean userinfodata in (userdata as List<ResponseBean.wxreqUserInfoBean>)) {
                         saveUserinfo(userinfodata);
                     }
 
-                })));
+                }));
             }
-        })));
+        }));
     }
 
     void saveUserinfo(ResponseBean.wxreqUserInfoBean wxub) {
@@ -224,7 +223,7 @@ public class WXUserWidget : UserWidgetBase {
         for(int i = 0; i < wxub.privilege.Length; i++) {
             userbean.Privilege.Add(wxub.privilege[i]);
         }
-        SendMsg(new ObjectMessage(18098, userbean));
+        SendMsg(new ObjectMessage(OpCode.CMD_Wxuserdatachange, userbean));
     }
 
 
