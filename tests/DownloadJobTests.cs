@@ -7,7 +7,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 7, jobs J10-J15: a sub-app's download and install driven through the detail panel's buttons,
+// A sub-app's download and install driven through the detail panel's buttons,
 // as the user does, on the bookshelf after a guest log-in. Each test serves its own copy of the
 // sample book under a new id from a second server stand-in.
 public class DownloadJobTests
@@ -163,7 +163,7 @@ public class DownloadJobTests
         return config;
     }
 
-    // J10 download, J15 unzip
+    // download and unzip
     [Fact]
     public void DownButtonInstallsTheBookAndThePanelEndsLocal()
     {
@@ -207,7 +207,7 @@ public class DownloadJobTests
         });
     }
 
-    // J11 progress
+    // progress
     [Fact]
     public void TheSliderAndTextFollowTheOrdersProgress()
     {
@@ -239,7 +239,7 @@ public class DownloadJobTests
         }, big: big);
     }
 
-    // J12 pause and resume
+    // pause and resume
     [Fact]
     public void PauseStopsTheRunnersAndResumeGoesOnFromThePartialFile()
     {
@@ -272,7 +272,7 @@ public class DownloadJobTests
         }, big: big);
     }
 
-    // J13 stop
+    // stop
     [Fact]
     public void StopEndsTheDownloadAndTheBookCanBeDownloadedAgain()
     {
@@ -298,7 +298,7 @@ public class DownloadJobTests
         }, big: big);
     }
 
-    // J14 with stream resources off: a file whose length is not the listed size is retried, each
+    // With stream resources off: a file whose length is not the listed size is retried, each
     // try's request dropped with it, and ends in the error state with no exception on the way.
     [Fact]
     public void ALengthOtherThanListedEndsInTheErrorState()
@@ -331,7 +331,7 @@ public class DownloadJobTests
         }, big: big);
     }
 
-    // J14 when a downloaded file cannot be written (a folder stands at its path): a whole file, a
+    // When a downloaded file cannot be written (a folder stands at its path): a whole file, a
     // range of a big one and a file read from disk end in the error state, not installed.
     [Fact]
     public void AFileThatCannotBeWrittenEndsInTheErrorState()
@@ -350,7 +350,7 @@ public class DownloadJobTests
         }
     }
 
-    // J14 error and retry
+    // error and retry
     [Fact]
     public void AMissingFileEndsInTheErrorStateAndReplayStartsAgain()
     {

@@ -7,7 +7,7 @@ using QUAROVEL;
 using UnityEngine;
 using Xunit;
 
-// Issue 4: resources, orders, downloads, unzip and Lua, driven through the messages the program sends.
+// Resources, orders, downloads, unzip and Lua, driven through the messages the program sends.
 public class ResourcePipelineTests
 {
     static Probe bootProbe;

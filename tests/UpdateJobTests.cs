@@ -4,7 +4,7 @@ using System.Linq;
 using Microsoft.AspNetCore.Builder;
 using Xunit;
 
-// Issue 7, job J18: an installed book's update, found by the update check on the timer, shown in
+// An installed book's update, found by the update check on the timer, shown in
 // the update panel and downloaded by its UpdateButton; a book too old for the app is reinstalled.
 // The program runs as its own process against a CDN copy served by its own server stand-in.
 public class UpdateJobTests
