@@ -6,7 +6,7 @@ public class DecompressTaskRunnerActiveState : ResTaskRunnerActiveState
 
     public DecompressTaskRunnerActiveState()
     {
-        this.stateID = (ushort)ResHandlerStateID.activestate;
+        this.stateID = ResHandlerStateID.activestate;
     }
 
     public override void Act()

@@ -4,7 +4,7 @@ public class DecompressTaskRunnerErrorState : ResTaskRunnerErrorState
 {
     public DecompressTaskRunnerErrorState()
     {
-        this.stateID = (ushort)ResHandlerStateID.errorstate;
+        this.stateID = ResHandlerStateID.errorstate;
     }
 
     public override void Act()

@@ -107,7 +107,7 @@ public class DownloadDataController : DataControllerBase {
         OrderBase temp1 = orderTree[order.CreatorID];
         // Compared by reference, so a different order object with the same CreatorID is not
         // treated as a match.
-        if ((System.Object)temp1 == order)
+        if (temp1 == order)
             if (temp1.next == null)
             {
                 orderTree.Remove(order.CreatorID);
@@ -122,7 +122,7 @@ public class DownloadDataController : DataControllerBase {
         else {
             // Stops at the node before the match, or at the tail when the order is not in the
             // chain.
-            while (temp1.next != null && (System.Object)temp1.next != order)
+            while (temp1.next != null && temp1.next != order)
             {
                 temp1 = temp1.next;
             }
@@ -151,7 +151,7 @@ public class DownloadDataController : DataControllerBase {
         }
 
         TaskBase temp = tasks[id];
-        if ((System.Object)temp == task)
+        if (temp == task)
             if (temp.next == null)
             {
                 tasks.Remove(id);
@@ -166,7 +166,7 @@ public class DownloadDataController : DataControllerBase {
         {
             // Stops at the predecessor of the task, or at the tail when the task is absent, in
             // which case nothing is unlinked.
-            while (temp.next != null && (System.Object)temp.next != task)
+            while (temp.next != null && temp.next != task)
             {
                 temp = temp.next;
             }

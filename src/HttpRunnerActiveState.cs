@@ -284,11 +284,11 @@ public class HttpRunnerActiveState : FSMStateBase
 		{
 			// A part's progress is offset by its first byte, so it shows how far into the file it
 			// is, not a total over all parts.
-			target.task.progress = (float)(downloaded + request.Response.GetRange().FirstBytePos) / (float)target.task.size;
+			target.task.progress = (float)(downloaded + request.Response.GetRange().FirstBytePos) / target.task.size;
 		}
 		else
 		{
-			target.task.progress = (float)downloaded / (float)target.task.size;
+			target.task.progress = (float)downloaded / target.task.size;
 		}
 
 	}

@@ -110,11 +110,11 @@ public class HttpRunnerErrorState : FSMStateBase
         {
             // This uses LastBytePos, while the active state uses FirstBytePos, so the two progress
             // values differ for the same range.
-            target.task.progress = (float)(downloaded + request.Response.GetRange().LastBytePos) / (float)target.task.size;
+            target.task.progress = (float)(downloaded + request.Response.GetRange().LastBytePos) / target.task.size;
         }
         else
         {
-            target.task.progress = (float)downloaded / (float)target.task.size;
+            target.task.progress = (float)downloaded / target.task.size;
         }
 
     }

@@ -20,7 +20,7 @@ public class OrderDispatchCtrl : DataControllerBase
             MessageConst.CMD_RES_PRELOAD_RES,
             MessageConst.MSG_RES_NEWORDER,
             MessageConst.REQ_DATAM_CHREATEORDER,
-            (ushort)OpCode.CMD_DowmloadControllerRegisterOrder
+            OpCode.CMD_DowmloadControllerRegisterOrder
         };
         finishIds = new ushort[]{
             18026,  //load and decompress orders

@@ -8,16 +8,16 @@ public class ResDownloadCtrl : DownloadCtrlBase {
 
     void Awake()
     {
-        RegisterSelf(this, new ushort[]{(ushort)OpCode.CMD_DowmloadControllerRegisterTask,
-            (ushort)OpCode.CMD_DowmloadControllerStartTask,
-            (ushort)OpCode.CMD_DowmloadControllerPauseTask,
-        (ushort)OpCode.CMD_DowmloadControllerStopTask,
-        (ushort)OpCode.CMD_DowmloadControllerStopAll,
-        (ushort)OpCode.CMD_DowmloadControllerRequestTask,
+        RegisterSelf(this, new ushort[]{OpCode.CMD_DowmloadControllerRegisterTask,
+            OpCode.CMD_DowmloadControllerStartTask,
+            OpCode.CMD_DowmloadControllerPauseTask,
+        OpCode.CMD_DowmloadControllerStopTask,
+        OpCode.CMD_DowmloadControllerStopAll,
+        OpCode.CMD_DowmloadControllerRequestTask,
         3006,
         3010,
-            (ushort)OpCode.CMD_DowmloadControllerRequestTaskForSError,
-                (ushort)OpCode.CMD_DowmloadControllerRequestTaskForNoOrder});
+            OpCode.CMD_DowmloadControllerRequestTaskForSError,
+                OpCode.CMD_DowmloadControllerRequestTaskForNoOrder});
         ConvertInstance();
     }
     public override bool HandleMessage(MessageBase msg)
@@ -27,37 +27,37 @@ public class ResDownloadCtrl : DownloadCtrlBase {
 
         switch (msg.msgID)
         {
-            case (ushort)OpCode.CMD_DowmloadControllerStartTask:
+            case OpCode.CMD_DowmloadControllerStartTask:
                 ObjectMessage reoquestMsg = msg as ObjectMessage;
                 StartTask(reoquestMsg.value as DownResTask);
                 break;
-            case (ushort)OpCode.CMD_DowmloadControllerPauseTask:
+            case OpCode.CMD_DowmloadControllerPauseTask:
                 ObjectMessage reoquestMsg1 = msg as ObjectMessage;
                 PauseTask(reoquestMsg1.value as DownResTask);
                 break;
-            case (ushort)OpCode.CMD_DowmloadControllerStopTask:
+            case OpCode.CMD_DowmloadControllerStopTask:
                 ObjectMessage reoquestMsg2 = msg as ObjectMessage;
                 StopTask(reoquestMsg2.value as DownResTask);
                 break;
-            case (ushort)OpCode.CMD_DowmloadControllerRegisterTask:
+            case OpCode.CMD_DowmloadControllerRegisterTask:
                 ObjectMessage reoquestMsg3 = msg as ObjectMessage;
                 CreateTask(reoquestMsg3.value as DownResTask);
                 break;
-            case (ushort)OpCode.CMD_DowmloadControllerRequestTask:
+            case OpCode.CMD_DowmloadControllerRequestTask:
                 ObjectMessage reoquestMsg4 = msg as ObjectMessage;
                 // Defaults to the packet-result id, so WWW, HTTP and unknown task types all go
                 // there; only stream data tasks use their own id.
-                ushort msgid = (ushort)OpCode.CMD_Packetresdatatwogetdone;
+                ushort msgid = OpCode.CMD_Packetresdatatwogetdone;
                 switch ((reoquestMsg4.value as TaskBase).type)
                 {
                     case TaskType.WWWDownTask:
-                        msgid = (ushort)OpCode.CMD_Packetresdatatwogetdone;
+                        msgid = OpCode.CMD_Packetresdatatwogetdone;
                         break;
                     case TaskType.HttpDownTask:
-                        msgid = (ushort)OpCode.CMD_Packetresdatatwogetdone;
+                        msgid = OpCode.CMD_Packetresdatatwogetdone;
                         break;
                     case TaskType.StreamDataTask:
-                        msgid =(ushort) OpCode.Cmd_DownloadControllerRequestTask_DataTask;
+                        msgid = OpCode.Cmd_DownloadControllerRequestTask_DataTask;
                         break;
                     default:
                         break;
@@ -65,16 +65,16 @@ public class ResDownloadCtrl : DownloadCtrlBase {
                 ObjectMessage datamsg = new ObjectMessage(msgid, reoquestMsg4.value);
                 SendMsg(datamsg);
                 break;
-            case (ushort)OpCode.CMD_DowmloadControllerRequestTaskForNoOrder:
+            case OpCode.CMD_DowmloadControllerRequestTaskForNoOrder:
                 ObjectMessage reoquestMsg5 = msg as ObjectMessage;
-                ushort msgid1 = (ushort)OpCode.CMD_DowmloadControllerRequestTask_NoOrder;
+                ushort msgid1 = OpCode.CMD_DowmloadControllerRequestTask_NoOrder;
                 ObjectMessage datamsg1 = new ObjectMessage(msgid1, reoquestMsg5.value);
                 SendMsg(datamsg1);
                 break;
-            case (ushort)OpCode.CMD_DowmloadControllerStopAll:
+            case OpCode.CMD_DowmloadControllerStopAll:
                 StopAll();
                 break;
-            case (ushort)OpCode.CMD_DowmloadControllerRequestTaskForSError:
+            case OpCode.CMD_DowmloadControllerRequestTaskForSError:
                 ObjectMessage reoquestMsg6 = msg as ObjectMessage;
                 // The error wraps the original message and its value and is thrown out of
                 // HandleMessage for the caller to handle.

@@ -124,7 +124,7 @@ public class DownloadJobTests
     {
         OnBookshelf();
         var info = new AppInfoBean { Cid = appid, Cname = "Book " + appid, Url = url, Has = true };
-        MessageCenter.Instance.SendMsg(new ObjectMessage((ushort)OpCode.CMD_Cloudappdataregisterimportapps, new List<AppInfoBean> { info }));
+        MessageCenter.Instance.SendMsg(new ObjectMessage(OpCode.CMD_Cloudappdataregisterimportapps, new List<AppInfoBean> { info }));
         SubAppBean bean = null;
         MessageCenter.Instance.SendMsg(new EventMessage(QUAROVEL.MsgIDs.GET_SUB_APP, objs => bean = objs[0] as SubAppBean, appid));
         World.Assert(bean != null, "the book is not listed");
@@ -159,7 +159,7 @@ public class DownloadJobTests
     static PacketResConfig ConfigOf(string appid)
     {
         PacketResConfig config = null;
-        MessageCenter.Instance.SendMsg(new EventMessage((ushort)OpCode.CMD_Packetdatagetpacketconfig, objs => config = objs[0] as PacketResConfig, appid));
+        MessageCenter.Instance.SendMsg(new EventMessage(OpCode.CMD_Packetdatagetpacketconfig, objs => config = objs[0] as PacketResConfig, appid));
         return config;
     }
 

@@ -24,7 +24,7 @@ public class ResourcePipelineTests
     static PacketResConfig ConfigOf(string appid)
     {
         PacketResConfig config = null;
-        MessageCenter.Instance.SendMsg(new EventMessage((ushort)OpCode.CMD_Packetdatagetpacketconfig,
+        MessageCenter.Instance.SendMsg(new EventMessage(OpCode.CMD_Packetdatagetpacketconfig,
             objs => config = objs[0] as PacketResConfig, appid));
         return config;
     }
