@@ -126,7 +126,7 @@ public class DownloadManager : MsgManagerBase<DownloadManager>
     public override bool HandleError(MessageException me)
     {
         // Reports the error as message 12009 before the base handling.
-        SendMsg(new ObjectMessage(12009, me));//处理错误
+        SendMsg(new ObjectMessage(QUAROVEL.MsgIDs.ERROR_CENTER_HANDLEDOWNLOAD_ERROR, me));//处理错误
         return base.HandleError(me);
     }
 

@@ -58,7 +58,7 @@ public class HttpRunnerFinishState : FSMStateBase
         HttpDownTask tasktmp = target.task;
         if (tasktmp.successful)
         {
-            ObjectMessage msg = new ObjectMessage(3008, target.task);
+            ObjectMessage msg = new ObjectMessage(OpCode.CMD_DowmloadControllerRequestTask, target.task);
             Debug.Log("successful");
             // A chained task reuses this runner: it takes over the runner id and the FSM goes back
             // to download instead of unregistering.
@@ -82,7 +82,7 @@ public class HttpRunnerFinishState : FSMStateBase
         {
             // A failed task is reported by its CreatorID only, and any chained next task is
             // dropped with the runner.
-            StringMessage msg = new StringMessage(18034, tasktmp.CreatorID);
+            StringMessage msg = new StringMessage(QUAROVEL.MsgIDs.RESDOWNLOAD_DISPOSE_ORDER, tasktmp.CreatorID);
             Singleton<DownloadManager>.Instance.SendMsg(msg);
             Singleton<DownloadManager>.Instance.UnRegisterDownloader(target.id);
         }
@@ -450,7 +450,7 @@ public class StreamDataHttpRunnerActiveState : FSMStateBase
                     }
                     else
                     {
-                        ObjectMessage msg = new ObjectMessage(3007, target.task);
+                        ObjectMessage msg = new ObjectMessage(OpCode.CMD_DowmloadControllerRequestTaskForNoOrder, target.task);
                         target.SendMsg(msg);
                         target.request = target.quickGetHttpRes(target.task.url, new OnDownloadProgressDelegate(onProgress), onDownloadFinish);
                     }
@@ -681,7 +681,7 @@ public class StreamDataHttpRunnerFinishState : FSMStateBase
         StreamDataTask tasktmp = target.task;
 
 
-        ObjectMessage msg = new ObjectMessage(3008, tasktmp);
+        ObjectMessage msg = new ObjectMessage(OpCode.CMD_DowmloadControllerRequestTask, tasktmp);
         // The 3008 message is sent for a chained task whether it succeeded or not; only the last
         // task of a chain reports failure with 18049.
         if (tasktmp.successful)
@@ -711,7 +711,7 @@ public class StreamDataHttpRunnerFinishState : FSMStateBase
             }
             else
             {
-                StringMessage msg1 = new StringMessage(18049, tasktmp.CreatorID);
+                StringMessage msg1 = new StringMessage(QUAROVEL.MsgIDs.STREAMRESDOWNLOAD_DISPOSE_ORDER, tasktmp.CreatorID);
                 Singleton<DownloadManager>.Instance.SendMsg(msg1);
                 Singleton<DownloadManager>.Instance.UnRegisterDownloader(target.id);
             }
@@ -1039,7 +1039,7 @@ public class WWWDownRunnerErrorState : FSMStateBase
             }
             // When retries run out, 3009 goes to the DownloadManager with the task; errormsg is
             // chosen but not sent.
-            ObjectMessage msg = new ObjectMessage(3009, target.task);
+            ObjectMessage msg = new ObjectMessage(OpCode.CMD_DowmloadControllerRequestTaskForSError, target.task);
             Singleton<DownloadManager>.Instance.SendMsg(msg);
         }
     }
@@ -1069,7 +1069,7 @@ public class WWWDownRunnerFinishState : FSMStateBase
         WWWDownTask tasktmp = target.task;
         if (tasktmp.successful)
         {
-            ObjectMessage msg = new ObjectMessage(3008, target.task);
+            ObjectMessage msg = new ObjectMessage(OpCode.CMD_DowmloadControllerRequestTask, target.task);
             Debug.Log("successful");
             if (tasktmp.next != null)
             {
@@ -1087,7 +1087,7 @@ public class WWWDownRunnerFinishState : FSMStateBase
         }
         else
         {
-            StringMessage msg1 = new StringMessage(18034, tasktmp.CreatorID);
+            StringMessage msg1 = new StringMessage(QUAROVEL.MsgIDs.RESDOWNLOAD_DISPOSE_ORDER, tasktmp.CreatorID);
             Singleton<DownloadManager>.Instance.SendMsg(msg1);
             Singleton<DownloadManager>.Instance.UnRegisterDownloader(target.id);
         }

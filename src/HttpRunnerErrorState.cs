@@ -78,7 +78,7 @@ public class HttpRunnerErrorState : FSMStateBase
         }
 
 		//工厂业务消息
-        ObjectMessage taskloss = new ObjectMessage(3009, target.task);
+        ObjectMessage taskloss = new ObjectMessage(OpCode.CMD_DowmloadControllerRequestTaskForSError, target.task);
         DownloadManager.Instance.SendMsg(taskloss);
     }
 

@@ -14,7 +14,7 @@ public class ResDownloadCtrl : DownloadCtrlBase {
         OpCode.CMD_DowmloadControllerStopTask,
         OpCode.CMD_DowmloadControllerStopAll,
         OpCode.CMD_DowmloadControllerRequestTask,
-        3006,
+        QUAROVEL.MsgIDs.DOWNLOAD_RESTART_TASK,
         3010,
             OpCode.CMD_DowmloadControllerRequestTaskForSError,
                 OpCode.CMD_DowmloadControllerRequestTaskForNoOrder});
