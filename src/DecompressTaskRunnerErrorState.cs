@@ -25,7 +25,7 @@ public class DecompressTaskRunnerErrorState : ResTaskRunnerErrorState
     /// </summary>
     public override void DoEnter()
     {
-        ObjectMessage msg = new ObjectMessage(6005, target.task);
+        ObjectMessage msg = new ObjectMessage(QUAROVEL.MsgIDs.RES_HANDLE_ERROR, target.task);
         Singleton<ResourceManager>.Instance.SendMsg(msg);
 
         base.DoEnter();

@@ -278,7 +278,7 @@ public class WWWLoadTaskRunnerErrorState : ResTaskRunnerErrorState
 {
     public override void DoEnter()
     {
-        Singleton<ResourceManager>.Instance.SendMsg(new ObjectMessage(6005, target.task));
+        Singleton<ResourceManager>.Instance.SendMsg(new ObjectMessage(QUAROVEL.MsgIDs.RES_HANDLE_ERROR, target.task));
         base.DoEnter();
     }
 }

@@ -439,7 +439,7 @@ public class ResourceManager : MsgManagerBase<ResourceManager>
     {
         // Reports the error as message 12012 before the base handling; the base return value is
         // passed on.
-        SendMsg(new ObjectMessage(12012, me));//处理错误
+        SendMsg(new ObjectMessage(QUAROVEL.MsgIDs.ERROR_CENTER_HANDLERES_ERROR, me));//处理错误
         return base.HandleError(me);
     }
 
@@ -482,7 +482,7 @@ public class ResourceManager : MsgManagerBase<ResourceManager>
         for (ushort i = 0; i < keys.Count; i++)
         {
             long key = keys[i];
-            runnners[key].ChangeState(254);
+            runnners[key].ChangeState(ResHandlerTranID.stop);
         }
     }
 

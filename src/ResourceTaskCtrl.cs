@@ -11,7 +11,7 @@ public class ResourceTaskCtrl : ResourceController
             6004,   //stop task
             6006,
             6007,
-            6005
+            QUAROVEL.MsgIDs.RES_HANDLE_ERROR
           };
 
         // The message ids are registered before ConvertInstance, as the inline note requires.
@@ -77,7 +77,7 @@ public class ResourceTaskCtrl : ResourceController
                     SendMsg(sendmsg);
                 }
                 break;
-            case 6005:
+            case QUAROVEL.MsgIDs.RES_HANDLE_ERROR:
                 {
                     ObjectMessage cmsg = msg as ObjectMessage;
 
