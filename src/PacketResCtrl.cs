@@ -21,9 +21,9 @@ public class PacketResCtrl : ResourceController
         // controller is registered for it by some other route.
         msgids = new ushort[] {
             6019,
-            6021,
+            QUAROVEL.MsgIDs.STREAMDOWNLOAD_VERCONFIG,
             6023,
-            6022,
+            MessageConst.MSG_UI_DEL_CACHE_SUBAPP,
             6020
         };
 
@@ -52,7 +52,7 @@ public class PacketResCtrl : ResourceController
                     
                 }
                 break;
-            case 6021:
+            case QUAROVEL.MsgIDs.STREAMDOWNLOAD_VERCONFIG:
                 {
                     var cmsg = msg as ObjectMessage;
                     var info = cmsg.value as PacketVerInfo;
@@ -111,7 +111,7 @@ public class PacketResCtrl : ResourceController
                     }
                 }
                 break;
-            case 6022:
+            case MessageConst.MSG_UI_DEL_CACHE_SUBAPP:
                 //删除缓存
                 {
                     var cmsg = msg as StringMessage;
@@ -152,7 +152,7 @@ public class PacketResCtrl : ResourceController
         var remvote = new RemoteVersion();
         // 18016 is sent before the remote install info is requested, so listeners see the install
         // begin before any order exists.
-        SendMsg(new ObjectMessage(18016, info));
+        SendMsg(new ObjectMessage(OpCode.CMD_PacketdataSsaddinfo, info));
         remvote.InitInstallInfo(info, verLocal, InitInstallPacketResFinish);
     }
 
@@ -203,12 +203,12 @@ public class PacketResCtrl : ResourceController
             if (decompressOrder != null)
             {
                 DownOrder.next = decompressOrder;
-                DownOrder.OrderFinishTargetMsgID.Add(18017);
+                DownOrder.OrderFinishTargetMsgID.Add(OpCode.CMD_PacketdataNormaladdinfo);
             }
             else
             {
                 var loadOrder = CreatePacketConfigLoadOrder(DownOrder.CreatorID);
-                loadOrder.OrderFinishTargetMsgID.Add(18018);
+                loadOrder.OrderFinishTargetMsgID.Add(OpCode.CMD_PacketdataNormaladdfile);
                 DownOrder.next = loadOrder;
 
             }
@@ -228,7 +228,7 @@ public class PacketResCtrl : ResourceController
 
         if (startOrder != null)
         {
-            var addOrderMsg = new ObjectMessage(18024, startOrder);
+            var addOrderMsg = new ObjectMessage(OpCode.CMD_DowmloadControllerRegisterOrder, startOrder);
             SendMsg(addOrderMsg);
 
         }
@@ -251,20 +251,20 @@ public class PacketResCtrl : ResourceController
         DecompressOrder decompressOrder = CreateDecompressOrder(DownOrder.CreatorID, resinfos);
         if (decompressOrder != null)
         {
-            DownOrder.OrderFinishTargetMsgID.Add(18017);
+            DownOrder.OrderFinishTargetMsgID.Add(OpCode.CMD_PacketdataNormaladdinfo);
             DownOrder.next = decompressOrder;
         }
         else
         {
             var loadOrder = CreatePacketConfigLoadOrder(DownOrder.CreatorID);
-            loadOrder.OrderFinishTargetMsgID.Add(18018);
+            loadOrder.OrderFinishTargetMsgID.Add(OpCode.CMD_PacketdataNormaladdfile);
             DownOrder.next = loadOrder;
 
         }
 
-        ObjectMessage addOrderMsg = new ObjectMessage(18024, DownOrder);
+        ObjectMessage addOrderMsg = new ObjectMessage(OpCode.CMD_DowmloadControllerRegisterOrder, DownOrder);
         // 18019 announces the download order before 18024 queues it.
-        SendMsg(new ObjectMessage(18019, DownOrder));
+        SendMsg(new ObjectMessage(OpCode.CMD_PacketdataAddconfig, DownOrder));
         SendMsg(addOrderMsg);
     }
 
@@ -277,19 +277,19 @@ public class PacketResCtrl : ResourceController
         var decompressOrder = CreateDecompressOrder(DownOrder.CreatorID, resinfos);
         if (decompressOrder != null)
         {
-            DownOrder.OrderFinishTargetMsgID.Add(18017);
+            DownOrder.OrderFinishTargetMsgID.Add(OpCode.CMD_PacketdataNormaladdinfo);
             DownOrder.next = decompressOrder;
         }
         else
         {
             var loadorder = CreatePacketConfigLoadOrder(DownOrder.CreatorID);
-            loadorder.OrderFinishTargetMsgID.Add(18018);
+            loadorder.OrderFinishTargetMsgID.Add(OpCode.CMD_PacketdataNormaladdfile);
             DownOrder.next = loadorder;
         }
 
 
 
-        var addOrderMsg = new ObjectMessage(18024, DownOrder);
+        var addOrderMsg = new ObjectMessage(OpCode.CMD_DowmloadControllerRegisterOrder, DownOrder);
         SendMsg(addOrderMsg);
 
     }
@@ -371,7 +371,7 @@ public class PacketResCtrl : ResourceController
         if (decompressServiceOrder.needhandleRes.Count > 0)
         {
             var loadorder = CreatePacketConfigLoadOrder(decompressServiceOrder.CreatorID);
-            loadorder.OrderFinishTargetMsgID.Add(18018);
+            loadorder.OrderFinishTargetMsgID.Add(OpCode.CMD_PacketdataNormaladdfile);
             decompressServiceOrder.next = loadorder;
             return decompressServiceOrder;
         }
@@ -397,7 +397,7 @@ public class PacketResCtrl : ResourceController
         loadServiceOrder.tag += "@packetconfig";
         // Config loads are not saved, unlike downloads, which set needsave.
         loadServiceOrder.needsave = false;
-        loadServiceOrder.OrderFinishTargetMsgID.Add(18020);
+        loadServiceOrder.OrderFinishTargetMsgID.Add(OpCode.CMD_PacketdataUpdateconfig);
 
         return loadServiceOrder;
     }

@@ -14,7 +14,7 @@ public class SubAppResCtrl : ResourceController
             6034,
             6035,
             6036,
-            6038,
+            MsgID.ADDZIPIDNET,
             6037
         };
 
@@ -34,7 +34,7 @@ public class SubAppResCtrl : ResourceController
                     var cmsg = msg as OrderMessage;
                     var order = CreateSubAppConfigLoadOrder(cmsg.creatorID);
                     order.OrderFinishTargetMsgID.AddRange(cmsg.orderfinishMsgID);
-                    var orderMsg = new ObjectMessage(18024, order);
+                    var orderMsg = new ObjectMessage(OpCode.CMD_DowmloadControllerRegisterOrder, order);
                     SendMsg(orderMsg);
                 }
                 break;
@@ -59,7 +59,7 @@ public class SubAppResCtrl : ResourceController
                     // Finish ids from the request go to the scene order; the chained xlua order
                     // keeps only its own 30003.
                     order.OrderFinishTargetMsgID.AddRange(cmsg.orderfinishMsgID);
-                    var orderMsg = new ObjectMessage(18024, order);
+                    var orderMsg = new ObjectMessage(OpCode.CMD_DowmloadControllerRegisterOrder, order);
                     SendMsg(orderMsg);
                 }
                 break;
@@ -69,11 +69,11 @@ public class SubAppResCtrl : ResourceController
                     var creatorID = cmsg.creatorID;
                     var order = CreateSubAppXluaBundleLoadOrder(cmsg.creatorID);
                     order.OrderFinishTargetMsgID.AddRange(cmsg.orderfinishMsgID);
-                    var orderMsg = new ObjectMessage(18024, order);
+                    var orderMsg = new ObjectMessage(OpCode.CMD_DowmloadControllerRegisterOrder, order);
                     SendMsg(orderMsg);
                 }
                 break;
-            case 6038:
+            case MsgID.ADDZIPIDNET:
                 {
                     var cmsg = msg as ObjectMessage;
                     var bean = cmsg.value as SubAppBean;
@@ -87,17 +87,17 @@ public class SubAppResCtrl : ResourceController
                     var bean = cmsg.value as SubAppBean;
                     // Types 401 and 402 fetch the app's info files over the network; 403 reads
                     // them from local paths.
-                    if (bean.tags.hasType(401))
+                    if (bean.tags.hasType((ushort)SubAppOriginType.cloud))
                     {
                         CreateSubAppConfigdataOrder(bean);
 
                     }
-                    else if (bean.tags.hasType(402))
+                    else if (bean.tags.hasType((ushort)SubAppOriginType.import))
                     {
                         CreateSubAppConfigdataOrder(bean);
 
                     }
-                    else if (bean.tags.hasType(403))
+                    else if (bean.tags.hasType((ushort)SubAppOriginType.custom))
                     {
                         CreateSubAppConfigLoadOrder(bean);
 
@@ -126,7 +126,7 @@ public class SubAppResCtrl : ResourceController
         loadServiceOrder.autoAssignTask = true;
         loadServiceOrder.tag += "@sceneconfig" ;
         loadServiceOrder.needsave = false;
-        loadServiceOrder.OrderFinishTargetMsgID.Add(18020);
+        loadServiceOrder.OrderFinishTargetMsgID.Add(OpCode.CMD_PacketdataUpdateconfig);
 
         return loadServiceOrder;
     }
@@ -155,7 +155,7 @@ public class SubAppResCtrl : ResourceController
         loadServiceOrder.autoStartTask = true;
         loadServiceOrder.autoAssignTask = true;
         loadServiceOrder.needsave = false;
-        loadServiceOrder.OrderFinishTargetMsgID.Add(30003);
+        loadServiceOrder.OrderFinishTargetMsgID.Add(QUAROVEL.MsgIDs.XLUA_HANDLE_ORDER);
 
         return loadServiceOrder;
     }
@@ -207,7 +207,7 @@ public class SubAppResCtrl : ResourceController
         // chain.
         DownOrder.updateOrderTargetMsgID.Add(6020); //add to packetctrl pipe
         Debug.Log("addPreprocessOrder = " + info.url);
-        var addOrderMsg = new ObjectMessage(18024, DownOrder);
+        var addOrderMsg = new ObjectMessage(OpCode.CMD_DowmloadControllerRegisterOrder, DownOrder);
         SendMsg(addOrderMsg);
 
         return DownOrder;
@@ -269,9 +269,9 @@ public class SubAppResCtrl : ResourceController
 
         order.autoStartTask = true;
         order.autoAssignTask = true;
-        order.updateOrderTargetMsgID.Add(18086);
+        order.updateOrderTargetMsgID.Add(OpCode.CMD_Cloudappdatahandleresource);
 
-        var addorderMsg = new ObjectMessage(18024, order);
+        var addorderMsg = new ObjectMessage(OpCode.CMD_DowmloadControllerRegisterOrder, order);
         SendMsg(addorderMsg);
 
         return order;
@@ -326,11 +326,11 @@ public class SubAppResCtrl : ResourceController
         order.needhandleRes.Add(info);
         order.needhandleRes.Add(containerinfo);
 
-        order.updateOrderTargetMsgID.Add(18086);
+        order.updateOrderTargetMsgID.Add(OpCode.CMD_Cloudappdatahandleresource);
         order.autoAssignTask = true;
         order.autoStartTask = true;
 
-        var addorderMsg = new ObjectMessage(18024, order);
+        var addorderMsg = new ObjectMessage(OpCode.CMD_DowmloadControllerRegisterOrder, order);
         SendMsg(addorderMsg);
 
         return order;
