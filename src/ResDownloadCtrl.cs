@@ -28,27 +28,27 @@ public class ResDownloadCtrl : DownloadCtrlBase {
         switch (msg.msgID)
         {
             case OpCode.CMD_DowmloadControllerStartTask:
-                ObjectMessage reoquestMsg = msg as ObjectMessage;
-                StartTask(reoquestMsg.value as DownResTask);
+                ObjectMessage startMsg = msg as ObjectMessage;
+                StartTask(startMsg.value as DownResTask);
                 break;
             case OpCode.CMD_DowmloadControllerPauseTask:
-                ObjectMessage reoquestMsg1 = msg as ObjectMessage;
-                PauseTask(reoquestMsg1.value as DownResTask);
+                ObjectMessage pauseMsg = msg as ObjectMessage;
+                PauseTask(pauseMsg.value as DownResTask);
                 break;
             case OpCode.CMD_DowmloadControllerStopTask:
-                ObjectMessage reoquestMsg2 = msg as ObjectMessage;
-                StopTask(reoquestMsg2.value as DownResTask);
+                ObjectMessage stopMsg = msg as ObjectMessage;
+                StopTask(stopMsg.value as DownResTask);
                 break;
             case OpCode.CMD_DowmloadControllerRegisterTask:
-                ObjectMessage reoquestMsg3 = msg as ObjectMessage;
-                CreateTask(reoquestMsg3.value as DownResTask);
+                ObjectMessage registerMsg = msg as ObjectMessage;
+                CreateTask(registerMsg.value as DownResTask);
                 break;
             case OpCode.CMD_DowmloadControllerRequestTask:
-                ObjectMessage reoquestMsg4 = msg as ObjectMessage;
+                ObjectMessage doneMsg = msg as ObjectMessage;
                 // Defaults to the packet-result id, so WWW, HTTP and unknown task types all go
                 // there; only stream data tasks use their own id.
                 ushort msgid = OpCode.CMD_Packetresdatatwogetdone;
-                switch ((reoquestMsg4.value as TaskBase).type)
+                switch ((doneMsg.value as TaskBase).type)
                 {
                     case TaskType.WWWDownTask:
                         msgid = OpCode.CMD_Packetresdatatwogetdone;
@@ -62,27 +62,26 @@ public class ResDownloadCtrl : DownloadCtrlBase {
                     default:
                         break;
                 }
-                ObjectMessage datamsg = new ObjectMessage(msgid, reoquestMsg4.value);
+                ObjectMessage datamsg = new ObjectMessage(msgid, doneMsg.value);
                 SendMsg(datamsg);
                 break;
             case OpCode.CMD_DowmloadControllerRequestTaskForNoOrder:
-                ObjectMessage reoquestMsg5 = msg as ObjectMessage;
-                ushort msgid1 = OpCode.CMD_DowmloadControllerRequestTask_NoOrder;
-                ObjectMessage datamsg1 = new ObjectMessage(msgid1, reoquestMsg5.value);
-                SendMsg(datamsg1);
+                ObjectMessage cacheMsg = msg as ObjectMessage;
+                ObjectMessage datamsgFromCache = new ObjectMessage(OpCode.CMD_DowmloadControllerRequestTask_NoOrder, cacheMsg.value);
+                SendMsg(datamsgFromCache);
                 break;
             case OpCode.CMD_DowmloadControllerStopAll:
                 StopAll();
                 break;
             case OpCode.CMD_DowmloadControllerRequestTaskForSError:
-                ObjectMessage reoquestMsg6 = msg as ObjectMessage;
+                ObjectMessage errorMsg = msg as ObjectMessage;
                 // The error wraps the original message and its value and is thrown out of
                 // HandleMessage for the caller to handle.
-                MessageException reqest6 = new MessageException();
-                reqest6.errorentry = new ErrorHandleEntry();
-                reqest6.errorentry.errormsg = msg;
-                reqest6.errorentry.info = reoquestMsg6.value;
-                throw reqest6;
+                MessageException exception = new MessageException();
+                exception.errorentry = new ErrorHandleEntry();
+                exception.errorentry.errormsg = msg;
+                exception.errorentry.info = errorMsg.value;
+                throw exception;
             default:
                 break;
             #endregion
