@@ -104,11 +104,11 @@ public class DownloadDataController : DataControllerBase {
             temp = null;
             tasks.Remove(order.CreatorID);
         }
-        OrderBase temp1 = orderTree[order.CreatorID];
+        OrderBase orderNode = orderTree[order.CreatorID];
         // Compared by reference, so a different order object with the same CreatorID is not
         // treated as a match.
-        if (temp1 == order)
-            if (temp1.next == null)
+        if (orderNode == order)
+            if (orderNode.next == null)
             {
                 orderTree.Remove(order.CreatorID);
                 order = null;
@@ -116,23 +116,23 @@ public class DownloadDataController : DataControllerBase {
             else {
                 // Removing the head promotes the next order so the rest of the chain stays
                 // registered.
-                orderTree[order.CreatorID] = temp1.next;
-                temp1.next = null;
+                orderTree[order.CreatorID] = orderNode.next;
+                orderNode.next = null;
             }
         else {
             // Stops at the node before the match, or at the tail when the order is not in the
             // chain.
-            while (temp1.next != null && temp1.next != order)
+            while (orderNode.next != null && orderNode.next != order)
             {
-                temp1 = temp1.next;
+                orderNode = orderNode.next;
             }
-            if (temp1.next != null)
+            if (orderNode.next != null)
             {
-                temp1.next = order.next;
+                orderNode.next = order.next;
                 order.next = null;
             }
             else
-                temp1.next = null;
+                orderNode.next = null;
         }
     }
     /// <summary>

@@ -711,8 +711,8 @@ public class StreamDataHttpRunnerFinishState : FSMStateBase
             }
             else
             {
-                StringMessage msg1 = new StringMessage(QUAROVEL.MsgIDs.STREAMRESDOWNLOAD_DISPOSE_ORDER, tasktmp.CreatorID);
-                Singleton<DownloadManager>.Instance.SendMsg(msg1);
+                StringMessage failMsg = new StringMessage(QUAROVEL.MsgIDs.STREAMRESDOWNLOAD_DISPOSE_ORDER, tasktmp.CreatorID);
+                Singleton<DownloadManager>.Instance.SendMsg(failMsg);
                 Singleton<DownloadManager>.Instance.UnRegisterDownloader(target.id);
             }
         }
@@ -1087,8 +1087,8 @@ public class WWWDownRunnerFinishState : FSMStateBase
         }
         else
         {
-            StringMessage msg1 = new StringMessage(QUAROVEL.MsgIDs.RESDOWNLOAD_DISPOSE_ORDER, tasktmp.CreatorID);
-            Singleton<DownloadManager>.Instance.SendMsg(msg1);
+            StringMessage failMsg = new StringMessage(QUAROVEL.MsgIDs.RESDOWNLOAD_DISPOSE_ORDER, tasktmp.CreatorID);
+            Singleton<DownloadManager>.Instance.SendMsg(failMsg);
             Singleton<DownloadManager>.Instance.UnRegisterDownloader(target.id);
         }
     }

@@ -97,11 +97,11 @@ public class PacketResCtrl : ResourceController
                             break;
                         case InfoType.ZipInfo:
                             {
-                                var packetinfo = resObj.value as Zipinfo;
+                                var zipinfo = resObj.value as Zipinfo;
                                 // The Zipinfo carries the PacketResInfo it was made from (set in
                                 // CreateDecompressOrder), and that record is the one whose state
                                 // changes.
-                                var info = packetinfo.decompressinfo as PacketResInfo;
+                                var info = zipinfo.decompressinfo as PacketResInfo;
                                 info.state = ResState.ResState_UseDownloaded;
 
                                 verLocal.SaveGroup(info.dataid);

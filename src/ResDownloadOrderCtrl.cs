@@ -167,9 +167,9 @@ public class ResDownloadOrderCtrl : OrderController
         SendMsg(msg);
         if (preAssignOrder.autoStartTask)
         {
-            ObjectMessage msgg = new ObjectMessage(MsgIDs.DOWNLOAD_BEGAIN_TASK, tasks[preAssignOrder.id]);
+            ObjectMessage startMsg = new ObjectMessage(MsgIDs.DOWNLOAD_BEGAIN_TASK, tasks[preAssignOrder.id]);
             Debug.Log("autostart  " + preAssignOrder.CreatorID);
-            SendMsg(msgg);
+            SendMsg(startMsg);
             
         }
         else {

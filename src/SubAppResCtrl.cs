@@ -300,12 +300,12 @@ public class SubAppResCtrl : ResourceController
 
         
 
-        SubAppConfigInfo containerinfo = new SubAppConfigInfo();
-        containerinfo.path = Path.Combine(bean.dlurl, Config.packetidToConfig(bean.appid) + "/" + "appicon.png");
-        containerinfo.dataid = bean.appid;
-        containerinfo.Tag = containerinfo.Tag + "@" + "texture" + "@" + bean.appid;
-        containerinfo.type = InfoType.TextureInfo;
-        containerinfo.taskType = TaskType.WWWLoadTask;
+        SubAppConfigInfo appiconinfo = new SubAppConfigInfo();
+        appiconinfo.path = Path.Combine(bean.dlurl, Config.packetidToConfig(bean.appid) + "/" + "appicon.png");
+        appiconinfo.dataid = bean.appid;
+        appiconinfo.Tag = appiconinfo.Tag + "@" + "texture" + "@" + bean.appid;
+        appiconinfo.type = InfoType.TextureInfo;
+        appiconinfo.taskType = TaskType.WWWLoadTask;
 
         SubAppReleaseInfo releaseinfo = new SubAppReleaseInfo();
         releaseinfo.path = Path.Combine(bean.dlurl, Config.packetidToConfig(bean.appid) + "/" + "releaseinfo.txt");
@@ -324,7 +324,7 @@ public class SubAppResCtrl : ResourceController
         order.needhandleRes.Add(readmeinfo);
         order.needhandleRes.Add(releaseinfo);
         order.needhandleRes.Add(info);
-        order.needhandleRes.Add(containerinfo);
+        order.needhandleRes.Add(appiconinfo);
 
         order.updateOrderTargetMsgID.Add(OpCode.CMD_Cloudappdatahandleresource);
         order.autoAssignTask = true;
