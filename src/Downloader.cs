@@ -143,8 +143,7 @@ public class HttpRunnerPauseState : FSMStateBase
     /// </summary>
     public override void CopyStateData(FSMStateBase state)
     {
-        ushort id = state.ID;
-        if (id != 52)
+        if (state.ID != 52)
         {
         }
         else
@@ -333,8 +332,7 @@ public class HttpRunnerStopState : FSMStateBase
 
     public override void CopyStateData(FSMStateBase state)
     {
-        ushort id = state.ID;
-        if (id != 52)
+        if (state.ID != 52)
         {
 
         }
@@ -595,8 +593,7 @@ public class StreamDataHttpRunnerErrorState : FSMStateBase
 
     public override void CopyStateData(FSMStateBase state)
     {
-        ushort id = state.ID;
-        if (id != 52)
+        if (state.ID != 52)
         {
         }
         else
@@ -767,8 +764,7 @@ public class StreamDataHttpRunnerPauseState : FSMStateBase
 
     public override void CopyStateData(FSMStateBase state)
     {
-        ushort id = state.ID;
-        if (id != 52)
+        if (state.ID != 52)
         {
         }
         else
@@ -990,8 +986,7 @@ public class WWWDownRunnerErrorState : FSMStateBase
 
     public override void CopyStateData(FSMStateBase state)
     {
-        ushort id = state.ID;
-        if (id != 52)
+        if (state.ID != 52)
         {
         }
         else
@@ -1140,8 +1135,7 @@ public class WWWDownRunnerPauseState : FSMStateBase
 
     public override void CopyStateData(FSMStateBase state)
     {
-        ushort id = state.ID;
-        if (id != 52)
+        if (state.ID != 52)
         {
         }
         else
@@ -1219,8 +1213,7 @@ public class WWWDownRunnerStopState : FSMStateBase
 
     public override void CopyStateData(FSMStateBase state)
     {
-        ushort id = state.ID;
-        if (id != 52)
+        if (state.ID != 52)
         {
         }
         else

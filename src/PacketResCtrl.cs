@@ -346,7 +346,6 @@ public class PacketResCtrl : ResourceController
         {
 
             var info = resinfos[i];
-            var type = info.type;
             var compresstype = info.compressType;
             if (compresstype == ZipType.Zip_None)
             {

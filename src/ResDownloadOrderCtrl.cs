@@ -257,10 +257,9 @@ public class ResDownloadOrderCtrl : OrderController
                 // the chain.
                 while (task != null && maxtryenqueuedepth < 1)
                 {
-                    float p = task.progress;
                     // The sum is weighted by size. For example, tasks at 0.5 × 100 and 1.0 × 300
                     // give 350, and CalcProgress turns that into the order's progress.
-                    sum += (p) * task.size;
+                    sum += task.progress * task.size;
                     task = task.next as DownResTask;
                 }
                 progress = dorder.CalcProgress(sum);

@@ -56,8 +56,7 @@ public class ResInfo : InfoBase
         // Backslashes are normalised first so Windows-style and URL-style paths split the same
         // way; empty segments (leading or doubled slashes) are kept.
         pathname = pathname.Replace('\\', '/');
-        string[] splits = pathname.Split('/');
-        return splits;
+        return pathname.Split('/');
     }
 }
 
@@ -104,7 +103,7 @@ public class ResloadInfo : ResInfo, IHandleInfoData
                 // The bundle is registered under dataid, so a second load with the same dataid is
                 // refused by DataManager.RegisterData and only logged.
                 this.data = AssetBundle.LoadFromMemory(datas);
-                DataBase db = new DataBase(this.dataid, this.data);//注册ab包数据到数据管理器
+                new DataBase(this.dataid, this.data);//注册ab包数据到数据管理器
                 break;
             case InfoType.TextInfo:
                 // Text always ends up as a string: null input gives string.Empty, never null.

@@ -66,7 +66,6 @@ public class SubAppResCtrl : ResourceController
             case 6034:
                 {
                     var cmsg = msg as OrderMessage;
-                    var creatorID = cmsg.creatorID;
                     var order = CreateSubAppXluaBundleLoadOrder(cmsg.creatorID);
                     order.OrderFinishTargetMsgID.AddRange(cmsg.orderfinishMsgID);
                     var orderMsg = new ObjectMessage(OpCode.CMD_DowmloadControllerRegisterOrder, order);
