@@ -81,14 +81,14 @@ public class ResourceTaskCtrl : ResourceController
                 {
                     ObjectMessage cmsg = msg as ObjectMessage;
 
-                    MessageException exceptionc = new MessageException();
-                    exceptionc.errorentry = new ErrorHandleEntry();
-                    exceptionc.errorentry.errormsg = msg;
-                    exceptionc.errorentry.info = cmsg.value;
+                    MessageException exception = new MessageException();
+                    exception.errorentry = new ErrorHandleEntry();
+                    exception.errorentry.errormsg = msg;
+                    exception.errorentry.info = cmsg.value;
                     // A task error is thrown as a MessageException holding the message and its
                     // payload, so the caller's error handling deals with it; no break is needed
                     // after the throw.
-                    throw exceptionc;
+                    throw exception;
                 }
             case 6006:
                 {
