@@ -84,7 +84,7 @@ public class ResourcePipelineTests
         World.Boot();
         int minsize = WebConfig.STREAM_RES_MINSIZE;
         WebConfig.STREAM_RES_MINSIZE = 16;
-        var probe = new Probe(18020);
+        var probe = new Probe(OpCode.CMD_PacketdataUpdateconfig);
         try
         {
             string cache = Path.Combine(Application.persistentDataPath, "vercache");
@@ -100,7 +100,7 @@ public class ResourcePipelineTests
             Assert.Equal(paused, new FileInfo(temp).Length);
 
             MessageCenter.Instance.SendMsg(new StringMessage(MsgID.RESUMEDOWNLOAD, "10001"));
-            Assert.True(FrameLoop.RunUntil(() => probe.Has(18020), 30), "subapp_config.json was not read");
+            Assert.True(FrameLoop.RunUntil(() => probe.Has(OpCode.CMD_PacketdataUpdateconfig), 30), "subapp_config.json was not read");
             FrameLoop.RunFrames(5);
 
             string dir = Path.Combine(cache, "10001_android");
@@ -140,7 +140,7 @@ public class ResourcePipelineTests
             var order = new StreamDataOrder();
             order.CreatorID = creator;
             order.needhandleRes.Add(new ResloadInfo { url = "http://cdn.example/stream/big.bin", resname = "big.bin", type = InfoType.StreamInfo, dataid = creator });
-            MessageCenter.Instance.SendMsg(new ObjectMessage(18024, order));
+            MessageCenter.Instance.SendMsg(new ObjectMessage(OpCode.CMD_DowmloadControllerRegisterOrder, order));
             StreamDataTask task = null;
             Assert.True(FrameLoop.RunUntil(() => { lock (probe.heard) return (task = probe.heard.Select(m => (m as ObjectMessage)?.value as StreamDataTask)
                 .FirstOrDefault(t => t != null && t.CreatorID == creator)) != null; }, 5), "the stream order was not taken");
@@ -304,13 +304,13 @@ public class ResourcePipelineTests
         config.packetid = "10009";
         config.url = "http://cdn.example/vercache";
         var packetRes = GameObject.Find("PacketResCtrl").GetComponent<PacketResCtrl>();
-        var probe = new Probe(18024);
+        var probe = new Probe(OpCode.CMD_DowmloadControllerRegisterOrder);
         try
         {
             packetRes.HandleMessage(new ObjectMessage(6019, config));
             Write(Config.packetidToVerInfoPath("10009"), "Ver:1|FileCount:0\n");
             packetRes.HandleMessage(new ObjectMessage(6019, config));
-            Assert.False(probe.Has(18024));
+            Assert.False(probe.Has(OpCode.CMD_DowmloadControllerRegisterOrder));
         }
         finally
         {
@@ -324,7 +324,7 @@ public class ResourcePipelineTests
     {
         World.Boot();
         string config = "{\"appid\":\"10003\",\"appname\":\"Update Book\",\"template\":\"ARBook\",\"icon\":\"\",\"maxver\":1,\"minver\":1}";
-        var probe = new Probe(18018, MsgIDs.STREAMDOWNLOAD_VERCONFIG);
+        var probe = new Probe(OpCode.CMD_PacketdataNormaladdfile, MsgIDs.STREAMDOWNLOAD_VERCONFIG);
         try
         {
             WithCdn(root =>
@@ -340,7 +340,7 @@ public class ResourcePipelineTests
             }, () =>
             {
                 MessageCenter.Instance.SendMsg(new ObjectMessage(MsgID.ADDZIPIDNET, Bean("10003", "http://cdn.example/vercache")));
-                Assert.True(FrameLoop.RunUntil(() => probe.Has(18018), 30), "10003 was not installed");
+                Assert.True(FrameLoop.RunUntil(() => probe.Has(OpCode.CMD_PacketdataNormaladdfile), 30), "10003 was not installed");
                 FrameLoop.RunFrames(5);
                 PacketResConfig installed = ConfigOf("10003");
                 Assert.False(installed.Tags.hasType(ResConfigTag.NET_UPDATE));
