@@ -8,16 +8,16 @@ public class ResDownloadCtrl : DownloadCtrlBase {
 
     void Awake()
     {
-        RegisterSelf(this, new ushort[]{(ushort)OpCode.CMD_DowmloadControllerRegisterTask,
-            (ushort)OpCode.CMD_DowmloadControllerStartTask,
-            (ushort)OpCode.CMD_DowmloadControllerPauseTask,
-        (ushort)OpCode.CMD_DowmloadControllerStopTask,
-        (ushort)OpCode.CMD_DowmloadControllerStopAll,
-        (ushort)OpCode.CMD_DowmloadControllerRequestTask,
-        3006,
+        RegisterSelf(this, new ushort[]{OpCode.CMD_DowmloadControllerRegisterTask,
+            OpCode.CMD_DowmloadControllerStartTask,
+            OpCode.CMD_DowmloadControllerPauseTask,
+        OpCode.CMD_DowmloadControllerStopTask,
+        OpCode.CMD_DowmloadControllerStopAll,
+        OpCode.CMD_DowmloadControllerRequestTask,
+        QUAROVEL.MsgIDs.DOWNLOAD_RESTART_TASK,
         3010,
-            (ushort)OpCode.CMD_DowmloadControllerRequestTaskForSError,
-                (ushort)OpCode.CMD_DowmloadControllerRequestTaskForNoOrder});
+            OpCode.CMD_DowmloadControllerRequestTaskForSError,
+                OpCode.CMD_DowmloadControllerRequestTaskForNoOrder});
         ConvertInstance();
     }
     public override bool HandleMessage(MessageBase msg)
@@ -27,62 +27,61 @@ public class ResDownloadCtrl : DownloadCtrlBase {
 
         switch (msg.msgID)
         {
-            case (ushort)OpCode.CMD_DowmloadControllerStartTask:
-                ObjectMessage reoquestMsg = msg as ObjectMessage;
-                StartTask(reoquestMsg.value as DownResTask);
+            case OpCode.CMD_DowmloadControllerStartTask:
+                ObjectMessage startMsg = msg as ObjectMessage;
+                StartTask(startMsg.value as DownResTask);
                 break;
-            case (ushort)OpCode.CMD_DowmloadControllerPauseTask:
-                ObjectMessage reoquestMsg1 = msg as ObjectMessage;
-                PauseTask(reoquestMsg1.value as DownResTask);
+            case OpCode.CMD_DowmloadControllerPauseTask:
+                ObjectMessage pauseMsg = msg as ObjectMessage;
+                PauseTask(pauseMsg.value as DownResTask);
                 break;
-            case (ushort)OpCode.CMD_DowmloadControllerStopTask:
-                ObjectMessage reoquestMsg2 = msg as ObjectMessage;
-                StopTask(reoquestMsg2.value as DownResTask);
+            case OpCode.CMD_DowmloadControllerStopTask:
+                ObjectMessage stopMsg = msg as ObjectMessage;
+                StopTask(stopMsg.value as DownResTask);
                 break;
-            case (ushort)OpCode.CMD_DowmloadControllerRegisterTask:
-                ObjectMessage reoquestMsg3 = msg as ObjectMessage;
-                CreateTask(reoquestMsg3.value as DownResTask);
+            case OpCode.CMD_DowmloadControllerRegisterTask:
+                ObjectMessage registerMsg = msg as ObjectMessage;
+                CreateTask(registerMsg.value as DownResTask);
                 break;
-            case (ushort)OpCode.CMD_DowmloadControllerRequestTask:
-                ObjectMessage reoquestMsg4 = msg as ObjectMessage;
+            case OpCode.CMD_DowmloadControllerRequestTask:
+                ObjectMessage doneMsg = msg as ObjectMessage;
                 // Defaults to the packet-result id, so WWW, HTTP and unknown task types all go
                 // there; only stream data tasks use their own id.
-                ushort msgid = (ushort)OpCode.CMD_Packetresdatatwogetdone;
-                switch ((reoquestMsg4.value as TaskBase).type)
+                ushort msgid = OpCode.CMD_Packetresdatatwogetdone;
+                switch ((doneMsg.value as TaskBase).type)
                 {
                     case TaskType.WWWDownTask:
-                        msgid = (ushort)OpCode.CMD_Packetresdatatwogetdone;
+                        msgid = OpCode.CMD_Packetresdatatwogetdone;
                         break;
                     case TaskType.HttpDownTask:
-                        msgid = (ushort)OpCode.CMD_Packetresdatatwogetdone;
+                        msgid = OpCode.CMD_Packetresdatatwogetdone;
                         break;
                     case TaskType.StreamDataTask:
-                        msgid =(ushort) OpCode.Cmd_DownloadControllerRequestTask_DataTask;
+                        msgid = OpCode.Cmd_DownloadControllerRequestTask_DataTask;
                         break;
                     default:
                         break;
                 }
-                ObjectMessage datamsg = new ObjectMessage(msgid, reoquestMsg4.value);
+                ObjectMessage datamsg = new ObjectMessage(msgid, doneMsg.value);
                 SendMsg(datamsg);
                 break;
-            case (ushort)OpCode.CMD_DowmloadControllerRequestTaskForNoOrder:
-                ObjectMessage reoquestMsg5 = msg as ObjectMessage;
-                ushort msgid1 = (ushort)OpCode.CMD_DowmloadControllerRequestTask_NoOrder;
-                ObjectMessage datamsg1 = new ObjectMessage(msgid1, reoquestMsg5.value);
-                SendMsg(datamsg1);
+            case OpCode.CMD_DowmloadControllerRequestTaskForNoOrder:
+                ObjectMessage cacheMsg = msg as ObjectMessage;
+                ObjectMessage datamsgFromCache = new ObjectMessage(OpCode.CMD_DowmloadControllerRequestTask_NoOrder, cacheMsg.value);
+                SendMsg(datamsgFromCache);
                 break;
-            case (ushort)OpCode.CMD_DowmloadControllerStopAll:
+            case OpCode.CMD_DowmloadControllerStopAll:
                 StopAll();
                 break;
-            case (ushort)OpCode.CMD_DowmloadControllerRequestTaskForSError:
-                ObjectMessage reoquestMsg6 = msg as ObjectMessage;
+            case OpCode.CMD_DowmloadControllerRequestTaskForSError:
+                ObjectMessage errorMsg = msg as ObjectMessage;
                 // The error wraps the original message and its value and is thrown out of
                 // HandleMessage for the caller to handle.
-                MessageException reqest6 = new MessageException();
-                reqest6.errorentry = new ErrorHandleEntry();
-                reqest6.errorentry.errormsg = msg;
-                reqest6.errorentry.info = reoquestMsg6.value;
-                throw reqest6;
+                MessageException exception = new MessageException();
+                exception.errorentry = new ErrorHandleEntry();
+                exception.errorentry.errormsg = msg;
+                exception.errorentry.info = errorMsg.value;
+                throw exception;
             default:
                 break;
             #endregion

@@ -11,7 +11,7 @@ public class ResourceTaskCtrl : ResourceController
             6004,   //stop task
             6006,
             6007,
-            6005
+            QUAROVEL.MsgIDs.RES_HANDLE_ERROR
           };
 
         // The message ids are registered before ConvertInstance, as the inline note requires.
@@ -77,18 +77,18 @@ public class ResourceTaskCtrl : ResourceController
                     SendMsg(sendmsg);
                 }
                 break;
-            case 6005:
+            case QUAROVEL.MsgIDs.RES_HANDLE_ERROR:
                 {
                     ObjectMessage cmsg = msg as ObjectMessage;
 
-                    MessageException exceptionc = new MessageException();
-                    exceptionc.errorentry = new ErrorHandleEntry();
-                    exceptionc.errorentry.errormsg = msg;
-                    exceptionc.errorentry.info = cmsg.value;
+                    MessageException exception = new MessageException();
+                    exception.errorentry = new ErrorHandleEntry();
+                    exception.errorentry.errormsg = msg;
+                    exception.errorentry.info = cmsg.value;
                     // A task error is thrown as a MessageException holding the message and its
                     // payload, so the caller's error handling deals with it; no break is needed
                     // after the throw.
-                    throw exceptionc;
+                    throw exception;
                 }
             case 6006:
                 {

@@ -7,7 +7,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 7, jobs J10-J15: a sub-app's download and install driven through the detail panel's buttons,
+// A sub-app's download and install driven through the detail panel's buttons,
 // as the user does, on the bookshelf after a guest log-in. Each test serves its own copy of the
 // sample book under a new id from a second server stand-in.
 public class DownloadJobTests
@@ -124,7 +124,7 @@ public class DownloadJobTests
     {
         OnBookshelf();
         var info = new AppInfoBean { Cid = appid, Cname = "Book " + appid, Url = url, Has = true };
-        MessageCenter.Instance.SendMsg(new ObjectMessage((ushort)OpCode.CMD_Cloudappdataregisterimportapps, new List<AppInfoBean> { info }));
+        MessageCenter.Instance.SendMsg(new ObjectMessage(OpCode.CMD_Cloudappdataregisterimportapps, new List<AppInfoBean> { info }));
         SubAppBean bean = null;
         MessageCenter.Instance.SendMsg(new EventMessage(QUAROVEL.MsgIDs.GET_SUB_APP, objs => bean = objs[0] as SubAppBean, appid));
         World.Assert(bean != null, "the book is not listed");
@@ -159,11 +159,11 @@ public class DownloadJobTests
     static PacketResConfig ConfigOf(string appid)
     {
         PacketResConfig config = null;
-        MessageCenter.Instance.SendMsg(new EventMessage((ushort)OpCode.CMD_Packetdatagetpacketconfig, objs => config = objs[0] as PacketResConfig, appid));
+        MessageCenter.Instance.SendMsg(new EventMessage(OpCode.CMD_Packetdatagetpacketconfig, objs => config = objs[0] as PacketResConfig, appid));
         return config;
     }
 
-    // J10 download, J15 unzip
+    // download and unzip
     [Fact]
     public void DownButtonInstallsTheBookAndThePanelEndsLocal()
     {
@@ -207,7 +207,7 @@ public class DownloadJobTests
         });
     }
 
-    // J11 progress
+    // progress
     [Fact]
     public void TheSliderAndTextFollowTheOrdersProgress()
     {
@@ -239,7 +239,7 @@ public class DownloadJobTests
         }, big: big);
     }
 
-    // J12 pause and resume
+    // pause and resume
     [Fact]
     public void PauseStopsTheRunnersAndResumeGoesOnFromThePartialFile()
     {
@@ -272,7 +272,7 @@ public class DownloadJobTests
         }, big: big);
     }
 
-    // J13 stop
+    // stop
     [Fact]
     public void StopEndsTheDownloadAndTheBookCanBeDownloadedAgain()
     {
@@ -298,7 +298,7 @@ public class DownloadJobTests
         }, big: big);
     }
 
-    // J14 with stream resources off: a file whose length is not the listed size is retried, each
+    // With stream resources off: a file whose length is not the listed size is retried, each
     // try's request dropped with it, and ends in the error state with no exception on the way.
     [Fact]
     public void ALengthOtherThanListedEndsInTheErrorState()
@@ -331,7 +331,7 @@ public class DownloadJobTests
         }, big: big);
     }
 
-    // J14 when a downloaded file cannot be written (a folder stands at its path): a whole file, a
+    // When a downloaded file cannot be written (a folder stands at its path): a whole file, a
     // range of a big one and a file read from disk end in the error state, not installed.
     [Fact]
     public void AFileThatCannotBeWrittenEndsInTheErrorState()
@@ -350,7 +350,7 @@ public class DownloadJobTests
         }
     }
 
-    // J14 error and retry
+    // error and retry
     [Fact]
     public void AMissingFileEndsInTheErrorStateAndReplayStartsAgain()
     {
