@@ -78,7 +78,7 @@ public class BrowserDataController : DataControllerBase
         order.needsave = false;
         // All loaded texts come back together in one 18005 message.
         order.OrderFinishTargetMsgID.Add(18005);
-        SendMsg(new ObjectMessage(18024, order));
+        SendMsg(new ObjectMessage(OpCode.CMD_DowmloadControllerRegisterOrder, order));
     }
 
 

@@ -93,7 +93,7 @@ public class DataManager : MsgManagerBase<DataManager>
     public override bool HandleError(MessageException me)
     {
         // Reports the error as message 12007 before the base handling.
-        SendMsg(new ObjectMessage(12007, me));//处理错误
+        SendMsg(new ObjectMessage(QUAROVEL.MsgIDs.ERROR_CENTER_HANDLEDATA_ERROR, me));//处理错误
         return base.HandleError(me);
     }
 
