@@ -42,7 +42,7 @@ public class PacketDataController : DataControllerBase
                     SendMsg(new ObjectMessage(OpCode.CMD_DatasIndexerpackageaddinfo, config));
                     // An installed packet (303, or 302: an update found) has a saved version list:
                     // reading it gives the update check its version and rebuilds an update's order.
-                    if (config.Tags.hasType(303) || config.Tags.hasType(302))
+                    if (config.Tags.hasType(303) || config.Tags.hasType(ResConfigTag.NET_UPDATE))
                     {
                         SendMsg(new ObjectMessage(6019, config));
                     }
@@ -82,7 +82,7 @@ public class PacketDataController : DataControllerBase
                 configs[info.packetid] = newconfig;
                 newconfig.url = info.Rooturl;
                 // Packets added from service data start with state tag 306.
-                newconfig.Tags.AddType(new TypeBase(306));
+                newconfig.Tags.AddType(new TypeBase(ResConfigTag.NET_DOWNLOAD));
                 DBHelper.InsertOrReplacePacketConfigInfo(newconfig);
                 break;
             case OpCode.CMD_PacketdataNormaladdinfo:
@@ -91,7 +91,7 @@ public class PacketDataController : DataControllerBase
                 // Orders whose CreatorID has no loaded config are ignored in these state cases.
                 if (configs.ContainsKey(baseorder.CreatorID))
                 {
-                    configs[baseorder.CreatorID].Tags.AddType(new TypeBase(301));
+                    configs[baseorder.CreatorID].Tags.AddType(new TypeBase(ResConfigTag.ZIP));
                     DBHelper.InsertOrReplacePacketConfigInfo(configs[baseorder.CreatorID]);
                 }
                 break;
@@ -109,7 +109,7 @@ public class PacketDataController : DataControllerBase
                 OrderBase baseorder2 = stateinit.value as OrderBase;
                 if (configs.ContainsKey(baseorder2.CreatorID))
                 {
-                    configs[baseorder2.CreatorID].Tags.AddType(new TypeBase(302));
+                    configs[baseorder2.CreatorID].Tags.AddType(new TypeBase(ResConfigTag.NET_UPDATE));
                     DBHelper.InsertOrReplacePacketConfigInfo(configs[baseorder2.CreatorID]);
                 }
                 break;
