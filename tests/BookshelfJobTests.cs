@@ -8,8 +8,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Issue 6, jobs J7 (the book list), J8 (the test form), J9 (a book's details), J20 (the shop page)
-// and J22 (the account page).
+// The bookshelf: the book list, the test form, a book's details, the shop page and the account page.
 public class BookshelfJobTests
 {
     const string Tile = "Canvas/SubAppUI/Viewport/content/subappui(Clone)";

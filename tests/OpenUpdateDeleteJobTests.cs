@@ -4,8 +4,8 @@ using System.Linq;
 using System.Threading;
 using Xunit;
 
-// Issue 7, jobs part 2: J16 open, J17 back, J19 delete and J31 Lua in a sub-app, through the
-// program's UI and its open path.
+// Opening a sub-app, going back, deleting it and Lua in a sub-app, through the program's UI and its
+// open path.
 public class OpenUpdateDeleteJobTests
 {
     const string Tile = "Canvas/SubAppUI/Viewport/content/subappui(Clone)";
@@ -30,7 +30,7 @@ public class OpenUpdateDeleteJobTests
         return -1;
     }
 
-    // J16, J31 and J17 on the sample book: its scene bundle's ARBook holds an inactive
+    // Open, Lua and back on the sample book: its scene bundle's ARBook holds an inactive
     // MainController whose XLuaBehaviour runs main.lua from xlua.bundle; the AR camera's start
     // activates it, and the script goes back to the bookshelf on the back key.
     [Fact]

@@ -8,8 +8,8 @@ using UnityEngine.UI;
 using QUAROVEL;
 using Xunit;
 
-// Issues 6 and 7, jobs J21, J23, J24, J26-J30: update notice, help/QA, Wi-Fi-only switch,
-// orientation, AR errors, usage statistics, error tips and log upload, purchase.
+// Update notice, help/QA, Wi-Fi-only switch, orientation, AR errors, usage statistics, error tips
+// and log upload, purchase.
 public class SettingsAndServiceJobTests
 {
 
@@ -29,7 +29,7 @@ public class SettingsAndServiceJobTests
 
     static CanvasGroup Group(string path) { return GameObject.Find(path).GetComponent<CanvasGroup>(); }
 
-    // J21: a higher build in config/appinfo.txt shows the version button's tip; its click opens the download page; an equal build shows none.
+    // A higher build in config/appinfo.txt shows the version button's tip; its click opens the download page; an equal build shows none.
     [Fact]
     public void NewerLauncherBuildShowsTheTipAndItsClickOpensTheDownloadPage()
     {
@@ -70,7 +70,7 @@ public class SettingsAndServiceJobTests
         }
     }
 
-    // J23: help and QA panels open from the menu; copy and call reach the phone.
+    // Help and QA panels open from the menu; copy and call reach the phone.
     [Fact]
     public void HelpAndQaPanelsOpenAndCopyAndCallReachThePhone()
     {
@@ -94,7 +94,7 @@ public class SettingsAndServiceJobTests
         }
     }
 
-    // J24: the switch stores the setting for the user, on carrier data too.
+    // The switch stores the setting for the user, on carrier data too.
     [Fact]
     public void WifiOnlySwitchStoresTheSettingForTheUser()
     {
@@ -124,7 +124,7 @@ public class SettingsAndServiceJobTests
         return done();
     }
 
-    // J24: turning the switch on while on carrier data pauses the app that is downloading, not the others.
+    // Turning the switch on while on carrier data pauses the app that is downloading, not the others.
     [Fact]
     public void WifiOnlyOnCarrierDataPausesTheDownloadingApp()
     {
@@ -135,12 +135,12 @@ public class SettingsAndServiceJobTests
         {
             var apps = new List<AppInfoBean>
             {
-                new AppInfoBean { Cid = "j24-down", Cname = "down", Url = World.ServerUrl + "/vercache" },
-                new AppInfoBean { Cid = "j24-idle", Cname = "idle", Url = World.ServerUrl + "/vercache" },
+                new AppInfoBean { Cid = "carrier-down", Cname = "down", Url = World.ServerUrl + "/vercache" },
+                new AppInfoBean { Cid = "carrier-idle", Cname = "idle", Url = World.ServerUrl + "/vercache" },
             };
             MessageCenter.Instance.SendMsg(new ObjectMessage(OpCode.CMD_Cloudappdataregisterimportapps, apps));
-            // the download of j24-down begins, as the panel's DownButton starts it
-            MessageCenter.Instance.SendMsg(new StringMessage(MsgID.SUBAPPADDSUBBEAN, "j24-down"));
+            // the download of carrier-down begins, as the panel's DownButton starts it
+            MessageCenter.Instance.SendMsg(new StringMessage(MsgID.SUBAPPADDSUBBEAN, "carrier-down"));
             FrameLoop.RunFrames(3);
 
             Environment.SetEnvironmentVariable("STANDIN_NET_TYPE", "2");
@@ -149,19 +149,19 @@ public class SettingsAndServiceJobTests
 
             Environment.SetEnvironmentVariable("STANDIN_NET_TYPE", "1");
             MessageCenter.Instance.SendMsg(new ObjectMessage(MsgID.SAVEPLAYERPREFS, new PlayerPrefsBean("OnlyWiFiDown", 1)));
-            Assert.Equal(new[] { "j24-down" }, pause.heard.Select(m => ((StringMessage)m).value));
+            Assert.Equal(new[] { "carrier-down" }, pause.heard.Select(m => ((StringMessage)m).value));
         }
         finally
         {
             pause.Stop();
             Environment.SetEnvironmentVariable("STANDIN_NET_TYPE", net);
-            MessageCenter.Instance.SendMsg(new StringMessage(OpCode.CMD_Cloudappdataremoveapp, "j24-down"));
-            MessageCenter.Instance.SendMsg(new StringMessage(OpCode.CMD_Cloudappdataremoveapp, "j24-idle"));
+            MessageCenter.Instance.SendMsg(new StringMessage(OpCode.CMD_Cloudappdataremoveapp, "carrier-down"));
+            MessageCenter.Instance.SendMsg(new StringMessage(OpCode.CMD_Cloudappdataremoveapp, "carrier-idle"));
             FrameLoop.RunFrames(5);
         }
     }
 
-    // J25 with J24: the phone reporting carrier data pauses the downloading app of a Wi-Fi-only user.
+    // The phone reporting carrier data pauses the downloading app of a Wi-Fi-only user.
     [Fact]
     public void CarrierNetworkReportPausesTheDownloadOfAWifiOnlyUser()
     {
@@ -177,23 +177,23 @@ public class SettingsAndServiceJobTests
         try
         {
             MessageCenter.Instance.SendMsg(new ObjectMessage(OpCode.CMD_Cloudappdataregisterimportapps,
-                new List<AppInfoBean> { new AppInfoBean { Cid = "j25-down", Cname = "down", Url = World.ServerUrl + "/vercache" } }));
-            MessageCenter.Instance.SendMsg(new StringMessage(MsgID.SUBAPPADDSUBBEAN, "j25-down"));
+                new List<AppInfoBean> { new AppInfoBean { Cid = "reported-down", Cname = "down", Url = World.ServerUrl + "/vercache" } }));
+            MessageCenter.Instance.SendMsg(new StringMessage(MsgID.SUBAPPADDSUBBEAN, "reported-down"));
             MessageCenter.Instance.SendMsg(new ObjectMessage(MsgID.SAVEPLAYERPREFS, new PlayerPrefsBean("OnlyWiFiDown", 1)));
             Assert.Empty(pause.heard);
             GameObject.Find("NativeDataController").GetComponent<NativeDataController>().receiveNativeNetWorkState("1");
-            Assert.Contains(pause.heard, m => ((StringMessage)m).value == "j25-down");
+            Assert.Contains(pause.heard, m => ((StringMessage)m).value == "reported-down");
         }
         finally
         {
             pause.Stop();
             MessageCenter.Instance.SendMsg(new ObjectMessage(MsgID.SAVEPLAYERPREFS, new PlayerPrefsBean("OnlyWiFiDown", 0)));
-            MessageCenter.Instance.SendMsg(new StringMessage(OpCode.CMD_Cloudappdataremoveapp, "j25-down"));
+            MessageCenter.Instance.SendMsg(new StringMessage(OpCode.CMD_Cloudappdataremoveapp, "reported-down"));
             FrameLoop.RunFrames(5);
         }
     }
 
-    // J26: a scene wanting another orientation prompts until the device is turned, then the canvas refits.
+    // A scene wanting another orientation prompts until the device is turned, then the canvas refits.
     [Fact]
     public void OtherOrientationPromptsUntilTurnedThenTheCanvasRefits()
     {
@@ -230,7 +230,7 @@ public class SettingsAndServiceJobTests
         }
     }
 
-    // J27 through the AR scene, the error from the environment: camera refused shows the
+    // Through the AR scene, the error from the environment: camera refused shows the
     // permission panel, whose SettingButton opens the settings and quits; any other init error the
     // restart dialog, whose button quits.
     [Fact]
@@ -264,7 +264,7 @@ public class SettingsAndServiceJobTests
         }
     }
 
-    // J28 from a book's own script, which hands CountManager its own functions: on start a share
+    // From a book's own script, which hands CountManager its own functions: on start a share
     // count and a download count reach the server, and the download's function runs the usage
     // record chain, which adds the session's minute to the server's total and sends the progress
     // file's value; the first back key's share count, sent while the server is down, is cached;
@@ -277,7 +277,7 @@ local counts = CS.CountManager.Instance
 function start()
     counts:updateShareVideoCount(nil)
     local book = CS.SubAppBean()
-    book.appid = 'j28-book'
+    book.appid = 'counted-book'
     local began = CS.UnityEngine.Time.time
     counts:updateAppDownloadCount(book, function(msg)
         if msg ~= '' then return end
@@ -317,7 +317,7 @@ end";
                 app.Send("click Canvas/SubAppPanelCtrl/bottom/StartButton");
                 Assert.True(app.WaitFor("[screen] MainController: shown"), string.Join("\n", app.Lines));
                 Assert.True(FrameWait(() => counter(cdn.Server, "share/heph/1") == 1), string.Join("\n", app.Lines));
-                Assert.True(FrameWait(() => counter(cdn.Server, "down_count/heph/j28-book") == 1), string.Join("\n", app.Lines));
+                Assert.True(FrameWait(() => counter(cdn.Server, "down_count/heph/counted-book") == 1), string.Join("\n", app.Lines));
                 Assert.True(FrameWait(() => state.Read("usage")[usage]?["lastUseTime"] != null), string.Join("\n", app.Lines));
                 var record = state.Read("usage")[usage];
                 Assert.Equal(("6", "0.75"), (record["usedTime"].ToString(), record["useProgress"].ToString()));
@@ -337,7 +337,7 @@ end";
         }
     }
 
-    // J29: a net-band failure of the app lists gets the custom tip (id -870986).
+    // A net-band failure of the app lists gets the custom tip (id -870986).
     [Fact]
     public void AppListFailureGetsTheCustomTip()
     {
@@ -354,7 +354,7 @@ end";
         finally { tip.Stop(); }
     }
 
-    // J29: a data-band exception (a listener throwing) reaches the error centre and its dialog.
+    // A data-band exception (a listener throwing) reaches the error centre and its dialog.
     [Fact]
     public void ListenerExceptionInTheDataBandReachesTheErrorDialog()
     {
@@ -389,7 +389,7 @@ end";
         public int MessagePriority() { return 0; }
     }
 
-    // J29: the log file is uploaded and its record added.
+    // The log file is uploaded and its record added.
     [Fact]
     public void LogFileIsUploadedAndItsRecordAdded()
     {
@@ -398,8 +398,8 @@ end";
         int logs() => File.Exists(Path.Combine(state.StateDir, "logs.jsonl")) ? File.ReadAllLines(Path.Combine(state.StateDir, "logs.jsonl")).Length : 0;
         int before = logs();
         bool hadUser = new DataBase("userbean").Value != null;
-        if (!hadUser) DataManager.Instance.RegisterData("userbean", new UserInfoBean { unionid = "j29-user", type = 1 });
-        string path = Path.Combine(Application.temporaryCachePath, "j29.log");
+        if (!hadUser) DataManager.Instance.RegisterData("userbean", new UserInfoBean { unionid = "log-user", type = 1 });
+        string path = Path.Combine(Application.temporaryCachePath, "logupload.log");
         File.WriteAllText(path, "a log line\n");
         try
         {
@@ -414,7 +414,7 @@ end";
         }
     }
 
-    // J30: pay and restore end unpaid; IOS_UNLOCK stays unset.
+    // Pay and restore end unpaid; IOS_UNLOCK stays unset.
     [Fact]
     public void PayAndRestoreEndUnpaid()
     {
