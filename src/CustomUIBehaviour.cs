@@ -6,13 +6,13 @@ using UnityEngine;
 /// </summary>
 public class CustomUIBehaviour : MonoBehaviour
 {
-    // x: animated in the original; here the change is immediate
-    public virtual void show(bool x = false)
+    // animated: whether the change is to be animated; here it is always immediate
+    public virtual void show(bool animated = false)
     {
         setVisible(true);
     }
 
-    public virtual void hide(bool x = false)
+    public virtual void hide(bool animated = false)
     {
         setVisible(false);
     }

@@ -62,7 +62,7 @@ namespace UnityEngine
         LinuxPlayer = 13,
     }
 
-    // An enum as in the engine; the project's three int comparisons with it are mended in the project.
+    // An enum as in the engine; the project compares its values with ints through a cast.
     public enum NetworkReachability
     {
         NotReachable = 0,
