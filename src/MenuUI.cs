@@ -17,9 +17,9 @@ public class MenuUI : UIControllerBase
         // here.
         msgids = new ushort[]
             {
-                    (ushort)MessageConst.MSG_UI_UPDATEUSERINFO_OK,
-                    (ushort)MessageConst.MSG_UI_UPDATEAPPCONFIGINFO_OK,
-                    (ushort)MessageConst.MSG_UI_UPDATEUSERINFO_NOLOGIN
+                    MessageConst.MSG_UI_UPDATEUSERINFO_OK,
+                    MessageConst.MSG_UI_UPDATEAPPCONFIGINFO_OK,
+                    MessageConst.MSG_UI_UPDATEUSERINFO_NOLOGIN
             };
         RegisterSelf(this, msgids);
     }
@@ -65,21 +65,21 @@ public class MenuUI : UIControllerBase
             // from one click.
             GetUI("title/username").GetComponent<Button>().onClick.AddListener(delegate ()
             {
-                SendMsg(new MessageBase((ushort)MessageConst.MSG_UI_OPEN_LOGIN));
-                SendMsg(new MessageBase((ushort)MessageConst.MSG_UI_EXIT_MENU));
+                SendMsg(new MessageBase(MessageConst.MSG_UI_OPEN_LOGIN));
+                SendMsg(new MessageBase(MessageConst.MSG_UI_EXIT_MENU));
             });
         }
         GetUI("buttom/versionButton").GetComponentInChildren<Text>().text = PlayerPrefs.GetString("version");
         Button helpButton = transform.Find("content/userdomain/helpButton").GetComponent<Button>();
         helpButton.onClick.AddListener(delegate ()
         {
-            SendMsg(new MessageBase((ushort)MessageConst.MSG_UI_HELP_OPEN));
+            SendMsg(new MessageBase(MessageConst.MSG_UI_HELP_OPEN));
         });
 
         Button qaButton = transform.Find("content/userdomain/QAButton").GetComponent<Button>();
         qaButton.onClick.AddListener(delegate ()
         {
-            SendMsg(new MessageBase((ushort)MessageConst.MSG_UI_QA_OPEN));
+            SendMsg(new MessageBase(MessageConst.MSG_UI_QA_OPEN));
         });
 
         // For channel 1 with a user of type 1, the help button is hidden, though its listener was
@@ -96,7 +96,7 @@ public class MenuUI : UIControllerBase
     private void logout()
     {
          MsgTransction trans = new MsgTransction();
-         trans.AddMessage(new MessageBase((ushort)MessageConst.MSG_UI_EXIT_MENU));
+         trans.AddMessage(new MessageBase(MessageConst.MSG_UI_EXIT_MENU));
          trans.AddMessage(new MessageBase(24006));
          trans.onCheck += () =>
          {
@@ -108,7 +108,7 @@ public class MenuUI : UIControllerBase
              bean.title = "确认切换？";
              bean.message = "切换帐号会结束子应用的下载";
              bean.yesmsgs = trans.messageQueen.ToArray();
-             SendMsg(new ObjectMessage((ushort)MessageConst.MSG_UI_SHOW_TIP, bean));
+             SendMsg(new ObjectMessage(MessageConst.MSG_UI_SHOW_TIP, bean));
          };
          trans.Start();
     }
@@ -116,7 +116,7 @@ public class MenuUI : UIControllerBase
     {
         switch (msg.msgID)
         {
-            case (ushort)MessageConst.MSG_UI_UPDATEUSERINFO_OK:
+            case MessageConst.MSG_UI_UPDATEUSERINFO_OK:
                 ObjectMessage okmsg = msg as ObjectMessage;
                 ResloadInfo resload = okmsg.value as ResloadInfo;
 
@@ -141,14 +141,14 @@ public class MenuUI : UIControllerBase
                     GetUI("title/username").GetComponent<Text>().text = "点击登录";
                     GetUI("title/username").GetComponent<Button>().onClick.AddListener(delegate ()
                     {
-                        SendMsg(new MessageBase((ushort)MessageConst.MSG_UI_OPEN_LOGIN));
-                        SendMsg(new MessageBase((ushort)MessageConst.MSG_UI_EXIT_MENU));
+                        SendMsg(new MessageBase(MessageConst.MSG_UI_OPEN_LOGIN));
+                        SendMsg(new MessageBase(MessageConst.MSG_UI_EXIT_MENU));
                     });
                 }
 
 
                 break;
-            case (ushort)MessageConst.MSG_UI_UPDATEAPPCONFIGINFO_OK:
+            case MessageConst.MSG_UI_UPDATEAPPCONFIGINFO_OK:
                 ObjectMessage objMsg = msg as ObjectMessage;
                 AppConfigInfo appinfo = objMsg.value as AppConfigInfo;
                 MsgUIBehaviour versionButton = GetUI("buttom/versionButton");
@@ -161,20 +161,20 @@ public class MenuUI : UIControllerBase
                     // resolved against BUCKETROOTURL keeps that root's host.
                     string url = "webview/download/index.html?" + appinfo.Build + "&" + appinfo.platform;
                     var uri = new System.Uri(new System.Uri(ExtConfig.BUCKETROOTURL), url);
-                    SendMsg(new StringMessage((ushort)MessageConst.MSG_UI_OPENURL, uri.AbsoluteUri));
+                    SendMsg(new StringMessage(MessageConst.MSG_UI_OPENURL, uri.AbsoluteUri));
                 });
 
-                SendMsg(new MessageBase((ushort)MessageConst.MSG_UI_UpdatePlaceMgr));
+                SendMsg(new MessageBase(MessageConst.MSG_UI_UpdatePlaceMgr));
 
                 break;
-            case (ushort)MessageConst.MSG_UI_UPDATEUSERINFO_NOLOGIN:
+            case MessageConst.MSG_UI_UPDATEUSERINFO_NOLOGIN:
                 GetUI("title/username").GetComponent<Text>().text = "点击登录";
                 // the listener init or an earlier message added goes first: one click, one login
                 GetUI("title/username").GetComponent<Button>().onClick.RemoveAllListeners();
                 GetUI("title/username").GetComponent<Button>().onClick.AddListener(delegate ()
                 {
-                    SendMsg(new MessageBase((ushort)MessageConst.MSG_UI_OPEN_LOGIN));
-                    SendMsg(new MessageBase((ushort)MessageConst.MSG_UI_EXIT_MENU));
+                    SendMsg(new MessageBase(MessageConst.MSG_UI_OPEN_LOGIN));
+                    SendMsg(new MessageBase(MessageConst.MSG_UI_EXIT_MENU));
                 });
                 break;
         }
@@ -202,8 +202,8 @@ public class MenuUI : UIControllerBase
            order.autoStartTask = true;
            // The loader answers this order with MSG_UI_UPDATEUSERINFO_OK, which sets the avatar
            // texture in HandleMessage.
-           order.updateOrderTargetMsgID.Add((ushort)MessageConst.MSG_UI_UPDATEUSERINFO_OK);
-           ObjectMessage om = new ObjectMessage((ushort)MessageConst.MSG_RES_NEWORDER, order);
+           order.updateOrderTargetMsgID.Add(MessageConst.MSG_UI_UPDATEUSERINFO_OK);
+           ObjectMessage om = new ObjectMessage(MessageConst.MSG_RES_NEWORDER, order);
            SendMsg(om);
            return order;
        }

@@ -20,8 +20,8 @@ public class NotifyTipsUI : PanelUIBehaviour
     {
         msgids = new ushort[]
                 {
-                    (ushort)MessageConst.MSG_UI_SHOW_CANCEL,
-                    (ushort)MessageConst.MSG_UI_HIDE_CANCEL
+                    MessageConst.MSG_UI_SHOW_CANCEL,
+                    MessageConst.MSG_UI_HIDE_CANCEL
                 };
         RegisterSelf(this, msgids);
     }
@@ -35,10 +35,10 @@ public class NotifyTipsUI : PanelUIBehaviour
         switch (msg.msgID)
         {
 
-            case (ushort)MessageConst.MSG_UI_HIDE_CANCEL:
+            case MessageConst.MSG_UI_HIDE_CANCEL:
                 ObjectMessage hideloadingMsg = msg as ObjectMessage;
                 break;
-            case (ushort)MessageConst.MSG_UI_SHOW_CANCEL:
+            case MessageConst.MSG_UI_SHOW_CANCEL:
                 ObjectMessage showloadingMsg = msg as ObjectMessage;
                 TipsBean bean = showloadingMsg.value as TipsBean;
 

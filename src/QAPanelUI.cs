@@ -20,8 +20,8 @@ public class QAPanelUI : PanelUIBehaviour
     {
         msgids = new ushort[]
                 {
-                    (ushort)MessageConst.MSG_UI_QA_OPEN,
-                    (ushort)MessageConst.MSG_UI_QA_HIDE
+                    MessageConst.MSG_UI_QA_OPEN,
+                    MessageConst.MSG_UI_QA_HIDE
                 };
         RegisterSelf(this, msgids);
     }
@@ -41,10 +41,10 @@ public class QAPanelUI : PanelUIBehaviour
     {
         switch (msg.msgID)
         {
-            case (ushort)MessageConst.MSG_UI_QA_OPEN:
+            case MessageConst.MSG_UI_QA_OPEN:
                 open();
                 break;
-            case (ushort)MessageConst.MSG_UI_QA_HIDE:
+            case MessageConst.MSG_UI_QA_HIDE:
                 close();
                 break;
             default:

@@ -20,7 +20,7 @@ public class ScreenOrientationPanelUI : PanelUIBehaviour
     {
         msgids = new ushort[]
         {
-                (ushort)MessageConst.MSG_UI_UPDATEORIENTATION,
+                MessageConst.MSG_UI_UPDATEORIENTATION,
         };
         RegisterSelf(this, msgids);
         image = GetComponent<Image>();
@@ -34,7 +34,7 @@ public class ScreenOrientationPanelUI : PanelUIBehaviour
 
         switch (msg.msgID)
         {
-            case (ushort)MessageConst.MSG_UI_UPDATEORIENTATION:
+            case MessageConst.MSG_UI_UPDATEORIENTATION:
                 // The tip text is reset first so a suffix from an earlier prompt isn't appended
                 // twice.
                 text.text = tipstr;

@@ -35,9 +35,9 @@ public class SubAppMsgUI : UIControllerBase, IPointerDownHandler, IPointerUpHand
         // but aren't registered here, so they reach this tile only if registered elsewhere.
         msgids = new ushort[]
                     {
-                        (ushort)MessageConst.MSG_UI_DOWNSUBAPP_NOW,
-                        (ushort)MessageConst.MSG_UI_UPDATESUBAPP_INFO,
-                        (ushort)MessageConst.MSG_UI_UPDATESUBAPP,
+                        MessageConst.MSG_UI_DOWNSUBAPP_NOW,
+                        MessageConst.MSG_UI_UPDATESUBAPP_INFO,
+                        MessageConst.MSG_UI_UPDATESUBAPP,
 
                     };
         RegisterSelf(this, msgids);
@@ -46,8 +46,8 @@ public class SubAppMsgUI : UIControllerBase, IPointerDownHandler, IPointerUpHand
     {
         button.onClick.AddListener(delegate ()
         {
-            SendMsg(new MessageBase((ushort)MessageConst.MSG_UI_CHANGESTATE_LOCAL_AND_SAVEDATA));
-            SendMsg(new ObjectMessage((ushort)MessageConst.MSG_UI_OPEN_SUBAPP,data));
+            SendMsg(new MessageBase(MessageConst.MSG_UI_CHANGESTATE_LOCAL_AND_SAVEDATA));
+            SendMsg(new ObjectMessage(MessageConst.MSG_UI_OPEN_SUBAPP,data));
         });
         delmodel.GetComponentInChildren<Button>().onClick.AddListener(delegate ()
         {
@@ -65,17 +65,17 @@ public class SubAppMsgUI : UIControllerBase, IPointerDownHandler, IPointerUpHand
     {
         switch (msg.msgID)
         {
-            case (ushort)MessageConst.MSG_UI_DOWNSUBAPP_NOW:
+            case MessageConst.MSG_UI_DOWNSUBAPP_NOW:
                 ChangeState(SubAppUITranID.download);
                 break;
 
-            case (ushort)MessageConst.MSG_UI_DELSUBAPP:
+            case MessageConst.MSG_UI_DELSUBAPP:
                 ChangeState(SubAppUITranID.delete);
                 break;
-            case (ushort)MessageConst.MSG_UI_CHANGESTATE_LOCAL_AND_SAVEDATA:
+            case MessageConst.MSG_UI_CHANGESTATE_LOCAL_AND_SAVEDATA:
                 ChangeState(SubAppUITranID.local);
                 break;
-            case (ushort)MessageConst.MSG_UI_UPDATESUBAPP_INFO:
+            case MessageConst.MSG_UI_UPDATESUBAPP_INFO:
                 ObjectMessage objMsg = msg as ObjectMessage;
                 SubAppBean bean = objMsg.value as SubAppBean;
                 // Update messages go to every tile; only the one with the same appid applies it.
@@ -86,7 +86,7 @@ public class SubAppMsgUI : UIControllerBase, IPointerDownHandler, IPointerUpHand
                 nametext.text = bean.name;
                 data = bean;
                 break;
-            case (ushort)MessageConst.MSG_UI_UPDATESUBAPP:
+            case MessageConst.MSG_UI_UPDATESUBAPP:
                 ObjectMessage objMsgOne = msg as ObjectMessage;
                 SubAppBean subappBean = objMsgOne.value as SubAppBean;
 
@@ -173,9 +173,9 @@ public class SubAppMsgUI : UIControllerBase, IPointerDownHandler, IPointerUpHand
         // Cancel download, delete cache and delete the record are sent only after the user
         // confirms the tip, in that order.
         MsgTransction trans = new MsgTransction();
-        trans.AddMessage(new StringMessage((ushort)MessageConst.MSG_RES_CANCEL, data.appid),
-            new StringMessage((ushort)MessageConst.MSG_UI_DEL_CACHE_SUBAPP, data.appid),
-        new StringMessage((ushort)MessageConst.MSG_RES_RECORD_DEL, data.appid));
+        trans.AddMessage(new StringMessage(MessageConst.MSG_RES_CANCEL, data.appid),
+            new StringMessage(MessageConst.MSG_UI_DEL_CACHE_SUBAPP, data.appid),
+        new StringMessage(MessageConst.MSG_RES_RECORD_DEL, data.appid));
         trans.onCheck += () =>
         {
             trans.allow = false;
@@ -184,7 +184,7 @@ public class SubAppMsgUI : UIControllerBase, IPointerDownHandler, IPointerUpHand
             bean.title = "卸载子应用？";
             bean.message = "卸载的子应用可以重新下载";
             bean.yesmsgs = trans.messageQueen.ToArray();
-            SendMsg(new ObjectMessage((ushort)MessageConst.MSG_UI_SHOW_TIP, bean));
+            SendMsg(new ObjectMessage(MessageConst.MSG_UI_SHOW_TIP, bean));
         };
         trans.Start();
     }

@@ -12,14 +12,14 @@ public class SubAppUI : UIControllerBase, IEndDragHandler, IPointerClickHandler
     private void Awake()
     {
         msgids = new ushort[]{
-           (ushort)MsgID.CREATESUBAPP,
-           (ushort)MsgID.OPENUI,
-           (ushort)MsgID.SUBAPPBEANCHANGE,
-           (ushort)MsgID.SUBAPPMSGUIDELETE,
-           (ushort)MsgID.SUBAPPMSGUIDELETECANCEL,
-           (ushort)MsgID.REFRESHERROR,
-           (ushort)MsgID.LISTTOLINE,
-           (ushort)MsgID.LINETOLIST};//指定自己接受的消息类型
+           MsgID.CREATESUBAPP,
+           MsgID.OPENUI,
+           MsgID.SUBAPPBEANCHANGE,
+           MsgID.SUBAPPMSGUIDELETE,
+           MsgID.SUBAPPMSGUIDELETECANCEL,
+           MsgID.REFRESHERROR,
+           MsgID.LISTTOLINE,
+           MsgID.LINETOLIST};//指定自己接受的消息类型
         RegisterSelf(this, msgids);
         view = GetComponent<ScrollRect>();
         grid = view.content.GetComponent<GridLayoutGroup>();
@@ -51,7 +51,7 @@ public class SubAppUI : UIControllerBase, IEndDragHandler, IPointerClickHandler
     {
         switch (msg.msgID)
         {
-            case (ushort)MsgID.CREATESUBAPP:
+            case MsgID.CREATESUBAPP:
                 if (refreshanim != null)
                 {
                     // The first book that arrives ends a running pull-to-refresh animation.
@@ -65,25 +65,25 @@ public class SubAppUI : UIControllerBase, IEndDragHandler, IPointerClickHandler
                 createSubApp(appbean);
                 break;
 
-            case (ushort)MsgID.SUBAPPMSGUIDELETE:
+            case MsgID.SUBAPPMSGUIDELETE:
                 isdelmodel = true;
                 break;
 
-            case (ushort)MsgID.SUBAPPMSGUIDELETECANCEL:
+            case MsgID.SUBAPPMSGUIDELETECANCEL:
                 isdelmodel = false;
                 break;
 
-            case (ushort)MsgID.LINETOLIST:
+            case MsgID.LINETOLIST:
                 grid.childAlignment = TextAnchor.UpperLeft;
                 // The list layout left-aligns the grid with a 56-unit left inset; the line layout
                 // centers it with no inset.
                 grid.padding.left = 56;
                 break;
-            case (ushort)MsgID.LISTTOLINE:
+            case MsgID.LISTTOLINE:
                 grid.childAlignment = TextAnchor.UpperCenter;
                 grid.padding.left = 0;
                 break;
-            case (ushort)MsgID.REFRESHERROR:
+            case MsgID.REFRESHERROR:
                 GetUI("Viewport/error").open();
                 // With no network, the button opens system network settings and then restores the
                 // default refresh tip for the next error.
@@ -120,7 +120,7 @@ public class SubAppUI : UIControllerBase, IEndDragHandler, IPointerClickHandler
         seticon.onClick.AddListener(() =>
         {
             GetUI("Viewport/error").close();
-            SendMsg(new MessageBase((ushort)MsgID.REFRESHCLOUDSUBAPPLIST));
+            SendMsg(new MessageBase(MsgID.REFRESHCLOUDSUBAPPLIST));
         });
     }
 
@@ -147,7 +147,7 @@ public class SubAppUI : UIControllerBase, IEndDragHandler, IPointerClickHandler
                 // The list request is deferred by 0.01s, so the indicator is shown and the content
                 // pinned before it is sent.
                 ObsavelBehaviourTools.getInstance().delaySec(0.01f, () => {
-                    SendMsg(new MessageBase((ushort)MsgID.REFRESHCLOUDSUBAPPLIST));//刷新
+                    SendMsg(new MessageBase(MsgID.REFRESHCLOUDSUBAPPLIST));//刷新
                 });
                 //强制结束刷新10秒
                 ObsavelBehaviourTools.getInstance().delaySec(10, () => {

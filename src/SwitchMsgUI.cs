@@ -20,10 +20,10 @@ public class SwitchMsgUI : UIControllerBase
     private void Awake()
     {
         msgids = new ushort[]{
-            (ushort)MsgID.SUBAPPMSGDELETEPROPER,
-            (ushort)MsgID.SUBAPPMSGDELETEALL, 
-            (ushort)MsgID.REFRESHUI,
-            (ushort)MsgID.CHANGEAPPDISPLAYTYPE};//指定自己接受的消息类型
+            MsgID.SUBAPPMSGDELETEPROPER,
+            MsgID.SUBAPPMSGDELETEALL, 
+            MsgID.REFRESHUI,
+            MsgID.CHANGEAPPDISPLAYTYPE};//指定自己接受的消息类型
         RegisterSelf(this, msgids);
     }
 
@@ -113,22 +113,22 @@ public class SwitchMsgUI : UIControllerBase
     {
         on.Invoke();
         // The saved value is 1 for on and 0 for off, whichever end of the track on is.
-        SendMsg(new ObjectMessage((ushort)MsgID.SAVEPLAYERPREFS,new PlayerPrefsBean(key,1,true)));
+        SendMsg(new ObjectMessage(MsgID.SAVEPLAYERPREFS,new PlayerPrefsBean(key,1,true)));
     }
 
     private void close() {
         off.Invoke();
-        SendMsg(new ObjectMessage((ushort)MsgID.SAVEPLAYERPREFS, new PlayerPrefsBean(key, 0, true)));
+        SendMsg(new ObjectMessage(MsgID.SAVEPLAYERPREFS, new PlayerPrefsBean(key, 0, true)));
     }
 
     public override bool HandleMessage(MessageBase msg)
     {
         switch (msg.msgID)
         {
-            case (ushort)MsgID.SUBAPPMSGDELETEPROPER:
+            case MsgID.SUBAPPMSGDELETEPROPER:
                 
                 break;
-            case (ushort)MsgID.CHANGEAPPDISPLAYTYPE:
+            case MsgID.CHANGEAPPDISPLAYTYPE:
                 
                 break;
         }

@@ -19,11 +19,11 @@ public class SubAppPanelCtrl : PanelUIBehaviour , IDragHandler
     {
         scrollrect = GetComponent<ScrollRect>();
         msgids = new ushort[]{
-            (ushort)MsgID.SUBAPPOPEN,
-            (ushort)MsgID.SUBAPPBEANCHANGE,
-            (ushort)MsgID.DOWNICONFIN,
-            (ushort)MsgID.SUBAPPCHANGETRAN,
-            (ushort)MsgID.SUBAPPREFRESH
+            MsgID.SUBAPPOPEN,
+            MsgID.SUBAPPBEANCHANGE,
+            MsgID.DOWNICONFIN,
+            MsgID.SUBAPPCHANGETRAN,
+            MsgID.SUBAPPREFRESH
         };
         RegisterSelf(this, msgids);
 
@@ -148,7 +148,7 @@ public class SubAppPanelCtrl : PanelUIBehaviour , IDragHandler
     {
         switch (msg.msgID)
         {
-            case (ushort)MsgID.SUBAPPOPEN: //打开一个资源
+            case MsgID.SUBAPPOPEN: //打开一个资源
                 ObjectMessage om = msg as ObjectMessage;
                 curAppbean = om.value as SubAppBean;
                 Debug.Log(curAppbean.intruduction);
@@ -157,7 +157,7 @@ public class SubAppPanelCtrl : PanelUIBehaviour , IDragHandler
                 open();
                 break;
 
-            case (ushort)MsgID.SUBAPPBEANCHANGE: //资源状态改变
+            case MsgID.SUBAPPBEANCHANGE: //资源状态改变
                 ObjectMessage om2 = msg as ObjectMessage;
                 var curbean = om2.value as SubAppBean;
                 // Only changes to the bean currently shown refresh the panel. The comparison is by
@@ -168,19 +168,19 @@ public class SubAppPanelCtrl : PanelUIBehaviour , IDragHandler
                 }
                 refreshUI();
                 break;
-            case (ushort)MsgID.DOWNICONFIN: //icon下载完成
+            case MsgID.DOWNICONFIN: //icon下载完成
                 ObjectMessage om3 = msg as ObjectMessage;
                 var icontexture = (om3.value as SubAppBean).iconTexture;
                 GetUI("viewport/content/info/icon").GetComponent<RawImage>().texture = curAppbean.iconTexture;
                 break;
-            case (ushort)MsgID.SUBAPPCHANGETRAN:
+            case MsgID.SUBAPPCHANGETRAN:
                 // Other components switch this panel's state by sending a SubAppPanelTranID
                 // through this message.
                 ObjectMessage om4 = msg as ObjectMessage;
                 SubAppPanelTranID curid = (SubAppPanelTranID)om4.value;
                 ChangeState(curid);
                 break;
-            case (ushort)MsgID.SUBAPPREFRESH:
+            case MsgID.SUBAPPREFRESH:
                 break;
         }
 
@@ -279,7 +279,7 @@ public class SubAppPanelCtrl : PanelUIBehaviour , IDragHandler
         // not wait for the downloader.
         if (curAppbean == null) { Debug.LogError("This SubAppbean is null"); return; }
         curAppbean.type = SubAppType.PAUSE;
-        SendMsg(new StringMessage((ushort)MsgID.PAUSEDOWNLOAD, curAppbean.appid));
+        SendMsg(new StringMessage(MsgID.PAUSEDOWNLOAD, curAppbean.appid));
     }
 
     //停止下载
@@ -290,12 +290,12 @@ public class SubAppPanelCtrl : PanelUIBehaviour , IDragHandler
         // The last message moves this panel back to cloud after the download is torn down. Queue
         // order is the order the messages are sent.
         trans.AddMessage(
-            new StringMessage((ushort)MsgID.PAUSEDOWNLOADONE, curAppbean.appid),
-            new StringMessage((ushort)MsgID.DELADDZIPIDNET, curAppbean.appid),
-            new StringMessage((ushort)MsgID.CANCELDOWNTASK, curAppbean.appid),
-            new StringMessage((ushort)MsgID.DELUNLIST, curAppbean.appid),
-            new StringMessage((ushort)MsgID.PAUSEDOWNLOADONE, curAppbean.appid),
-            new ObjectMessage((ushort)MsgID.SUBAPPCHANGETRAN, SubAppPanelTranID.cloud)//自身转换云端状态
+            new StringMessage(MsgID.PAUSEDOWNLOADONE, curAppbean.appid),
+            new StringMessage(MsgID.DELADDZIPIDNET, curAppbean.appid),
+            new StringMessage(MsgID.CANCELDOWNTASK, curAppbean.appid),
+            new StringMessage(MsgID.DELUNLIST, curAppbean.appid),
+            new StringMessage(MsgID.PAUSEDOWNLOADONE, curAppbean.appid),
+            new ObjectMessage(MsgID.SUBAPPCHANGETRAN, SubAppPanelTranID.cloud)//自身转换云端状态
             );
         // Clearing allow holds the whole queue. It is sent only through the confirm button's
         // yesmsgs, so nothing is stopped if the user cancels.
@@ -307,7 +307,7 @@ public class SubAppPanelCtrl : PanelUIBehaviour , IDragHandler
             tipsbean.title = "结束下载?";
             tipsbean.message = "结束下载将无法断点续传";
             tipsbean.yesmsgs = trans.messageQueen.ToArray();
-            SendMsg(new ObjectMessage((ushort)MsgID.SENDTIPS, tipsbean));
+            SendMsg(new ObjectMessage(MsgID.SENDTIPS, tipsbean));
         };
         trans.Start();
     }
@@ -319,12 +319,12 @@ public class SubAppPanelCtrl : PanelUIBehaviour , IDragHandler
         if (curAppbean == null) { Debug.LogError("This SubAppbean is null"); return; }
         MsgTransction trans = new MsgTransction();
         trans.AddMessage(
-            new StringMessage((ushort)MsgID.PAUSEDOWNLOADONE, curAppbean.appid),
-            new StringMessage((ushort)MsgID.DELADDZIPIDNET, curAppbean.appid),
-            new StringMessage((ushort)MsgID.CANCELDOWNTASK, curAppbean.appid),
-            new StringMessage((ushort)MsgID.DELUNLIST, curAppbean.appid),
-            new StringMessage((ushort)MsgID.PAUSEDOWNLOADONE, curAppbean.appid),
-            new ObjectMessage((ushort)MsgID.SUBAPPCHANGETRAN, SubAppPanelTranID.cloud)//自身转换云端状态
+            new StringMessage(MsgID.PAUSEDOWNLOADONE, curAppbean.appid),
+            new StringMessage(MsgID.DELADDZIPIDNET, curAppbean.appid),
+            new StringMessage(MsgID.CANCELDOWNTASK, curAppbean.appid),
+            new StringMessage(MsgID.DELUNLIST, curAppbean.appid),
+            new StringMessage(MsgID.PAUSEDOWNLOADONE, curAppbean.appid),
+            new ObjectMessage(MsgID.SUBAPPCHANGETRAN, SubAppPanelTranID.cloud)//自身转换云端状态
             );
         // As in StopDown, everything waits for confirmation. The tip warns that already downloaded
         // files are deleted.
@@ -336,7 +336,7 @@ public class SubAppPanelCtrl : PanelUIBehaviour , IDragHandler
             tipsbean.title = "结束安装";
             tipsbean.message = "结束安装将会删除这本书已下载的文件";
             tipsbean.yesmsgs = trans.messageQueen.ToArray();
-            SendMsg(new ObjectMessage((ushort)MsgID.SENDTIPS, tipsbean));
+            SendMsg(new ObjectMessage(MsgID.SENDTIPS, tipsbean));
         };
         trans.Start();
     }
@@ -350,10 +350,10 @@ public class SubAppPanelCtrl : PanelUIBehaviour , IDragHandler
         // There is no confirmation step. The panel returns to local, and resconfig is re-sent
         // before the update is cancelled.
         trans.AddMessage(
-            new StringMessage((ushort)MsgID.PAUSEDOWNLOADONE, curAppbean.appid),
-            new ObjectMessage((ushort)MsgID.SUBAPPCHANGETRAN, SubAppPanelTranID.local),
-            new ObjectMessage((ushort)MsgID.ADZIPRESPARA, resconfig),
-            new StringMessage((ushort)MsgID.CANCELUPDATE, curAppbean.appid)
+            new StringMessage(MsgID.PAUSEDOWNLOADONE, curAppbean.appid),
+            new ObjectMessage(MsgID.SUBAPPCHANGETRAN, SubAppPanelTranID.local),
+            new ObjectMessage(MsgID.ADZIPRESPARA, resconfig),
+            new StringMessage(MsgID.CANCELUPDATE, curAppbean.appid)
             );
         trans.Start();
 
@@ -366,9 +366,9 @@ public class SubAppPanelCtrl : PanelUIBehaviour , IDragHandler
 
         MsgTransction trans = new MsgTransction();
         trans.AddMessage(
-            new StringMessage((ushort)MsgID.SUBAPPADDSUBBEAN, curAppbean.appid),
-            new ObjectMessage((ushort)MsgID.ADDZIPIDNET, curAppbean),
-            new ObjectMessage((ushort)MsgID.SUBAPPCHANGETRAN, SubAppPanelTranID.download)//自身转换下载状态
+            new StringMessage(MsgID.SUBAPPADDSUBBEAN, curAppbean.appid),
+            new ObjectMessage(MsgID.ADDZIPIDNET, curAppbean),
+            new ObjectMessage(MsgID.SUBAPPCHANGETRAN, SubAppPanelTranID.download)//自身转换下载状态
             );
         // getNetState 0 means no network: the queue is dropped and the confirm button only opens
         // network settings. With the Wi-Fi-only setting (isonlywifi 1) and a state other than 2,
@@ -385,8 +385,8 @@ public class SubAppPanelCtrl : PanelUIBehaviour , IDragHandler
                 tipsbean.buttonNames = new string[] { "检查设置", "取消" };
                 tipsbean.title = "无法连接网络";
                 tipsbean.message = "网络失去连接，请检查网络设置并重试";
-                tipsbean.yesmsgs = new MessageBase[] { new MessageBase((ushort)MsgID.NETWORKSETTING) };
-                SendMsg(new ObjectMessage((ushort)MsgID.SENDTIPS, tipsbean));
+                tipsbean.yesmsgs = new MessageBase[] { new MessageBase(MsgID.NETWORKSETTING) };
+                SendMsg(new ObjectMessage(MsgID.SENDTIPS, tipsbean));
             }
             else if (userbean.isonlywifi == 1 && Config.getNetState() != 2)
             {
@@ -396,7 +396,7 @@ public class SubAppPanelCtrl : PanelUIBehaviour , IDragHandler
                 tipsbean.title = "使用运营商网络下载？";
                 tipsbean.message = "已开启流量提醒，运营商网络下载会产生超额流量费";
                 tipsbean.yesmsgs = trans.messageQueen.ToArray();
-                SendMsg(new ObjectMessage((ushort)MsgID.SENDTIPS, tipsbean));
+                SendMsg(new ObjectMessage(MsgID.SENDTIPS, tipsbean));
             }
         };
         trans.Start();
@@ -416,9 +416,9 @@ public class SubAppPanelCtrl : PanelUIBehaviour , IDragHandler
         }
         MsgTransction trans = new MsgTransction();
         trans.AddMessage(
-            new StringMessage((ushort)MsgID.SUBAPPADDSUBBEAN, curAppbean.appid),
-            new StringMessage((ushort)MsgID.RESUMEDOWNLOAD, curAppbean.appid),
-            new ObjectMessage((ushort)MsgID.SUBAPPCHANGETRAN, SubAppPanelTranID.download)
+            new StringMessage(MsgID.SUBAPPADDSUBBEAN, curAppbean.appid),
+            new StringMessage(MsgID.RESUMEDOWNLOAD, curAppbean.appid),
+            new ObjectMessage(MsgID.SUBAPPCHANGETRAN, SubAppPanelTranID.download)
             );
         // These are the same network checks as StartDown. Confirming the mobile-data warning
         // resumes with the queued messages.
@@ -433,8 +433,8 @@ public class SubAppPanelCtrl : PanelUIBehaviour , IDragHandler
                 tipsbean.buttonNames = new string[] { "检查设置", "取消" };
                 tipsbean.title = "无法连接网络";
                 tipsbean.message = "网络失去连接，请检查网络设置并重试";
-                tipsbean.yesmsgs = new MessageBase[] { new MessageBase((ushort)MsgID.NETWORKSETTING) };
-                SendMsg(new ObjectMessage((ushort)MsgID.SENDTIPS, tipsbean));
+                tipsbean.yesmsgs = new MessageBase[] { new MessageBase(MsgID.NETWORKSETTING) };
+                SendMsg(new ObjectMessage(MsgID.SENDTIPS, tipsbean));
             }
             else if (userbean.isonlywifi == 1 && Config.getNetState() != 2)
             {
@@ -444,7 +444,7 @@ public class SubAppPanelCtrl : PanelUIBehaviour , IDragHandler
                 tipsbean.title = "使用运营商网络下载？";
                 tipsbean.message = "已开启流量提醒，运营商网络下载会产生超额流量费";
                 tipsbean.yesmsgs = trans.messageQueen.ToArray();
-                SendMsg(new ObjectMessage((ushort)MsgID.SENDTIPS, tipsbean));
+                SendMsg(new ObjectMessage(MsgID.SENDTIPS, tipsbean));
             }
 
         };
@@ -462,12 +462,12 @@ public class SubAppPanelCtrl : PanelUIBehaviour , IDragHandler
         // The old task is removed and cancelled before the bean is added again, so the download
         // starts from zero rather than resuming.
         trans.AddMessage(
-            new StringMessage((ushort)MsgID.DELADDZIPIDNET, curAppbean.appid),
-            new StringMessage((ushort)MsgID.CANCELDOWNTASK, curAppbean.appid),
-            new StringMessage((ushort)MsgID.DELUNLIST, curAppbean.appid),
-            new StringMessage((ushort)MsgID.PAUSEDOWNLOADONE, curAppbean.appid),
-            new ObjectMessage((ushort)MsgID.ADDZIPIDNET, curAppbean),
-            new ObjectMessage((ushort)MsgID.SUBAPPCHANGETRAN, SubAppPanelTranID.download)//自身转换下载状态
+            new StringMessage(MsgID.DELADDZIPIDNET, curAppbean.appid),
+            new StringMessage(MsgID.CANCELDOWNTASK, curAppbean.appid),
+            new StringMessage(MsgID.DELUNLIST, curAppbean.appid),
+            new StringMessage(MsgID.PAUSEDOWNLOADONE, curAppbean.appid),
+            new ObjectMessage(MsgID.ADDZIPIDNET, curAppbean),
+            new ObjectMessage(MsgID.SUBAPPCHANGETRAN, SubAppPanelTranID.download)//自身转换下载状态
             );
         trans.onCheck += () =>
         {
@@ -480,8 +480,8 @@ public class SubAppPanelCtrl : PanelUIBehaviour , IDragHandler
                 tipsbean.buttonNames = new string[] { "检查设置", "取消" };
                 tipsbean.title = "无法连接网络";
                 tipsbean.message = "网络失去连接，请检查网络设置并重试";
-                tipsbean.yesmsgs = new MessageBase[] { new MessageBase((ushort)MsgID.NETWORKSETTING) };
-                SendMsg(new ObjectMessage((ushort)MsgID.SENDTIPS, tipsbean));
+                tipsbean.yesmsgs = new MessageBase[] { new MessageBase(MsgID.NETWORKSETTING) };
+                SendMsg(new ObjectMessage(MsgID.SENDTIPS, tipsbean));
             }
             else if (userbean.isonlywifi == 1 && Config.getNetState() != 2)
             {
@@ -491,7 +491,7 @@ public class SubAppPanelCtrl : PanelUIBehaviour , IDragHandler
                 tipsbean.title = "使用运营商网络下载？";
                 tipsbean.message = "已开启流量提醒，运营商网络下载会产生超额流量费";
                 tipsbean.yesmsgs = trans.messageQueen.ToArray();
-                SendMsg(new ObjectMessage((ushort)MsgID.SENDTIPS, tipsbean));
+                SendMsg(new ObjectMessage(MsgID.SENDTIPS, tipsbean));
             }
         };
         trans.Start();
@@ -507,7 +507,7 @@ public class SubAppPanelCtrl : PanelUIBehaviour , IDragHandler
 
         // Entering loading first means a close arriving during install is ignored.
         ChangeState(SubAppPanelTranID.loading);
-        SendMsg(new ObjectMessage((ushort)MsgID.ADINSTALLZIP, resconfig));
+        SendMsg(new ObjectMessage(MsgID.ADINSTALLZIP, resconfig));
     }
 
     
