@@ -21,7 +21,7 @@ public class AuthPanelUI : PanelUIBehaviour
     // Use this for initialization
     private void Start()
     {
-        ((UnityEngine.UI.Button)base.GetUI("buttom/SettingButton").GetComponent<UnityEngine.UI.Button>()).onClick.AddListener(delegate ()
+        base.GetUI("buttom/SettingButton").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(delegate ()
         {
             // The settings screen is opened first, then 27010 is broadcast so other listeners can
             // react.

@@ -28,9 +28,9 @@ public class BrowserMainPanelUI : UIControllerBase
         // The toggles are looked up by child name under bottomPanel; renaming one in the scene
         // breaks this lookup.
         MsgUIBehaviour mSGUIBase = GetUI("bottomPanel");
-        this.cloudbutton = ((UnityEngine.UI.Toggle)mSGUIBase.transform.Find("CloudButton").GetComponent<UnityEngine.UI.Toggle>());
-        this.shopbutton = ((UnityEngine.UI.Toggle)mSGUIBase.transform.Find("ShopButton").GetComponent<UnityEngine.UI.Toggle>());
-        this.settingbutton = ((UnityEngine.UI.Toggle)mSGUIBase.transform.Find("SettingButton").GetComponent<UnityEngine.UI.Toggle>());
+        this.cloudbutton = mSGUIBase.transform.Find("CloudButton").GetComponent<UnityEngine.UI.Toggle>();
+        this.shopbutton = mSGUIBase.transform.Find("ShopButton").GetComponent<UnityEngine.UI.Toggle>();
+        this.settingbutton = mSGUIBase.transform.Find("SettingButton").GetComponent<UnityEngine.UI.Toggle>();
         init();
     }
 
@@ -71,7 +71,7 @@ public class BrowserMainPanelUI : UIControllerBase
                 GetUI("titlePanel").transform.Find("text").GetComponent<Text>().text = "我的账号";
             }
         });
-        ((UnityEngine.UI.Button)base.GetUI("titlePanel").transform.Find("cancle").GetComponent<UnityEngine.UI.Button>()).onClick.AddListener(delegate ()
+        base.GetUI("titlePanel").transform.Find("cancle").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(delegate ()
         {
             // Cancel only resets the title bar; it does not close any other panel.
             SendMsg(new MessageBase(15037));

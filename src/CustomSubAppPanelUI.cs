@@ -25,11 +25,11 @@ public class CustomSubAppPanelUI : PanelUIBehaviour
 
     private void Start()
     {
-        this.bucketinput = ((UnityEngine.UI.InputField)base.GetUI("list/UriInputField").GetComponent<UnityEngine.UI.InputField>());
-        this.appidinput = ((UnityEngine.UI.InputField)base.GetUI("list/SubAppidInputField").GetComponent<UnityEngine.UI.InputField>());
+        this.bucketinput = base.GetUI("list/UriInputField").GetComponent<UnityEngine.UI.InputField>();
+        this.appidinput = base.GetUI("list/SubAppidInputField").GetComponent<UnityEngine.UI.InputField>();
         this.bucketinput.text = PlayerPrefs.GetString("CustomSubAppInfoUrl", this.bucketinput.text);
         this.appidinput.text = PlayerPrefs.GetString("CustomSubAppInfoAppid", this.appidinput.text);
-        this.submitBT = ((UnityEngine.UI.Button)base.GetUI("SubmitButton").GetComponent<UnityEngine.UI.Button>());
+        this.submitBT = base.GetUI("SubmitButton").GetComponent<UnityEngine.UI.Button>();
         this.submitBT.onClick.AddListener(new UnityEngine.Events.UnityAction(this.Submit));
     }
 

@@ -30,8 +30,8 @@ public class DialogTipUI : PanelUIBehaviour
     // Use this for initialization
     private void Start()
     {
-        this.yesbutton = ((UnityEngine.UI.Button)base.GetUI("div/YesButton").GetComponent<UnityEngine.UI.Button>());
-        this.nobutton = ((UnityEngine.UI.Button)base.GetUI("div/NoButton").GetComponent<UnityEngine.UI.Button>());
+        this.yesbutton = base.GetUI("div/YesButton").GetComponent<UnityEngine.UI.Button>();
+        this.nobutton = base.GetUI("div/NoButton").GetComponent<UnityEngine.UI.Button>();
         // The resting position of div is recorded here.
         this.initlocalpostion = base.transform.Find("div").localPosition;
     }

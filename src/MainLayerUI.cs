@@ -26,7 +26,7 @@ public class MainLayerUI : UIControllerBase
     // Use this for initialization
     private void Start()
     {
-        this.snap = ((UnityEngine.UI.Extensions.ScrollSnap)base.GetUI("Panel/ScrollSnap").GetComponent<UnityEngine.UI.Extensions.ScrollSnap>());
+        this.snap = base.GetUI("Panel/ScrollSnap").GetComponent<UnityEngine.UI.Extensions.ScrollSnap>();
         // Advances the banner every 3 s, starting 3 s after Start.
         base.InvokeRepeating("changeImage", 3f, 3f);
     }
@@ -81,8 +81,8 @@ public class MainLayerUI : UIControllerBase
                 Debug.Log("mainmenuLoggedin");
                 base.GetUI("Panel/WXLoginButton").hide();
                 base.GetUI("Panel/GuestLoginButton").hide();
-                ((UnityEngine.UI.Button)base.GetUI("Panel/WXLoginButton").GetComponent<UnityEngine.UI.Button>()).onClick.RemoveListener(new UnityEngine.Events.UnityAction(this.WXLogin));
-                ((UnityEngine.UI.Button)base.GetUI("Panel/GuestLoginButton").GetComponent<UnityEngine.UI.Button>()).onClick.RemoveListener(new UnityEngine.Events.UnityAction(this.GuestLogin));
+                base.GetUI("Panel/WXLoginButton").GetComponent<UnityEngine.UI.Button>().onClick.RemoveListener(new UnityEngine.Events.UnityAction(this.WXLogin));
+                base.GetUI("Panel/GuestLoginButton").GetComponent<UnityEngine.UI.Button>().onClick.RemoveListener(new UnityEngine.Events.UnityAction(this.GuestLogin));
                 break;
 
             case 15051:
@@ -96,10 +96,10 @@ public class MainLayerUI : UIControllerBase
     public void show()
     {
         // a listener added by an earlier show is removed first, so one click logs in once
-        ((UnityEngine.UI.Button)base.GetUI("Panel/WXLoginButton").GetComponent<UnityEngine.UI.Button>()).onClick.RemoveListener(new UnityEngine.Events.UnityAction(this.WXLogin));
-        ((UnityEngine.UI.Button)base.GetUI("Panel/GuestLoginButton").GetComponent<UnityEngine.UI.Button>()).onClick.RemoveListener(new UnityEngine.Events.UnityAction(this.GuestLogin));
-        ((UnityEngine.UI.Button)base.GetUI("Panel/WXLoginButton").GetComponent<UnityEngine.UI.Button>()).onClick.AddListener(new UnityEngine.Events.UnityAction(this.WXLogin));
-        ((UnityEngine.UI.Button)base.GetUI("Panel/GuestLoginButton").GetComponent<UnityEngine.UI.Button>()).onClick.AddListener(new UnityEngine.Events.UnityAction(this.GuestLogin));
+        base.GetUI("Panel/WXLoginButton").GetComponent<UnityEngine.UI.Button>().onClick.RemoveListener(new UnityEngine.Events.UnityAction(this.WXLogin));
+        base.GetUI("Panel/GuestLoginButton").GetComponent<UnityEngine.UI.Button>().onClick.RemoveListener(new UnityEngine.Events.UnityAction(this.GuestLogin));
+        base.GetUI("Panel/WXLoginButton").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(new UnityEngine.Events.UnityAction(this.WXLogin));
+        base.GetUI("Panel/GuestLoginButton").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(new UnityEngine.Events.UnityAction(this.GuestLogin));
 
         // Expects the usertypelist value to be a UserType array; anything else makes array null
         // and the loop throws.
