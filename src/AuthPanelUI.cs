@@ -32,8 +32,7 @@ public class AuthPanelUI : PanelUIBehaviour
 
     public override bool HandleMessage(MessageBase msg)
     {
-        ushort msgID = msg.msgID;
-        if (msgID == (ushort)15080)
+        if (msg.msgID == 15080)
         {
             base.open(true);
         }

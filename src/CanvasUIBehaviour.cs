@@ -23,8 +23,7 @@ public class CanvasUIBehaviour : UIControllerBase
 
     public override bool HandleMessage(MessageBase msg)
     {
-        ushort msgID = msg.msgID;
-        if (msgID == (ushort)15025)
+        if (msg.msgID == 15025)
         {
             // ScreenOrientation.Landscape is the same value as LandscapeLeft, so this check covers
             // both landscape sides.

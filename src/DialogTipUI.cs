@@ -38,11 +38,9 @@ public class DialogTipUI : PanelUIBehaviour
 
     public override bool HandleMessage(MessageBase msg)
     {
-        ushort msgID = msg.msgID;
-        switch (msgID)
+        switch (msg.msgID)
         {
             case 15001:
-                ObjectMessage objectMessage5 = msg as ObjectMessage;
                 break;
             case 15004:
                 // A close started here is not awaited; _open waits on isopen instead.
@@ -50,8 +48,7 @@ public class DialogTipUI : PanelUIBehaviour
                 {
                     this.close(true);
                 }
-                ObjectMessage objectMessage3 = msg as ObjectMessage;
-                TipsBean tipsBean = objectMessage3.value as TipsBean;
+                TipsBean tipsBean = (msg as ObjectMessage).value as TipsBean;
                 // The listeners are cleared first, so an earlier dialog's callbacks cannot fire
                 // for this one.
                 this.yesbutton.onClick.RemoveAllListeners();

@@ -77,8 +77,7 @@ public class ErrorCenterController : ErrorControllerBase
     void HandleApplicationError(TipsBean msg)
     {
         MessageException exception = (msg as ErrorTipsBean).messageException;
-        ushort msgID = exception.errorentry.errormsg.msgID;
-        switch (msgID)
+        switch (exception.errorentry.errormsg.msgID)
         {
             default:
                 break;
@@ -111,8 +110,7 @@ public class ErrorCenterController : ErrorControllerBase
     {
         ErrorTipsBean errorbean = msg as ErrorTipsBean;
         MessageException exception = errorbean.messageException;
-        ushort msgID = exception.errorentry.errormsg.msgID;
-        switch (msgID)
+        switch (exception.errorentry.errormsg.msgID)
         {
             case MsgIDs.DOWNLOAD_ERROR:
                 DownResTask downresTask = exception.errorentry.info as DownResTask;
@@ -228,8 +226,7 @@ public class ErrorCenterController : ErrorControllerBase
     {
         ErrorTipsBean errorbean = msg as ErrorTipsBean;
         MessageException exception = errorbean.messageException;
-        ushort msgID = exception.errorentry.errormsg.msgID;
-        switch (msgID)
+        switch (exception.errorentry.errormsg.msgID)
         {
             case MsgIDs.RES_HANDLE_ERROR:
                 TaskBase task = exception.errorentry.info as TaskBase;

@@ -26,7 +26,6 @@ public class LoadingPanel : PanelUIBehaviour
         switch (msg.msgID)
         {
             case 15085:
-                ObjectMessage objectMessage = msg as ObjectMessage;
                 break;
             case 15086:
                 base.open(true);

@@ -51,8 +51,7 @@ public class MainLayerUI : UIControllerBase
                 {
                     // -999 in the first callback argument is the only value that shows the login
                     // buttons.
-                    int num = (int)objs[0];
-                    if (num == -999)
+                    if ((int)objs[0] == -999)
                     {
                         this.show();
                     }

@@ -203,8 +203,7 @@ public class MenuUI : UIControllerBase
            // The loader answers this order with MSG_UI_UPDATEUSERINFO_OK, which sets the avatar
            // texture in HandleMessage.
            order.updateOrderTargetMsgID.Add(MessageConst.MSG_UI_UPDATEUSERINFO_OK);
-           ObjectMessage om = new ObjectMessage(MessageConst.MSG_RES_NEWORDER, order);
-           SendMsg(om);
+           SendMsg(new ObjectMessage(MessageConst.MSG_RES_NEWORDER, order));
            return order;
        }
 

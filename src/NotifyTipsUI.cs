@@ -36,7 +36,6 @@ public class NotifyTipsUI : PanelUIBehaviour
         {
 
             case MessageConst.MSG_UI_HIDE_CANCEL:
-                ObjectMessage hideloadingMsg = msg as ObjectMessage;
                 break;
             case MessageConst.MSG_UI_SHOW_CANCEL:
                 ObjectMessage showloadingMsg = msg as ObjectMessage;

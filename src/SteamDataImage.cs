@@ -104,8 +104,7 @@ public class SteamDataImage : UIControllerBase {
         order.autoAssignTask = true;
         // The result comes back as RESP_DATAM_LOADED, which Awake registers for.
         order.updateOrderTargetMsgID.Add(MessageConst.RESP_DATAM_LOADED);
-        ObjectMessage msg = new ObjectMessage(MessageConst.REQ_DATAM_CHREATEORDER, order);
-        SendMsg(msg);
+        SendMsg(new ObjectMessage(MessageConst.REQ_DATAM_CHREATEORDER, order));
     }
 
 }

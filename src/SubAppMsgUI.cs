@@ -96,9 +96,7 @@ public class SubAppMsgUI : UIControllerBase, IPointerDownHandler, IPointerUpHand
                 }
                 data = subappBean;
 
-                Texture2D icontex = subappBean.iconTexture;
-
-                RefreshRawImageTexture(icon.GetComponent<RawImage>(), icontex);
+                RefreshRawImageTexture(icon.GetComponent<RawImage>(), subappBean.iconTexture);
                 break;
         }
         return true;

@@ -37,7 +37,7 @@ public class UpdatePanelUI : PanelUIBehaviour {
                 open(true);
                 Button bt = GetUI("bottom/UpdateButton").GetComponent<Button>();
 
-                SendMsg(new EventMessage(18015, (System.Action<object[]>)((configdata) => {
+                SendMsg(new EventMessage(18015, configdata => {
                     PacketResConfig packetResConfig = configdata[0] as PacketResConfig;
                     // When the config's minver is below the app's VERSION, the notes are replaced
                     // by an outdated warning and the button does a full re-download instead of an
@@ -54,7 +54,7 @@ public class UpdatePanelUI : PanelUIBehaviour {
                         bt.onClick.AddListener(startUpdate);
                         getReleaseInfo();
                     }
-                }), bean.appid));
+                }, bean.appid));
 
                 break;
             case 15064:
@@ -63,8 +63,7 @@ public class UpdatePanelUI : PanelUIBehaviour {
             case 15063:
                 // 15063 is the reply subscribed in getReleaseInfo, carrying the fetched release
                 // note text.
-                ObjectMessage omsg = (msg as ObjectMessage);
-                ResloadInfo ri = omsg.value as ResloadInfo;
+                ResloadInfo ri = (msg as ObjectMessage).value as ResloadInfo;
                 // A late reply for another sub-app leaves the shown app's note alone.
                 if(ri.dataid != bean.appid) {
                     break;
@@ -97,8 +96,7 @@ public class UpdatePanelUI : PanelUIBehaviour {
 
         //预先订阅任务结束之后发送的信息
         order.updateOrderTargetMsgID.Add(15063);
-        ObjectMessage message = new ObjectMessage(18024, order);
-        SendMsg(message);
+        SendMsg(new ObjectMessage(18024, order));
     }
 
     public void startUpdate() {

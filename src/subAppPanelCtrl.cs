@@ -177,8 +177,7 @@ public class SubAppPanelCtrl : PanelUIBehaviour , IDragHandler
                 // Other components switch this panel's state by sending a SubAppPanelTranID
                 // through this message.
                 ObjectMessage om4 = msg as ObjectMessage;
-                SubAppPanelTranID curid = (SubAppPanelTranID)om4.value;
-                ChangeState(curid);
+                ChangeState((SubAppPanelTranID)om4.value);
                 break;
             case MsgID.SUBAPPREFRESH:
                 break;
