@@ -27,10 +27,10 @@ public class BrowserMainPanelUI : UIControllerBase
     {
         // The toggles are looked up by child name under bottomPanel; renaming one in the scene
         // breaks this lookup.
-        MsgUIBehaviour mSGUIBase = GetUI("bottomPanel");
-        this.cloudbutton = mSGUIBase.transform.Find("CloudButton").GetComponent<UnityEngine.UI.Toggle>();
-        this.shopbutton = mSGUIBase.transform.Find("ShopButton").GetComponent<UnityEngine.UI.Toggle>();
-        this.settingbutton = mSGUIBase.transform.Find("SettingButton").GetComponent<UnityEngine.UI.Toggle>();
+        MsgUIBehaviour bottomPanel = GetUI("bottomPanel");
+        this.cloudbutton = bottomPanel.transform.Find("CloudButton").GetComponent<UnityEngine.UI.Toggle>();
+        this.shopbutton = bottomPanel.transform.Find("ShopButton").GetComponent<UnityEngine.UI.Toggle>();
+        this.settingbutton = bottomPanel.transform.Find("SettingButton").GetComponent<UnityEngine.UI.Toggle>();
         init();
     }
 

@@ -37,22 +37,22 @@ public class CustomSubAppPanelUI : PanelUIBehaviour
     {
         // A trailing comma gives an empty ID. With an empty field the text is still one ID; for
         // example "a,b" gives two entries that share the same URL.
-        string[] array = this.appidinput.text.Split(new char[]
+        string[] appids = this.appidinput.text.Split(new char[]
         {
             ','
         });
-        List<AppInfoBean> list = new List<AppInfoBean>();
-        for (int i = 0; i < array.Length; i++)
+        List<AppInfoBean> appInfos = new List<AppInfoBean>();
+        for (int i = 0; i < appids.Length; i++)
         {
             AppInfoBean appInfoBean = new AppInfoBean();
-            appInfoBean.Cid = array[i];
+            appInfoBean.Cid = appids[i];
             appInfoBean.Url = this.bucketinput.text;
-            list.Add(appInfoBean);
+            appInfos.Add(appInfoBean);
         }
         // Both fields are saved before 18083 is sent, so the next Start fills them back in.
         PlayerPrefs.SetString("CustomSubAppInfoUrl", this.bucketinput.text);
         PlayerPrefs.SetString("CustomSubAppInfoAppid", this.appidinput.text);
-        base.SendMsg(new ObjectMessage(18083, list));
+        base.SendMsg(new ObjectMessage(18083, appInfos));
     }
 
     public override bool HandleMessage(MessageBase msg)

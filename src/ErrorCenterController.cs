@@ -178,9 +178,9 @@ public class ErrorCenterController : ErrorControllerBase
             // Marks the stored token as expired and sends LOGIN again before the notify tip is
             // built.
             case MsgIDs.TOKENEXPIRE_CODE:
-                DataBase base500 = new DataBase("userbean");
-                UserInfoBean userbean500 = base500.Value as UserInfoBean;
-                userbean500.tokenexpired = 1;
+                DataBase userData = new DataBase("userbean");
+                UserInfoBean userbean = userData.Value as UserInfoBean;
+                userbean.tokenexpired = 1;
                 SendMsg(new MessageBase(MsgIDs.LOGIN));
                 exception.errorentry.tiptype = ErrorTipType.notifyTip;
                 msg.message = TipString.errors.LOGIN_ERROR;

@@ -66,8 +66,8 @@ public class ExtendSceneActiveState : FSMStateBase
 
     private IEnumerator _MergeSceneAsync(SceneBean scenebean)
     {
-        AsyncOperation inao = SceneManager.LoadSceneAsync(scenebean.name, LoadSceneMode.Additive);
-        yield return inao;
+        AsyncOperation loading = SceneManager.LoadSceneAsync(scenebean.name, LoadSceneMode.Additive);
+        yield return loading;
 
         // The scene's bundle is keyed by fid plus "&scene"; Unload(false) frees the bundle but
         // keeps the objects the loaded scene already uses.
@@ -110,9 +110,9 @@ public class ExtendSceneActiveState : FSMStateBase
                 var ezplayer = GameObject.Find("Main Storyboard").GetComponent("EzStoryboard.Player.EzStoryboardPlayer");
                 PropertyInfo pPath = Type.GetType("EzStoryboard.Player.EzStoryboardPlayer").GetProperty("Path");
                 // The packet id is the part of fid before the first '@'.
-                string sid = scenebean.fid.Split('@')[0];
-                Debug.Log("Config.appidToPath(openappid) = " + Config.packetidToCachePath(sid));
-                pPath.SetValue(ezplayer, Config.packetidToCachePath(sid), null);
+                string packetId = scenebean.fid.Split('@')[0];
+                Debug.Log("Config.appidToPath(openappid) = " + Config.packetidToCachePath(packetId));
+                pPath.SetValue(ezplayer, Config.packetidToCachePath(packetId), null);
             }
 
             var rootObjects = SceneManager.GetActiveScene().GetRootGameObjects();

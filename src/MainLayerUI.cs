@@ -103,10 +103,10 @@ public class MainLayerUI : UIControllerBase
         // Expects the usertypelist value to be a UserType array; anything else makes array null
         // and the loop throws.
         DataBase dataBase = new DataBase("usertypelist");
-        UserType[] array = dataBase.Value as UserType[];
-        for (int i = 0; i < array.Length; i++)
+        UserType[] userTypes = dataBase.Value as UserType[];
+        for (int i = 0; i < userTypes.Length; i++)
         {
-            UserType userType = array[i];
+            UserType userType = userTypes[i];
             switch (userType)
             {
                 case UserType.AccountUser:

@@ -42,10 +42,10 @@ public class SteamDataImage : UIControllerBase {
             case MessageConst.RESP_DATAM_SHOW_URLICON:
                 break;
             case MessageConst.RESP_DATAM_SHOW_BASE64ICON:
-                StringMessage m = msg as StringMessage;
-                if (m != null)
+                StringMessage uriMsg = msg as StringMessage;
+                if (uriMsg != null)
                 {
-                    uri = m.value;
+                    uri = uriMsg.value;
                     
                 }
                 // A new order is made even when the message is not a StringMessage, using the
@@ -54,8 +54,8 @@ public class SteamDataImage : UIControllerBase {
 
                 break;
             case MessageConst.RESP_DATAM_LOADED:
-                ObjectMessage m3 = msg as ObjectMessage;
-                ResloadInfo info = m3.value as ResloadInfo;
+                ObjectMessage loadedMsg = msg as ObjectMessage;
+                ResloadInfo info = loadedMsg.value as ResloadInfo;
                 // Every instance receives every loaded message, so only a load whose data id
                 // matches this instance sets the texture.
                 if (info.dataid.Equals(id + "@streamdataimage"))

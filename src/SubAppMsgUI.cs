@@ -87,8 +87,8 @@ public class SubAppMsgUI : UIControllerBase, IPointerDownHandler, IPointerUpHand
                 data = bean;
                 break;
             case MessageConst.MSG_UI_UPDATESUBAPP:
-                ObjectMessage objMsgOne = msg as ObjectMessage;
-                SubAppBean subappBean = objMsgOne.value as SubAppBean;
+                ObjectMessage iconMsg = msg as ObjectMessage;
+                SubAppBean subappBean = iconMsg.value as SubAppBean;
 
                 if (data.appid != subappBean.appid)
                 {

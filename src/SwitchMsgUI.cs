@@ -42,11 +42,11 @@ public class SwitchMsgUI : UIControllerBase
         }
         clickrect = GetComponent<Button>();
         clickrect.onClick.AddListener(switchState);
-        float selfheight = slider.rect.width;
-        float rectheight = GetComponent<RectTransform>().rect.width;
+        float sliderwidth = slider.rect.width;
+        float rectwidth = GetComponent<RectTransform>().rect.width;
         // The slider moves between spacing and width minus slider width minus spacing. For
         // example, a width of 100, a slider of 40 and spacing 4 give a range of 4 to 56.
-        maxvalue = rectheight - selfheight - spacing;
+        maxvalue = rectwidth - sliderwidth - spacing;
         minvalue = spacing;
         // Moving to the start position also fires on or off and saves the value again, so the
         // listeners run once at startup.

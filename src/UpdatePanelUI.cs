@@ -118,10 +118,10 @@ public class UpdatePanelUI : PanelUIBehaviour {
         // the same queue to the tip dialog so "continue" resends them.
         trans.onCheck += () => {
             DataBase tempdb = new DataBase("userbean");
-            UserInfoBean bean = tempdb.Value as UserInfoBean;
+            UserInfoBean userbean = tempdb.Value as UserInfoBean;
             // Network state 2 is treated as Wi-Fi; any other state triggers the warning when
             // isonlywifi is 1.
-            if(bean.isonlywifi == 1 && Config.getNetState() != 2) {
+            if(userbean.isonlywifi == 1 && Config.getNetState() != 2) {
                 trans.allow = false;
                 TipsBean tipsBean = new TipsBean();
                 tipsBean.buttonNames = new string[] { "继续", "取消" };
@@ -154,8 +154,8 @@ public class UpdatePanelUI : PanelUIBehaviour {
 
         trans.onCheck += () => {
             DataBase tempdb = new DataBase("userbean");
-            UserInfoBean bean = tempdb.Value as UserInfoBean;
-            if(bean.isonlywifi == 1 && Config.getNetState() != 2) {
+            UserInfoBean userbean = tempdb.Value as UserInfoBean;
+            if(userbean.isonlywifi == 1 && Config.getNetState() != 2) {
                 trans.allow = false;
                 TipsBean tipsBean = new TipsBean();
                 tipsBean.buttonNames = new string[] { "继续", "取消" };

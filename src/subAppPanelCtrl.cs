@@ -158,8 +158,8 @@ public class SubAppPanelCtrl : PanelUIBehaviour , IDragHandler
                 break;
 
             case MsgID.SUBAPPBEANCHANGE: //资源状态改变
-                ObjectMessage om2 = msg as ObjectMessage;
-                var curbean = om2.value as SubAppBean;
+                ObjectMessage changeMsg = msg as ObjectMessage;
+                var curbean = changeMsg.value as SubAppBean;
                 // Only changes to the bean currently shown refresh the panel. The comparison is by
                 // reference, so a different instance with the same appid is ignored.
                 if (curbean != curAppbean)
@@ -169,15 +169,15 @@ public class SubAppPanelCtrl : PanelUIBehaviour , IDragHandler
                 refreshUI();
                 break;
             case MsgID.DOWNICONFIN: //icon下载完成
-                ObjectMessage om3 = msg as ObjectMessage;
-                var icontexture = (om3.value as SubAppBean).iconTexture;
+                ObjectMessage iconMsg = msg as ObjectMessage;
+                var icontexture = (iconMsg.value as SubAppBean).iconTexture;
                 GetUI("viewport/content/info/icon").GetComponent<RawImage>().texture = curAppbean.iconTexture;
                 break;
             case MsgID.SUBAPPCHANGETRAN:
                 // Other components switch this panel's state by sending a SubAppPanelTranID
                 // through this message.
-                ObjectMessage om4 = msg as ObjectMessage;
-                ChangeState((SubAppPanelTranID)om4.value);
+                ObjectMessage tranMsg = msg as ObjectMessage;
+                ChangeState((SubAppPanelTranID)tranMsg.value);
                 break;
             case MsgID.SUBAPPREFRESH:
                 break;
