@@ -12,7 +12,7 @@ public class SubAppUICloudState : FSMStateBase
     public SubAppUICloudState(SubAppMsgUI ctrl)
     {
         target = ctrl;
-        stateID = 114;
+        stateID = (ushort)SubAppUIStateID.Cloud;
     }
 
     public override void DoEnter()

@@ -9,7 +9,7 @@ public class SubAppUIDelState : FSMStateBase
     public SubAppUIDelState(SubAppMsgUI ctrl)
     {
         target = ctrl;
-        stateID = 120;
+        stateID = (ushort)SubAppUIStateID.Del;
     }
 
     public override void CopyStateData(FSMStateBase state)
@@ -23,19 +23,19 @@ public class SubAppUIDelState : FSMStateBase
         // Clicks are inert while deleting; the click handler is rebuilt only when this state is
         // left.
         target.button.onClick.RemoveAllListeners();
-        target.RegisterSelf(target, new ushort[] { 15037 });
+        target.RegisterSelf(target, new ushort[] { MessageConst.MSG_UI_CHANGESTATE_LOCAL_AND_SAVEDATA });
     }
 
     public override void DoBeforeLeaving()
     {
-        target.UnRegisterSelf(target, new ushort[] { 15037 });
+        target.UnRegisterSelf(target, new ushort[] { MessageConst.MSG_UI_CHANGESTATE_LOCAL_AND_SAVEDATA });
         target.delmodel.hide(true);
         // Re-adds the handler that sends 15037 and then 15042 with the bean, so each exit from
         // delete mode restores tap-to-delete.
         target.button.onClick.AddListener(delegate ()
         {
-            target.SendMsg(new MessageBase(15037));
-            target.SendMsg(new ObjectMessage(15042, target.data));
+            target.SendMsg(new MessageBase(MessageConst.MSG_UI_CHANGESTATE_LOCAL_AND_SAVEDATA));
+            target.SendMsg(new ObjectMessage(MessageConst.MSG_UI_OPEN_SUBAPP, target.data));
         });
     }
 

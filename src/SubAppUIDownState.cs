@@ -9,7 +9,7 @@ public class SubAppUIDownState : FSMStateBase
     public SubAppUIDownState(SubAppMsgUI ctrl)
     {
         target = ctrl;
-        stateID = 116;
+        stateID = (ushort)SubAppUIStateID.Down;
     }
 
     public override void CopyStateData(FSMStateBase state)
@@ -31,7 +31,7 @@ public class SubAppUIDownState : FSMStateBase
     {
         // Type 2 first sends 15040 with the bean and then switches to local, so the message goes
         // out before the local state registers.
-        if (target.data.type == 2)
+        if (target.data.type == AppType.LOCAL)
         {
             target.SendMsg(new ObjectMessage(15040, target.data));
             target.ChangeState(SubAppUITranID.local);
@@ -40,11 +40,11 @@ public class SubAppUIDownState : FSMStateBase
         {
             target.ChangeState(SubAppUITranID.cloud);
         }
-        else if (target.data.type == 6)
+        else if (target.data.type == AppType.DECOMPRESS)
         {
             target.ChangeState(SubAppUITranID.decompress);
         }
-        else if (target.data.type == 7)
+        else if (target.data.type == AppType.ERRPR)
         {
             target.ChangeState(SubAppUITranID.error);
         }
@@ -53,11 +53,11 @@ public class SubAppUIDownState : FSMStateBase
     public override void Act()
     {
         // Type 4 skips the progress query for that frame.
-        if (target.data.type == 4)
+        if (target.data.type == AppType.PENDINGDOWN)
         {
             return;
         }
-        target.SendMsg(new EventMessage(18042, delegate (object[] objs)
+        target.SendMsg(new EventMessage(QUAROVEL.MsgIDs.QUERY_ORDER_PROGRESS, delegate (object[] objs)
         {
             // The callback reads the second element of the reply as a float fill amount in the 0
             // to 1 range, so a reply with fewer than two elements throws.

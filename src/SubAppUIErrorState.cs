@@ -9,7 +9,7 @@ public class SubAppUIErrorState : FSMStateBase
     public SubAppUIErrorState(SubAppMsgUI ctrl)
     {
         target = ctrl;
-        stateID = 119;
+        stateID = (ushort)SubAppUIStateID.Error;
     }
 
     public override void DoEnter()
@@ -17,13 +17,13 @@ public class SubAppUIErrorState : FSMStateBase
         target.errormodel.show(false);
         // The config is filled through a callback; if that callback runs later, the text below
         // still sees the previous resconfig.
-        target.SendMsg(new EventMessage(18015, delegate (object[] configdata)
+        target.SendMsg(new EventMessage(OpCode.CMD_Packetdatagetpacketconfig, delegate (object[] configdata)
         {
             target.resconfig = configdata[0] as PacketResConfig;
         }, new object[] { target.data.appid }));
         Text text = target.errormodel.transform.Find("message").GetComponent<Text>();
         // Tag 301 marks an unpack failure, and any other case is shown as a download failure.
-        if (target.resconfig != null && target.resconfig.Tags.hasType(301))
+        if (target.resconfig != null && target.resconfig.Tags.hasType(ResConfigTag.ZIP))
         {
             text.text = "安装失败;(";
         }
@@ -47,13 +47,13 @@ public class SubAppUIErrorState : FSMStateBase
     {
         // Leaves only once type is no longer 7; tag 301 goes back to unpacking before tag 306 goes
         // to download, and both win over the type checks.
-        if (target.data != null && target.data.type != 7)
+        if (target.data != null && target.data.type != AppType.ERRPR)
         {
-            if (target.resconfig != null && target.resconfig.Tags.hasType(301))
+            if (target.resconfig != null && target.resconfig.Tags.hasType(ResConfigTag.ZIP))
             {
                 target.ChangeState(SubAppUITranID.decompress);
             }
-            else if (target.resconfig != null && target.resconfig.Tags.hasType(306))
+            else if (target.resconfig != null && target.resconfig.Tags.hasType(ResConfigTag.NET_DOWNLOAD))
             {
                 target.ChangeState(SubAppUITranID.download);
             }
@@ -61,7 +61,7 @@ public class SubAppUIErrorState : FSMStateBase
             {
                 target.ChangeState(SubAppUITranID.cloud);
             }
-            else if (target.data.type == 2)
+            else if (target.data.type == AppType.LOCAL)
             {
                 target.ChangeState(SubAppUITranID.local);
             }

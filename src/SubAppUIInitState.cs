@@ -10,7 +10,7 @@ public class SubAppUIInitState : FSMStateBase
     public SubAppUIInitState(SubAppMsgUI ctrl)
     {
         target = ctrl;
-        stateID = 113;
+        stateID = (ushort)SubAppUIStateID.Init;
     }
 
     public override void DoEnter()
@@ -40,19 +40,19 @@ public class SubAppUIInitState : FSMStateBase
                 case 1:
                     target.ChangeState(SubAppUITranID.cloud);
                     break;
-                case 4:
+                case AppType.PENDINGDOWN:
                     target.ChangeState(SubAppUITranID.download);
                     break;
-                case 2:
+                case AppType.LOCAL:
                     target.ChangeState(SubAppUITranID.local);
                     break;
                 case 5:
                     target.ChangeState(SubAppUITranID.update);
                     break;
-                case 6:
+                case AppType.DECOMPRESS:
                     target.ChangeState(SubAppUITranID.decompress);
                     break;
-                case 7:
+                case AppType.ERRPR:
                     target.ChangeState(SubAppUITranID.error);
                     break;
             }

@@ -12,19 +12,19 @@ public class SubAppUILocalState : FSMStateBase
     public SubAppUILocalState(SubAppMsgUI ctrl)
     {
         target = ctrl;
-        stateID = 115;
+        stateID = (ushort)SubAppUIStateID.Local;
     }
 
     public override void DoEnter()
     {
         target.RegisterSelf(target, new ushort[] {
-            15036 });
+            MessageConst.MSG_UI_DELSUBAPP });
         // Each entry instantiates a fresh material copy, so the icon's material is never shared
         // with other tiles.
         RawImage ri = target.icon.GetComponent<RawImage>();
         ri.material = GameObject.Instantiate(Resources.Load<Material>("Shaders/normal"));
         //以下为修补更新用
-        target.SendMsg(new EventMessage(18015, delegate (object[] configdata)
+        target.SendMsg(new EventMessage(OpCode.CMD_Packetdatagetpacketconfig, delegate (object[] configdata)
         {
             target.resconfig = configdata[0] as PacketResConfig;
         }, new object[] { target.data.appid }));
@@ -33,7 +33,7 @@ public class SubAppUILocalState : FSMStateBase
     public override void DoBeforeLeaving()
     {
         target.UnRegisterSelf(target, new ushort[] {
-            15036
+            MessageConst.MSG_UI_DELSUBAPP
         });
     }
 
@@ -46,7 +46,7 @@ public class SubAppUILocalState : FSMStateBase
     {
         // Tag 302 on the fetched config moves an installed package into the update state ahead of
         // the type check.
-        if (target.resconfig != null && target.resconfig.Tags.hasType(302))
+        if (target.resconfig != null && target.resconfig.Tags.hasType(ResConfigTag.NET_UPDATE))
         {
             target.ChangeState(SubAppUITranID.update);
         }
@@ -61,7 +61,7 @@ public class SubAppUILocalState : FSMStateBase
         // A press held for at least 0.8 seconds sends 15036 on every frame until the press ends.
         if (target.pressed && (Time.time - target.curtime) >= 0.8f)
         {
-            target.SendMsg(new MessageBase(15036));
+            target.SendMsg(new MessageBase(MessageConst.MSG_UI_DELSUBAPP));
         }
     }
 }

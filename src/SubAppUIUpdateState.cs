@@ -8,7 +8,7 @@ public class SubAppUIUpdateState : FSMStateBase
     public SubAppUIUpdateState(SubAppMsgUI ctrl)
     {
         target = ctrl;
-        stateID = 117;
+        stateID = (ushort)SubAppUIStateID.Update;
     }
 
     public override void CopyStateData(FSMStateBase state)
@@ -20,7 +20,7 @@ public class SubAppUIUpdateState : FSMStateBase
     {
         // Returns to local only after a config has been loaded without tag 302 and the type is 2;
         // a null config keeps the tile here unless the type is 1.
-        if (target.resconfig != null && !target.resconfig.Tags.hasType(302) && target.data.type == 2)
+        if (target.resconfig != null && !target.resconfig.Tags.hasType(ResConfigTag.NET_UPDATE) && target.data.type == AppType.LOCAL)
         {
             target.ChangeState(SubAppUITranID.local);
         }
@@ -34,20 +34,20 @@ public class SubAppUIUpdateState : FSMStateBase
     {
         if (target.pressed && (Time.time - target.curtime) >= 0.8f)
         {
-            target.SendMsg(new MessageBase(15036));
+            target.SendMsg(new MessageBase(MessageConst.MSG_UI_DELSUBAPP));
         }
     }
 
     public override void DoEnter()
     {
         target.RegisterSelf(target, new ushort[] {
-            15036 });
+            MessageConst.MSG_UI_DELSUBAPP });
     }
 
     public override void DoBeforeLeaving()
     {
         target.UnRegisterSelf(target, new ushort[] {
-            15036
+            MessageConst.MSG_UI_DELSUBAPP
         });
     }
 }

@@ -9,7 +9,7 @@ public class SubAppUIZipState : FSMStateBase
     public SubAppUIZipState(SubAppMsgUI ctrl)
     {
         target = ctrl;
-        stateID = 118;
+        stateID = (ushort)SubAppUIStateID.Zip;
     }
 
     public override void DoEnter()
@@ -37,10 +37,10 @@ public class SubAppUIZipState : FSMStateBase
                 case 1:
                     target.ChangeState(SubAppUITranID.cloud);
                     break;
-                case 7:
+                case AppType.ERRPR:
                     target.ChangeState(SubAppUITranID.error);
                     break;
-                case 2:
+                case AppType.LOCAL:
                     target.SendMsg(new ObjectMessage(15040, target.data));
                     target.ChangeState(SubAppUITranID.local);
                     break;
