@@ -12,12 +12,12 @@ public class SubAppPanelCloseState : FSMStateBase
     public SubAppPanelCloseState(SubAppPanelCtrl ctrl)
     {
         target = ctrl;
-        stateID = 108;
+        stateID = (ushort)SubAppPanelTranID.close;
     }
 
     public override void DoEnter()
     {
-        target.UnRegisterSelf(target, new ushort[] { 15034,15038});
+        target.UnRegisterSelf(target, new ushort[] { MsgID.SUBAPPBEANCHANGE,MsgID.DOWNICONFIN});
         target.resconfig = null;
         target.curAppbean = null;
         // Resets scroll to the top (1) and progress to 0 so the next opened app starts from a
@@ -28,7 +28,7 @@ public class SubAppPanelCloseState : FSMStateBase
 
     public override void DoBeforeLeaving()
     {
-        target.RegisterSelf(target, new ushort[] { 15034, 15038 });
+        target.RegisterSelf(target, new ushort[] { MsgID.SUBAPPBEANCHANGE, MsgID.DOWNICONFIN });
     }
 
     public override void CopyStateData(FSMStateBase state)

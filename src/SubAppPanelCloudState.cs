@@ -12,7 +12,7 @@ public class SubAppPanelCloudState : FSMStateBase
     public SubAppPanelCloudState(SubAppPanelCtrl ctrl)
     {
         target = ctrl;
-        stateID = 103;
+        stateID = (ushort)SubAppPanelTranID.cloud;
     }
 
     public override void DoEnter()

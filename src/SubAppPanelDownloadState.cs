@@ -19,7 +19,7 @@ public class SubAppPanelDownloadState : FSMStateBase
     public SubAppPanelDownloadState(SubAppPanelCtrl ctrl)
     {
         target = ctrl;
-        stateID = 105;
+        stateID = (ushort)SubAppPanelTranID.download;
     }
 
     public override void DoEnter()
@@ -52,7 +52,7 @@ public class SubAppPanelDownloadState : FSMStateBase
         {
             // Coming from cloud (103), the download button widens to 980 while its text fades out;
             // its size and text are then restored and the download panel is shown.
-            case 103:
+            case (ushort)SubAppPanelTranID.cloud:
                 
                 var downBTrect = downBT.GetComponent<RectTransform>();
                 var txt = downBT.GetComponentInChildren<Text>();
@@ -95,7 +95,7 @@ public class SubAppPanelDownloadState : FSMStateBase
         // does Act switch to polling progress.
         if (!isinitialized)
         {
-            target.SendMsg(new EventMessage(18015, configdata =>
+            target.SendMsg(new EventMessage(OpCode.CMD_Packetdatagetpacketconfig, configdata =>
             {
                 target.resconfig = configdata[0] as PacketResConfig;
                 if (target.resconfig != null)
@@ -127,7 +127,7 @@ public class SubAppPanelDownloadState : FSMStateBase
         }
         else
         {
-            target.SendMsg(new EventMessage(18042, objs =>
+            target.SendMsg(new EventMessage(QUAROVEL.MsgIDs.QUERY_ORDER_PROGRESS, objs =>
             {
                 // objs[1] is a 0..1 fraction; 0.425 shows as "42.5%".
                 progressbar.value = (float)objs[1];

@@ -15,14 +15,14 @@ public class SubAppPanelErrorState : FSMStateBase
     public SubAppPanelErrorState(SubAppPanelCtrl ctrl)
     {
         target = ctrl;
-        stateID = 110;
+        stateID = (ushort)SubAppPanelTranID.error;
     }
 
     public override void DoEnter()
     {
         // The config reply may come after this method has finished; resconfig below can then still
         // hold the value left from before.
-        target.SendMsg(new EventMessage(18015, configdata =>
+        target.SendMsg(new EventMessage(OpCode.CMD_Packetdatagetpacketconfig, configdata =>
         {
             target.resconfig = configdata[0] as PacketResConfig;
        }, target.curAppbean.appid));
@@ -39,7 +39,7 @@ public class SubAppPanelErrorState : FSMStateBase
         if (target.curAppbean.errorbean != null)
         {
             // The error detail is forwarded as message 12003 only when one is attached.
-            target.SendMsg(new ObjectMessage(12003,target.curAppbean.errorbean));
+            target.SendMsg(new ObjectMessage(QUAROVEL.MsgIDs.SHOW_TIP,target.curAppbean.errorbean));
         }
            
         stopdownbtn = target.GetUI("bottom/downmodel/stopdownButton").GetComponent<Button>();
@@ -95,7 +95,7 @@ public class SubAppPanelErrorState : FSMStateBase
         replaybt.hide();
         // The normal fill colour is restored, because the bar is shared with the other states.
         progressbar.transform.Find("FillArea").GetComponent<Image>().color = new Color32(249, 178, 52, 255);
-        target.SendMsg(new ObjectMessage(15006, new TipsBean() { id = 32944 })); 
+        target.SendMsg(new ObjectMessage(15006, new TipsBean() { id = QUAROVEL.MsgIDs.SUBSCENE_COMMAND_DELETE })); 
         // Cleared on leaving so listeners do not pile up on the next error.
         stopdownbtn.onClick.RemoveAllListeners();
     }

@@ -11,7 +11,7 @@ public class SubAppPanelInitState : FSMStateBase
     public SubAppPanelInitState(SubAppPanelCtrl ctrl)
     {
         target = ctrl;
-        stateID = 101;
+        stateID = (ushort)SubAppPanelTranID.init;
     }
 
     public override void DoEnter()

@@ -13,7 +13,7 @@ public class SubAppPanelLoadingState : FSMStateBase
     public SubAppPanelLoadingState(SubAppPanelCtrl ctrl)
     {
         target = ctrl;
-        stateID = 109;
+        stateID = (ushort)SubAppPanelTranID.loading;
     }
 
     public override void DoEnter()

@@ -9,7 +9,7 @@ public class SubAppPanelLocalState : FSMStateBase
     public SubAppPanelLocalState(SubAppPanelCtrl ctrl)
     {
     target = ctrl;
-        stateID = 104;
+        stateID = (ushort)SubAppPanelTranID.local;
     }
 
     public override void Act()
@@ -45,7 +45,7 @@ public class SubAppPanelLocalState : FSMStateBase
         target.GetUI("bottom/StartButton").show();
 
 
-        target.SendMsg(new EventMessage(18015, configdata =>
+        target.SendMsg(new EventMessage(OpCode.CMD_Packetdatagetpacketconfig, configdata =>
         {
             target.resconfig = configdata[0] as PacketResConfig;
         }, target.curAppbean.appid));

@@ -11,7 +11,7 @@ public class SubAppPanelOpenState : FSMStateBase
     public SubAppPanelOpenState(SubAppPanelCtrl ctrl)
     {
         target = ctrl;
-        stateID = 102;
+        stateID = (ushort)SubAppPanelTranID.open;
     }
 
     public override void DoEnter()
@@ -19,7 +19,7 @@ public class SubAppPanelOpenState : FSMStateBase
         CreateSubAppConfigdataOrder(target.curAppbean);
         // The choice waits for the 18015 config because the update branch needs it; it can be
         // null, so that branch checks first.
-        target.SendMsg(new EventMessage(18015, configdata =>
+        target.SendMsg(new EventMessage(OpCode.CMD_Packetdatagetpacketconfig, configdata =>
         {
             target.resconfig = configdata[0] as PacketResConfig;
             Debug.Log("SubAppPanelOpenState onEnter");
@@ -103,6 +103,6 @@ public class SubAppPanelOpenState : FSMStateBase
                 GameObject.DestroyImmediate(prelists[i].gameObject);
             }
         }
-        target.SendMsg(new MessageBase(15014));
+        target.SendMsg(new MessageBase(MessageConst.RESP_DATAM_SHOW_BASE64ICON));
     }
 }

@@ -11,12 +11,12 @@ public class SubAppPanelUpdateState : FSMStateBase
     public SubAppPanelUpdateState(SubAppPanelCtrl ctrl)
     {
         target = ctrl;
-        stateID = 107;
+        stateID = (ushort)SubAppPanelTranID.update;
     }
 
     public override void DoEnter()
     {
-        target.SendMsg(new EventMessage(18015,configdata => {
+        target.SendMsg(new EventMessage(OpCode.CMD_Packetdatagetpacketconfig,configdata => {
             target.resconfig = configdata[0] as PacketResConfig;
         },target.curAppbean.appid));
         target.GetUI("bottom/DownButton").hide();

@@ -12,7 +12,7 @@ public class SubAppPanelZipState : FSMStateBase
     public SubAppPanelZipState(SubAppPanelCtrl ctrl)
     {
         target = ctrl;
-        stateID = 111;
+        stateID = (ushort)SubAppPanelTranID.zip;
     }
 
     public override void DoEnter()

@@ -14,7 +14,7 @@ public class SubAppPendingDownState : FSMStateBase
     public SubAppPendingDownState(SubAppPanelCtrl ctrl)
     {
         target = ctrl;
-        stateID = 106;
+        stateID = (ushort)SubAppPanelTranID.pendingdown;
     }
 
     public override void DoEnter()
@@ -28,7 +28,7 @@ public class SubAppPendingDownState : FSMStateBase
         progressbar.value = 0;
         cursizeText.text =  "等待下载";
 
-        target.SendMsg(new EventMessage(18015, configdata =>
+        target.SendMsg(new EventMessage(OpCode.CMD_Packetdatagetpacketconfig, configdata =>
         {
             target.resconfig = configdata[0] as PacketResConfig;
         }, target.curAppbean.appid));

@@ -37,7 +37,7 @@ public class UpdatePanelUI : PanelUIBehaviour {
                 open(true);
                 Button bt = GetUI("bottom/UpdateButton").GetComponent<Button>();
 
-                SendMsg(new EventMessage(18015, configdata => {
+                SendMsg(new EventMessage(OpCode.CMD_Packetdatagetpacketconfig, configdata => {
                     PacketResConfig packetResConfig = configdata[0] as PacketResConfig;
                     // When the config's minver is below the app's VERSION, the notes are replaced
                     // by an outdated warning and the button does a full re-download instead of an
@@ -96,7 +96,7 @@ public class UpdatePanelUI : PanelUIBehaviour {
 
         //预先订阅任务结束之后发送的信息
         order.updateOrderTargetMsgID.Add(15063);
-        SendMsg(new ObjectMessage(18024, order));
+        SendMsg(new ObjectMessage(MessageConst.REQ_DATAM_CHREATEORDER, order));
     }
 
     public void startUpdate() {
@@ -108,9 +108,9 @@ public class UpdatePanelUI : PanelUIBehaviour {
         MsgTransction trans = new MsgTransction();
 
         trans.AddMessage(new MessageBase[] {
-            new StringMessage(18091, bean.appid),
-            new StringMessage(18030, bean.appid),
-            new ObjectMessage(15045, SubAppPanelTranID.download)
+            new StringMessage(MsgID.SUBAPPADDSUBBEAN, bean.appid),
+            new StringMessage(MsgID.RESUMEDOWNLOAD, bean.appid),
+            new ObjectMessage(MsgID.SUBAPPCHANGETRAN, SubAppPanelTranID.download)
         });
 
 
@@ -127,7 +127,7 @@ public class UpdatePanelUI : PanelUIBehaviour {
                 tipsBean.buttonNames = new string[] { "继续", "取消" };
                 tipsBean.message = "已开启流量提醒，运营商网络下载会产生超额流量费";
                 tipsBean.yesmsgs = trans.messageQueen.ToArray();
-                SendMsg(new ObjectMessage(15004, tipsBean));
+                SendMsg(new ObjectMessage(MsgID.SENDTIPS, tipsBean));
             }
         };
         trans.Start();
@@ -143,13 +143,13 @@ public class UpdatePanelUI : PanelUIBehaviour {
         // Unlike startUpdate, this first sends teardown messages for the installed copy, then the
         // same download step.
         trans.AddMessage(new MessageBase[] {
-            new StringMessage(18090, bean.appid),
-            new StringMessage(6022, bean.appid),
-            new StringMessage(18021, bean.appid),
-            new StringMessage(18031, bean.appid),
-            new StringMessage(18091, bean.appid),
-            new ObjectMessage(6038, bean),
-            new ObjectMessage(15045, SubAppPanelTranID.download)
+            new StringMessage(MsgID.DELADDZIPIDNET, bean.appid),
+            new StringMessage(MsgID.CANCELDOWNTASK, bean.appid),
+            new StringMessage(MsgID.DELUNLIST, bean.appid),
+            new StringMessage(MsgID.PAUSEDOWNLOADONE, bean.appid),
+            new StringMessage(MsgID.SUBAPPADDSUBBEAN, bean.appid),
+            new ObjectMessage(MsgID.ADDZIPIDNET, bean),
+            new ObjectMessage(MsgID.SUBAPPCHANGETRAN, SubAppPanelTranID.download)
         });
 
         trans.onCheck += () => {
@@ -162,7 +162,7 @@ public class UpdatePanelUI : PanelUIBehaviour {
                 tipsBean.title = "使用运营商网络下载？";
                 tipsBean.message = "已开启流量提醒，运营商网络下载会产生超额流量费";
                 tipsBean.yesmsgs = trans.messageQueen.ToArray();
-                SendMsg(new ObjectMessage(15004, tipsBean));
+                SendMsg(new ObjectMessage(MsgID.SENDTIPS, tipsBean));
             }
         };
         trans.Start();
