@@ -16,8 +16,8 @@ public class BrowserMainPanelUI : UIControllerBase
     {
         this.msgids = new ushort[]
         {
-            15036,
-            15037
+            MsgID.SUBAPPMSGUIDELETE,
+            MsgID.SUBAPPMSGUIDELETECANCEL
         };
         RegisterSelf(this, this.msgids);
     }
@@ -44,7 +44,7 @@ public class BrowserMainPanelUI : UIControllerBase
         }
         OnShopToggleOn = delegate ()
         {
-            SendMsg(new StringMessage(15009, ExtConfig.WEBVIEWURL));
+            SendMsg(new StringMessage(MessageConst.MSG_UI_OPENURL, ExtConfig.WEBVIEWURL));
         };
         shopbutton.onValueChanged.AddListener(delegate (bool ison)
         {
@@ -53,7 +53,7 @@ public class BrowserMainPanelUI : UIControllerBase
                 // Selecting the shop tab loads the store page first, then resets the title bar
                 // through 15037, then overrides the title text.
                 OnShopToggleOn();
-                SendMsg(new MessageBase(15037));
+                SendMsg(new MessageBase(MsgID.SUBAPPMSGUIDELETECANCEL));
                 GetUI("titlePanel").transform.Find("text").GetComponent<Text>().text = "书城";
             }
             else
@@ -67,14 +67,14 @@ public class BrowserMainPanelUI : UIControllerBase
         {
             if (ison)
             {
-                SendMsg(new MessageBase(15037));
+                SendMsg(new MessageBase(MsgID.SUBAPPMSGUIDELETECANCEL));
                 GetUI("titlePanel").transform.Find("text").GetComponent<Text>().text = "我的账号";
             }
         });
         base.GetUI("titlePanel").transform.Find("cancle").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(delegate ()
         {
             // Cancel only resets the title bar; it does not close any other panel.
-            SendMsg(new MessageBase(15037));
+            SendMsg(new MessageBase(MsgID.SUBAPPMSGUIDELETECANCEL));
         });
     }
 
@@ -83,12 +83,12 @@ public class BrowserMainPanelUI : UIControllerBase
         switch (msg.msgID)
         {
             // 15036 puts the title bar into delete mode with the cancel button shown.
-            case 15036:
+            case MsgID.SUBAPPMSGUIDELETE:
                 GetUI("titlePanel").transform.Find("cancle").GetComponent<CustomUIBehaviour>().show(true);
                 GetUI("titlePanel").transform.Find("text").GetComponent<Text>().text = "删除";
                 break;
 
-            case 15037:
+            case MsgID.SUBAPPMSGUIDELETECANCEL:
                 GetUI("titlePanel").transform.Find("cancle").GetComponent<CustomUIBehaviour>().hide(true);
                 GetUI("titlePanel").transform.Find("text").GetComponent<Text>().text = "我的书架";
                 break;

@@ -27,9 +27,9 @@ public class BrowserSceneActiveState : FSMStateBase
     /// </summary>
     IEnumerator _Start()
     {
-        target.SendMsg(new MessageBase(18082));
+        target.SendMsg(new MessageBase(OpCode.CMD_Cloudappdatarequestlocalappdatas));
         yield return new WaitForEndOfFrame();
-        target.SendMsg(new MessageBase(18085));
+        target.SendMsg(new MessageBase(OpCode.CMD_Cloudappdatarequestapps));
         target.FitUIScreenOrientation();
     }
     public override void DoBeforeLeaving()
@@ -64,7 +64,7 @@ public class BrowserSceneChangeState : FSMStateBase
     public override void DoEnter()
     {
         // Entering this state only sends 18094. Leaving it does nothing.
-        target.SendMsg(new MessageBase(18094));
+        target.SendMsg(new MessageBase(OpCode.CMD_Cloudappdispose));
     }
     public override void DoBeforeLeaving()
     {

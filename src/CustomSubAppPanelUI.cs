@@ -52,7 +52,7 @@ public class CustomSubAppPanelUI : PanelUIBehaviour
         // Both fields are saved before 18083 is sent, so the next Start fills them back in.
         PlayerPrefs.SetString("CustomSubAppInfoUrl", this.bucketinput.text);
         PlayerPrefs.SetString("CustomSubAppInfoAppid", this.appidinput.text);
-        base.SendMsg(new ObjectMessage(18083, appInfos));
+        base.SendMsg(new ObjectMessage(OpCode.CMD_Cloudappdataregisterimportapps, appInfos));
     }
 
     public override bool HandleMessage(MessageBase msg)

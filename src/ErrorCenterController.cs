@@ -157,7 +157,7 @@ public class ErrorCenterController : ErrorControllerBase
                         SubAppBean bean = objs[0] as SubAppBean;
                         if (bean != null)
                         {
-                            bean.type = 7;
+                            bean.type = AppType.ERRPR;
                             bean.errorbean = errorbean;
                         }
                     }, packetId));
@@ -212,8 +212,8 @@ public class ErrorCenterController : ErrorControllerBase
 
                 break;
             // These codes get the fixed tip id -870986 and a custom tip.
-            case 9013:
-            case 9014:
+            case MessageConst.CMD_NET_ALLLOCAL_DATA:
+            case MessageConst.CMD_NET_ALL_CONPANY_APP:
                 exception.errorentry.tiptype = ErrorTipType.customTip;
                 msg.id = -870986;
                 break;
@@ -240,7 +240,7 @@ public class ErrorCenterController : ErrorControllerBase
                                 SubAppBean bean = objs[0] as SubAppBean;
                                 if (bean != null)
                                 {
-                                    bean.type = 7;
+                                    bean.type = AppType.ERRPR;
                                     bean.errorbean = errorbean;
                                 }
                             }, task.CreatorID.Split('@')[0]));
@@ -262,7 +262,7 @@ public class ErrorCenterController : ErrorControllerBase
                                 SubAppBean bean = objs[0] as SubAppBean;
                                 if (bean != null)
                                 {
-                                    bean.type = 7;
+                                    bean.type = AppType.ERRPR;
                                     bean.errorbean = errorbean;
                                 }
                             }, task.CreatorID.Split('@')[0]));

@@ -44,7 +44,7 @@ public class ErrorControllerBase : MessageCenterListener
                 Debug.LogError("SHOW_TIP without a TipsBean");
                 return true;
             }
-            ushort id = 15004;
+            ushort id = MessageConst.MSG_UI_SHOW_TIP;
             ErrorTipsBean errorbean = bean as ErrorTipsBean;
             if (errorbean != null && errorbean.messageException != null && errorbean.messageException.errorentry != null)
             {

@@ -13,7 +13,7 @@ public class HelpPanelUI : PanelUIBehaviour
         // 15072 opens the help panel and 15073 closes it.
         this.msgids = new ushort[]
         {
-            15072,
+            MessageConst.MSG_UI_HELP_OPEN,
             15073
         };
         RegisterSelf(this, this.msgids);
@@ -33,7 +33,7 @@ public class HelpPanelUI : PanelUIBehaviour
     {
         switch (msg.msgID)
         {
-            case 15072:
+            case MessageConst.MSG_UI_HELP_OPEN:
                 base.open(true);
                 break;
 

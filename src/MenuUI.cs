@@ -97,7 +97,7 @@ public class MenuUI : UIControllerBase
     {
          MsgTransction trans = new MsgTransction();
          trans.AddMessage(new MessageBase(MessageConst.MSG_UI_EXIT_MENU));
-         trans.AddMessage(new MessageBase(24006));
+         trans.AddMessage(new MessageBase(MessageConst.MSG_UI_OPEN_LOGIN));
          trans.onCheck += () =>
          {
              // Setting allow to false stops the transaction from sending its queue itself; the

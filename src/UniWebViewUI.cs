@@ -21,7 +21,7 @@ private bool isloading;
     private void Awake() {
         // 15009 carries the URL to open as a StringMessage; 15011 closes the view.
         msgids = new ushort[] {
-            15009,
+            MessageConst.MSG_UI_OPENURL,
             15011
         };
         RegisterSelf(this, msgids);
@@ -90,7 +90,7 @@ private bool isloading;
 
     public override bool HandleMessage(MessageBase msg) {
         switch(msg.msgID) {
-            case 15009:
+            case MessageConst.MSG_UI_OPENURL:
                 string url = (msg as StringMessage).value;
                 openUrl(url);
                 break;
