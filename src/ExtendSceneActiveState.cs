@@ -21,7 +21,7 @@ public class ExtendSceneActiveState : FSMStateBase
     public ExtendSceneActiveState(ExtendSceneController ctrl)
     {
         target = ctrl;
-        stateID = 206;
+        stateID = (int)ExtendSceneController.SceneState.Active;
     }
 
     public override void DoEnter()

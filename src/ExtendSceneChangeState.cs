@@ -10,7 +10,7 @@ public class ExtendSceneChangeState : FSMStateBase
     public ExtendSceneChangeState(ExtendSceneController ctrl)
     {
         target = ctrl;
-        stateID = 202;
+        stateID = (int)ExtendSceneController.SceneState.Change;
     }
 
     public override void DoEnter()

@@ -35,14 +35,14 @@ public class ExtendSceneController : SceneControllerBase
         // Each state only accepts the transition IDs added to it, so a ChangeState the current
         // state does not list is not taken.
         ExtendSceneInitState extendSceneInitState = new ExtendSceneInitState(this);
-        extendSceneInitState.AddTransition(206, 206);
+        extendSceneInitState.AddTransition(SceneTranID.active, SceneTranID.active);
         ExtendSceneActiveState extendSceneActiveState = new ExtendSceneActiveState(this);
-        extendSceneActiveState.AddTransition(204, 204);
-        extendSceneActiveState.AddTransition(202, 202);
+        extendSceneActiveState.AddTransition(SceneTranID.pause, SceneTranID.pause);
+        extendSceneActiveState.AddTransition(SceneTranID.change, SceneTranID.change);
         ExtendScenePauseState extendScenePauseState = new ExtendScenePauseState(this);
-        extendScenePauseState.AddTransition(206, 206);
+        extendScenePauseState.AddTransition(SceneTranID.active, SceneTranID.active);
         ExtendSceneChangeState extendSceneChangeState = new ExtendSceneChangeState(this);
-        extendSceneChangeState.AddTransition(204, 204);
+        extendSceneChangeState.AddTransition(SceneTranID.pause, SceneTranID.pause);
 
         // Registration happens in Start, so scene messages that arrive before Start have no states
         // to move between.

@@ -7,7 +7,7 @@ public class ExtendSceneExitState : FSMStateBase
 {
     public ExtendSceneExitState(ExtendSceneController ctrl)
     {
-        stateID = 203;
+        stateID = (int)ExtendSceneController.SceneState.Exit;
     }
 
     public override void DoEnter()

@@ -14,7 +14,7 @@ public class ExtendSceneInitState : FSMStateBase
     public ExtendSceneInitState(ExtendSceneController ctrl)
     {
         target = ctrl;
-        stateID = 201;
+        stateID = (int)ExtendSceneController.SceneState.Init;
     }
 
     public override void Act()

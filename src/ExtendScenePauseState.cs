@@ -10,7 +10,7 @@ public class ExtendScenePauseState : FSMStateBase
     public ExtendScenePauseState(ExtendSceneController ctrl)
     {
         target = ctrl;
-        stateID = 204;
+        stateID = (int)ExtendSceneController.SceneState.Pause;
     }
 
     public override void DoEnter()

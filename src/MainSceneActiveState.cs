@@ -10,7 +10,7 @@ public class MainSceneActiveState : FSMStateBase
     public MainSceneActiveState(MainSceneController ctrl)
     {
         target = ctrl;
-        stateID = 206;
+        stateID = (int)MainSceneController.SceneState.Active;
     }
 
     public override void DoEnter()

@@ -9,7 +9,7 @@ public class MainSceneChangeState : FSMStateBase
     public MainSceneChangeState(MainSceneController ctrl)
     {
         target = ctrl;
-        stateID = 202;
+        stateID = (int)MainSceneController.SceneState.Change;
     }
 
     public override void DoEnter()

@@ -31,17 +31,17 @@ public class MainSceneController : SceneControllerBase
         // supplies it.
         this.initFSM();
         MainSceneInitState mainSceneInitState = new MainSceneInitState(this);
-        mainSceneInitState.AddTransition(206, 206);
+        mainSceneInitState.AddTransition(SceneTranID.active, SceneTranID.active);
         MainSceneActiveState mainSceneActiveState = new MainSceneActiveState(this);
-        mainSceneActiveState.AddTransition(204, 204);
-        mainSceneActiveState.AddTransition(202, 202);
+        mainSceneActiveState.AddTransition(SceneTranID.pause, SceneTranID.pause);
+        mainSceneActiveState.AddTransition(SceneTranID.change, SceneTranID.change);
         MainScenePauseState mainScenePauseState = new MainScenePauseState(this);
-        mainScenePauseState.AddTransition(206, 206);
+        mainScenePauseState.AddTransition(SceneTranID.active, SceneTranID.active);
         MainSceneChangeState mainSceneChangeState = new MainSceneChangeState(this);
-        mainSceneChangeState.AddTransition(204, 204);
+        mainSceneChangeState.AddTransition(SceneTranID.pause, SceneTranID.pause);
         // The change state here also accepts 203, and an exit state is registered, so 21004 has a
         // target state.
-        mainSceneChangeState.AddTransition(203, 203);
+        mainSceneChangeState.AddTransition(SceneTranID.exit, SceneTranID.exit);
         // The exit state is built without the controller, unlike the other states.
         MainSceneExitState mainSceneExitState = new MainSceneExitState();
         RegisterState(

@@ -7,7 +7,7 @@ public class MainSceneExitState : FSMStateBase
 {
     public MainSceneExitState()
     {
-        stateID = 203;
+        stateID = (int)MainSceneController.SceneState.Exit;
     }
 
     public override void DoEnter()

@@ -9,7 +9,7 @@ public class MainSceneInitState : FSMStateBase
     public MainSceneInitState(MainSceneController ctrl)
     {
         target = ctrl;
-        stateID = 201;
+        stateID = (int)MainSceneController.SceneState.Init;
     }
 
     public override void Act()

@@ -9,7 +9,7 @@ public class MainScenePauseState : FSMStateBase
     public MainScenePauseState(MainSceneController ctrl)
     {
         target = ctrl;
-        stateID = 204;
+        stateID = (int)MainSceneController.SceneState.Pause;
     }
 
     public override void DoEnter()
