@@ -25,11 +25,11 @@ public class CustomSubAppPanelUI : PanelUIBehaviour
 
     private void Start()
     {
-        this.bucketinput = ((UnityEngine.UI.InputField)base.GetUI("list/UriInputField").GetComponent<UnityEngine.UI.InputField>());
-        this.appidinput = ((UnityEngine.UI.InputField)base.GetUI("list/SubAppidInputField").GetComponent<UnityEngine.UI.InputField>());
+        this.bucketinput = base.GetUI("list/UriInputField").GetComponent<UnityEngine.UI.InputField>();
+        this.appidinput = base.GetUI("list/SubAppidInputField").GetComponent<UnityEngine.UI.InputField>();
         this.bucketinput.text = PlayerPrefs.GetString("CustomSubAppInfoUrl", this.bucketinput.text);
         this.appidinput.text = PlayerPrefs.GetString("CustomSubAppInfoAppid", this.appidinput.text);
-        this.submitBT = ((UnityEngine.UI.Button)base.GetUI("SubmitButton").GetComponent<UnityEngine.UI.Button>());
+        this.submitBT = base.GetUI("SubmitButton").GetComponent<UnityEngine.UI.Button>();
         this.submitBT.onClick.AddListener(new UnityEngine.Events.UnityAction(this.Submit));
     }
 
@@ -37,22 +37,22 @@ public class CustomSubAppPanelUI : PanelUIBehaviour
     {
         // A trailing comma gives an empty ID. With an empty field the text is still one ID; for
         // example "a,b" gives two entries that share the same URL.
-        string[] array = this.appidinput.text.Split(new char[]
+        string[] appids = this.appidinput.text.Split(new char[]
         {
             ','
         });
-        List<AppInfoBean> list = new List<AppInfoBean>();
-        for (int i = 0; i < array.Length; i++)
+        List<AppInfoBean> appInfos = new List<AppInfoBean>();
+        for (int i = 0; i < appids.Length; i++)
         {
             AppInfoBean appInfoBean = new AppInfoBean();
-            appInfoBean.Cid = array[i];
+            appInfoBean.Cid = appids[i];
             appInfoBean.Url = this.bucketinput.text;
-            list.Add(appInfoBean);
+            appInfos.Add(appInfoBean);
         }
         // Both fields are saved before 18083 is sent, so the next Start fills them back in.
         PlayerPrefs.SetString("CustomSubAppInfoUrl", this.bucketinput.text);
         PlayerPrefs.SetString("CustomSubAppInfoAppid", this.appidinput.text);
-        base.SendMsg(new ObjectMessage(18083, list));
+        base.SendMsg(new ObjectMessage(OpCode.CMD_Cloudappdataregisterimportapps, appInfos));
     }
 
     public override bool HandleMessage(MessageBase msg)

@@ -30,19 +30,17 @@ public class DialogTipUI : PanelUIBehaviour
     // Use this for initialization
     private void Start()
     {
-        this.yesbutton = ((UnityEngine.UI.Button)base.GetUI("div/YesButton").GetComponent<UnityEngine.UI.Button>());
-        this.nobutton = ((UnityEngine.UI.Button)base.GetUI("div/NoButton").GetComponent<UnityEngine.UI.Button>());
+        this.yesbutton = base.GetUI("div/YesButton").GetComponent<UnityEngine.UI.Button>();
+        this.nobutton = base.GetUI("div/NoButton").GetComponent<UnityEngine.UI.Button>();
         // The resting position of div is recorded here.
         this.initlocalpostion = base.transform.Find("div").localPosition;
     }
 
     public override bool HandleMessage(MessageBase msg)
     {
-        ushort msgID = msg.msgID;
-        switch (msgID)
+        switch (msg.msgID)
         {
             case 15001:
-                ObjectMessage objectMessage5 = msg as ObjectMessage;
                 break;
             case 15004:
                 // A close started here is not awaited; _open waits on isopen instead.
@@ -50,8 +48,7 @@ public class DialogTipUI : PanelUIBehaviour
                 {
                     this.close(true);
                 }
-                ObjectMessage objectMessage3 = msg as ObjectMessage;
-                TipsBean tipsBean = objectMessage3.value as TipsBean;
+                TipsBean tipsBean = (msg as ObjectMessage).value as TipsBean;
                 // The listeners are cleared first, so an earlier dialog's callbacks cannot fire
                 // for this one.
                 this.yesbutton.onClick.RemoveAllListeners();

@@ -77,8 +77,7 @@ public class ErrorCenterController : ErrorControllerBase
     void HandleApplicationError(TipsBean msg)
     {
         MessageException exception = (msg as ErrorTipsBean).messageException;
-        ushort msgID = exception.errorentry.errormsg.msgID;
-        switch (msgID)
+        switch (exception.errorentry.errormsg.msgID)
         {
             default:
                 break;
@@ -111,8 +110,7 @@ public class ErrorCenterController : ErrorControllerBase
     {
         ErrorTipsBean errorbean = msg as ErrorTipsBean;
         MessageException exception = errorbean.messageException;
-        ushort msgID = exception.errorentry.errormsg.msgID;
-        switch (msgID)
+        switch (exception.errorentry.errormsg.msgID)
         {
             case MsgIDs.DOWNLOAD_ERROR:
                 DownResTask downresTask = exception.errorentry.info as DownResTask;
@@ -159,7 +157,7 @@ public class ErrorCenterController : ErrorControllerBase
                         SubAppBean bean = objs[0] as SubAppBean;
                         if (bean != null)
                         {
-                            bean.type = 7;
+                            bean.type = AppType.ERRPR;
                             bean.errorbean = errorbean;
                         }
                     }, packetId));
@@ -180,9 +178,9 @@ public class ErrorCenterController : ErrorControllerBase
             // Marks the stored token as expired and sends LOGIN again before the notify tip is
             // built.
             case MsgIDs.TOKENEXPIRE_CODE:
-                DataBase base500 = new DataBase("userbean");
-                UserInfoBean userbean500 = base500.Value as UserInfoBean;
-                userbean500.tokenexpired = 1;
+                DataBase userData = new DataBase("userbean");
+                UserInfoBean userbean = userData.Value as UserInfoBean;
+                userbean.tokenexpired = 1;
                 SendMsg(new MessageBase(MsgIDs.LOGIN));
                 exception.errorentry.tiptype = ErrorTipType.notifyTip;
                 msg.message = TipString.errors.LOGIN_ERROR;
@@ -214,8 +212,8 @@ public class ErrorCenterController : ErrorControllerBase
 
                 break;
             // These codes get the fixed tip id -870986 and a custom tip.
-            case 9013:
-            case 9014:
+            case MessageConst.CMD_NET_ALLLOCAL_DATA:
+            case MessageConst.CMD_NET_ALL_CONPANY_APP:
                 exception.errorentry.tiptype = ErrorTipType.customTip;
                 msg.id = -870986;
                 break;
@@ -228,8 +226,7 @@ public class ErrorCenterController : ErrorControllerBase
     {
         ErrorTipsBean errorbean = msg as ErrorTipsBean;
         MessageException exception = errorbean.messageException;
-        ushort msgID = exception.errorentry.errormsg.msgID;
-        switch (msgID)
+        switch (exception.errorentry.errormsg.msgID)
         {
             case MsgIDs.RES_HANDLE_ERROR:
                 TaskBase task = exception.errorentry.info as TaskBase;
@@ -243,7 +240,7 @@ public class ErrorCenterController : ErrorControllerBase
                                 SubAppBean bean = objs[0] as SubAppBean;
                                 if (bean != null)
                                 {
-                                    bean.type = 7;
+                                    bean.type = AppType.ERRPR;
                                     bean.errorbean = errorbean;
                                 }
                             }, task.CreatorID.Split('@')[0]));
@@ -265,7 +262,7 @@ public class ErrorCenterController : ErrorControllerBase
                                 SubAppBean bean = objs[0] as SubAppBean;
                                 if (bean != null)
                                 {
-                                    bean.type = 7;
+                                    bean.type = AppType.ERRPR;
                                     bean.errorbean = errorbean;
                                 }
                             }, task.CreatorID.Split('@')[0]));
