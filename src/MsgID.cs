@@ -22,7 +22,7 @@ public class MsgID
     public const ushort SUBAPPMSGDELETEALL = 15054;
     public const ushort REFRESHUI = 15055;
 
-    // requests; UpdatePanelUI sends the same ids as literals in the same sequences
+    // requests, which subAppPanelCtrl and UpdatePanelUI send in the same sequences
     public const ushort CANCELDOWNTASK = 6022;
     public const ushort ADDZIPIDNET = 6038;
     public const ushort DELUNLIST = 18021;
