@@ -21,7 +21,7 @@ public class DialogTipUI : PanelUIBehaviour
     {
         this.msgids = new ushort[]
         {
-            15004,
+            MessageConst.MSG_UI_SHOW_TIP,
             15001
         };
         RegisterSelf(this, this.msgids);
@@ -42,7 +42,7 @@ public class DialogTipUI : PanelUIBehaviour
         {
             case 15001:
                 break;
-            case 15004:
+            case MessageConst.MSG_UI_SHOW_TIP:
                 // A close started here is not awaited; _open waits on isopen instead.
                 if (this.isopen)
                 {

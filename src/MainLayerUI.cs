@@ -18,7 +18,7 @@ public class MainLayerUI : UIControllerBase
             15048,
             15049,
             15050,
-            15051
+            QUAROVEL.MsgIDs.PROGRAM_LOGIN
         };
         RegisterSelf(this, this.msgids);
     }
@@ -84,7 +84,7 @@ public class MainLayerUI : UIControllerBase
                 base.GetUI("Panel/GuestLoginButton").GetComponent<UnityEngine.UI.Button>().onClick.RemoveListener(new UnityEngine.Events.UnityAction(this.GuestLogin));
                 break;
 
-            case 15051:
+            case QUAROVEL.MsgIDs.PROGRAM_LOGIN:
                 this.show();
                 break;
         }
